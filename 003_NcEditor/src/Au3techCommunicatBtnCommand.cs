@@ -1,0 +1,16 @@
+using Bravevia.Motion.IDE;
+using Bravevia.Utility;
+using Au3tech;
+namespace NcEditor
+{
+    /// <summary>
+    /// Command that can always execute.
+    /// </summary>
+    public unsafe class Au3techCommunicatBtnCommand:CommandBase
+    {
+        public override bool CanExecute(object parameter)
+        {
+            return true;
+        }
+    }
+}

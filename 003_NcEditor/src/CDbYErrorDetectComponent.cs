@@ -1,0 +1,314 @@
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using System.Runtime.InteropServices;
+using System.Runtime.ExceptionServices;
+using Bravevia.Instruction;
+using Bravevia.Utility.Collections;
+
+namespace NcEditor
+{
+    public partial class CDbYErrorDetectComponent
+        : MCAbstractComponent<MCKernel>
+    {
+        protected CFeedbackComponent m_pFeedbackComponent;
+
+        /// <summary>
+        /// 是否使能
+        /// </summary>
+        protected bool m_nEnbale;
+
+        /// <summary>
+        /// Y1 Y2方向是否一致，true-相同，false-相反
+        /// </summary>
+        protected bool m_bSameDirection;
+
+        /// <summary>
+        /// 0 无警告
+        /// 1 停止Y1Y2警告
+        /// 2 运行Y1Y2警告
+        /// 3 停止Y3Y4警告
+        /// 4 运行Y3Y4警告
+        /// </summary>
+        protected int m_nTypeWarning;
+
+        /// <summary>
+        /// 空闲检查定时器
+        /// </summary>
+        protected int m_nIdleDetectInterval;
+
+        /// <summary>
+        /// 运行检查定时器
+        /// </summary>
+        protected int m_nRunningDetectInterval;
+
+        /// <summary>
+        ///  Y1Y2空闲最大缝隙（下为偶）
+        /// </summary>
+        protected double m_nY1Y2IdleSpace;
+
+        /// <summary>
+        /// Y1Y2运行缝隙
+        /// </summary>
+        protected double m_nY1Y2RunningSpace;
+
+        protected int m_nY1BaseCount;
+        protected int m_nY2BaseCount;
+
+        public CDbYErrorDetectComponent()
+        {
+            bool bReturn = false;
+            try
+            {
+                // Enable starts true even though SetEnable would force it false without a double-Y
+                // configuration; the initial value bypasses that check.
+                m_nEnbale = true;
+                m_bSameDirection = false;
+                m_nTypeWarning = 0;
+
+                // Both gap limits start at 3 mm and lie inside the (0,100) open range enforced by
+                // the verifiers.
+                m_nY1Y2IdleSpace = 3;
+                m_nY1Y2RunningSpace = 3;
+
+                // The detect intervals (2000 idle, 4000 running) are not exposed as parameters in
+                // the code shown.
+                m_nIdleDetectInterval = 2000;
+                m_nRunningDetectInterval = 4000;
+
+                m_pFeedbackComponent = null;
+
+                bReturn = true;
+            }
+            finally
+            {
+                if (bReturn == false)
+                {
+                    Dispose(true);
+                }
+            }
+        }
+
+        #region 外部接口
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool Build(IAddInType addInType_, ref string buildError_)
+        {
+            return base.Build(addInType_, ref buildError_);
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+
+            ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(this.Name);
+            nodeParameter.CreateParamterNode<bool>("Enable", ParameterUnit.None, GetEnable, SetEnable, GetEnableProperty);
+            nodeParameter.CreateParamterNode<bool>("SameDirection", ParameterUnit.None, GetSameDirection, SetSameDirection, GetSameDirectionProperty);
+            nodeParameter.CreateParamterNode<double>("Y1Y2IdleSpace", ParameterUnit.Millimeter, GetY1Y2IdleSpace, SetY1Y2IdleSpace, GetY1Y2IdleSpaceProperty, GetY1Y2IdleSpaceVerify);
+            nodeParameter.CreateParamterNode<double>("Y1Y2RunningSpace", ParameterUnit.Millimeter, GetY1Y2RunningSpace, SetY1Y2RunningSpace, GetY1Y2RunningSpaceProperty, GetY1Y2RunningSpaceVerify);
+            nodeParameter.CreateParamterNode<int>("Y1BaseCount", GetY1BaseCount, SetY1BaseCount);
+            nodeParameter.CreateParamterNode<int>("Y2BaseCount", GetY2BaseCount, SetY2BaseCount);
+
+            // The warning code is published as a dynamic, getter-only node. Its values are listed
+            // on m_nTypeWarning.
+            MCRuntime.Instance.DataManager.Dynamic.Create(Name).CreateParamterNode<int>("Warning", ParameterUnit.None, GetWarning);
+            
+        }
+
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetSameDirection()
+        {
+            return m_bSameDirection;
+        }
+        public void SetSameDirection([MarshalAs(UnmanagedType.U1)]bool bValue_)
+        {
+            m_bSameDirection = bValue_;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetEnable()
+        {
+            return m_nEnbale;
+        }
+        public void SetEnable([MarshalAs(UnmanagedType.U1)]bool bValue_)
+        {
+            // Enabling takes effect only when IsDoubleYConfig reports a double-Y setup; otherwise
+            // the flag is forced false whatever was requested.
+            if (IsDoubleYConfig())
+            {
+                m_nEnbale = bValue_;
+            }
+            else
+            {
+                m_nEnbale = false;
+            }
+        }
+
+        public int GetWarning()
+        {
+            return m_nTypeWarning;
+        }
+
+        public double GetY1Y2IdleSpace()
+        {
+            return m_nY1Y2IdleSpace;
+        }
+        public void SetY1Y2IdleSpace(double nIdleSpace_)
+        {
+            m_nY1Y2IdleSpace = nIdleSpace_;
+        }
+        public IParameterVerify GetY1Y2IdleSpaceVerify()
+        {
+            return ParameterVerifyFactory.Create("(0,100)");
+        }
+
+        public double GetY1Y2RunningSpace()
+        {
+            return m_nY1Y2RunningSpace;
+        }
+        public void SetY1Y2RunningSpace(double nRunningSpace_)
+        {
+            m_nY1Y2RunningSpace = nRunningSpace_;
+        }
+        public IParameterVerify GetY1Y2RunningSpaceVerify()
+        {
+            return ParameterVerifyFactory.Create("(0,100)");
+        }
+
+        public int GetY1BaseCount()
+        {
+            return m_nY1BaseCount;
+        }
+        public void SetY1BaseCount(int nValue_)
+        {
+            m_nY1BaseCount = nValue_;
+        }
+        public int GetY2BaseCount()
+        {
+            return m_nY2BaseCount;
+        }
+        public void SetY2BaseCount(int nValue_)
+        {
+            m_nY2BaseCount = nValue_;
+        }
+
+        public double GetY1FeedbackPos()
+        {
+            CFeedbackComponent pComp = m_pFeedbackComponent;
+            int nRealCount = pComp.GetCountInSWAxis1();
+            // The Y1 position is (count - base) * ratio * PerPulse. For example, count 12000, base
+            // 10000, ratio 1 and PerPulse 0.001 give 2.0. It uses axis 1's PerPulse and the Y
+            // ratio, and it needs m_pFeedbackComponent to be set, since it is null after
+            // construction.
+            double nReturn = Owner.Axes[1].PerPulse * ((nRealCount - m_nY1BaseCount) * pComp.GetFDRY());
+            return nReturn;
+        }
+
+        /// <summary>
+        /// This setter exists only to satisfy the parameter-node signature; the value is derived
+        /// and the setter ignores its input.
+        /// </summary>
+        public void SetY1FeedbackPos(double nRunningSpace_)
+        {
+        }
+
+        public ParameterProperty GetY1FeedbackPosProperty()
+        {
+            return new ParameterProperty
+            {
+                Name = "Y1编码器反馈",
+                Desc = "Y1编码器反馈",
+                EffectTime = ParameterEffectTime.System,
+                Level = ParameterLevel.Readonly
+            };
+        }
+
+        public double GetY2FeedbackPos()
+        {
+            int nDirection = 1;
+
+            // When Y2 is mounted opposite to Y1, the sign of its count delta is inverted so both
+            // read in the same travel direction.
+            if (!m_bSameDirection)
+            {
+                nDirection = -nDirection;//反向了乘-1
+            }
+
+            CFeedbackComponent pComp = m_pFeedbackComponent;
+            int nRealCount = pComp.GetCountInSWAxis2();
+            // Uses the same scale as Y1: axis 1's PerPulse and the Y ratio, applied to Y2's own
+            // count delta.
+            double nReturn = Owner.Axes[1].PerPulse * ((nRealCount - m_nY2BaseCount) * nDirection * pComp.GetFDRY());
+            return nReturn;
+        }
+
+        public void SetY2FeedbackPos(double nRunningSpace_)
+        {
+
+        }
+
+        public ParameterProperty GetY2FeedbackPosProperty()
+        {
+            return new ParameterProperty
+            {
+                Name = "Y2编码器反馈",
+                Desc = "Y2编码器反馈",
+                EffectTime = ParameterEffectTime.System,
+                Level = ParameterLevel.Readonly
+            };
+        }
+
+        public override void UnInitialize()
+        {
+            Owner.MultimediaTimer.Elapsed -= OnMmTimerElapsed;
+            base.UnInitialize();
+        }
+
+        public void ReferencePointChangedY(object sender_, ReferencePointChangedEventAgrs e_)
+        {
+            if (e_.NewIsRefered)
+            {
+                // On referencing, the current Y1 and Y2 counts become the new zero, making both
+                // feedback positions 0 at that moment. Any pending warning is then cleared.
+                CFeedbackComponent pComp = m_pFeedbackComponent;
+                m_nY1BaseCount = pComp.GetCountInSWAxis1();
+                m_nY2BaseCount = pComp.GetCountInSWAxis2();
+
+                m_nTypeWarning = 0;
+            }
+        }
+
+        #endregion
+
+        #region IMCDisposable 成员
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        {
+            if (e)
+            {
+                try
+                {
+
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using NcEditor;
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using System.Runtime.ExceptionServices;
+
+namespace NcEditor
+{
+    public partial class CEdgingComponent : MCAbstractComponent<Channel>, IMCReadInstruction
+    {
+        private GWorkcoor m_GWorkcoor;
+
+        private IMCBitPort m_EdgingPort;
+
+        /// <summary>
+        /// Points to the most recently constructed instance. Disposal or finalization of any
+        /// instance clears it, even if it is not the current one.
+        /// </summary>
+        public static CEdgingComponent ms_instance;
+
+        public CEdgingComponent()
+        {
+            m_GWorkcoor = null;
+            m_EdgingPort = null;
+            ms_instance = this;
+        }
+
+        private void OnDisposing()
+        {
+            ms_instance = null;
+        }
+
+        private void OnFinalizing()
+        {
+            ms_instance = null;
+        }
+    
+        public override void Configure()
+        {
+            m_GWorkcoor = RefComponentManager.GetComponent<GWorkcoor>("GWorkcoor");
+            m_EdgingPort = RefBitPortManager.GetBitPort("EdgingPort");
+        }
+
+        /// <summary>
+        /// Always reports success, whatever the append does.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool Process(IntPtr commandPtr_)
+        {
+            _AppendToEdging(commandPtr_);
+            return true;
+        }
+
+        /// <summary>
+        /// The finally blocks make base disposal run even if the cleanup hook throws.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        {
+            if (e)
+            {
+                try
+                {
+                    OnDisposing();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                    OnFinalizing();
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,311 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Xml;
+using Bravevia.Utility;
+using Bravevia.MotionControl.Core;
+using Bravevia.Motion.IDE;
+using System.Windows.Forms;
+
+
+namespace NcEditor
+{
+    public unsafe partial class CEjectSmokeComponent : MCAbstractComponent<Channel>, IMCReadInstruction
+    {
+        /// <summary>
+        /// Each attribute is optional, and an absent or empty one keeps its constructor default.
+        /// int.Parse throws on non-numeric text. EjectSmokeEnable is true only for a
+        /// case-insensitive "true".
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)] 
+        public override bool Build(IAddInType addInType_, ref string buildError_)
+        {
+            string nBufSizeString;
+            XmlElement pXeAddIn = addInType_.Element;
+                   
+            int nInSampling;
+            int nOutSampling;
+            int nTolerance;
+
+            nBufSizeString = pXeAddIn.GetAttribute("InSampling");
+            if (nBufSizeString.Length > 0)
+            {
+                nInSampling = int.Parse(nBufSizeString);
+                m_nInSampling = nInSampling;
+            }
+
+            nBufSizeString = pXeAddIn.GetAttribute("OutSampling");
+            if (nBufSizeString.Length > 0)
+            {
+                nOutSampling = int.Parse(nBufSizeString);
+                m_nOutSampling = nOutSampling;
+                // Keeps the user value at ten times the internal value, the reverse of
+                // SetOutSampling.
+                m_nOutSamplingForUser = nOutSampling * 10;
+            }
+                        
+
+            //容差
+            nBufSizeString = pXeAddIn.GetAttribute("Tolerance");
+            if (nBufSizeString.Length > 0)
+            {
+                nTolerance = int.Parse(nBufSizeString);
+                m_nTolerance = nTolerance;
+            }
+
+            nBufSizeString = pXeAddIn.GetAttribute("EjectSmokeEnable");
+            if (!string.IsNullOrEmpty(nBufSizeString))
+            {
+                m_bEjectSmokeEnable = nBufSizeString.ToLower() == "true";
+            }
+
+            return base.Build(addInType_, ref buildError_);
+            
+        }
+        /// <summary>
+        /// Removes the timer handler that Configure added, so the timer stops calling into a
+        /// component that is shutting down.
+        /// </summary>
+        public override void UnInitialize()
+        {
+            ((Bravevia.MotionControl.Core.MCAbstractComponent<Bravevia.MotionControl.Core.MCKernel>)(base.Owner)).Owner.MultimediaTimer.Elapsed -= new System.EventHandler(OnMmTimerElapsed);
+            base.UnInitialize();
+        }
+        public IParameterVerify GetIntervalVerify()
+        {
+            return ParameterVerifyFactory.Create("[10,10000]");
+        }
+        public double GetInterval0()
+        {
+            return this.m_arrayIntervals[0];
+        }
+        public void SetInterval0(double nInterval_)
+        {
+            this.m_arrayIntervals[0] = nInterval_;
+        }
+        public double GetInterval1()
+        {
+            return this.m_arrayIntervals[1];
+        }
+        public void SetInterval1(double nInterval_)
+        {
+            this.m_arrayIntervals[1] = nInterval_;
+        }
+        public double GetInterval2()
+        {
+            return this.m_arrayIntervals[2];
+        }
+        public void SetInterval2(double nInterval_)
+        {
+            this.m_arrayIntervals[2] = nInterval_;
+        }
+        public double GetInterval3()
+        {
+            return this.m_arrayIntervals[3];
+        }
+        public void SetInterval3(double nInterval_)
+        {
+            this.m_arrayIntervals[3] = nInterval_;
+        }
+        public double GetInterval4()
+        {
+            return this.m_arrayIntervals[4];
+        }
+        public void SetInterval4(double nInterval_)
+        {
+            this.m_arrayIntervals[4] = nInterval_;
+        }
+        public double GetInterval5()
+        {
+            return this.m_arrayIntervals[5];
+        }
+        public void SetInterval5(double nInterval_)
+        {
+            this.m_arrayIntervals[5] = nInterval_;
+        }
+        public double GetInterval6()
+        {
+            return this.m_arrayIntervals[6];
+        }
+        public void SetInterval6(double nInterval_)
+        {
+            this.m_arrayIntervals[6] = nInterval_;
+        }
+        public double GetInterval7()
+        {
+            return this.m_arrayIntervals[7];
+        }
+        public void SetInterval7(double nInterval_)
+        {
+            this.m_arrayIntervals[7] = nInterval_;
+        }
+        public double GetInterval8()
+        {
+            return this.m_arrayIntervals[8];
+        }
+        public void SetInterval8(double nInterval_)
+        {
+            this.m_arrayIntervals[8] = nInterval_;
+        }
+        public double GetInterval9()
+        {
+            return this.m_arrayIntervals[9];
+        }
+        public void SetInterval9(double nInterval_)
+        {
+            this.m_arrayIntervals[9] = nInterval_;
+        }
+        public double GetStartPos()
+        {
+            return this.m_nStartPos;
+        }
+        /// <summary>
+        /// Accepts positions within the axis limits, including both ends, and throws outside them.
+        /// The reference axis must already be set, or this throws a null reference.
+        /// </summary>
+        public void SetStartPos(double nStartPos_)
+        {
+            PhysicalAxis ref_axis = this.m_pRefAxis;
+            double num = ref_axis.LowerLimit;
+            double num2 = ref_axis.UpperLimit;
+            if ((nStartPos_ >= num) && (nStartPos_ <= num2))
+            {
+                this.m_nStartPos = nStartPos_;
+            }
+            else
+            {
+                throw new ParameterRangeOutOfArgumentException(nStartPos_, num, num2);
+            }
+        }
+        /// <summary>
+        /// Bypasses the range check.
+        /// </summary>
+        public void InitilizeStartPos(double nStartPos_)
+        {
+            this.m_nStartPos = nStartPos_;
+        }
+
+        public IParameterVerify GetOutSamplingVerify()
+        {
+            return ParameterVerifyFactory.Create("[10,10000]");
+        }
+        public int GetOutSampling()
+        {
+            return this.m_nOutSamplingForUser;
+        }
+        /// <summary>
+        /// Integer division drops the remainder. For example, 1005 stores an internal value of 100,
+        /// and reading back returns 1005.
+        /// </summary>
+        public void SetOutSampling(int nOutSampling_)
+        {
+            this.m_nOutSamplingForUser = nOutSampling_;
+            this.m_nOutSampling = nOutSampling_ / 10;
+        }
+
+        /// <summary>
+        /// Only the emergency-stop state sets the flag, and any other new state clears it.
+        /// </summary>
+        public static void WhetherStateEstop(object sender_,Bravevia.MotionControl.Core.ChannelStateChangeEventArgs event_)
+        {
+            if (event_.NewState == Bravevia.MotionControl.Core.ChannelState.EmergencyStop)
+            {
+                ms_bEnableEstop = true;
+            }
+            else
+            {
+                ms_bEnableEstop = false;
+            }
+            return;
+        }
+
+        //切割延错时间
+        public IParameterVerify GetOutMachiningVerify()
+        {
+            return ParameterVerifyFactory.Create("[1,100]");
+        }
+        public int GetOutMachining()
+        {
+            return this.m_nCutOverDelayTime;
+        }
+        public void SetOutMachining(int nOutMachining_)
+        {
+            this.m_nCutOverDelayTime = nOutMachining_;
+        }
+
+
+        //是否达到结束时间
+        [return: MarshalAs(UnmanagedType.U1)] 
+        public bool WhethereEnterDelay()
+        {
+            if (ms_bEnableRealAddtionalBehavior == true || ms_bEnterRealTask == false || ms_bEnableEstop == true)
+            {
+                if (m_bEnableLockFlag == true && m_bEjectSmokeEnable == true)
+                {
+                    m_bEnableTimer = true;
+                    m_bEnableLockFlag = false;
+                    ms_bEnterRealTask = false;
+                    m_nStartDelayTime = (int)Module1.GetTickCount();
+                }
+            }
+            return m_bEnableTimer;
+        }
+        
+        /// <summary>
+        /// Hooks the real task, the multimedia timer and the running-state events. The timer
+        /// handler is removed in UnInitialize.
+        /// </summary>
+        public override void Configure()
+        {
+            ITaskMotion pRefTask = base.RefComponentManager.GetComponent<ITaskMotion>("TaskMotion");
+            m_motionTaskReal = pRefTask;
+            if (pRefTask != null)
+            {
+                ((Bravevia.MotionControl.Core.IMotion)(m_motionTaskReal)).Entering += new System.EventHandler<System.EventArgs>(_EnterTaskReal);
+                ((Bravevia.MotionControl.Core.IMotion)(m_motionTaskReal)).Left += new System.EventHandler<Bravevia.MotionControl.Core.MotionLeaveEventAgrs>(_LeftTaskReal);
+            }
+            ((Bravevia.MotionControl.Core.MCAbstractComponent<Bravevia.MotionControl.Core.MCKernel>)(base.Owner)).Owner.MultimediaTimer.Elapsed += new System.EventHandler(OnMmTimerElapsed);
+            CRunningStateComponent pRefRunningState = base.RefComponentManager.GetComponent<CRunningStateComponent>("RunningState");
+            if (pRefRunningState != null)
+            {
+                pRefRunningState.AddtionalBehaviorEntering += new System.EventHandler<System.EventArgs>(_EnterAddtionalBehavior);
+                pRefRunningState.AddtionalBehaviorLeft += new System.EventHandler<System.EventArgs>(_LeftAddtionalBehavior);
+            }
+        }
+        public static void _EnterAddtionalBehavior(System.Object sender_, System.EventArgs e_)
+        {
+            ms_bEnableRealAddtionalBehavior = true;
+
+        }
+        public static void _LeftAddtionalBehavior(System.Object sender_, System.EventArgs e_)
+        {
+
+            ms_bEnableRealAddtionalBehavior = false;
+        }
+        public static void _EnterTaskReal(System.Object sender_, System.EventArgs e_)
+        {
+            ms_bEnterRealTask = true;
+        }
+        public static void _LeftTaskReal(System.Object sender_, MotionLeaveEventAgrs e_)
+        {
+            ms_bEnterRealTask = false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)] 
+        public virtual bool Process(IntPtr commandPtr)
+        {
+            return true;
+        }
+        [return: MarshalAs(UnmanagedType.U1)] 
+        protected bool IsEnable()
+        {
+            return this.m_bEnable;
+        }
+        protected void Enable([MarshalAs(UnmanagedType.U1)] bool bEnable_)
+        {
+            this.m_bEnable = bEnable_;
+        }
+
+       
+       
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Bravevia.Motion.IDE
+{
+    /// <summary>
+    /// NumKeyBoard.xaml 的交互逻辑
+    /// </summary>
+    public partial class NumKeyBoard : UserControl
+    {
+        TextBox box = null;
+
+        /// <summary>
+        /// Counts presses that have been handled; while it is 0 the next key replaces or clears the
+        /// text rather than editing it. It is never reset, so only the first press in this
+        /// control's lifetime replaces.
+        /// </summary>
+        private Int32 i = 0;
+
+
+        public NumKeyBoard()
+        {
+            InitializeComponent();
+        }
+
+
+
+        private void PART_button_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (this.box == null)
+                {
+                    // Assumes the keypad sits in a Grid whose parent Grid holds the target TextBox
+                    // as its second child; any other layout throws or leaves box null, and the
+                    // catch swallows it.
+                    var panel01 = (Grid)this.Parent;
+                    var panel02 = (Grid)panel01.Parent;
+                    var uuu = panel02.Children;
+                    box = uuu[1] as TextBox;
+                }
+                var tablename = (Button)sender;
+                String text01 = tablename.Content.ToString();
+                String text02 = box.Text.ToString();
+                if (text01 == "Back")
+                {
+                    if (i == 0)
+                    {
+                        box.Text = "";
+                        i++;
+                    }
+                    else
+                    {
+                        if (text02.Length > 0)
+                        {
+                            // Drops one character; an empty box is left unchanged.
+                            this.box.Text = this.box.Text.Substring(0, text02.Length - 1);
+                        }
+                        
+                    }
+                }
+                else
+                {
+                    if (i == 0)
+                    {
+                        box.Text = text01;
+                        i++;
+                    }
+                    else
+                    {
+                        box.Text = box.Text + text01;
+                    }
+                    
+                }
+            }
+            catch (Exception)
+            {
+                
+                
+            }
+                
+            
+
+        }
+    }
+}
