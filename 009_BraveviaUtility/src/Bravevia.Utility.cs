@@ -194,6 +194,18 @@ namespace Bravevia.Utility
             return CreateRefParamterNode(name, getParameter, setParameter, null, null);
         }
 
+        public ParameterStringNode CreateRefParamterNode(string name,
+            Func<string> getParameter)
+        {
+            return CreateRefParamterNode(name, getParameter, null, null, null);
+        }
+
+        public ParameterStringNode CreateRefParamterNode(string name,
+            Func<string> getParameter, Action<string> setParameter)
+        {
+            return CreateRefParamterNode(name, getParameter, setParameter, null, null);
+        }
+
         /// <summary>
         /// Возвращает или указывает ссылочный параметр
         /// </summary>

@@ -50,8 +50,9 @@ namespace  Bravevia.Utility
         private Type GetMethodReturnType(InvokeMemberBinder binder)
         {
             // Reads a private field of the C# runtime binder by name, so this depends on that
-            // library's internals.
-            var mTypeArgsField = binder.GetType().GetField("m_typeArguments", BindingFlags.Instance | BindingFlags.NonPublic);
+            // library's internals; Mono's binder keeps it in an auto-property's backing field.
+            var mTypeArgsField = binder.GetType().GetField("m_typeArguments", BindingFlags.Instance | BindingFlags.NonPublic)
+                ?? binder.GetType().GetField("<TypeArguments>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
             var mTypeArgs = mTypeArgsField.GetValue(binder) as IList<Type>;
             if (mTypeArgs != null && mTypeArgs.Count > 0)
             {

@@ -428,6 +428,7 @@ namespace Bravevia.Utility
                     parameterProperty.EffectTime = (ParameterEffectTime)(byte)binaryReader.ReadInt32();
                     parameterProperty.Level = (ParameterLevel)(byte)binaryReader.ReadInt32();
                     parameterProperty.ShowType = (ParameterOperateWay)(byte)binaryReader.ReadInt32();
+                    parameterProperty.ParseCache();
                     // This attaches to the node created by the most recent value record. A
                     // Property record before any value record finds parameterNode still null.
                     parameterNode.ParameterProperty = parameterProperty;

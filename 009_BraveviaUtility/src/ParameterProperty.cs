@@ -61,6 +61,16 @@ namespace Bravevia.Utility
             }
         }
         /// <summary>
+        /// 由文件读入的缓存取得名称和描述
+        /// </summary>
+        internal void ParseCache()
+        {
+            string text;
+            if (StringCache.Instance.DealWithStr(nameCache, out text)) Name = text;
+            if (StringCache.Instance.DealWithStr(descCache, out text)) Desc = text;
+        }
+
+        /// <summary>
         ///获得或设置 修改生效时间
         /// </summary>
         public ParameterEffectTime EffectTime;

@@ -152,11 +152,14 @@ namespace Bravevia.Utility
                     return _valueCache;
                 }
             }
-            // The setter stores the raw text as-is; the loader uses it to restore the cache
-            // without parsing.
+            // The loader restores the raw text as-is and takes the value from this program's part
+            // of it.
             set
             {
                 _valueCache = value;
+                string parsed;
+                if (StringCache.Instance.DealWithStr(value, out parsed))
+                    _value = parsed;
             }
         }
 

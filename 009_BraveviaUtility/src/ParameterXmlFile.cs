@@ -240,6 +240,7 @@ namespace Bravevia.Utility
                     Level        = (ParameterLevel)Enum.Parse(typeof(ParameterLevel), xmlReader.GetAttribute("Level")),
                     ShowType     = (ParameterOperateWay)Enum.Parse(typeof(ParameterOperateWay), xmlReader.GetAttribute("Operate"))
                 };
+                pp.ParseCache();
                 return pp;
             }
             catch(Exception e)

@@ -115,7 +115,7 @@ namespace Bravevia.Utility
 
                         if (split != name.LastIndexOf(@"@@"))
                         {
-                            Log.ShowEvent(LogSourceType.Program, "res.find", LogLevel.Warn, "flag @@ is keyword in resources string");
+                            Log.ShowEvent(LogSourceType.Program, "res.find", LogLevel.Warning, "flag @@ is keyword in resources string");
 
                             return name;
                         }
