@@ -108,22 +108,22 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_AxisDirection_Name,
                         Desc = Resources.Parameter_AxisDirection_Desc,
-                        EffectTime = ParameterEffectTime.Immediateness,
-                        Level = ParameterLevel.RootRepair
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Develop
                     });
             // The third delegate assigns m_PerPulse directly and skips the range check in the
             // PerPulse setter.
-            paraCategory.CreateParamterNode<double>("PerPulse", ParameterUnit.Millimeter,() => PerPulse, d => PerPulse = d, d => m_PerPulse = d,
+            paraCategory.CreateParamterNode<double>("PerPulse", ParameterUnit.LengthPerPulse,() => PerPulse, d => PerPulse = d, d => m_PerPulse = d,
                 () => new ParameterProperty
                 {
                     Name = Resources.Parameter_AxisPulse_Name,
                     Desc = string.Format(Resources.Parameter_AxisPulse_Desc, 0.01E-6, 1000),
-                    EffectTime = ParameterEffectTime.Immediateness,
-                    Level = ParameterLevel.RootRepair
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Develop
                 });
 
             var dynaCategory = MCRuntime.Instance.DataManager.Dynamic.Create(Name);
-            dynaCategory.CreateParamterNode<double>("Position", ParameterUnit.MillimeterForWrite, () => Position, d =>
+            dynaCategory.CreateParamterNode<double>("Position", ParameterUnit.Length, () => Position, d =>
             {
                 // Snaps the requested position onto the 1/128-pulse grid. For example, 1.0005 mm
                 // at 0.001 mm/pulse gives 128.064, truncated to 128, which stores 1.0 mm.
@@ -135,7 +135,7 @@ namespace Bravevia.MotionControl.Core
             stateCategory.CreateRefParamterNode("Description", () => Description);
             stateCategory.CreateParamterNode("Index", () => Index, d => Index = d);
             stateCategory.CreateParamterNode("IsRotary", () => IsRotary);
-            stateCategory.CreateParamterNode<double>("Velocity", ParameterUnit.MillimeterForRead, () => Velocity);
+            stateCategory.CreateParamterNode<double>("Velocity", ParameterUnit.VelocitySecond, () => Velocity);
 
 
             base.Initialize();

@@ -254,7 +254,7 @@ namespace Bravevia.MotionControl.Core
         /// <param name="resource"></param>
         /// <param name="componentName"></param>
         /// <param name="index"></param>
-        public unsafe void AllocResource(ResourceType resource, string componentName, int index)
+        public unsafe void AllocResource(ResourceType resource, string componentName, int index = 0)
         {
             FnapResourceAlloc resAlloc = default(FnapResourceAlloc);
             // Here the whole structure size goes in the first size argument and 0 in the second,

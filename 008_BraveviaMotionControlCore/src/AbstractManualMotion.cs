@@ -115,7 +115,7 @@ namespace Bravevia.MotionControl.Core
                 index++;
                 if (index > 10000)
                 {
-                    Log.LogEvent("o.ammNormal", LogLevel.Info, "Manual motion leave from Normal");
+                    Log.LogEvent("o.ammNormal", LogLevel.Information, "Manual motion leave from Normal");
                     MCRuntime.Instance.Application.BeginCall(action);
                     return false;
                 }
@@ -179,7 +179,7 @@ namespace Bravevia.MotionControl.Core
             {
                 //特殊问题需要先强制运动去除状态，然后清除Fifo
                 this.ForceLeaving();
-                Log.LogEvent("o.ammEnd", LogLevel.Info, "Current Channel's State is Not Invalid");
+                Log.LogEvent("o.ammEnd", LogLevel.Information, "Current Channel's State is Not Invalid");
             }
 
             // IsLeaving stays true until the very end, so RunAxis and OnLeaveImplement keep

@@ -188,7 +188,7 @@ namespace Bravevia.MotionControl.Core
         /// <summary>
         /// 请求离开
         /// </summary>
-        public void BeginLeave(bool normal, AsyncCallback callback, object state)
+        public void BeginLeave(bool normal, AsyncCallback callback = null, object state = null)
         {
             // Queued without waiting; callback and state are not passed on.
             Func<bool> action = () => this.OnInternalLeaveImplement(normal);

@@ -154,6 +154,14 @@ namespace Bravevia.MotionControl.Core
 		/// </summary>
 		public abstract void UpdateSynInformation(UInt32 synResultSynNo);
 
+		/// <summary>
+		/// 解释通道上发的指令，派生类处理自己的指令后调用基类
+		/// </summary>
+		public virtual bool Process(IntPtr commandPtr)
+		{
+			return true;
+		}
+
 		#endregion
 
 		#region 属性

@@ -137,7 +137,7 @@ namespace Bravevia.MotionControl.Core
                 Thread.Sleep(50);
                 if(tickCount>2000)
                 {
-                    Log.LogEvent("o.aatmtst", LogLevel.Fatal, "Manual motion leave from TryStopTask timeout");
+                    Log.LogEvent("o.aatmtst", LogLevel.Error, "Manual motion leave from TryStopTask timeout");
                     return false;
                 }
             }
@@ -164,7 +164,7 @@ namespace Bravevia.MotionControl.Core
                 count++;
                 if (count > 10000)
                 {
-                    Log.LogEvent("o.ammNormal", LogLevel.Fatal, "Manual motion leave from Normal");
+                    Log.LogEvent("o.ammNormal", LogLevel.Error, "Manual motion leave from Normal");
                     MCRuntime.Instance.Application.BeginCall(call, null);
                     return false;
                 }
@@ -205,7 +205,7 @@ namespace Bravevia.MotionControl.Core
 
                     if (tickCount > 2000)
                     {
-                        Log.LogEvent("o.aatmtst", LogLevel.Fatal, "Manual motion leave from TryStopTask timeout");
+                        Log.LogEvent("o.aatmtst", LogLevel.Error, "Manual motion leave from TryStopTask timeout");
                         break;
                     }
                 }
@@ -247,7 +247,7 @@ namespace Bravevia.MotionControl.Core
             else
             {
                 ForceLeaving();
-                Log.LogEvent("o.ammEnd", LogLevel.Fatal, "Current Channel's State is Not Invalid");
+                Log.LogEvent("o.ammEnd", LogLevel.Error, "Current Channel's State is Not Invalid");
             }
 
             // IsEntered must be false before Left is raised. Otherwise handlers of Left would
@@ -336,7 +336,7 @@ namespace Bravevia.MotionControl.Core
                 if (!TryStopTask())
                 {
                     Owner.SetState(ChannelState.Lock, PromptType.BeforeRun);
-                    Log.LogEvent("o.aatml1", LogLevel.Fatal, "Manual motion leave from Lock");
+                    Log.LogEvent("o.aatml1", LogLevel.Error, "Manual motion leave from Lock");
                     return false;
                 }
             }
@@ -429,6 +429,38 @@ namespace Bravevia.MotionControl.Core
                 }
                 while (old != Interlocked.CompareExchange<TaskParserCommand>(ref parserCommand, (TaskParserCommand)Delegate.Remove(old, value), old));
             }
+        }
+
+        /// <remarks
+        /// 将解释器的指令写入通道的FIFO：先引发 ParserCommand 事件；运动指令（CommandMotion 之后
+        /// 为通道各轴的位移，单位毫米）的位移写入各轴FIFO，其余指令原样写入通道FIFO。
+        /// FIFO已满时返回 false，调用者稍后重试同一指令。
+        /// </remarks
+        public virtual unsafe bool WriteFifo(IntPtr commandPtr)
+        {
+            if (!OnRaiseParserCommand(commandPtr))
+            {
+                return false;
+            }
+            CommandHeader* header = (CommandHeader*)commandPtr.ToPointer();
+            if (header->CommandType != CommandType.Down || header->Size <= sizeof(CommandMotion))
+            {
+                return Owner.Write(header);
+            }
+
+            CommandMotion motion = *(CommandMotion*)header;
+            motion.Header.Size = (ushort)sizeof(CommandMotion);
+            if (!Owner.CanWrite(&motion.Header))
+            {
+                return false;
+            }
+            double* displacements = (double*)((byte*)header + sizeof(CommandMotion));
+            Owner.BeginWriteMotion();
+            for (int i = 0; i < Owner.Axes.Length; i++)
+            {
+                Owner.WriteMotion(i, displacements[i]);
+            }
+            return Owner.EndWriteMotion(&motion.Header);
         }
 
         /// <remarks

@@ -128,7 +128,7 @@ namespace Bravevia.MotionControl.Core
                 return;
             }
             
-            if (!IsAutoReleaseLimiting || direction == Direction.Zero)
+            if (!IsAutoReleaseLimiting || direction == Direction.Undefined)
             {
                 //非自动限位
                 base.RunAxis(direction, index);
@@ -186,8 +186,8 @@ namespace Bravevia.MotionControl.Core
             var interpolator = interpolators[index]
                               as JogMotionInterpolator;
             if (IsAutoReleaseLimiting &&
-                direction != Direction.Zero &&
-                interpolator.Direction != Direction.Zero &&
+                direction != Direction.Undefined &&
+                interpolator.Direction != Direction.Undefined &&
                 direction != interpolator.Direction)
             {
                 return false;

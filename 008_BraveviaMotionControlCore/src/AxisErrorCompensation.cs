@@ -28,7 +28,7 @@ namespace Bravevia.MotionControl.Core
 
             ParameterCategoryNode p = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             p.CreateParamterNode<int>("Mode", () => ((int)Mode), d => { Mode = (AxisErrorCompensationMode)d; },
-                () => new ParameterProperty { Name = Resources.Parameter_Mode_Name, Desc = Resources.Parameter_Mode_Desc, EffectTime = ParameterEffectTime.Immediate, Level = ParameterLevel.Normal },
+                () => new ParameterProperty { Name = Resources.Parameter_Mode_Name, Desc = Resources.Parameter_Mode_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manager },
                 () => new ParameterOptionalVerify("0,1,2"));
 
             for (int i = 0; i < Backlash.Length; i++)
@@ -37,9 +37,9 @@ namespace Bravevia.MotionControl.Core
                 // rather than the shared loop variable.
                 int j = i;
                 var axis = Owner.Axes[i];
-                p.CreateParamterNode<double>("Backlash" + axis.Description, ParameterUnit.mm,
+                p.CreateParamterNode<double>("Backlash" + axis.Description, ParameterUnit.Length,
                     () => Backlash[j], d => { Backlash[j] = d; },
-                    () => new ParameterProperty { Name = Resources.Parameter_Nagetive_Name + axis.Description, Desc = string.Format(Resources.Parameter_Nagetive_Desc, axis.Description), EffectTime = ParameterEffectTime.Immediate, Level = ParameterLevel.Normal },
+                    () => new ParameterProperty { Name = Resources.Parameter_Nagetive_Name + axis.Description, Desc = string.Format(Resources.Parameter_Nagetive_Desc, axis.Description), EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manager },
                     () => new ParameterRangeVerify("[0,0.1]"));
             }
 
@@ -154,7 +154,7 @@ namespace Bravevia.MotionControl.Core
                     // exception is what routes to the disabled path below.
                     if (!File.Exists(fileName))
                     {
-                        Log.ShowEvent("o.AxisErrorCompensation.loadFile", LogLevel.Fault, Resources.Log_LoadFailed);
+                        Log.ShowEvent("o.AxisErrorCompensation.loadFile", LogLevel.Error, Resources.Log_LoadFailed);
                     }
 
                     file = new AxisErrorCompensationFile();
@@ -162,7 +162,7 @@ namespace Bravevia.MotionControl.Core
                 }
                 catch (Exception e)
                 {
-                    Log.ShowEvent("o.AxisErrorCompensation.loadFile", LogLevel.Fault, Resources.Log_LoadFailed1 + e.Message);
+                    Log.ShowEvent("o.AxisErrorCompensation.loadFile", LogLevel.Error, Resources.Log_LoadFailed1 + e.Message);
                     // On a load failure the helpers are pushed to the axes disabled, and the final
                     // enable loop is skipped by the return.
                     foreach (var item in compensations)

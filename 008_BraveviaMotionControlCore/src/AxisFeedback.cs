@@ -100,8 +100,8 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = "PG分频比率" + Axis.Description,
 					Desc = "PG分频比率" + Axis.Description,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 			#endregion
@@ -109,7 +109,7 @@ namespace Bravevia.MotionControl.Core
 			#region 状态数据
 			ParameterCategoryNode State = MCRuntime.Instance.DataManager.State.Create(this.Name);
 			State.CreateParamterNode<double>("Position"
-				, ParameterUnit.Distance
+				, ParameterUnit.Length
 				, () => this.Position
 			);
 			#endregion

@@ -5,9 +5,7 @@ using System.Threading;
 using System.Collections.Generic;
 using Bravevia.Utility;
 using Bravevia.MotionControl.Core;
-using Bravevia.MotionControl.Core.Entity;
 using Bravevia.MotionControl.Core.Properties;
-using Bravevia.MotionControl.Core.Components;
 using System.Runtime.CompilerServices;
 
 #endregion
@@ -348,7 +346,7 @@ namespace Bravevia.MotionControl.Core
             }
         }
 
-        public void SetState(ChannelState state, PromptType prompt, int extinfo)
+        public void SetState(ChannelState state, PromptType prompt = PromptType.None, int extinfo = 0)
         {
             var dioctl = default(FnapSetState);
 
@@ -967,7 +965,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception)
             {
-                Log.ShowEvent("s.Channel.PumpUpFifoThread", LogLevel.CanDebug, "通道读取线程异常，被强制结束");
+                Log.ShowEvent("s.Channel.PumpUpFifoThread", LogLevel.Information, "通道读取线程异常，被强制结束");
             }
         }
 
@@ -1050,29 +1048,29 @@ namespace Bravevia.MotionControl.Core
                 // the device. Configure later clamps both overrides against whatever value was
                 // stored this way.
                 maxUserFrp100 = d;
-            }, () => new ParameterProperty() { Name = Resources.Parameter_MaxUserFrp100_Name, Desc = Resources.Parameter_MaxUserFrp100_Desc, EffectTime = ParameterEffectTime.Runing, Level = ParameterLevel.Engineer });
-            prmCategory.CreateParamterNode<double>("Frp100To0Time", ParameterUnit.MilliSecond, () => { return Frp100To0Time; }, (d) =>
+            }, () => new ParameterProperty() { Name = Resources.Parameter_MaxUserFrp100_Name, Desc = Resources.Parameter_MaxUserFrp100_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manufacturer });
+            prmCategory.CreateParamterNode<double>("Frp100To0Time", ParameterUnit.Time, () => { return Frp100To0Time; }, (d) =>
             {
                 Frp100To0Time = d;
-            }, () => new ParameterProperty() { Name = Resources.Parameter_Frp100To0Time_Name, Desc = Resources.Parameter_Frp100To0Time_Desc, EffectTime = ParameterEffectTime.Runing, Level = ParameterLevel.Engineer });
+            }, () => new ParameterProperty() { Name = Resources.Parameter_Frp100To0Time_Name, Desc = Resources.Parameter_Frp100To0Time_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manufacturer });
 
             ParameterCategoryNode stateCategory = MCRuntime.Instance.DataManager.State.Create(Name);
             // Exposed in units 1000 times larger than the stored value. The round trip drops the
             // remainder, so 5999 reads as 5 and writes back as 5000.
-            stateCategory.CreateParamterNode<long>("TotalTime", ParameterUnit.MilliSecond, () => { return TotalTime / 1000; }, (d) =>
+            stateCategory.CreateParamterNode<long>("TotalTime", ParameterUnit.Millisecond, () => { return TotalTime / 1000; }, (d) =>
             {
                 TotalTime = d * 1000;
             });
-            stateCategory.CreateParamterNode<int>("UserFrp100", ParameterUnit.CountPerPer100, () => { return UserFrp100; }, (d) =>
+            stateCategory.CreateParamterNode<int>("UserFrp100", ParameterUnit.Percent, () => { return UserFrp100; }, (d) =>
             {
                 UserFrp100 = d;
             });
-            stateCategory.CreateParamterNode<int>("G00UserFrp100", ParameterUnit.CountPerPer100, () => { return G00UserFrp100; }, (d) =>
+            stateCategory.CreateParamterNode<int>("G00UserFrp100", ParameterUnit.Percent, () => { return G00UserFrp100; }, (d) =>
             {
                 G00UserFrp100 = d;
             });
-            stateCategory.CreateParamterNode<double>("Velocity", ParameterUnit.MeterPerMinute, () => { return Velocity; });
-            stateCategory.CreateParamterNode<double>("MaxVelocity", ParameterUnit.MeterPerMinute, () => { return MaxVelocity; });
+            stateCategory.CreateParamterNode<double>("Velocity", ParameterUnit.VelocitySecond, () => { return Velocity; });
+            stateCategory.CreateParamterNode<double>("MaxVelocity", ParameterUnit.VelocitySecond, () => { return MaxVelocity; });
             stateCategory.CreateRefParamterNode<string>("MotionDescription", () => { return CurrentMotion == null ? string.Empty : CurrentMotion.Description; });
             // A state written through the parameter goes to the device with no prompt and zero
             // extra info.
@@ -1101,7 +1099,7 @@ namespace Bravevia.MotionControl.Core
             {
                 IsRefered = d;
             });
-            stateCategory.CreateParamterNode<double>("ProgFeedRote", ParameterUnit.CountPerPer100, () => { return ProgFeedRote; }, (d) =>
+            stateCategory.CreateParamterNode<double>("ProgFeedRote", ParameterUnit.VelocityMinute, () => { return ProgFeedRote; }, (d) =>
             {
                 ProgFeedRote = d;
             });
@@ -1116,9 +1114,9 @@ namespace Bravevia.MotionControl.Core
                 int tmpI = i;
                 // The node names come from each axis Description, so two axes with the same
                 // Description would produce the same name.
-                stateCategory.CreateParamterNode<double>("Min" + Axes[tmpI].Description, ParameterUnit.Distance, () => { return GetMin(tmpI); });
-                stateCategory.CreateParamterNode<double>("Max" + Axes[tmpI].Description, ParameterUnit.Distance, () => { return GetMax(tmpI); });
-                stateCategory.CreateParamterNode<double>("AbsoluteDistan" + Axes[tmpI].Description, ParameterUnit.Distance, () => { return GetAbsoluteDistance(tmpI); });
+                stateCategory.CreateParamterNode<double>("Min" + Axes[tmpI].Description, ParameterUnit.Length, () => { return GetMin(tmpI); });
+                stateCategory.CreateParamterNode<double>("Max" + Axes[tmpI].Description, ParameterUnit.Length, () => { return GetMax(tmpI); });
+                stateCategory.CreateParamterNode<double>("AbsoluteDistan" + Axes[tmpI].Description, ParameterUnit.Length, () => { return GetAbsoluteDistance(tmpI); });
                 stateCategory.CreateParamterNode<long>("AbolutePulses" + Axes[tmpI].Description, () => { return GetAbolutePulses(tmpI); });
             }
 

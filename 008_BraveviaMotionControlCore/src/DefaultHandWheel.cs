@@ -83,12 +83,12 @@ namespace Bravevia.MotionControl.Core
                 int temp = i;
                 // The parameter name is "HandWheelSite" plus the description; its value is the
                 // port index, read each time it is evaluated.
-                node.CreateParamterNode<int>("HandWheelSite" + sitesName[temp].Item2,ParameterUnit.INT,()=>GetInPortIndex(sitesName[temp].Item1));
+                node.CreateParamterNode<int>("HandWheelSite" + sitesName[temp].Item2,ParameterUnit.None,()=>GetInPortIndex(sitesName[temp].Item1));
             }
             for (int i = 0; i < multipliersName.Count; i++)
             {
                 int temp = i;
-                node.CreateParamterNode<int>("HandWheelX" + multipliersName[temp].Item2, ParameterUnit.INT, () => GetInPortIndex(multipliersName[temp].Item1));
+                node.CreateParamterNode<int>("HandWheelX" + multipliersName[temp].Item2, ParameterUnit.None, () => GetInPortIndex(multipliersName[temp].Item1));
             }
             base.Initialize();
             // Counter is taken only after base.Initialize, and a missing "Counter" component is

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Xml;
+using Bravevia.Utility;
 
 namespace Bravevia.MotionControl.Core
 {

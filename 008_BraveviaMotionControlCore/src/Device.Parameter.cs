@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// Holds one offset per axis of the owner's owner and publishes each as a parameter, so the
     /// array length fixes the valid index range.
     /// </summary>
-    public class PublicOffset : MCAbstractComponent<WorkcoorManager>, ICoorOffset, IMCReadInstruction
+    public class PublicOffset : MCAbstractComponent<WorkcoorManager>, ICoorOffset
     {
         double[] publicOffset; // 公共坐标系偏移
 
@@ -26,14 +26,14 @@ namespace Bravevia.MotionControl.Core
                 // directly would leave every getter and setter on the final value under C# 4.
                 int idx = i;
                 AbstractAxis axis = Owner.Owner.Axes[idx];
-                node.CreateParamterNode<double>("Offset" + axis.Description, ParameterUnit.Dist,
+                node.CreateParamterNode<double>("Offset" + axis.Description, ParameterUnit.Length,
                     () => GetOffset(idx), (d) => SetOffset(idx, d),
                     () => new ParameterProperty()
                     {
                         Name = Bravevia.MotionControl.Core.Properties.Resources.Parameter_PublicOffset_Name + axis.Description,
                         Desc = Bravevia.MotionControl.Core.Properties.Resources.Parameter_PublicOffset_Desc + axis.Description,
                         EffectTime = ParameterEffectTime.Now,
-                        Level = ParameterLevel.TopLevel
+                        Level = ParameterLevel.Develop
                     });
             }
 

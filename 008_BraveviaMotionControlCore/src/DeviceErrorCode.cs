@@ -1,6 +1,7 @@
 using System;
 using Bravevia.Utility;
 using System.Runtime.InteropServices;
+using Bravevia.MotionControl.Core.Native;
 
 namespace Bravevia.MotionControl.Core
 {
@@ -73,7 +74,7 @@ namespace Bravevia.MotionControl.Core
 
             if (item.Type == DeviceErrorCodeType.BoardNotClassError)
             {
-                Log.LogEvent("s.LogMessage", LogLevel.Warn, item.Description);
+                Log.LogEvent("s.LogMessage", LogLevel.Warning, item.Description);
                 return;
             }
 
@@ -81,7 +82,7 @@ namespace Bravevia.MotionControl.Core
             // never reaches the message box.
             if (item.Type == DeviceErrorCodeType.BoardExpired || item.Type == DeviceErrorCodeType.BoardOemExired)
             {
-                Log.LogEvent("s.LogMessage", LogLevel.Warn, item.Description);
+                Log.LogEvent("s.LogMessage", LogLevel.Warning, item.Description);
                 return;
             }
 
@@ -89,7 +90,7 @@ namespace Bravevia.MotionControl.Core
             // them.
             if (item.Type == DeviceErrorCodeType.EepromError || item.Type == DeviceErrorCodeType.MaseError || item.Type == DeviceErrorCodeType.BoardRunExired || item.Type == DeviceErrorCodeType.BoardOemExired)
             {
-                Log.BoxEvent("s.LogMessage", LogLevel.Warn, item.Description); 
+                Log.BoxEvent("s.LogMessage", LogLevel.Warning, item.Description); 
                 return;
             }
 
@@ -97,14 +98,14 @@ namespace Bravevia.MotionControl.Core
             // placeholder.
             if (szBuffer != IntPtr.Zero)
             {
-                Log.LogEvent("s.LogMessage", LogLevel.Warn, string.Format(item.Description, Marshal.PtrToStringAuto(szBuffer)));
+                Log.LogEvent("s.LogMessage", LogLevel.Warning, string.Format(item.Description, Marshal.PtrToStringAuto(szBuffer)));
                 // Every code not handled above ends in an exception thrown back through the native
                 // callback.
                 throw new Exception(string.Format(item.Description, Marshal.PtrToStringAuto(szBuffer)));
             }
             else
             {
-                Log.LogEvent("s.LogMessage", LogLevel.Warn, item.Description);
+                Log.LogEvent("s.LogMessage", LogLevel.Warning, item.Description);
                 throw new Exception(item.Description);
             }
         }

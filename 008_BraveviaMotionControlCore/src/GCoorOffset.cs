@@ -47,7 +47,7 @@ namespace Bravevia.MotionControl.Core
 
 					// 工件偏移参数描述
 					paramterCategoryNode.CreateParamterNode<double>(workcoorTypeNames[type] + "Offset" + axis.Description,
-							  ParameterUnit.Millimeter_Jiao,
+							  ParameterUnit.Degree,
 							  () =>
 							  {
 								  return GetOffset(index, curr);
@@ -62,8 +62,8 @@ namespace Bravevia.MotionControl.Core
 								  {
 									  Name = workcoorTypeNames[type] + Resources.Parameter_WookOffset_Name + axis.Description,
 									  Desc = workcoorTypeNames[type] + Resources.Parameter_WookOffset_Desc + axis.Description,
-									  EffectTime = ParameterEffectTime.Delay,
-									  Level = ParameterLevel.Default
+									  EffectTime = ParameterEffectTime.Load,
+									  Level = ParameterLevel.Manager
 								  };
 							  });
 				}

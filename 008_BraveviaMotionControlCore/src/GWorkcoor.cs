@@ -2,14 +2,13 @@ namespace Bravevia.MotionControl.Core
 {
     using System;
     using Bravevia.Utility;
-    using Bravevia.Utility.Calculate;
     using Bravevia.MotionControl.Core.Properties;
 
     /// <summary>
     /// This holds six selectable work offsets (G54..G59) plus one public offset per axis. The
     /// origin is always work offset + public offset + the CoorOffset component's offset.
     /// </summary>
-    public class GWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit, IMCReadInstruction
+    public class GWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit
     {
         private ICoorOffset coorOffset;
         private WorkcoorType workcoorType;
@@ -102,7 +101,7 @@ namespace Bravevia.MotionControl.Core
                 // The setter lambda checks range and ordering. The lambda after it writes the
                 // field directly, with no checks.
                 workcoorCategory.CreateParamterNode<double>("LowerLimit" + this.Owner.Axes[index].Description,
-                ParameterUnit.毫米,
+                ParameterUnit.Length,
                 () => this.GetLowerLimit(index),
                 d => this.SetLowerLimit(index, d),
                 d => this.lowerLimit[index] = d,
@@ -110,11 +109,11 @@ namespace Bravevia.MotionControl.Core
                 {
                     Name = Resources.Parameter_WoorCoorLowerLimit_Name + this.Owner.Axes[index].Description,
                     Desc = string.Format(Resources.Parameter_WoorCoorLowerLimit_Desc, this.Owner.Axes[index].Description),
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.FactoryDefault
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer
                 });
                 workcoorCategory.CreateParamterNode<double>("UpperLimit" + this.Owner.Axes[index].Description,
-                ParameterUnit.毫米,
+                ParameterUnit.Length,
                 () => this.GetUpperLimit(index),
                 d => this.SetUpperLimit(index, d),
                 d => this.upperLimit[index] = d,
@@ -122,11 +121,11 @@ namespace Bravevia.MotionControl.Core
                 {
                     Name = Resources.Parameter_WoorCoorUpperLimit_Name + this.Owner.Axes[index].Description,
                     Desc = string.Format(Resources.Parameter_WoorCoorUpperLimit_Desc, this.Owner.Axes[index].Description),
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.FactoryDefault
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer
                 });
                 workcoorCategory.CreateParamterNode<bool>("IsCheckedLimit" + this.Owner.Axes[index].Description,
-                ParameterUnit._,
+                ParameterUnit.None,
                 () => this.GetIsCheckedLimit(index),
                 d => this.SetIsCheckedLimit(index, d),
                 d => this.isCheckedLimit[index] = d,
@@ -134,19 +133,19 @@ namespace Bravevia.MotionControl.Core
                 {
                     Name = Resources.Parameter_IsCheckWookCoorLimit_Name + this.Owner.Axes[index].Description,
                     Desc = Resources.Parameter_IsCheckWookCoorLimit_Desc + this.Owner.Axes[index].Description,
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.FactoryDefault
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer
                 });
                 workcoorCategory.CreateParamterNode<double>("PublicOffset" + this.Owner.Axes[index].Description,
-                ParameterUnit.毫米,
+                ParameterUnit.Length,
                 () => this.GetPublicOffset(index),
                 d => this.SetPublicOffset(index, d),
                 () => new ParameterProperty()
                 {
                     Name = Resources.Parameter_PublicOffset_Name,
                     Desc = Resources.Parameter_PublicOffset_Desc + this.Owner.Axes[index].Description,
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.FactoryDefault
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer
                 });
             }
             // These names are indexed by the same 0..5 value as the offset columns.
@@ -162,7 +161,7 @@ namespace Bravevia.MotionControl.Core
                     int type = workcoorType;
                     int i = index;
                     workcoorCategory.CreateParamterNode<double>(workcoorTypeNames[type] + "Offset" + Owner.Axes[i].Description,
-                    ParameterUnit.毫米,
+                    ParameterUnit.Length,
                     () => this.GetWorkcoorOffset(curr)[i],
                     d =>
                     {
@@ -182,8 +181,8 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_WookOffset_Name,
                         Desc = workcoorTypeNames[type] + Resources.Parameter_WookOffset_Desc + Owner.Axes[i].Description,
-                        EffectTime = ParameterEffectTime.Immediately,
-                        Level = ParameterLevel.FactoryDefault
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manufacturer
                     });
                 }
             }
@@ -211,7 +210,7 @@ namespace Bravevia.MotionControl.Core
             {
                 int i = index;
                 stateCategort.CreateParamterNode<double>("CurrentWorkcoor" + this.Owner.Axes[index].Description,
-                ParameterUnit.毫米,
+                ParameterUnit.Length,
                 () => this.GetWorkcoor(i)
                 );
             }

@@ -257,8 +257,8 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_IsStrictCount_Name,
                         Desc = Resources.Parameter_IsStrictCount_Desc,
-                        EffectTime = ParameterEffectTime.Immediately,
-                        Level = ParameterLevel.Engineering
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manufacturer
                     };
                 });
 
@@ -271,13 +271,13 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_EncoderDirection_Name,
                         Desc = Resources.Parameter_EncoderDirection1_Desc,
-                        EffectTime = ParameterEffectTime.Immediately,
-                        Level = ParameterLevel.Engineering
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manufacturer
                     };
                 });
 
             parameterCategory.CreateParamterNode<double>("HandWheelMotionMaxVelocity",
-                ParameterUnit.MillimeterPerMinute,
+                ParameterUnit.VelocityMinute,
                 () => { return this.MaxVelocity; },
                 (double v) => { this.MaxVelocity = v; },
                 () =>
@@ -286,13 +286,13 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_HandWheelMotionMaxVelocity_Name,
                         Desc = Resources.Parameter_HandWheelMotionMaxVelocity_Desc,
-                        EffectTime = ParameterEffectTime.Immediately,
-                        Level = ParameterLevel.Engineering
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manufacturer
                     };
                 });
 
             parameterCategory.CreateParamterNode<double>("HandWheelMotionAcc",
-                ParameterUnit.MillimeterPerMinutePerSecond,
+                ParameterUnit.Accelerator,
                 () => { return this.Acc; },
                 (double v) => { this.Acc = v; },
                 () =>
@@ -301,8 +301,8 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_HandWheelMotionAcc_Name,
                         Desc = Resources.Parameter_HandWheelMotionAcc_Desc,
-                        EffectTime = ParameterEffectTime.Immediately,
-                        Level = ParameterLevel.Engineering
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manufacturer
                     };
                 });
 
@@ -313,7 +313,7 @@ namespace Bravevia.MotionControl.Core
                 // value.
                 int temp = i;
                 parameterCategory.CreateParamterNode<double>("HandWheelMotionMultiple" + temp,
-                    ParameterUnit.Multiple,
+                    ParameterUnit.None,
                     () => { return this.Multiple[temp]; },
                     (double v) =>
                     {
@@ -356,8 +356,8 @@ namespace Bravevia.MotionControl.Core
                         {
                             Name = "X" + Convert.ToInt32(Math.Pow(10, temp)),
                             Desc = Resources.Parameter_HandWheelMotionMultiple_Desc + "X" + Convert.ToInt32(Math.Pow(10, temp)),
-                            EffectTime = ParameterEffectTime.Immediately,
-                            Level = ParameterLevel.Operator
+                            EffectTime = ParameterEffectTime.Now,
+                            Level = ParameterLevel.Manager
                         };
                     },
                     null);
@@ -665,7 +665,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     if (!isOverspeed)
                     {
-                        Log.ShowEvent("o.handwheel.overdrive", LogLevel.Exception, Resources.Exception_HandWheelOverdrive);
+                        Log.ShowEvent("o.handwheel.overdrive", LogLevel.Error, Resources.Exception_HandWheelOverdrive);
                     }
                     isOverspeed = true;
                 }

@@ -422,7 +422,7 @@ namespace Bravevia.MotionControl.Core
                 request.Address[i] = this.portAddress[i];
             }
 
-            for (int i = 0; i < this.NumOfBitPorts; i++)
+            for (int i = 0; i < NumOfBitPorts; i++)
             {
                 // The stored interval is rounded up to a power of two before sending.
                 request.BitInterval[i] = GetBitInterval(this.bitInterval[i]);

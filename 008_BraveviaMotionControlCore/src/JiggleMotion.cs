@@ -105,7 +105,7 @@ namespace Bravevia.MotionControl.Core
                     Properties.Resources.Verify_IncreaseMotion);
             // The third delegate writes the field directly and skips the range check; the setter
             // delegate validates against Owner.MaxVelocity.
-            parameter.CreateParamterNode("Velocity", ParameterUnit.Velocity1,
+            parameter.CreateParamterNode("Velocity", ParameterUnit.VelocityMinute,
                 () => { return this.Velocity; },
                 pmValue => { this.Velocity = pmValue; },
                 pmValue => { this.velocity =pmValue; },
@@ -115,12 +115,12 @@ namespace Bravevia.MotionControl.Core
                         {
                             Name = Properties.Resources.Parameter_JiggleVelocity_Name,
                             Desc = Properties.Resources.Parameter_JiggleVelocity_Desc,
-                            EffectTime = ParameterEffectTime.System,
-                            Level=ParameterLevel.Operator
+                            EffectTime = ParameterEffectTime.Restart,
+                            Level=ParameterLevel.Manager
                         };
                     });
             var dynamic = MCRuntime.Instance.DataManager.Dynamic.Create(Name);
-            dynamic.CreateParamterNode("Distance", ParameterUnit.Position1,
+            dynamic.CreateParamterNode("Distance", ParameterUnit.Length,
                 () => { return this.Distance; },
                 pmValue => { this.Distance = pmValue; });
             base.Initialize();
@@ -175,7 +175,7 @@ namespace Bravevia.MotionControl.Core
             {
                 return;
             }
-            if (direction == Direction.Stop)
+            if (direction == Direction.Undefined)
             {
                 interpolators[index].IsStop = true;
             }

@@ -70,21 +70,21 @@ namespace Bravevia.MotionControl.Core
             #region Parameter
 
             ParameterCategoryNode pc = MCRuntime.Instance.DataManager.Parameter.Create(this.Name);
-            ParameterCategoryNode pc2 = MCRuntime.Instance.DataManager.Parameter.Create(this.Name, VelocityVerify, Resources.Verify_JogMotion);
+            ParameterCategoryNodeContainsVerify pc2 = MCRuntime.Instance.DataManager.Parameter.Create(this.Name, VelocityVerify, Resources.Verify_JogMotion);
             pc.CreateParamterNode<double>("VelocityQuick",
-                                          ParameterUnit.MmPerSecond,
+                                          ParameterUnit.VelocitySecond,
                                           () => { return this.VelocityQuick; },
                                           (d) => { this.VelocityQuick = d; },
                                           (d) => { this.velocityQuick = d; },
-                                          () => { return new ParameterProperty() { Name = Resources.Parameter_VelocityQuick_Name, Desc = Resources.Parameter_VelocityQuick_Desc, EffectTime = ParameterEffectTime.RealTime, Level = default(ParameterLevel) }; },
+                                          () => { return new ParameterProperty() { Name = Resources.Parameter_VelocityQuick_Name, Desc = Resources.Parameter_VelocityQuick_Desc, EffectTime = ParameterEffectTime.Now, Level = default(ParameterLevel) }; },
                                           null
                                           );
             pc.CreateParamterNode<double>("Velocity",
-                                          ParameterUnit.MmPerSecond,
+                                          ParameterUnit.VelocitySecond,
                                           () => { return this.Velocity; },
                                           (d) => { this.Velocity = d; },
                                           (d) => { this.velocity = d; },
-                                          () => { return new ParameterProperty() { Name = Resources.Parameter_Velocity_Name, Desc = Resources.Parameter_Velocity_Desc, EffectTime = ParameterEffectTime.RealTime, Level = default(ParameterLevel) }; },
+                                          () => { return new ParameterProperty() { Name = Resources.Parameter_Velocity_Name, Desc = Resources.Parameter_Velocity_Desc, EffectTime = ParameterEffectTime.Now, Level = default(ParameterLevel) }; },
                                           null
                                           );
 

@@ -2,8 +2,6 @@ using System;
 using Bravevia.Utility;
 using System.Xml;
 using Bravevia.MotionControl.Core.Properties;
-using Bravevia.MotionControl.Core.Parameter;
-using Bravevia.MotionControl.Resource;
 
 namespace Bravevia.MotionControl.Core
 {

@@ -4,7 +4,6 @@ namespace Bravevia.MotionControl.Core
     using System.Linq;
     using System.Xml;
     using Bravevia.Utility;
-    using Bravevia.Utility.Win32;
 
 
     #region 通道信息

@@ -73,10 +73,10 @@ namespace Bravevia.MotionControl.Core
                 Value = Convert.ChangeType(value, Type.GetType(type)),
                 Name = name,
                 Desc = description,
-                Unit = String.IsNullOrWhiteSpace(unit) ? ParameterUnit.Undefined : (ParameterUnit)Enum.Parse(typeof(ParameterUnit), unit, true),
-                EffectTime = String.IsNullOrWhiteSpace(effectTime) ? ParameterEffectTime.Immediately : (ParameterEffectTime)Enum.Parse(typeof(ParameterEffectTime), effectTime, true),
-                Level = String.IsNullOrWhiteSpace(level) ? ParameterLevel.Secondary : (ParameterLevel)Enum.Parse(typeof(ParameterLevel), level, true),
-                OperateWay = string.IsNullOrWhiteSpace(operateWay) ? ParameterOperateWay.Manual : (ParameterOperateWay)Enum.Parse(typeof(ParameterOperateWay), operateWay, true),
+                Unit = String.IsNullOrWhiteSpace(unit) ? ParameterUnit.None : (ParameterUnit)Enum.Parse(typeof(ParameterUnit), unit, true),
+                EffectTime = String.IsNullOrWhiteSpace(effectTime) ? ParameterEffectTime.Now : (ParameterEffectTime)Enum.Parse(typeof(ParameterEffectTime), effectTime, true),
+                Level = String.IsNullOrWhiteSpace(level) ? ParameterLevel.Manufacturer : (ParameterLevel)Enum.Parse(typeof(ParameterLevel), level, true),
+                OperateWay = string.IsNullOrWhiteSpace(operateWay) ? ParameterOperateWay.Show : (ParameterOperateWay)Enum.Parse(typeof(ParameterOperateWay), operateWay, true),
                 VerifyExpression = verifyExpression
             };
         }

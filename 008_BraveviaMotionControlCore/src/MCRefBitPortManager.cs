@@ -140,7 +140,7 @@ namespace Bravevia.MotionControl.Core
 
             // The getter looks the port up on every read, so the index follows the current
             // mapping. A port that is missing later throws on read.
-            pcn.CreateParamterNode<int>(name, ParameterUnit.Number, () => { return GetBitPort(name).Index; });
+            pcn.CreateParamterNode<int>(name, ParameterUnit.None, () => { return GetBitPort(name).Index; });
         }
 
         /// <summary>

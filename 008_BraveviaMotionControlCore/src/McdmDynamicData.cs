@@ -144,7 +144,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception ex)
             {
-                Log.ShowEvent("s.parameter.loadFile", LogLevel.Fatal, "加载参数失败!文件名" + Dynamic.ParameterFile.FileName + ex.Message);
+                Log.ShowEvent("s.parameter.loadFile", LogLevel.Error, "加载参数失败!文件名" + Dynamic.ParameterFile.FileName + ex.Message);
             }
             return false;
         }

@@ -368,7 +368,7 @@ namespace Bravevia.MotionControl.Core
             catch (Exception ex)
             {
                 SaveErrorBinByDateNow();
-                Log.ShowEvent("s.parameter.loadFile", LogLevel.Fatal, "加载参数失败!文件名" + Parameter.ParameterFile.FileName + ex.Message);
+                Log.ShowEvent("s.parameter.loadFile", LogLevel.Error, "加载参数失败!文件名" + Parameter.ParameterFile.FileName + ex.Message);
             }
             return false;
         }

@@ -163,7 +163,7 @@ namespace Bravevia.MotionControl.Core
 			#region Parameters
 			ParameterCategoryNode root = MCRuntime.Instance.DataManager.Parameter.Create(this.Name);
 			root.CreateParamterNode<double>("Diameter"
-				, ParameterUnit.Distance
+				, ParameterUnit.Length
 				, () => this.Diameter
 				, d => this.Diameter = d
 				, d => this.diameter = d
@@ -171,8 +171,8 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_Diameter_Name,
 					Desc = Resources.Parameter_Diameter_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.None
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Manager
 				}
 			);
 			#endregion
@@ -186,7 +186,7 @@ namespace Bravevia.MotionControl.Core
 			// This replaces the PerPulse node so it reads and writes degrees. Each conversion uses
 			// the diameter current at the time of the call.
 			root.CreateParamterNode<double>("PerPulse"
-				, ParameterUnit.Angle
+				, ParameterUnit.DegreePerPulse
 				, () => this.ArcToAngle(this.PerPulse)
 				, d => this.PerPulse = this.AngleToArc(d)
 				, d => this.m_PerPulse = this.AngleToArc(d)
@@ -194,8 +194,8 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_AxisPulse_Name,
 					Desc = String.Format(Resources.Parameter_AxisPulse_Desc, ArcToAngle(0.00000001), ArcToAngle(1000)),
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 		}

@@ -269,7 +269,7 @@ namespace Bravevia.MotionControl.Core
         {
             ParameterCategoryNode node = MCRuntime.Instance.DataManager.Parameter.Create( this.Name );
             node.CreateParamterNode<int>( "OriginCWDelay",
-                               ParameterUnit.Step,
+                               ParameterUnit.None,
                                () => this.OriginCWDelay,
                                ( d ) => { OriginCWDelay = d; },
                                () => new ParameterProperty()
@@ -280,11 +280,11 @@ namespace Bravevia.MotionControl.Core
                                    ,
                                    EffectTime = ParameterEffectTime.Restart
                                    ,
-                                   Level = ParameterLevel.Zero
+                                   Level = ParameterLevel.Manager
                                }
                                );
             node.CreateParamterNode<int>( "OriginCCWDelay",
-                    ParameterUnit.Step,
+                    ParameterUnit.None,
                     () => this.OriginCCWDelay,
                     ( d ) => { OriginCCWDelay = d; },
                     () => new ParameterProperty()
@@ -295,11 +295,11 @@ namespace Bravevia.MotionControl.Core
                         ,
                         EffectTime = ParameterEffectTime.Restart
                         ,
-                        Level = ParameterLevel.Zero
+                        Level = ParameterLevel.Manager
                     }
                 );
             node.CreateParamterNode<int>( "CountCWDelay",
-                     ParameterUnit.Step,
+                     ParameterUnit.None,
                      () => this.CountCWDelay,
                      ( d ) => { CountCWDelay = d; },
                      () => new ParameterProperty()
@@ -310,11 +310,11 @@ namespace Bravevia.MotionControl.Core
                          ,
                          EffectTime = ParameterEffectTime.Restart
                          ,
-                         Level = ParameterLevel.Zero
+                         Level = ParameterLevel.Manager
                      }
                  );
             node.CreateParamterNode<int>( "CountCCWDelay",
-                    ParameterUnit.Step,
+                    ParameterUnit.None,
                     () => this.CountCCWDelay,
                     ( d ) => { CountCCWDelay = d; },
                     () => new ParameterProperty()
@@ -325,11 +325,11 @@ namespace Bravevia.MotionControl.Core
                         ,
                         EffectTime = ParameterEffectTime.Restart
                         ,
-                        Level = ParameterLevel.Zero
+                        Level = ParameterLevel.Manager
                     }
                 );
             node.CreateParamterNode<int>( "PreCountDelay",
-                            ParameterUnit.Step,
+                            ParameterUnit.None,
                             () => this.PreCountDelay,
                             ( d ) => { this.PreCountDelay = d; },
                             () => new ParameterProperty()
@@ -340,11 +340,11 @@ namespace Bravevia.MotionControl.Core
                                 ,
                                 EffectTime = ParameterEffectTime.Restart
                                 ,
-                                Level = ParameterLevel.Zero
+                                Level = ParameterLevel.Manager
                             }
                             );
             node.CreateParamterNode<int>( "ToolCapacity",
-                            ParameterUnit.Non,
+                            ParameterUnit.None,
                             () => this.ToolCapacity,
                             ( d ) => { ToolCapacity = d; },
                             () => new ParameterProperty()
@@ -353,14 +353,14 @@ namespace Bravevia.MotionControl.Core
                                 ,
                                 Desc = Properties.Resources.Parameter_ToolCapacity_Desc
                                 ,
-                                EffectTime = ParameterEffectTime.Next
+                                EffectTime = ParameterEffectTime.Load
                                 ,
-                                Level = ParameterLevel.Zero
+                                Level = ParameterLevel.Manager
                             }
                             );
             ParameterCategoryNode dynNode = MCRuntime.Instance.DataManager.Dynamic.Create( this.Name );
             dynNode.CreateParamterNode( "CurrentToolNo",
-                    ParameterUnit.Tool,
+                    ParameterUnit.None,
                     () => this.CurrentToolNo,
                     ( d ) => { this.CurrentToolNo = d; } );
         }
@@ -419,7 +419,7 @@ namespace Bravevia.MotionControl.Core
                 if ( pState->State == ChannelState.Lock &&
                     pState->Prompt == PromptType.LockWPTimeOut )
                 {
-                    Log.ShowEvent( "s.ObdalorToolLibrary.TimeOut", LogLevel.Info, "旋转计数超时" );
+                    Log.ShowEvent( "s.ObdalorToolLibrary.TimeOut", LogLevel.Information, "旋转计数超时" );
                     IMotion motion = Owner.CurrentMotion;
                     if ( motion != null && motion.IsEntered )
                     {

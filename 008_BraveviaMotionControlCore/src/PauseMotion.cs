@@ -281,11 +281,11 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_PauseZOption_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_PauseZOption_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Factory
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode<double>("PauseZWorkcoor", ParameterUnit.Position1,
+            parameter.CreateParamterNode<double>("PauseZWorkcoor", ParameterUnit.Length,
                 ()=>{ return this.PauseZWorkcoor; },
                 pmValue=>{ this.PauseZWorkcoor=pmValue; },
                 () =>
@@ -294,11 +294,11 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_PauseZWorkcoor_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_PauseZWorkcoor_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("PauseZMachCoor", ParameterUnit.Position1,
+            parameter.CreateParamterNode("PauseZMachCoor", ParameterUnit.Micrometer,
                 () => { return this.PauseZMachCoor; },
                 pmValue => { this.PauseZMachCoor = pmValue; },
                 pmValue => { this.pauseZMachCoor = pmValue; },
@@ -308,11 +308,11 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_PauseZMachCoor_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_PauseZMachCoor_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("PauseZOffset", ParameterUnit.Position1,
+            parameter.CreateParamterNode("PauseZOffset", ParameterUnit.Micrometer,
                 () => { return this.PauseZOffset; },
                 pmValue => { this.PauseZOffset = pmValue; },
                 () =>
@@ -321,13 +321,13 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_PauseZOffset_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_PauseZOffset_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
             // The direct-write delegate skips range checking, which is why Initialize clamps the
             // index.
-            parameter.CreateParamterNode("AxisIndex", ParameterUnit.Index,
+            parameter.CreateParamterNode("AxisIndex", ParameterUnit.None,
                 () => { return AxisIndex; },
                 pmValue => { this.AxisIndex = pmValue; },
                 pmValue => { this.axisIndex = pmValue; },
@@ -337,11 +337,11 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Properties.Resources.Parameter_AxisIndex_Name,
                         Desc = string.Format(Properties.Resources.Parameter_AxisIndex_Desc, Owner.Axes.Length - 1),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("DownSpeed", ParameterUnit.Velocity1,
+            parameter.CreateParamterNode("DownSpeed", ParameterUnit.VelocityMinute,
                 () => { return DownSpeed; },
                 pmValue => { DownSpeed = pmValue; },
                 pmValue => { downSpeed = pmValue; },
@@ -351,11 +351,11 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_DownSpeed_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_DownSpeed_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level=ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("UpSpeed", ParameterUnit.Velocity1,
+            parameter.CreateParamterNode("UpSpeed", ParameterUnit.VelocityMinute,
                 () => { return UpSpeed; },
                 pmValue => { UpSpeed = pmValue; },
                 pmValue => { upSpeed = pmValue; },
@@ -365,8 +365,8 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = string.Format(Properties.Resources.Parameter_UpSpeed_Name, axisDes),
                         Desc = string.Format(Properties.Resources.Parameter_UpSpeed_Desc, axisDes),
-                        EffectTime = ParameterEffectTime.System,
-                        Level = ParameterLevel.Equipment
+                        EffectTime = ParameterEffectTime.Restart,
+                        Level = ParameterLevel.Manufacturer
                     };
                 });
         }

@@ -504,15 +504,15 @@ namespace Bravevia.MotionControl.Core
 				{ 
 					Name = Resources.Parameter_IsCheckedLimit_Name,
 					Desc = Resources.Parameter_IsCheckedLimit_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 			// Each double node takes two setters. The first goes through the property and its
 			// checks. The second writes the field raw, so stored values can be loaded in any order
 			// without tripping LowerLimit < UpperLimit.
 			root.CreateParamterNode<double>("LowerLimit"
-				, ParameterUnit.Distance
+				, ParameterUnit.Length
 				, () => this.LowerLimit
 				, d => this.LowerLimit = d
 				, d => m_LowerLimit = d
@@ -520,13 +520,13 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_LowerLimit_Name,
 					Desc = Resources.Parameter_LowerLimit_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 
 			root.CreateParamterNode<double>("UpperLimit"
-				, ParameterUnit.Distance
+				, ParameterUnit.Length
 				, () => this.UpperLimit
 				, d => this.UpperLimit = d
 				, d => m_UpperLimit = d
@@ -534,13 +534,13 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_UpperLimit_Name,
 					Desc = Resources.Parameter_UpperLimit_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 			
 			root.CreateParamterNode<double>("StartupVelocity"
-				, ParameterUnit.Velocity
+				, ParameterUnit.VelocitySecond
 				, () => this.StartupVelocity
 				, d => this.StartupVelocity = d
 				, d => m_StartupVelocity = d
@@ -548,12 +548,12 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_StartupVelocity_Name,
 					Desc = Resources.Parameter_StartupVelocity_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.None
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Manager
 				}
 			);
 			root.CreateParamterNode<double>("MaxVelocity"
-				, ParameterUnit.Velocity
+				, ParameterUnit.VelocitySecond
 				, () => this.MaxVelocity
 				, d => this.MaxVelocity = d
 				, d => m_MaxVelocity = d
@@ -562,11 +562,11 @@ namespace Bravevia.MotionControl.Core
 					Name = Resources.Parameter_MaxVelocity_Name,
 					Desc = Resources.Parameter_MaxVelocity_Desc,
 					EffectTime = ParameterEffectTime.Restart,
-					Level = ParameterLevel.Expert
+					Level = ParameterLevel.Develop
 				}
 			);
 			root.CreateParamterNode<double>("MaxAcceleration"
-				, ParameterUnit.Acceleration
+				, ParameterUnit.Accelerator
 				, () => this.MaxAcceleration
 				, d => this.MaxAcceleration = d
 				, d => m_MaxAcceleration = d
@@ -574,12 +574,12 @@ namespace Bravevia.MotionControl.Core
 				{
 					Name = Resources.Parameter_MaxAcceleration_Name,
 					Desc = Resources.Parameter_MaxAcceleration_Desc,
-					EffectTime = ParameterEffectTime.ReConfigure,
-					Level = ParameterLevel.Expert
+					EffectTime = ParameterEffectTime.Load,
+					Level = ParameterLevel.Develop
 				}
 			);
 			root.CreateParamterNode<double>("MaxAccAcc"
-				, ParameterUnit.AccelerationAcceleration
+				, ParameterUnit.AccAccelerator
 				, () => this.MaxAccAcc
 				, d => this.MaxAccAcc = d
 				, d => m_MaxAccAcc = d
@@ -588,12 +588,12 @@ namespace Bravevia.MotionControl.Core
 					Name = Resources.Parameter_MaxAccAcc_Name,
 					Desc = Resources.Parameter_MaxAccAcc_Desc,
 					EffectTime = ParameterEffectTime.Restart,
-					Level = ParameterLevel.Expert
+					Level = ParameterLevel.Develop
 				}
 			);
 			// Unlike the property, the raw setter also leaves IsRefered unchanged.
 			root.CreateParamterNode<double>("ReferencePoint"
-				, ParameterUnit.Distance
+				, ParameterUnit.Length
 				, () => this.ReferencePoint
 				, d => this.ReferencePoint = d
 				, d => Interlocked.Exchange(ref this.m_ReferencePoint, d) // 这里就直接使用原子操作，一是保证其效率，二是保证不会在其调用时，去判断当前位置是否在正负限制内
@@ -602,7 +602,7 @@ namespace Bravevia.MotionControl.Core
 					Name = Resources.Parameter_ReferencePoint_Name,
 					Desc = Resources.Parameter_ReferencePoint_Desc,
 					EffectTime = ParameterEffectTime.Restart,
-					Level = ParameterLevel.Expert
+					Level = ParameterLevel.Develop
 				}
 			);
 			#endregion

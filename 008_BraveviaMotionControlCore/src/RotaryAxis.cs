@@ -36,7 +36,7 @@ namespace Bravevia.MotionControl.Core
 
             // 添加 Diamater 属性
             pgn.CreateParamterNode<double>("Diameter",
-                 ParameterUnit.Millimeter,
+                 ParameterUnit.Length,
                  () => { return Diameter; }, // Getter，获取参数的方法
                  (d) => { Diameter = d; }, // Setter，设置参数的方法
                 (d1) => { diameter = d1; }, // ValueSetter，该参数为激活值，设置参数的方法
@@ -46,8 +46,8 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_Diameter_Name,
                         Desc = Resources.Parameter_Diameter_Desc,
-                        EffectTime = ParameterEffectTime.Imminent,
-                        Level = ParameterLevel.Default
+                        EffectTime = ParameterEffectTime.Now,
+                        Level = ParameterLevel.Manager
                     };
                 });
         }
@@ -67,7 +67,7 @@ namespace Bravevia.MotionControl.Core
             if (Math.Abs(error) > 0.1)
             {
                 Log.ShowEvent(
-                    "s.RotaryAxis.Round", LogLevel.Default, Resources.Log_RotaryPulseError);
+                    "s.RotaryAxis.Round", LogLevel.Information, Resources.Log_RotaryPulseError);
             }
 
             int temp = oldRound;

@@ -435,7 +435,7 @@ namespace Bravevia.MotionControl.Core
              // The second setter writes the field directly and skips the range check. The first
              // setter goes through the Count property.
              node.CreateParamterNode<int>("Count",
-                ParameterUnit.Count,
+                ParameterUnit.None,
                 () => Count,
                 d => Count = d,
                 d => count = d,
@@ -444,14 +444,14 @@ namespace Bravevia.MotionControl.Core
                 {
                     Name = Properties.Resources.Parameter_TaskRepeatCount_Name,
                     Desc = Properties.Resources.Parameter_TaskRepeatCount_Desc,
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.Operator
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manager
                 },
                 null);
 
              ParameterCategoryNode param = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             param.CreateParamterNode<double>("Internal",
-                ParameterUnit.Second,
+                ParameterUnit.Time,
                 () => Internal,
                 d => Internal = d,
                 d => interval = d,
@@ -460,8 +460,8 @@ namespace Bravevia.MotionControl.Core
                 {
                     Name = Properties.Resources.Parameter_TaskRepeatInterval_Name,
                     Desc = Properties.Resources.Parameter_TaskRepeatInterval_Desc,
-                    EffectTime = ParameterEffectTime.Immediately,
-                    Level = ParameterLevel.Operator
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manager
                 },
                 null);
 
@@ -674,7 +674,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     Count = 0;
                     IsSimpleTMEntered = false;
-                    Log.LogEvent("s.task.Manager", LogLevel.Trace, "当前循环计数不大于0，不需要再次进入加工！ ");
+                    Log.LogEvent("s.task.Manager", LogLevel.Information, "当前循环计数不大于0，不需要再次进入加工！ ");
                     return;
                 }
 
@@ -699,7 +699,7 @@ namespace Bravevia.MotionControl.Core
                     }
                     if (Owner.ChannelState != ChannelState.Idle)
                     {
-                        Log.ShowEvent("s.task.Manager", LogLevel.Trace, "当前通道不空闲，停止进入加工!");
+                        Log.ShowEvent("s.task.Manager", LogLevel.Information, "当前通道不空闲，停止进入加工!");
                         IsSimpleTMEntered = false;
                         return;
                     }
@@ -715,14 +715,14 @@ namespace Bravevia.MotionControl.Core
                     System.Threading.Thread.Sleep(10);
                     if (Count <= 0)
                     {
-                        Log.LogEvent("s.task.Manager", LogLevel.Trace, "当前循环计数不大于0，不需要再进入加工！");
+                        Log.LogEvent("s.task.Manager", LogLevel.Information, "当前循环计数不大于0，不需要再进入加工！");
                         IsSimpleTMEntered = false;
                         break;
                     }
 
                     if (count > 10000)
                     {
-                        Log.ShowEvent("s.task.Manager", LogLevel.Trace, "当前通道不空闲，停止进入加工!");
+                        Log.ShowEvent("s.task.Manager", LogLevel.Information, "当前通道不空闲，停止进入加工!");
                         IsSimpleTMEntered = false;
                         break;
                     }
@@ -731,7 +731,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception exception)
             {
-                Log.LogEvent("s.task.Manager", LogLevel.Trace, exception.Message);
+                Log.LogEvent("s.task.Manager", LogLevel.Information, exception.Message);
                 IsSimpleTMEntered = false;
             }
             // NextEnter is called again after the steps above. It enters again only while Count is
@@ -747,7 +747,7 @@ namespace Bravevia.MotionControl.Core
             {
                 Count = 0;
                 IsSimpleTMEntered = false;
-                Log.LogEvent("s.task.Manager", LogLevel.Trace, "当前循环计数不大于0，不需要再次加工！");
+                Log.LogEvent("s.task.Manager", LogLevel.Information, "当前循环计数不大于0，不需要再次加工！");
                 return false;
             }
 

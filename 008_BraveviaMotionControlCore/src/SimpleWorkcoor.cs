@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// <summary>
     /// 单一坐标系统类
     /// </summary>
-    public class SimpleWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit, IMCReadInstruction
+    public class SimpleWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit
     {
         /// <summary>
         /// All these arrays are sized to the channel's axis count in Initialize and are null before
@@ -70,7 +70,7 @@ namespace Bravevia.MotionControl.Core
 
                 // Only the G54 offset is exposed as a parameter; public offsets and limits exist
                 // only in memory.
-                typeNode.CreateParamterNode<double>("G54Offset" + axis.Description, ParameterUnit.Distance, () => 
+                typeNode.CreateParamterNode<double>("G54Offset" + axis.Description, ParameterUnit.Length, () => 
                 { 
                     return GetWorkcoorOffset(index); 
                 }, (d) => 
@@ -83,9 +83,9 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = "G54" + Resources.Parameter_WookOffset_Name + axis.Description,
                         Desc = "G54" + Resources.Parameter_WookOffset_Desc + axis.Description,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read
+                        Level = ParameterLevel.Manager
                     };
                 });
             }

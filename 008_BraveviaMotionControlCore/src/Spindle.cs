@@ -288,9 +288,9 @@ namespace Bravevia.MotionControl.Core {
                 AnalogOutPort.Owner = Owner;
             }
             var ps = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            ps.CreateParamterNode<uint>("MaxRpm", ParameterUnit.Rpm, () => { return MaxRpm; }, (d) => { MaxRpm = d; }, (d) => { _maxRpm = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MaxRpm_Name, Desc = Properties.Resources.Parameter_MaxRpm_Desc, EffectTime = ParameterEffectTime.AfterSet, Level = ParameterLevel.Primary }; });
-            ps.CreateParamterNode<uint>("MaxSrp", ParameterUnit.Percent, () => { return MaxSrp; }, (d) => { MaxSrp = d; }, (d) => { maxSrp = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MaxSrp_Name, Desc = Properties.Resources.Parameter_MaxSrp_Desc, EffectTime = ParameterEffectTime.AfterSet, Level = ParameterLevel.Secondary }; });
-            ps.CreateParamterNode<uint>("MinSrp", ParameterUnit.Percent, () => { return MinSrp; }, (d) => { MinSrp = d; }, (d) => { minSrp = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MinSrp_Name, Desc = Properties.Resources.Parameter_MinSrp_Desc, EffectTime = ParameterEffectTime.AfterSet, Level = ParameterLevel.Secondary }; });
+            ps.CreateParamterNode<uint>("MaxRpm", ParameterUnit.Rpm, () => { return MaxRpm; }, (d) => { MaxRpm = d; }, (d) => { _maxRpm = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MaxRpm_Name, Desc = Properties.Resources.Parameter_MaxRpm_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manager }; });
+            ps.CreateParamterNode<uint>("MaxSrp", ParameterUnit.Percent, () => { return MaxSrp; }, (d) => { MaxSrp = d; }, (d) => { maxSrp = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MaxSrp_Name, Desc = Properties.Resources.Parameter_MaxSrp_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manufacturer }; });
+            ps.CreateParamterNode<uint>("MinSrp", ParameterUnit.Percent, () => { return MinSrp; }, (d) => { MinSrp = d; }, (d) => { minSrp = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_MinSrp_Name, Desc = Properties.Resources.Parameter_MinSrp_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manufacturer }; });
             // The third delegate writes the field without the MaxRpm range check, then recomputes
             // the effective speed from the current override.
             ps.CreateParamterNode<uint>("ProgramRpm", ParameterUnit.Rpm, () => { return ProgramRpm; }, (d) => { ProgramRpm = d; }, (d) => {
@@ -300,8 +300,8 @@ namespace Bravevia.MotionControl.Core {
                     rpm = MaxRpm;
                 }
                 Rpm = rpm; 
-            }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_ProgramRpm_Name, Desc = Properties.Resources.Parameter_ProgramRpm_Desc, EffectTime = ParameterEffectTime.AfterSet, Level = ParameterLevel.Normal }; });
-            ps.CreateParamterNode<uint>("StartAndStopDelay", ParameterUnit.MillSecond, () => { return StartAndStopDelay; }, (d) => { StartAndStopDelay = d; }, (d) => { startAndStopDelay = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_StartAndStopDelay_Name, Desc = Properties.Resources.Parameter_StartAndStopDelay_Desc, EffectTime = ParameterEffectTime.AfterSet, Level = ParameterLevel.Primary }; });
+            }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_ProgramRpm_Name, Desc = Properties.Resources.Parameter_ProgramRpm_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manager }; });
+            ps.CreateParamterNode<uint>("StartAndStopDelay", ParameterUnit.Millisecond, () => { return StartAndStopDelay; }, (d) => { StartAndStopDelay = d; }, (d) => { startAndStopDelay = d; }, () => { return new ParameterProperty() { Name = Properties.Resources.Parameter_StartAndStopDelay_Name, Desc = Properties.Resources.Parameter_StartAndStopDelay_Desc, EffectTime = ParameterEffectTime.Now, Level = ParameterLevel.Manager }; });
 
             var states = MCRuntime.Instance.DataManager.State.Create(Name);
             states.CreateParamterNode<uint>("Rpm", ParameterUnit.Rpm, () => { return Rpm; }, (d) => { Rpm = d; });

@@ -259,61 +259,61 @@ namespace Bravevia.MotionControl.Core
                     {
                         Name = Resources.Parameter_ToolIndex_Name,
                         Desc = Resources.Parameter_ToolIndex_Desc,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read 
+                        Level = ParameterLevel.Manager 
                     };
                 });
 
-            typeNode.CreateParamterNode<double>("Diameter", ParameterUnit.Distance, () => { return Diameter; }, (d) => { Diameter = d; },
+            typeNode.CreateParamterNode<double>("Diameter", ParameterUnit.Length, () => { return Diameter; }, (d) => { Diameter = d; },
                 () =>
                 {
                     return new ParameterProperty()
                     {
                         Name = Resources.Parameter_ToolDiameter_Name,
                         Desc = Resources.Parameter_ToolDiameter_Desc,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read
+                        Level = ParameterLevel.Manager
                     };
                 });
 
-            typeNode.CreateParamterNode<double>("Length", ParameterUnit.Distance, () => { return Length; }, (d) => { Length = d; },
+            typeNode.CreateParamterNode<double>("Length", ParameterUnit.Length, () => { return Length; }, (d) => { Length = d; },
                 () =>
                 {
                     return new ParameterProperty()
                     {
                         Name = Resources.Parameter_ToolLength_Name,
                         Desc = Resources.Parameter_ToolLength_Desc,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read
+                        Level = ParameterLevel.Manager
                     };
                 });
 
-            typeNode.CreateParamterNode<double>("DiameterWear", ParameterUnit.Distance, () => { return DiameterWear; }, (d) => { DiameterWear = d; },
+            typeNode.CreateParamterNode<double>("DiameterWear", ParameterUnit.Length, () => { return DiameterWear; }, (d) => { DiameterWear = d; },
                 () =>
                 {
                     return new ParameterProperty()
                     {
                         Name = Resources.Parameter_DiameterWear_Name,
                         Desc = Resources.Parameter_DiameterWear_Desc,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read
+                        Level = ParameterLevel.Manager
                     };
                 });
 
-            typeNode.CreateParamterNode<double>("LengthWear", ParameterUnit.Distance, () => { return LengthWear; }, (d) => { LengthWear = d; },
+            typeNode.CreateParamterNode<double>("LengthWear", ParameterUnit.Length, () => { return LengthWear; }, (d) => { LengthWear = d; },
                 () =>
                 {
                     return new ParameterProperty()
                     {
                         Name = Resources.Parameter_LengthWear_Name,
                         Desc = Resources.Parameter_LengthWear_Desc,
-                        EffectTime = ParameterEffectTime.ByReset,
+                        EffectTime = ParameterEffectTime.Load,
 
-                        Level = ParameterLevel.Read
+                        Level = ParameterLevel.Manager
                     };
                 });
 
@@ -322,7 +322,7 @@ namespace Bravevia.MotionControl.Core
                 // The loop variable is copied so each lambda captures its own axis index; under C#
                 // 4 capturing i directly would leave every node pointing at the final value.
                 var tempOffset = i;
-                typeNode.CreateParamterNode<double>("Offset" + tempOffset, ParameterUnit.Distance, () => { return Offset[tempOffset]; },
+                typeNode.CreateParamterNode<double>("Offset" + tempOffset, ParameterUnit.Length, () => { return Offset[tempOffset]; },
                     (d) =>
                     {
                         // Registry writes to an offset are limited to -10000..10000, but SetOffset
@@ -342,9 +342,9 @@ namespace Bravevia.MotionControl.Core
                         {
                             Name = Resources.Parameter_ToolOffset_Name + Owner.Owner.Axes[tempOffset].Description,
                             Desc = Resources.Parameter_ToolOffset_Desc + Owner.Owner.Axes[tempOffset].Description,
-                            EffectTime = ParameterEffectTime.ByReset,
+                            EffectTime = ParameterEffectTime.Load,
 
-                            Level = ParameterLevel.Read
+                            Level = ParameterLevel.Manager
                         };
                     });
             }

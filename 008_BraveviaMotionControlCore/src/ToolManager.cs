@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// <summary>
     /// 刀具管理类
     /// </summary>
-    public class ToolManager : MCAbstractComponent<Channel>,IMCReadInstruction,ITool, ICoorOffset
+    public class ToolManager : MCAbstractComponent<Channel>,ITool, ICoorOffset
     {
         /// <summary>
         /// 构建刀具管理器

@@ -73,7 +73,7 @@ namespace Bravevia.MotionControl.Core
                 // 参数
                 parameter.CreateParamterNode<double>(
                     "LowerLimit" + Owner.Axes[index].Description,                   
-                    ParameterUnit.Mm,
+                    ParameterUnit.Length,
                     () => { return GetLowerLimit(index); },
                     (d) => { SetLowerLimit(index, d); },
                     (d) => { lowerLimit[index] = d; },
@@ -81,14 +81,14 @@ namespace Bravevia.MotionControl.Core
                      {
                          Name = Resources.Parameter_WoorCoorLowerLimit_Name + Owner.Axes[index].Description,
                          Desc = string.Format(Resources.Parameter_WoorCoorLowerLimit_Desc, Owner.Axes[index].Description),
-                         EffectTime = ParameterEffectTime.BeginCycle,
-                         Level = ParameterLevel.Level0
+                         EffectTime = ParameterEffectTime.Load,
+                         Level = ParameterLevel.Manager
                      }; },
                          null);
 
                 parameter.CreateParamterNode<double>(
                    "UpperLimit" + Owner.Axes[index].Description,                   
-                   ParameterUnit.Mm,
+                   ParameterUnit.Length,
                    () => { return GetUpperLimit(index); },
                    (d) => { SetUpperLimit(index, d); },
                    (d) => { upperLimit[index] = d; },
@@ -96,15 +96,15 @@ namespace Bravevia.MotionControl.Core
                    {
                        Name = Resources.Parameter_WoorCoorUpperLimit_Name + Owner.Axes[index].Description,
                        Desc = string.Format(Resources.Parameter_WoorCoorUpperLimit_Desc, Owner.Axes[index].Description),
-                       EffectTime = ParameterEffectTime.BeginCycle,
-                       Level = ParameterLevel.Level0
+                       EffectTime = ParameterEffectTime.Load,
+                       Level = ParameterLevel.Manager
                    }; },
                         null);
 
 
                 parameter.CreateParamterNode<bool>(
                    "IsCheckedLimit" + Owner.Axes[index].Description,
-                   ParameterUnit.OnOff,
+                   ParameterUnit.None,
                    () => { return GetIsCheckedLimit(index); },
                    (d) => { SetIsCheckedLimit(index, d); },
                    (d) => { isCheckedLimit[index] = d; },
@@ -112,8 +112,8 @@ namespace Bravevia.MotionControl.Core
                    {
                        Name = Resources.Parameter_IsCheckWookCoorLimit_Name + Owner.Axes[index].Description,
                        Desc = Resources.Parameter_IsCheckWookCoorLimit_Desc + Owner.Axes[index].Description,
-                       EffectTime = ParameterEffectTime.BeginCycle,
-                       Level = ParameterLevel.Level0
+                       EffectTime = ParameterEffectTime.Load,
+                       Level = ParameterLevel.Manager
                    }; },
                         null);
             }
@@ -147,7 +147,7 @@ namespace Bravevia.MotionControl.Core
                 // 状态
                 stateNode.CreateParamterNode<double>(
                     "CurrentWorkcoor" + Owner.Axes[index].Description,
-                    ParameterUnit.Mm,
+                    ParameterUnit.Length,
                     () => { return GetWorkcoor(index); });
             }
 

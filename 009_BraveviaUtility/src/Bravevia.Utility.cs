@@ -153,6 +153,18 @@ namespace Bravevia.Utility
         }
 
         public ParameterNode<T> CreateParamterNode<T>(string name, ParameterUnit unit, Func<T> getParameter, Action<T> setParameter,
+                Action<T> initParameter) where T : struct
+        {
+            return CreateParamterNode<T>(name, unit, getParameter, setParameter, initParameter, null, null);
+        }
+
+        public ParameterNode<T> CreateParamterNode<T>(string name, ParameterUnit unit, Func<T> getParameter, Action<T> setParameter,
+                Action<T> initParameter, Func<ParameterProperty> funParameterProperty) where T : struct
+        {
+            return CreateParamterNode<T>(name, unit, getParameter, setParameter, initParameter, funParameterProperty, null);
+        }
+
+        public ParameterNode<T> CreateParamterNode<T>(string name, ParameterUnit unit, Func<T> getParameter, Action<T> setParameter,
                 Action<T> initParameter, Func<ParameterProperty> funParameterProperty, Func<IParameterVerify> funParameterVerify) where T : struct
         {
             ParameterNode<T> paramNode = new ParameterNode<T>(name, unit, getParameter,

@@ -73,6 +73,12 @@ namespace Bravevia.Utility
         NotUsed3,
         NotUsed4,
         NotUsed5,
+        VoltFactor,//电压系数    pf
+        Freq,//频率        Hz
+        Micrometer,//长度      um
+        Radian,//弧度        rad
+        RadianPerSecond,//角速度      rad/s
+        ArcSecond,//角度        ″
     }
 
     #endregion

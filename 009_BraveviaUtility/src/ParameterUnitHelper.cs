@@ -101,6 +101,16 @@ namespace Bravevia.Utility
                 return String.Empty;
             else if (parameterUnit == ParameterUnit.NotUsed5)
                 return String.Empty;
+            else if (parameterUnit == ParameterUnit.Freq)
+                return "Hz";
+            else if (parameterUnit == ParameterUnit.Micrometer)
+                return "um";
+            else if (parameterUnit == ParameterUnit.Radian)
+                return "rad";
+            else if (parameterUnit == ParameterUnit.RadianPerSecond)
+                return "rad/s";
+            else if (parameterUnit == ParameterUnit.ArcSecond)
+                return "arcsec";
             else if(GetExtendDescription != null)
                 return GetExtendDescription(parameterUnit);
             else

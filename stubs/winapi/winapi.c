@@ -4,6 +4,7 @@
  * dllmap entries of <Assembly>.dll.config. Each function does the real work on Linux.
  */
 #include <dlfcn.h>
+#include <errno.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -108,3 +109,4 @@ int timeKillEvent(int id)
 void *LoadLibrary(const char *name) { return dlopen(name, RTLD_NOW); }
 void *GetProcAddress(void *module, const char *name) { return module ? dlsym(module, name) : NULL; }
 int FreeLibrary(void *module) { return module && dlclose(module) == 0; }
+int GetLastError(void) { return errno; }

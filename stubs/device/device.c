@@ -1,0 +1,642 @@
+/*
+ * Stand-in for the motion card: the adapter library that 008's NativeMethods calls (DeviceAdapter.dll)
+ * together with the board simulator it opens, built with gcc as libdeviceadapter.so and mapped by the
+ * dllmap of Bravevia.MotionControl.Core.dll.config. It is a simulation board: it answers the Fnap
+ * commands by name, hands out the FIFOs and shared memory the kernel binds, and runs a cycle thread
+ * that moves what the kernel writes into the down FIFOs to the up FIFOs, drives the channel states
+ * and keeps the axis positions, ports and counters. Licence calls always refuse and no licence time
+ * is left.
+ */
+#include <pthread.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <time.h>
+
+/* ---- layouts shared with Bravevia.MotionControl.Core (Fnap.cs, Commands.cs, Bitset.cs) ---- */
+
+typedef struct { int32_t Size, OutSize; char Component[24]; char Command[32]; } FnapHeader;
+typedef struct { int64_t bits[4]; } Bitset;
+typedef struct { int32_t Pulse128; double PhysicalDisplacement; } AxisMotion;
+
+#define AXIS_SIGNATURE 1382498918
+#define AXIS_CAPACITY (32 * 1024)
+typedef struct { int32_t Signature, DataSize, WriteIndex, ReadIndex; AxisMotion Data[AXIS_CAPACITY]; } AxisRing;
+
+#define CHANNEL_SIGNATURE 0x4F464946
+#define CHANNEL_DATA (64 * 1024)
+typedef struct { int32_t Signature, DataSize, WriteIndex, ReadIndex; uint8_t Data[CHANNEL_DATA]; } ChannelRing;
+
+typedef struct { uint16_t CommandType, Size; } CommandHeader;
+enum { CmdBegin = 20, CmdDown, CmdUp, CmdDownAndUp, CmdEnd, CmdDelay, CmdPort, CmdPauseState, CmdPauseNoUpDown,
+       CmdString, CmdSynNo, CmdWorkCoorNo, CmdMessage, CmdRawInt, CmdFilePositionNce, CmdFilePositionG };
+typedef struct { CommandHeader Header; int32_t State, Prompt, ExtInfo; } CommandState;
+typedef struct { CommandHeader Header; int32_t Time; } CommandDelay;
+typedef struct { CommandHeader Header; int32_t PlcAddress, Value; } CommandPort;
+typedef struct { CommandHeader Header; int32_t PlcAddress, TimeOut; } CommandSyn;
+
+enum { Invalid = 0, Idle, Pausing, Lock, Estop, Braking, Cranking, Running, Rising, Falling };  /* ChannelState */
+enum { PromptNone = 0, RunNormal = 2, RunContinue = 3, StopNormal = 5, PauseOnSbl = 12, PauseOnFeedHold = 13,
+       PauseOnZeroFrp = 14, LockOutOfLimit = 15, LockWPTimeOut = 17 };                        /* PromptType */
+enum { FifoNormal = 0, FifoPause, FifoJiggle, FifoCount };                                    /* ShareDownFifoType */
+enum { ResChannel = 0, ResAxis };                                                              /* ResourceType */
+
+/* ---- the simulated board ---- */
+
+#define MAX_ITEMS 32
+#define CYCLE_US 1000
+#define MAX_PPC 4000
+
+typedef struct {
+    char name[24]; int index, configured;
+    AxisRing *up, *down[FifoCount];
+    int32_t pulseShare;
+    int32_t direction; uint8_t checkLimit, revolving; int64_t lower128, upper128, pos128; uint8_t refered;
+} Axis;
+
+typedef struct {
+    char name[24]; int index, configured;
+    ChannelRing *down[FifoCount], *up;
+    int32_t handwheelGearFrpTime;
+    int naxes, axes[16];
+    int32_t state, prompt, ext;
+    int32_t userFrpTime, g00FrpTime; double frpCredit;
+    uint8_t singleBlock, optionalStop;
+    int delayCycles;            /* remaining cycles of a Delay command */
+    int synCycles, synAddress;  /* remaining cycles of a SynNo wait, or -1 */
+} Channel;
+
+typedef struct { char name[24]; Bitset *value, *filter; Bitset polarity, testMap, testMask; uint32_t address[32]; } InPort;
+typedef struct { char name[24]; Bitset *value; uint32_t address[32]; } OutPort;
+typedef struct { char name[24]; int32_t *cell; } Cell;  /* counters, hand wheel, analog ports, feedback */
+
+typedef struct {
+    pthread_mutex_t lock;
+    pthread_t thread; volatile int running;
+    char serial[40];
+    uint32_t interrupts;
+    Axis axes[MAX_ITEMS]; int naxes;
+    Channel channels[MAX_ITEMS]; int nchannels;
+    InPort inputs[MAX_ITEMS]; int ninputs;
+    OutPort outputs[MAX_ITEMS]; int noutputs;
+    Cell cells[MAX_ITEMS * 4]; int ncells;
+} Device;
+
+typedef void (*LogMessageEvent)(int id, int level, const char *text, int type);
+static LogMessageEvent logHook;
+
+static void *alloc(size_t size) { return calloc(1, size); }  /* kept for the life of the process */
+
+static int is(const FnapHeader *h, const char *command) { return strncmp(h->Command, command, sizeof h->Command) == 0; }
+
+static Axis *axis_by_name(Device *d, const char *name, int create)
+{
+    for (int i = 0; i < d->naxes; i++)
+        if (strncmp(d->axes[i].name, name, 23) == 0) return &d->axes[i];
+    if (!create || d->naxes == MAX_ITEMS) return NULL;
+    Axis *a = &d->axes[d->naxes++];
+    strncpy(a->name, name, 23);
+    a->index = -1;
+    return a;
+}
+
+static Axis *axis_by_index(Device *d, int index)
+{
+    for (int i = 0; i < d->naxes; i++)
+        if (d->axes[i].index == index) return &d->axes[i];
+    return NULL;
+}
+
+static Channel *channel_by_name(Device *d, const char *name, int create)
+{
+    for (int i = 0; i < d->nchannels; i++)
+        if (strncmp(d->channels[i].name, name, 23) == 0) return &d->channels[i];
+    if (!create || d->nchannels == MAX_ITEMS) return NULL;
+    Channel *c = &d->channels[d->nchannels++];
+    strncpy(c->name, name, 23);
+    c->state = Invalid;
+    c->userFrpTime = c->g00FrpTime = -1;
+    c->synAddress = -1;
+    return c;
+}
+
+static int32_t *cell(Device *d, const char *name)
+{
+    for (int i = 0; i < d->ncells; i++)
+        if (strncmp(d->cells[i].name, name, 23) == 0) return d->cells[i].cell;
+    if (d->ncells == MAX_ITEMS * 4) return NULL;
+    Cell *c = &d->cells[d->ncells++];
+    strncpy(c->name, name, 23);
+    c->cell = alloc(64);
+    return c->cell;
+}
+
+/* ---- FIFOs ---- */
+
+static AxisRing *axis_ring(void)
+{
+    AxisRing *r = alloc(sizeof(AxisRing));
+    r->Signature = AXIS_SIGNATURE;
+    r->DataSize = AXIS_CAPACITY * (int)sizeof(AxisMotion);
+    return r;
+}
+
+static int axis_read(AxisRing *r, AxisMotion *m)
+{
+    int read = r->ReadIndex, write = __atomic_load_n(&r->WriteIndex, __ATOMIC_ACQUIRE);
+    if (read == write) return 0;
+    *m = r->Data[read];
+    __atomic_store_n(&r->ReadIndex, (read + 1) % AXIS_CAPACITY, __ATOMIC_RELEASE);
+    return 1;
+}
+
+static int axis_write(AxisRing *r, const AxisMotion *m)
+{
+    int write = r->WriteIndex, read = __atomic_load_n(&r->ReadIndex, __ATOMIC_ACQUIRE);
+    if ((write + 1) % AXIS_CAPACITY == read) return 0;
+    r->Data[write] = *m;
+    __atomic_store_n(&r->WriteIndex, (write + 1) % AXIS_CAPACITY, __ATOMIC_RELEASE);
+    return 1;
+}
+
+static ChannelRing *channel_ring(void)
+{
+    ChannelRing *r = alloc(sizeof(ChannelRing));
+    r->Signature = CHANNEL_SIGNATURE;
+    r->DataSize = CHANNEL_DATA;
+    return r;
+}
+
+static int ring_count(ChannelRing *r)
+{
+    int write = __atomic_load_n(&r->WriteIndex, __ATOMIC_ACQUIRE), read = __atomic_load_n(&r->ReadIndex, __ATOMIC_ACQUIRE);
+    return (write - read + CHANNEL_DATA) % CHANNEL_DATA;
+}
+
+static void ring_copy(ChannelRing *r, int index, uint8_t *local, int length, int toRing)
+{
+    for (int i = 0; i < length; i++) {
+        int offset = (index + i) % CHANNEL_DATA;
+        if (toRing) r->Data[offset] = local[i]; else local[i] = r->Data[offset];
+    }
+}
+
+/* Copies the next command into buffer without taking it; returns its size or 0. */
+static int ring_peek(ChannelRing *r, uint8_t *buffer, int size)
+{
+    if (ring_count(r) < (int)sizeof(CommandHeader)) return 0;
+    CommandHeader h;
+    ring_copy(r, r->ReadIndex, (uint8_t *)&h, sizeof h, 0);
+    if (h.Size < sizeof h || h.Size > size) return 0;
+    ring_copy(r, r->ReadIndex, buffer, h.Size, 0);
+    return h.Size;
+}
+
+static void ring_take(ChannelRing *r, int size)
+{
+    __atomic_store_n(&r->ReadIndex, (r->ReadIndex + size) % CHANNEL_DATA, __ATOMIC_RELEASE);
+}
+
+static int ring_write(ChannelRing *r, const void *command)
+{
+    int size = ((const CommandHeader *)command)->Size;
+    if (CHANNEL_DATA - 1 - ring_count(r) < size) return 0;
+    int write = r->WriteIndex;
+    ring_copy(r, write, (uint8_t *)command, size, 1);
+    __atomic_store_n(&r->WriteIndex, (write + size) % CHANNEL_DATA, __ATOMIC_RELEASE);
+    return 1;
+}
+
+/* ---- the cycle ---- */
+
+static void report_state(Channel *c, int state, int prompt, int ext)
+{
+    c->state = state; c->prompt = prompt; c->ext = ext;
+    CommandState s = { { CmdUp, sizeof(CommandState) }, state, prompt, ext };
+    ring_write(c->up, &s);
+}
+
+static int bit(const Bitset *b, int i) { return (int)((b->bits[i >> 6] >> (i & 63)) & 1); }
+static void set_bit(Bitset *b, int i, int v) { if (v) b->bits[i >> 6] |= 1LL << (i & 63); else b->bits[i >> 6] &= ~(1LL << (i & 63)); }
+
+/* One motion frame: every axis of the channel takes its displacement from the axis down FIFO. A frame
+ * that would leave a soft limit is not moved: the channel locks with LockOutOfLimit and the channel's
+ * axis number as extra information. */
+static int move_frame(Device *d, Channel *c, int fifo, const uint8_t *command)
+{
+    AxisMotion frame[16];
+    Axis *axes[16];
+    for (int j = 0; j < c->naxes; j++) {
+        axes[j] = axis_by_index(d, c->axes[j]);
+        frame[j].Pulse128 = 0; frame[j].PhysicalDisplacement = 0;
+        if (axes[j] && axes[j]->configured) axis_read(axes[j]->down[fifo], &frame[j]);
+    }
+    for (int j = 0; j < c->naxes; j++) {
+        Axis *a = axes[j];
+        if (!a) continue;
+        int64_t next = a->pos128 + frame[j].Pulse128;
+        if (a->checkLimit && frame[j].Pulse128 != 0 && (next < a->lower128 || next > a->upper128)) {
+            report_state(c, Lock, LockOutOfLimit, j);
+            return 0;
+        }
+    }
+    for (int j = 0; j < c->naxes; j++) {
+        Axis *a = axes[j];
+        if (!a) continue;
+        a->pos128 += frame[j].Pulse128;
+        a->pulseShare = (int32_t)((int64_t)frame[j].Pulse128 * 100 / 128);
+        axis_write(a->up, &frame[j]);
+    }
+    ring_write(c->up, command);
+    return 1;
+}
+
+/* The bit of a port whose PLC address is given: a block's PLC addresses are its byte Address * 8 and up.
+ * Returns the bit in the port, or -1. */
+static int port_bit(const uint32_t *blocks, int address)
+{
+    for (int b = 0; b < 32; b++)
+        if (address >= (int)blocks[b] * 8 && address < (int)blocks[b] * 8 + 8) return b * 8 + address - (int)blocks[b] * 8;
+    return -1;
+}
+
+static void set_output(Device *d, int address, int value)
+{
+    for (int i = 0; i < d->noutputs; i++) {
+        int b = port_bit(d->outputs[i].address, address);
+        if (b >= 0) { set_bit(d->outputs[i].value, b, value); return; }
+    }
+}
+
+static int input(Device *d, int address)
+{
+    for (int i = 0; i < d->ninputs; i++) {
+        int b = port_bit(d->inputs[i].address, address);
+        if (b >= 0) return bit(d->inputs[i].value, b);
+    }
+    return 0;
+}
+
+/* Takes commands from one down FIFO until one motion frame has been moved or the FIFO is empty. */
+static void run_fifo(Device *d, Channel *c, int fifo)
+{
+    uint8_t command[512];
+    ChannelRing *r = c->down[fifo];
+    for (;;) {
+        if (fifo == FifoNormal && c->delayCycles > 0) { c->delayCycles--; return; }
+        if (fifo == FifoNormal && c->synAddress >= 0) {
+            if (input(d, c->synAddress)) c->synAddress = -1;
+            else if (--c->synCycles > 0) return;
+            else { c->synAddress = -1; report_state(c, Lock, LockWPTimeOut, 0); return; }
+        }
+        int size = ring_peek(r, command, sizeof command);
+        if (size == 0) return;
+        CommandHeader *h = (CommandHeader *)command;
+        if (h->CommandType == CmdDown) {
+            if (!move_frame(d, c, fifo, command)) return;
+            ring_take(r, size);
+            return;
+        }
+        ring_take(r, size);
+        switch (h->CommandType) {
+        case CmdBegin:
+            if (c->state == Idle) report_state(c, Running, RunNormal, 0);
+            break;
+        case CmdEnd:
+            if (fifo == FifoNormal && c->state == Running) {
+                ring_write(c->up, command);
+                report_state(c, Idle, StopNormal, 0);
+                continue;
+            }
+            break;
+        case CmdDelay:
+            c->delayCycles = ((CommandDelay *)command)->Time * 1000 / CYCLE_US;
+            break;
+        case CmdPort:
+            set_output(d, ((CommandPort *)command)->PlcAddress, ((CommandPort *)command)->Value);
+            break;
+        case CmdSynNo:
+            if (((CommandSyn *)command)->TimeOut > 0) {
+                c->synAddress = ((CommandSyn *)command)->PlcAddress;
+                c->synCycles = ((CommandSyn *)command)->TimeOut * 1000 / CYCLE_US;
+            }
+            break;
+        case CmdFilePositionG:
+            if (c->singleBlock && c->state == Running) {
+                ring_write(c->up, command);
+                report_state(c, Pausing, PauseOnSbl, 0);
+                return;
+            }
+            break;
+        }
+        ring_write(c->up, command);
+    }
+}
+
+/* Feed override: a normal frame runs when the accumulated override reaches 100 %. */
+static int frame_due(Channel *c)
+{
+    if (c->userFrpTime < 0) return 1;
+    c->frpCredit += c->userFrpTime * 100.0 / CYCLE_US;
+    if (c->frpCredit < 100) return 0;
+    c->frpCredit -= 100;
+    return 1;
+}
+
+static void cycle(Device *d)
+{
+    d->interrupts++;
+    for (int i = 0; i < d->ninputs; i++) {
+        InPort *p = &d->inputs[i];
+        for (int b = 0; b < 256; b++)
+            if (!bit(&p->testMask, b)) set_bit(p->value, b, bit(&p->testMap, b));
+        *p->filter = *p->value;
+    }
+    for (int i = 0; i < d->naxes; i++) d->axes[i].pulseShare = 0;
+    for (int i = 0; i < d->nchannels; i++) {
+        Channel *c = &d->channels[i];
+        if (!c->configured) continue;
+        if ((c->state == Idle || c->state == Running) && frame_due(c)) run_fifo(d, c, FifoNormal);
+        run_fifo(d, c, FifoPause);
+        run_fifo(d, c, FifoJiggle);
+    }
+}
+
+static void *cycle_thread(void *arg)
+{
+    Device *d = arg;
+    struct timespec next;
+    clock_gettime(CLOCK_MONOTONIC, &next);
+    while (d->running) {
+        next.tv_nsec += CYCLE_US * 1000L;
+        if (next.tv_nsec >= 1000000000L) { next.tv_sec++; next.tv_nsec -= 1000000000L; }
+        clock_nanosleep(CLOCK_MONOTONIC, TIMER_ABSTIME, &next, NULL);
+        pthread_mutex_lock(&d->lock);
+        cycle(d);
+        pthread_mutex_unlock(&d->lock);
+    }
+    return NULL;
+}
+
+/* ---- Fnap commands ---- */
+
+typedef struct { FnapHeader Header; uint32_t *pInterruptCounterInSW; } FnapConfigureDevice;
+typedef struct { FnapHeader Header; uint32_t TestCode; } FnapErrorInfo;
+typedef struct { FnapHeader Header; int32_t Resource; uint8_t Index; char ComponentName[16]; } FnapResourceAlloc;
+typedef struct { FnapHeader Header; int32_t AssemblyDirection; uint8_t CheckLimit; int64_t LimitLower128, LimitUpper128;
+                 int32_t Pulse128PerRound; uint8_t Revolving; void *up, *down, *pause, *jiggle, *curSendPulse; } FnapConfigureAxis;
+typedef struct { FnapHeader Header; int32_t nAssembleDir; uint8_t bCheckLimit; int64_t nLimitLower128, nLimitUpper128;
+                 uint8_t bRevolving; int32_t m_nIndex; int64_t nPos128; int32_t nAcc128, nVini128, nVmax128; } FnapUpdateAxis;
+typedef struct { FnapHeader Header; uint8_t Enable; int64_t Pos128; } FnapSetRefPoint;
+typedef struct { FnapHeader Header; int32_t Addr, AssemblyDirection; void *down, *up; } FnapConfigureSynAxis;
+typedef struct { FnapHeader Header; int32_t Index; void *normalDown, *pauseDown, *jiggleDown, *normalUp; int32_t *handwheelGearFrpTime; } FnapConfigureChannel;
+typedef struct { FnapHeader Header; int32_t NumOfAxis; int32_t AxisIndex[16]; } FnapSetChannelAxes;
+typedef struct { FnapHeader Header; int32_t State, Prompt, ExtInfo; } FnapSetState;
+typedef struct { FnapHeader Header; uint8_t bSingleBlock, bOptionalStop; } FnapSetSingleBlock;
+typedef struct { FnapHeader Header; int32_t nMaxUserFrp100, nFrp100to0Time, nUserFrpTime, nG00FrpTime; } FnapSetFrp;
+typedef struct { FnapHeader Header; int32_t DownFifoType; } FnapClearBuffer;
+typedef struct { FnapHeader Header; void *pInputPortAddress, *pFilterAddress; } FnapConfigureInputPort;
+typedef struct { FnapHeader Header; Bitset Polarity, Accessibility, TestMap, TestMask, BitEnableFilter; uint32_t Address[32]; uint16_t BitInterval[256]; } FnapSetInputPort;
+typedef struct { FnapHeader Header; Bitset *pOutputPortAddress; } FnapConfigureOutPort;
+typedef struct { FnapHeader Header; Bitset Polarity, Accessibility; uint32_t Address[32]; } FnapSetOutputPort;
+typedef struct { FnapHeader Header; void *pointer; } FnapPointer;  /* commands that only return one shared cell */
+
+static int expect(const FnapHeader *h, size_t size)
+{
+    if ((size_t)h->Size >= size || (size_t)h->OutSize >= size) return 1;
+    fprintf(stderr, "device: %s has %d bytes, expected %zu\n", h->Command, h->Size, size);
+    return 0;
+}
+
+static int execute(Device *d, FnapHeader *h)
+{
+    if (is(h, "FnapConfigureDevice")) { ((FnapConfigureDevice *)h)->pInterruptCounterInSW = &d->interrupts; return 1; }
+    if (is(h, "FnapGetErrorInfo")) { ((FnapErrorInfo *)h)->TestCode = 0; return 1; }
+    if (is(h, "FnapInitiateDevice")) {
+        if (!d->running) { d->running = 1; pthread_create(&d->thread, NULL, cycle_thread, d); }
+        return 1;
+    }
+    if (is(h, "FnapHaltDevice")) return 1;  /* stopped by Close, after the kernel stops writing */
+    if (is(h, "FnapApplyConfig")) return 1;
+    if (is(h, "FnapResourceAlloc") && expect(h, sizeof(FnapResourceAlloc))) {
+        FnapResourceAlloc *r = (FnapResourceAlloc *)h;
+        char name[17] = { 0 };
+        memcpy(name, r->ComponentName, 16);
+        if (r->Resource == ResAxis) axis_by_name(d, name, 1)->index = r->Index;
+        else if (r->Resource == ResChannel) channel_by_name(d, name, 1)->index = r->Index;
+        return 1;
+    }
+    if (is(h, "FnapConfigureAxis") && expect(h, sizeof(FnapConfigureAxis))) {
+        FnapConfigureAxis *o = (FnapConfigureAxis *)h;
+        Axis *a = axis_by_name(d, h->Component, 1);
+        if (!a->configured) {
+            a->up = axis_ring();
+            for (int f = 0; f < FifoCount; f++) a->down[f] = axis_ring();
+            a->configured = 1;
+        }
+        a->direction = o->AssemblyDirection; a->checkLimit = o->CheckLimit;
+        a->lower128 = o->LimitLower128; a->upper128 = o->LimitUpper128; a->revolving = o->Revolving;
+        o->up = a->up; o->down = a->down[FifoNormal]; o->pause = a->down[FifoPause]; o->jiggle = a->down[FifoJiggle];
+        o->curSendPulse = &a->pulseShare;
+        return 1;
+    }
+    if (is(h, "FnapUpateAxis") && expect(h, sizeof(FnapUpdateAxis))) {
+        FnapUpdateAxis *o = (FnapUpdateAxis *)h;
+        Axis *a = axis_by_name(d, h->Component, 1);
+        a->direction = o->nAssembleDir; a->checkLimit = o->bCheckLimit; a->revolving = o->bRevolving;
+        a->lower128 = o->nLimitLower128; a->upper128 = o->nLimitUpper128;
+        a->index = o->m_nIndex; a->pos128 = o->nPos128;
+        return 1;
+    }
+    if (is(h, "FnapSetRefPoint") && expect(h, sizeof(FnapSetRefPoint))) {
+        Axis *a = axis_by_name(d, h->Component, 1);
+        a->refered = ((FnapSetRefPoint *)h)->Enable;
+        a->pos128 = ((FnapSetRefPoint *)h)->Pos128;
+        return 1;
+    }
+    if (is(h, "FnapConfigureSynAxis") && expect(h, sizeof(FnapConfigureSynAxis))) {
+        FnapConfigureSynAxis *o = (FnapConfigureSynAxis *)h;
+        o->down = axis_ring(); o->up = axis_ring();
+        return 1;
+    }
+    if (is(h, "FnapConfigureChannel") && expect(h, sizeof(FnapConfigureChannel))) {
+        FnapConfigureChannel *o = (FnapConfigureChannel *)h;
+        Channel *c = channel_by_name(d, h->Component, 1);
+        if (!c->configured) {
+            for (int f = 0; f < FifoCount; f++) c->down[f] = channel_ring();
+            c->up = channel_ring();
+            c->configured = 1;
+        }
+        c->index = o->Index;
+        o->normalDown = c->down[FifoNormal]; o->pauseDown = c->down[FifoPause]; o->jiggleDown = c->down[FifoJiggle];
+        o->normalUp = c->up; o->handwheelGearFrpTime = &c->handwheelGearFrpTime;
+        return 1;
+    }
+    if (is(h, "FnapSetChannelAxes") && expect(h, sizeof(FnapSetChannelAxes))) {
+        FnapSetChannelAxes *o = (FnapSetChannelAxes *)h;
+        Channel *c = channel_by_name(d, h->Component, 1);
+        c->naxes = o->NumOfAxis > 16 ? 16 : o->NumOfAxis;
+        memcpy(c->axes, o->AxisIndex, sizeof c->axes);
+        return 1;
+    }
+    if (is(h, "FnapSetState") && expect(h, sizeof(FnapSetState))) {
+        FnapSetState *o = (FnapSetState *)h;
+        Channel *c = channel_by_name(d, h->Component, 0);
+        if (!c) return 0;
+        c->state = o->State; c->prompt = o->Prompt; c->ext = o->ExtInfo;
+        return 1;
+    }
+    if (is(h, "FnapSetSingleBlock") && expect(h, sizeof(FnapSetSingleBlock))) {
+        Channel *c = channel_by_name(d, h->Component, 0);
+        if (!c) return 0;
+        c->singleBlock = ((FnapSetSingleBlock *)h)->bSingleBlock;
+        c->optionalStop = ((FnapSetSingleBlock *)h)->bOptionalStop;
+        return 1;
+    }
+    if (is(h, "FnapSetFrp") && expect(h, sizeof(FnapSetFrp))) {
+        Channel *c = channel_by_name(d, h->Component, 0);
+        if (!c) return 0;
+        c->userFrpTime = ((FnapSetFrp *)h)->nUserFrpTime;
+        c->g00FrpTime = ((FnapSetFrp *)h)->nG00FrpTime;
+        return 1;
+    }
+    if (is(h, "FnapPause")) {
+        Channel *c = channel_by_name(d, h->Component, 0);
+        if (!c) return 0;
+        if (c->state == Running) report_state(c, Pausing, PauseOnFeedHold, 0);
+        return 1;
+    }
+    if (is(h, "FnapContinue")) {
+        Channel *c = channel_by_name(d, h->Component, 0);
+        if (!c) return 0;
+        if (c->state == Pausing) report_state(c, Running, RunContinue, 0);
+        return 1;
+    }
+    if (is(h, "FnapClearBuffer") && expect(h, sizeof(FnapClearBuffer))) {
+        Channel *c = channel_by_name(d, h->Component, 0);
+        int f = ((FnapClearBuffer *)h)->DownFifoType;
+        if (!c || f < 0 || f >= FifoCount || !c->configured) return 0;
+        __atomic_store_n(&c->down[f]->ReadIndex, __atomic_load_n(&c->down[f]->WriteIndex, __ATOMIC_ACQUIRE), __ATOMIC_RELEASE);
+        for (int j = 0; j < c->naxes; j++) {
+            Axis *a = axis_by_index(d, c->axes[j]);
+            if (a && a->configured)
+                __atomic_store_n(&a->down[f]->ReadIndex, __atomic_load_n(&a->down[f]->WriteIndex, __ATOMIC_ACQUIRE), __ATOMIC_RELEASE);
+        }
+        if (f == FifoNormal) { c->delayCycles = 0; c->synAddress = -1; }
+        return 1;
+    }
+    if (is(h, "FnapConfigureInputPort") && expect(h, sizeof(FnapConfigureInputPort))) {
+        if (d->ninputs == MAX_ITEMS) return 0;
+        InPort *p = &d->inputs[d->ninputs++];
+        strncpy(p->name, h->Component, 23);
+        p->value = alloc(sizeof(Bitset)); p->filter = alloc(sizeof(Bitset));
+        memset(&p->testMask, 0xff, sizeof p->testMask);
+        ((FnapConfigureInputPort *)h)->pInputPortAddress = p->value;
+        ((FnapConfigureInputPort *)h)->pFilterAddress = p->filter;
+        return 1;
+    }
+    if (is(h, "FnapSetInputPort") && expect(h, sizeof(FnapSetInputPort))) {
+        FnapSetInputPort *o = (FnapSetInputPort *)h;
+        for (int i = 0; i < d->ninputs; i++)
+            if (strncmp(d->inputs[i].name, h->Component, 23) == 0) {
+                d->inputs[i].polarity = o->Polarity; d->inputs[i].testMap = o->TestMap; d->inputs[i].testMask = o->TestMask;
+                memcpy(d->inputs[i].address, o->Address, sizeof o->Address);
+            }
+        return 1;
+    }
+    if (is(h, "FnapConfigureOutputPort") && expect(h, sizeof(FnapConfigureOutPort))) {
+        if (d->noutputs == MAX_ITEMS) return 0;
+        OutPort *p = &d->outputs[d->noutputs++];
+        strncpy(p->name, h->Component, 23);
+        p->value = alloc(2 * sizeof(Bitset));  /* the values, then the mask */
+        ((FnapConfigureOutPort *)h)->pOutputPortAddress = p->value;
+        return 1;
+    }
+    if (is(h, "FnapSetOutputPort") && expect(h, sizeof(FnapSetOutputPort))) {
+        for (int i = 0; i < d->noutputs; i++)
+            if (strncmp(d->outputs[i].name, h->Component, 23) == 0)
+                memcpy(d->outputs[i].address, ((FnapSetOutputPort *)h)->Address, sizeof d->outputs[i].address);
+        return 1;
+    }
+    /* Commands that return one shared cell right after the header: axis feedback, analog ports,
+     * share counters, the hand wheel and its counter, the tool library's current tool. */
+    if (is(h, "FnapConfigureAxisFeedback") || is(h, "FnapConfigureAnalogPort") || is(h, "FnapConfigureShareCounter")
+        || is(h, "FnapConfigureHandWheel") || is(h, "FnapConfigureCounter") || is(h, "FnapSetWaitPulse")) {
+        char key[64];
+        snprintf(key, sizeof key, "%.12s%.11s", h->Command + 4, h->Component);
+        int32_t *p = cell(d, key);
+        if (!p) return 0;
+        if (is(h, "FnapConfigureShareCounter")) {
+            /* FNAP_SHARE_COUNTER_ADDR_CONFIGURE: three uints, then the counter pointer */
+            *(int32_t **)((char *)h + sizeof(FnapHeader) + 16) = p;
+        } else if (is(h, "FnapSetWaitPulse")) {
+            /* FnapConfigureWaitPulse: tool library count, then the config with the current tool pointer first */
+            int32_t *current = (int32_t *)((char *)h + sizeof(FnapHeader) + 8 + 8 + 4);
+            *p = *current;
+            *(int32_t **)((char *)h + sizeof(FnapHeader) + 8) = p;
+        } else {
+            ((FnapPointer *)h)->pointer = p;
+        }
+        return 1;
+    }
+    if (is(h, "FnapSetPauseOption")) return 1;
+    fprintf(stderr, "device: unknown command %.32s for %.24s\n", h->Command, h->Component);
+    return 0;
+}
+
+/* ---- exported adapter functions ---- */
+
+void *Open(const char *name, const void *guid, const char *simuDll, int *isSimulation)
+{
+    (void)name; (void)simuDll;
+    Device *d = alloc(sizeof(Device));
+    pthread_mutex_init(&d->lock, NULL);
+    const uint8_t *g = guid;
+    snprintf(d->serial, sizeof d->serial, "SIM-%02X%02X%02X%02X", g[0], g[1], g[2], g[3]);
+    *isSimulation = 1;
+    return d;
+}
+
+void Close(void *handle)
+{
+    Device *d = handle;
+    if (d->running) { d->running = 0; pthread_join(d->thread, NULL); }
+}
+
+int ExecuteCommand(void *handle, FnapHeader *h)
+{
+    Device *d = handle;
+    pthread_mutex_lock(&d->lock);
+    int result = execute(d, h);
+    pthread_mutex_unlock(&d->lock);
+    return result;
+}
+
+int GetNcBoardInfo(void *handle, int *version, int *usCycleTime, int *ppc, int *integerVelocity, char *description,
+                   char *selfTest, void *reserved1, void *reserved2, int *regType, int *oemRegType, int *remainTime,
+                   int *oemRemainTime, char *serialNumber, char *oemSerialNumber, int *limited)
+{
+    Device *d = handle;
+    (void)reserved1; (void)reserved2;
+    *version = 1; *usCycleTime = CYCLE_US; *ppc = MAX_PPC; *integerVelocity = 0;
+    strcpy(description, "Simulation board");
+    strcpy(selfTest, "");
+    *regType = 0; *oemRegType = 0; *remainTime = 0; *oemRemainTime = 0; *limited = 0;
+    strcpy(serialNumber, d->serial);
+    strcpy(oemSerialNumber, "");
+    return 1;
+}
+
+int Reg_RemainingTime(void *handle, int *regType, int *remainTime, int *baseTime, int *oemRegType, int *oemRemainTime, int *oemBaseTime)
+{
+    (void)handle;
+    *regType = 0; *remainTime = 0; *baseTime = 0; *oemRegType = 0; *oemRemainTime = 0; *oemBaseTime = 0;
+    return 1;
+}
+
+int Reg_IsValidRegCode(const char *code) { (void)code; return 0; }
+
+int Reg_Register(void *handle, const char *code) { (void)handle; (void)code; return 0; }
+
+void HookLogMessage(LogMessageEvent callback) { logHook = callback; }
