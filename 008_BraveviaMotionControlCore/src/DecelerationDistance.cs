@@ -21,10 +21,22 @@ namespace Bravevia.MotionControl.Core
         private double startup;
 
         /// <summary>
+        /// 上次推算的输入和结果；匀速时输入不变，不必重算
+        /// </summary>
+        private bool hasLast;
+        private double lastVelocity;
+        private double lastAcceleration;
+        private double lastDistance;
+
+        /// <summary>
         /// 设置最大加速度、加加速度（不大于 0 时按直线减速）和启动速度
         /// </summary>
         public void UpdateParameters(double acceleration, double accAcc, double startup)
         {
+            if (this.acceleration != acceleration || this.accAcc != accAcc || this.startup != startup)
+            {
+                hasLast = false;
+            }
             this.acceleration = acceleration;
             this.accAcc = accAcc;
             this.startup = startup;
@@ -65,7 +77,14 @@ namespace Bravevia.MotionControl.Core
             {
                 return 0;
             }
-            return next + GetStopDistance(next, nextAcc);
+            if (!hasLast || lastVelocity != velocity || lastAcceleration != acceleration)
+            {
+                lastDistance = next + GetStopDistance(next, nextAcc);
+                lastVelocity = velocity;
+                lastAcceleration = acceleration;
+                hasLast = true;
+            }
+            return lastDistance;
         }
 
         /// <summary>

@@ -20,11 +20,12 @@ namespace Bravevia.Utility
         }
 
         /// <summary>
-        /// 将参数文件复制到备份文件
+        /// 将参数文件复制到备份文件；参数文件还不存在时没有可备份的内容
         /// </summary>
         public void Backup(string fileNameBackup)
         {
-            File.Copy(this.FileName, fileNameBackup, true);
+            if (Exists())
+                File.Copy(this.FileName, fileNameBackup, true);
         }
 
         /// <summary>

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using Bravevia.MotionControl.Core;
+
+namespace Tests
+{
+    /// <summary>
+    /// Application in place of the WPF one: calls run in order on one dispatcher thread.
+    /// </summary>
+    public class TestApplication : IMCApplication
+    {
+        private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        private readonly Thread thread;
+        private Exception failure;
+
+        public TestApplication()
+        {
+            thread = new Thread(() =>
+            {
+                foreach (Action action in queue.GetConsumingEnumerable())
+                {
+                    try { action(); }
+                    catch (Exception ex) { failure = failure ?? ex; }
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public event EventHandler<EventArgs> Loaded;
+
+        public void Run()
+        {
+            if (Loaded != null) Loaded(this, EventArgs.Empty);
+        }
+
+        public object Call(Delegate method, params object[] arguments)
+        {
+            if (Thread.CurrentThread == thread) return method.DynamicInvoke(arguments);
+            object result = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                queue.Add(() => { try { result = method.DynamicInvoke(arguments); } finally { done.Set(); } });
+                done.Wait();
+            }
+            return result;
+        }
+
+        public void BeginCall(Delegate method, params object[] arguments)
+        {
+            queue.Add(() => method.DynamicInvoke(arguments));
+        }
+
+        /// <summary>Waits until every call queued so far has run; rethrows the first failure.</summary>
+        public void Flush()
+        {
+            Call(new Action(() => { }));
+            if (failure != null) throw new Exception("dispatcher call failed", failure);
+        }
+
+        public void Stop()
+        {
+            queue.CompleteAdding();
+            thread.Join();
+        }
+    }
+
+    /// <summary>
+    /// A runtime built from the shipped configuration (bin/config) in a working directory of its own,
+    /// on the motion card stand-in, with the test application.
+    /// </summary>
+    public class RuntimeFixture : IDisposable
+    {
+        public RuntimeFixture() : this(NewDirectory())
+        {
+        }
+
+        public RuntimeFixture(string directory)
+        {
+            Directory = directory;
+            string config = Path.Combine(directory, "config");
+            System.IO.Directory.CreateDirectory(config);
+            foreach (string file in System.IO.Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config")))
+                File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
+            Application = new TestApplication();
+            Runtime = new MCRuntime(directory) { Application = Application };
+            Runtime.Start();
+        }
+
+        public string Directory { get; private set; }
+        public MCRuntime Runtime { get; private set; }
+        public TestApplication Application { get; private set; }
+        public MCKernel Kernel { get { return Runtime.CurrentKernel; } }
+        public Channel Channel0 { get { return Kernel.Channels[0]; } }
+
+        public T Get<T>(string path) where T : class
+        {
+            return Runtime.GetComponent<T>(path);
+        }
+
+        /// <summary>Waits up to timeout for a condition that the kernel reaches asynchronously.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeout = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeout);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return false;
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+
+        public static string NewDirectory()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "rt" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(directory);
+            return directory;
+        }
+
+        /// <summary>Saves and releases the runtime, keeping the working directory.</summary>
+        public void Exit()
+        {
+            Application.Flush();
+            Runtime.Exit();
+            Application.Stop();
+        }
+
+        public void Dispose()
+        {
+            if (Runtime.CurrentKernel != null) Exit();
+        }
+    }
+}
