@@ -50,7 +50,9 @@ namespace Tests
 
         public void BeginCall(Delegate method, params object[] arguments)
         {
-            queue.Add(() => method.DynamicInvoke(arguments));
+            // A timer of the kernel may still post while the runtime exits.
+            try { queue.Add(() => method.DynamicInvoke(arguments)); }
+            catch (InvalidOperationException) { }
         }
 
         /// <summary>Waits until every call queued so far has run; rethrows the first failure.</summary>
