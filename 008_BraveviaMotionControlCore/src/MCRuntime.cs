@@ -26,7 +26,7 @@ namespace Bravevia.MotionControl.Core
         /// <summary>插件文件（*.addin）目录</summary>
         public string ConfigDirectory { get; private set; }
 
-        /// <summary>用户数据目录：参数、动态数据、统计记录、日志</summary>
+        /// <summary>用户数据目录：参数、动态数据、统计记录</summary>
         public string UserDirectory { get; private set; }
 
         /// <summary>数据目录：参数模板和数据文件</summary>
@@ -185,7 +185,6 @@ namespace Bravevia.MotionControl.Core
         {
             Directory.CreateDirectory(StartupSetting.UserDirectory);
             Directory.CreateDirectory(StartupSetting.DataDirectory);
-            LogSetting.FullLogFileName = Path.Combine(StartupSetting.UserDirectory, "system.log");
             Mutex = new Mutex(true, "Bravevia.MotionControl.Runtime");
             AddIns.Load(StartupSetting.ConfigDirectory);
             Log.LogEvent("s.runtime", LogLevel.Information, "运行时目录：" + StartupSetting.WorkingDirectory);
