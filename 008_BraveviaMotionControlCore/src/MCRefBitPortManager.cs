@@ -150,14 +150,12 @@ namespace Bravevia.MotionControl.Core
         /// <returns>位口接口</returns>
         public IMCBitPort GetBitPort(string name)
         {
-            if (this.BitPortManager == null)
+            string portName;
+            if (this.BitPortManager == null || RefDataDictionary == null || !RefDataDictionary.TryGetValue(name, out portName))
             {
                 return null;
             }
 
-            // An unmapped name, or a dictionary that was never built, throws here instead of
-            // returning null.
-            string portName = RefDataDictionary[name];
             return this.BitPortManager.GetBitPort(portName);
         }
     }

@@ -67,7 +67,8 @@ typedef struct {
     int synCycles, synAddress;  /* remaining cycles of a SynNo wait, or -1 */
 } Channel;
 
-typedef struct { char name[24]; Bitset *value, *filter; Bitset polarity, testMap, testMask; uint32_t address[32]; } InPort;
+typedef struct { char name[24]; Bitset *value, *filter; Bitset polarity, testMap, testMask; uint32_t address[32];
+                 Bitset pins, shown; int atRest; } InPort;
 typedef struct { char name[24]; Bitset *value; uint32_t address[32]; } OutPort;
 typedef struct { char name[24]; int32_t *cell; } Cell;  /* counters, hand wheel, analog ports, feedback */
 
@@ -269,6 +270,32 @@ static void set_output(Device *d, int address, int value)
     }
 }
 
+/* The input pins: a bit reads true when its pin is high with polarity true, or low with polarity false;
+ * a tested bit reads its test value. The pins are put at rest (every bit reads false) by the port's
+ * first polarity, so a later polarity change inverts the reading of its bit. A bit that the kernel
+ * writes into the input memory (an input simulated from the software) moves its pin to give that
+ * reading. */
+static void set_input_polarity(InPort *p, const Bitset *polarity)
+{
+    if (!p->atRest)
+        for (int w = 0; w < 4; w++) p->pins.bits[w] = ~polarity->bits[w];
+    p->atRest = 1;
+    p->polarity = *polarity;
+}
+
+static void update_input(InPort *p)
+{
+    for (int w = 0; w < 4; w++) {
+        int64_t value = __atomic_load_n(&p->value->bits[w], __ATOMIC_ACQUIRE);
+        int64_t written = value ^ p->shown.bits[w], polarity = p->polarity.bits[w], mask = p->testMask.bits[w];
+        p->pins.bits[w] = (p->pins.bits[w] & ~written) | (~(value ^ polarity) & written);
+        int64_t next = (~(p->pins.bits[w] ^ polarity) & mask) | (p->testMap.bits[w] & ~mask);
+        if (__atomic_compare_exchange_n(&p->value->bits[w], &value, next, 0, __ATOMIC_ACQ_REL, __ATOMIC_ACQUIRE))
+            p->shown.bits[w] = next;
+    }
+    *p->filter = *p->value;
+}
+
 static int input(Device *d, int address)
 {
     for (int i = 0; i < d->ninputs; i++) {
@@ -347,12 +374,7 @@ static int frame_due(Channel *c)
 static void cycle(Device *d)
 {
     d->interrupts++;
-    for (int i = 0; i < d->ninputs; i++) {
-        InPort *p = &d->inputs[i];
-        for (int b = 0; b < 256; b++)
-            if (!bit(&p->testMask, b)) set_bit(p->value, b, bit(&p->testMap, b));
-        *p->filter = *p->value;
-    }
+    for (int i = 0; i < d->ninputs; i++) update_input(&d->inputs[i]);
     for (int i = 0; i < d->naxes; i++) d->axes[i].pulseShare = 0;
     for (int i = 0; i < d->nchannels; i++) {
         Channel *c = &d->channels[i];
@@ -540,7 +562,7 @@ static int execute(Device *d, FnapHeader *h)
         FnapSetInputPort *o = (FnapSetInputPort *)h;
         for (int i = 0; i < d->ninputs; i++)
             if (strncmp(d->inputs[i].name, h->Component, 23) == 0) {
-                d->inputs[i].polarity = o->Polarity; d->inputs[i].testMap = o->TestMap; d->inputs[i].testMask = o->TestMask;
+                set_input_polarity(&d->inputs[i], &o->Polarity); d->inputs[i].testMap = o->TestMap; d->inputs[i].testMask = o->TestMask;
                 memcpy(d->inputs[i].address, o->Address, sizeof o->Address);
             }
         return 1;
@@ -575,6 +597,10 @@ static int execute(Device *d, FnapHeader *h)
             int32_t *current = (int32_t *)((char *)h + sizeof(FnapHeader) + 8 + 8 + 4);
             *p = *current;
             *(int32_t **)((char *)h + sizeof(FnapHeader) + 8) = p;
+        } else if (is(h, "FnapConfigureAnalogPort")) {
+            /* FNAP_CONFIGURE_ANALOGPORT_PORT: the buffer pointer, then the port's type, length and initial value */
+            *p = *(int32_t *)((char *)h + sizeof(FnapHeader) + sizeof(void *) + 8);
+            ((FnapPointer *)h)->pointer = p;
         } else {
             ((FnapPointer *)h)->pointer = p;
         }
