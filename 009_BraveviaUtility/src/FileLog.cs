@@ -32,7 +32,7 @@ namespace Bravevia.Utility
         /// </summary>
         private const int BufferSize = 1000;
 
-        private string fileName;
+        private readonly string fileName;
         private readonly RingBuffer<LogItem> buffer = new RingBuffer<LogItem>(BufferSize);
         private readonly Queue<LogItem> fileQueue = new Queue<LogItem>();
         private readonly object sync = new object();
@@ -70,12 +70,9 @@ namespace Bravevia.Utility
                 buffer.Write(item);
                 if (isWriteable)
                 {
-                    // 关闭后的日志在下次写入时重新打开，写入此时 LogSetting 指定的文件
+                    // 关闭后的日志在下次写入时重新打开
                     if (fileThread == null)
-                    {
-                        fileName = LogSetting.FullLogFileName;
                         StartFileThread();
-                    }
                     fileQueue.Enqueue(item);
                     Monitor.Pulse(sync);
                 }
