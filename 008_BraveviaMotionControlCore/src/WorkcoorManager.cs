@@ -8,7 +8,7 @@ namespace Bravevia.MotionControl.Core
     /// <summary>
     /// 工件坐标管理类
     /// </summary>
-    public class WorkcoorManager : MCAbstractComponentCollection<WorkcoorManager, Channel>, ICoorHost
+    public class WorkcoorManager : MCAbstractComponentCollection<WorkcoorManager, Channel>, ICoorHost, IMCReadInstruction
     {
         /// <summary>
         /// 工件坐标系偏移

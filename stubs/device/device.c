@@ -81,7 +81,11 @@ typedef struct {
     InPort inputs[MAX_ITEMS]; int ninputs;
     OutPort outputs[MAX_ITEMS]; int noutputs;
     Cell cells[MAX_ITEMS * 4]; int ncells;
+    struct Extras *extras;  /* tool libraries, synchronous axes, feedback counters */
 } Device;
+
+static void extras_frame(Device *d, Channel *c, Axis **axes, const AxisMotion *frame);  /* tool libraries, synchronous axes, feedback: below */
+static void extras_cycle(Device *d);
 
 typedef void (*LogMessageEvent)(int id, int level, const char *text, int type);
 static LogMessageEvent logHook;
@@ -248,6 +252,7 @@ static int move_frame(Device *d, Channel *c, int fifo, const uint8_t *command)
         a->pulseShare = (int32_t)((int64_t)frame[j].Pulse128 * 100 / 128);
         axis_write(a->up, &frame[j]);
     }
+    extras_frame(d, c, axes, frame);
     ring_write(c->up, command);
     return 1;
 }
@@ -361,6 +366,7 @@ static void cycle(Device *d)
         run_fifo(d, c, FifoPause);
         run_fifo(d, c, FifoJiggle);
     }
+    extras_cycle(d);
 }
 
 static void *cycle_thread(void *arg)
@@ -409,8 +415,139 @@ static int expect(const FnapHeader *h, size_t size)
     return 0;
 }
 
+/* ---- tool libraries, synchronous axes and axis feedback ----
+ * A wait-pulse tool library (FnapSetWaitPulse) keeps the current tool number in shared memory: while its
+ * CW (or CCW) output is on, each rising edge of its Count input turns to the next (or previous) tool of
+ * ToolCapacity; a rising edge of its Origin input is tool 1. Port indexes are bits of the first input and
+ * output port. A synchronous axis (FnapConfigureSynAxis, component "<channel>#SYNA") takes one frame
+ * from its down FIFO with each motion frame of its channel and returns it on its up FIFO. An axis
+ * feedback (FnapResourceAlloc of an AxisFeedback, then FnapConfigureAxisFeedback) is the encoder counter
+ * of its axis: one count per pulse the axis moves. */
+
+typedef struct { char name[24]; int32_t *current; int32_t capacity, count, origin, cw, ccw; int lastCount, lastOrigin; } ToolLibrary;
+typedef struct { char channel[24]; AxisRing *down, *up; } SynAxis;
+typedef struct { char name[24]; int axis; int32_t *count; int64_t pulse128; } Feedback;
+struct Extras {
+    ToolLibrary tools[MAX_ITEMS]; int ntools;
+    SynAxis syn[MAX_ITEMS]; int nsyn;
+    Feedback feedbacks[MAX_ITEMS]; int nfeedbacks;
+};
+
+typedef struct { void *pCurrentTool; int32_t ToolCapacity, CurrentToolNo, InCountIndex, InOriginIndex, OutCWIndex, OutCCWIndex,
+                 OriginCWDelay, OriginCCWDelay, CountCWDelay, CountCCWDelay, PreCountDelay; } WaitPulseConfig;
+typedef struct { FnapHeader Header; int32_t NumOfToolLibrary; WaitPulseConfig Config[1]; } FnapConfigureWaitPulse;
+typedef struct { FnapHeader Header; int32_t *pCount; int32_t Type; } FnapConfigureAxisFeedback;
+enum { ResAxisFeedback = 2 };
+
+static int port_bit_value(const Bitset *port, int index) { return index >= 0 && index < 256 && bit(port, index); }
+
+static void extras_frame(Device *d, Channel *c, Axis **axes, const AxisMotion *frame)
+{
+    struct Extras *x = d->extras;
+    if (!x) return;
+    for (int i = 0; i < x->nsyn; i++) {
+        SynAxis *s = &x->syn[i];
+        AxisMotion m;
+        if (strncmp(s->channel, c->name, 23) == 0 && axis_read(s->down, &m)) axis_write(s->up, &m);
+    }
+    for (int i = 0; i < x->nfeedbacks; i++) {
+        Feedback *f = &x->feedbacks[i];
+        for (int j = 0; j < c->naxes && f->count; j++)
+            if (axes[j] && axes[j]->index == f->axis) {
+                f->pulse128 += frame[j].Pulse128;
+                *f->count = (int32_t)(f->pulse128 >= 0 ? f->pulse128 / 128 : -((-f->pulse128 + 127) / 128));
+            }
+    }
+}
+
+static void extras_cycle(Device *d)
+{
+    struct Extras *x = d->extras;
+    if (!x) return;
+    for (int i = 0; i < x->ntools; i++) {
+        ToolLibrary *t = &x->tools[i];
+        int count = d->ninputs ? port_bit_value(d->inputs[0].value, t->count) : 0;
+        int origin = d->ninputs ? port_bit_value(d->inputs[0].value, t->origin) : 0;
+        int cw = d->noutputs ? port_bit_value(d->outputs[0].value, t->cw) : 0;
+        int ccw = d->noutputs ? port_bit_value(d->outputs[0].value, t->ccw) : 0;
+        if (origin && !t->lastOrigin) *t->current = 1;
+        else if (count && !t->lastCount && t->capacity > 0) {
+            if (cw) *t->current = *t->current % t->capacity + 1;
+            else if (ccw) *t->current = (*t->current + t->capacity - 2) % t->capacity + 1;
+        }
+        t->lastCount = count; t->lastOrigin = origin;
+    }
+}
+
+static Feedback *feedback_by_name(struct Extras *x, const char *name, int create)
+{
+    for (int i = 0; i < x->nfeedbacks; i++)
+        if (strncmp(x->feedbacks[i].name, name, 23) == 0) return &x->feedbacks[i];
+    if (!create || x->nfeedbacks == MAX_ITEMS) return NULL;
+    Feedback *f = &x->feedbacks[x->nfeedbacks++];
+    strncpy(f->name, name, 23);
+    f->axis = -1;
+    return f;
+}
+
+/* Answers the commands of these parts; -1 for any other command. */
+static int extras_execute(Device *d, FnapHeader *h)
+{
+    int resource = is(h, "FnapResourceAlloc") && h->Size >= (int)sizeof(FnapResourceAlloc) ? ((FnapResourceAlloc *)h)->Resource : -1;
+    if (resource != ResAxisFeedback && !is(h, "FnapSetWaitPulse") && !is(h, "FnapConfigureSynAxis") && !is(h, "FnapConfigureAxisFeedback"))
+        return -1;
+    if (!d->extras) d->extras = alloc(sizeof(struct Extras));
+    struct Extras *x = d->extras;
+    if (resource == ResAxisFeedback) {
+        char name[17] = { 0 };
+        memcpy(name, ((FnapResourceAlloc *)h)->ComponentName, 16);
+        Feedback *f = feedback_by_name(x, name, 1);
+        if (!f) return 0;
+        f->axis = ((FnapResourceAlloc *)h)->Index;
+        return 1;
+    }
+    if (is(h, "FnapConfigureAxisFeedback")) {
+        Feedback *f = expect(h, sizeof(FnapConfigureAxisFeedback)) ? feedback_by_name(x, h->Component, 1) : NULL;
+        if (!f) return 0;
+        if (!f->count) f->count = alloc(sizeof(int32_t));
+        ((FnapConfigureAxisFeedback *)h)->pCount = f->count;
+        return 1;
+    }
+    if (is(h, "FnapConfigureSynAxis")) {
+        if (!expect(h, sizeof(FnapConfigureSynAxis)) || x->nsyn == MAX_ITEMS) return 0;
+        SynAxis *s = &x->syn[x->nsyn++];
+        strncpy(s->channel, h->Component, 23);
+        char *mark = strchr(s->channel, '#');
+        if (mark) *mark = 0;
+        s->down = axis_ring(); s->up = axis_ring();
+        ((FnapConfigureSynAxis *)h)->down = s->down; ((FnapConfigureSynAxis *)h)->up = s->up;
+        return 1;
+    }
+    /* FnapSetWaitPulse: one tool library; an input already on now is no edge */
+    FnapConfigureWaitPulse *o = (FnapConfigureWaitPulse *)h;
+    if (!expect(h, sizeof(FnapConfigureWaitPulse)) || o->NumOfToolLibrary < 1) return 0;
+    ToolLibrary *t = NULL;
+    for (int i = 0; i < x->ntools; i++)
+        if (strncmp(x->tools[i].name, h->Component, 23) == 0) t = &x->tools[i];
+    if (!t) {
+        if (x->ntools == MAX_ITEMS) return 0;
+        t = &x->tools[x->ntools++];
+        strncpy(t->name, h->Component, 23);
+        t->current = alloc(sizeof(int32_t));
+    }
+    WaitPulseConfig *c = &o->Config[0];
+    *t->current = c->CurrentToolNo;
+    t->capacity = c->ToolCapacity;
+    t->count = c->InCountIndex; t->origin = c->InOriginIndex; t->cw = c->OutCWIndex; t->ccw = c->OutCCWIndex;
+    t->lastCount = t->lastOrigin = 1;
+    c->pCurrentTool = t->current;
+    return 1;
+}
+
 static int execute(Device *d, FnapHeader *h)
 {
+    int extra = extras_execute(d, h);
+    if (extra >= 0) return extra;
     if (is(h, "FnapConfigureDevice")) { ((FnapConfigureDevice *)h)->pInterruptCounterInSW = &d->interrupts; return 1; }
     if (is(h, "FnapGetErrorInfo")) { ((FnapErrorInfo *)h)->TestCode = 0; return 1; }
     if (is(h, "FnapInitiateDevice")) {
@@ -453,11 +590,6 @@ static int execute(Device *d, FnapHeader *h)
         Axis *a = axis_by_name(d, h->Component, 1);
         a->refered = ((FnapSetRefPoint *)h)->Enable;
         a->pos128 = ((FnapSetRefPoint *)h)->Pos128;
-        return 1;
-    }
-    if (is(h, "FnapConfigureSynAxis") && expect(h, sizeof(FnapConfigureSynAxis))) {
-        FnapConfigureSynAxis *o = (FnapConfigureSynAxis *)h;
-        o->down = axis_ring(); o->up = axis_ring();
         return 1;
     }
     if (is(h, "FnapConfigureChannel") && expect(h, sizeof(FnapConfigureChannel))) {
@@ -559,10 +691,10 @@ static int execute(Device *d, FnapHeader *h)
                 memcpy(d->outputs[i].address, ((FnapSetOutputPort *)h)->Address, sizeof d->outputs[i].address);
         return 1;
     }
-    /* Commands that return one shared cell right after the header: axis feedback, analog ports,
-     * share counters, the hand wheel and its counter, the tool library's current tool. */
-    if (is(h, "FnapConfigureAxisFeedback") || is(h, "FnapConfigureAnalogPort") || is(h, "FnapConfigureShareCounter")
-        || is(h, "FnapConfigureHandWheel") || is(h, "FnapConfigureCounter") || is(h, "FnapSetWaitPulse")) {
+    /* Commands that return one shared cell right after the header: analog ports, share counters, the hand
+     * wheel and its counter. */
+    if (is(h, "FnapConfigureAnalogPort") || is(h, "FnapConfigureShareCounter")
+        || is(h, "FnapConfigureHandWheel") || is(h, "FnapConfigureCounter")) {
         char key[64];
         snprintf(key, sizeof key, "%.12s%.11s", h->Command + 4, h->Component);
         int32_t *p = cell(d, key);
@@ -570,11 +702,6 @@ static int execute(Device *d, FnapHeader *h)
         if (is(h, "FnapConfigureShareCounter")) {
             /* FNAP_SHARE_COUNTER_ADDR_CONFIGURE: three uints, then the counter pointer */
             *(int32_t **)((char *)h + sizeof(FnapHeader) + 16) = p;
-        } else if (is(h, "FnapSetWaitPulse")) {
-            /* FnapConfigureWaitPulse: tool library count, then the config with the current tool pointer first */
-            int32_t *current = (int32_t *)((char *)h + sizeof(FnapHeader) + 8 + 8 + 4);
-            *p = *current;
-            *(int32_t **)((char *)h + sizeof(FnapHeader) + 8) = p;
         } else {
             ((FnapPointer *)h)->pointer = p;
         }
