@@ -532,6 +532,7 @@ namespace Bravevia.MotionControl.Core
             {
                 return;
             }
+            channelIsReference = newIsRefered;
 
             var changedEvent = new ReferencePointChangedEventAgrs();
             changedEvent.OldIsRefered = oldIsRefered;

@@ -155,9 +155,12 @@ namespace Bravevia.MotionControl.Core
                 return null;
             }
 
-            // An unmapped name, or a dictionary that was never built, throws here instead of
-            // returning null.
-            string portName = RefDataDictionary[name];
+            // An unmapped name gives null, which the callers take as "no port".
+            string portName;
+            if (RefDataDictionary == null || !RefDataDictionary.TryGetValue(name, out portName))
+            {
+                return null;
+            }
             return this.BitPortManager.GetBitPort(portName);
         }
     }

@@ -13,7 +13,7 @@ namespace Bravevia.Utility
         private static string fullLogFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "system.log");
 
         /// <summary>
-        /// 日志文件的完整路径，须在第一次使用 Log 之前设置
+        /// 日志文件的完整路径，须在第一次使用 Log 之前设置；关闭后的日志在下次写入时按此重新打开
         /// </summary>
         public static string FullLogFileName
         {
@@ -32,7 +32,7 @@ namespace Bravevia.Utility
         /// </summary>
         private const int BufferSize = 1000;
 
-        private readonly string fileName;
+        private string fileName;
         private readonly RingBuffer<LogItem> buffer = new RingBuffer<LogItem>(BufferSize);
         private readonly Queue<LogItem> fileQueue = new Queue<LogItem>();
         private readonly object sync = new object();
@@ -70,9 +70,12 @@ namespace Bravevia.Utility
                 buffer.Write(item);
                 if (isWriteable)
                 {
-                    // 关闭后的日志在下次写入时重新打开
+                    // 关闭后的日志在下次写入时重新打开，文件取此时设定的日志文件
                     if (fileThread == null)
+                    {
+                        fileName = LogSetting.FullLogFileName;
                         StartFileThread();
+                    }
                     fileQueue.Enqueue(item);
                     Monitor.Pulse(sync);
                 }

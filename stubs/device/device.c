@@ -5,7 +5,7 @@
  * commands by name, hands out the FIFOs and shared memory the kernel binds, and runs a cycle thread
  * that moves what the kernel writes into the down FIFOs to the up FIFOs, drives the channel states
  * and keeps the axis positions, ports and counters. Licence calls always refuse and no licence time
- * is left.
+ * is left. TurnCounter stands in for the hand wheel's encoder, for tests.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -35,6 +35,8 @@ typedef struct { CommandHeader Header; int32_t State, Prompt, ExtInfo; } Command
 typedef struct { CommandHeader Header; int32_t Time; } CommandDelay;
 typedef struct { CommandHeader Header; int32_t PlcAddress, Value; } CommandPort;
 typedef struct { CommandHeader Header; int32_t PlcAddress, TimeOut; } CommandSyn;
+typedef struct { CommandHeader Header; int32_t PauseState; } CommandPauseState;
+enum { PauseStop = 0, PauseUp = 1 };                                                           /* PauseStateType */
 
 enum { Invalid = 0, Idle, Pausing, Lock, Estop, Braking, Cranking, Running, Rising, Falling };  /* ChannelState */
 enum { PromptNone = 0, RunNormal = 2, RunContinue = 3, StopNormal = 5, PauseOnSbl = 12, PauseOnFeedHold = 13,
@@ -65,6 +67,8 @@ typedef struct {
     uint8_t singleBlock, optionalStop;
     int delayCycles;            /* remaining cycles of a Delay command */
     int synCycles, synAddress;  /* remaining cycles of a SynNo wait, or -1 */
+    uint8_t pauseUpDown;        /* FnapSetPauseOption: a feed hold asks the kernel to lift an axis */
+    uint8_t lifted, resuming;   /* a lift was asked for; Continue waits for the lowering to end */
 } Channel;
 
 typedef struct { char name[24]; Bitset *value, *filter; Bitset polarity, testMap, testMask; uint32_t address[32]; } InPort;
@@ -220,6 +224,15 @@ static void report_state(Channel *c, int state, int prompt, int ext)
 static int bit(const Bitset *b, int i) { return (int)((b->bits[i >> 6] >> (i & 63)) & 1); }
 static void set_bit(Bitset *b, int i, int v) { if (v) b->bits[i >> 6] |= 1LL << (i & 63); else b->bits[i >> 6] &= ~(1LL << (i & 63)); }
 
+/* Asks the kernel's pause motion to lift the pause axis (PauseUp) or to lower it again (PauseStop). */
+static void pause_state(Channel *c, int state)
+{
+    CommandPauseState p = { { CmdPauseState, sizeof(CommandPauseState) }, state };
+    ring_write(c->up, &p);
+    c->lifted = state == PauseUp;
+    c->resuming = state == PauseStop;
+}
+
 /* One motion frame: every axis of the channel takes its displacement from the axis down FIFO. A frame
  * that would leave a soft limit is not moved: the channel locks with LockOutOfLimit and the channel's
  * axis number as extra information. */
@@ -322,6 +335,11 @@ static void run_fifo(Device *d, Channel *c, int fifo)
                 c->synCycles = ((CommandSyn *)command)->TimeOut * 1000 / CYCLE_US;
             }
             break;
+        case CmdPauseState:
+            /* the kernel's pause motion has ended (PauseMotion.SendMotionEnd): after a Continue the
+             * program runs on once the axis is down again */
+            if (c->resuming) { c->resuming = 0; report_state(c, Running, RunContinue, 0); }
+            continue;
         case CmdFilePositionG:
             if (c->singleBlock && c->state == Running) {
                 ring_write(c->up, command);
@@ -400,6 +418,7 @@ typedef struct { FnapHeader Header; void *pInputPortAddress, *pFilterAddress; } 
 typedef struct { FnapHeader Header; Bitset Polarity, Accessibility, TestMap, TestMask, BitEnableFilter; uint32_t Address[32]; uint16_t BitInterval[256]; } FnapSetInputPort;
 typedef struct { FnapHeader Header; Bitset *pOutputPortAddress; } FnapConfigureOutPort;
 typedef struct { FnapHeader Header; Bitset Polarity, Accessibility; uint32_t Address[32]; } FnapSetOutputPort;
+typedef struct { FnapHeader Header; uint8_t EnablePause; } FnapSetPauseOption;
 typedef struct { FnapHeader Header; void *pointer; } FnapPointer;  /* commands that only return one shared cell */
 
 static int expect(const FnapHeader *h, size_t size)
@@ -485,6 +504,7 @@ static int execute(Device *d, FnapHeader *h)
         Channel *c = channel_by_name(d, h->Component, 0);
         if (!c) return 0;
         c->state = o->State; c->prompt = o->Prompt; c->ext = o->ExtInfo;
+        c->lifted = c->resuming = 0;
         return 1;
     }
     if (is(h, "FnapSetSingleBlock") && expect(h, sizeof(FnapSetSingleBlock))) {
@@ -504,13 +524,17 @@ static int execute(Device *d, FnapHeader *h)
     if (is(h, "FnapPause")) {
         Channel *c = channel_by_name(d, h->Component, 0);
         if (!c) return 0;
-        if (c->state == Running) report_state(c, Pausing, PauseOnFeedHold, 0);
+        if (c->state == Running) {
+            report_state(c, Pausing, PauseOnFeedHold, 0);
+            if (c->pauseUpDown) pause_state(c, PauseUp);
+        }
         return 1;
     }
     if (is(h, "FnapContinue")) {
         Channel *c = channel_by_name(d, h->Component, 0);
         if (!c) return 0;
-        if (c->state == Pausing) report_state(c, Running, RunContinue, 0);
+        if (c->state == Pausing && c->lifted) pause_state(c, PauseStop);
+        else if (c->state == Pausing && !c->resuming) report_state(c, Running, RunContinue, 0);
         return 1;
     }
     if (is(h, "FnapClearBuffer") && expect(h, sizeof(FnapClearBuffer))) {
@@ -580,7 +604,15 @@ static int execute(Device *d, FnapHeader *h)
         }
         return 1;
     }
-    if (is(h, "FnapSetPauseOption")) return 1;
+    if (is(h, "FnapSetPauseOption") && expect(h, sizeof(FnapSetPauseOption))) {
+        /* sent for the channel's "#UDM" (up-down motion) part */
+        char name[24] = { 0 };
+        for (int i = 0; i < 23 && h->Component[i] && h->Component[i] != '#'; i++) name[i] = h->Component[i];
+        Channel *c = channel_by_name(d, name, 0);
+        if (!c) return 0;
+        c->pauseUpDown = ((FnapSetPauseOption *)h)->EnablePause;
+        return 1;
+    }
     fprintf(stderr, "device: unknown command %.32s for %.24s\n", h->Command, h->Component);
     return 0;
 }
@@ -640,3 +672,16 @@ int Reg_IsValidRegCode(const char *code) { (void)code; return 0; }
 int Reg_Register(void *handle, const char *code) { (void)handle; (void)code; return 0; }
 
 void HookLogMessage(LogMessageEvent callback) { logHook = callback; }
+
+/* The hand wheel's encoder, turned by a test: adds counts (four per detent) to the counter that
+ * FnapConfigureCounter handed to the named component. */
+void TurnCounter(void *handle, const char *component, int counts)
+{
+    Device *d = handle;
+    char key[64];
+    snprintf(key, sizeof key, "%.12s%.11s", "ConfigureCounter", component);
+    pthread_mutex_lock(&d->lock);
+    int32_t *p = cell(d, key);
+    if (p) *p += counts;
+    pthread_mutex_unlock(&d->lock);
+}
