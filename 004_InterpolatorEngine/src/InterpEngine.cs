@@ -63,7 +63,7 @@ namespace InterpolatorEngine
     [return: MarshalAs(UnmanagedType.U1)]
     public delegate bool BuildNode(IntPtr nodePtr);
 
-    public class InterpMessageRelay
+    public partial class InterpMessageRelay
     {
         static ShowMessageDelegate ShowMessageEvent;
 
@@ -92,8 +92,8 @@ namespace InterpolatorEngine
         }
 
         /// <summary>
-        /// With no data or code file, both must be set through the properties before any file call
-        /// or callback, since the callbacks read the axis count from the engine data.
+        /// With no data, it must be set through InterpEngineDataWarp before CreateEngine or any
+        /// callback, since the callbacks read the axis count from the engine data.
         /// </summary>
         public InterpEngine()
         {

@@ -3,31 +3,6 @@ using System;
 namespace InterpolatorEngine
 {
 	/// <summary>
-	/// Values match the integers stored in native memory; a new member must keep the same number on
-	/// both sides.
-	/// </summary>
-	public enum VelocityAssignmentStyle
-	{
-		BySpeedMax = 0, 
-		BySpeedRev = 1
-	}
-
-	public enum ZDownOption
-	{
-		Bypass = 0, 
-		MinSpeed = 1
-	}
-
-	public enum VelocityProfileStyle
-	{
-		SpeedAndAccEscape = 0, 
-		SpeedAndTimeEscape = 1, 
-		Speed3 = 2, 
-		Speed4And5 = 3
-	}
-
-
-	/// <summary>
 	/// Interp engine data.
 	/// </summary>
 	public abstract partial class InterpEngineData:IDisposable

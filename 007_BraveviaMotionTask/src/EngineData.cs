@@ -629,7 +629,7 @@ namespace Bravevia.Motion.Task
 				Resources.ParameterVerify_EngineDataOfSpeed);
 
 
-			cat.CreateParamterNode("AccAcc", ParameterUnit.mps2,
+			cat.CreateParamterNode("AccAcc", ParameterUnit.Accelerator,
 				() => AccAcc, p => AccAcc = p,
 				p => { SetBaseAccAcc(p); },
 				() =>
@@ -637,11 +637,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAccAcc_Name,
 					Desc = Resources.Parameter_EngineDataAccAcc_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("AccAccG00", ParameterUnit.mps2,
+			cat.CreateParamterNode("AccAccG00", ParameterUnit.Accelerator,
 				() => AccAccG00, p => AccAccG00 = p,
 				p => { SetBaseAccAccG00(p); },
 				() =>
@@ -649,11 +649,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAccAccG00_Name,
 					Desc = Resources.Parameter_EngineDataAccAccG00_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("AccG00", ParameterUnit.mmpss,
+			cat.CreateParamterNode("AccG00", ParameterUnit.Accelerator,
 				() => AccG00, p => AccG00 = p,
 				p => { SetBaseAccG00(p); },
 				() =>
@@ -661,11 +661,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAccG00_Name,
 					Desc = Resources.Parameter_EngineDataAccG00_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("AccGxx", ParameterUnit.mmpss,
+			cat.CreateParamterNode("AccGxx", ParameterUnit.Accelerator,
 				() => AccGxx, p => AccGxx = p,
 				p => { SetBaseAccGxx(p); },
 				() =>
@@ -673,8 +673,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAccGxx_Name,
 					Desc = Resources.Parameter_EngineDataAccGxx_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("AdjustToIntegerFeedrate",
@@ -684,11 +684,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAdjustToIntegerFeedrate_Name,
 					Desc = Resources.Parameter_EngineDataAdjustToIntegerFeedrate_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("AngleAcc", ParameterUnit.mmpss,
+			cat.CreateParamterNode("AngleAcc", ParameterUnit.Accelerator,
 				() => AngleAcc, p => AngleAcc = p,
 				p => { SetBaseAngleAcc(p); },
 				() =>
@@ -696,11 +696,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataAngleAcc_Name,
 					Desc = Resources.Parameter_EngineDataAngleAcc_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ApproachSpeed", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("ApproachSpeed", ParameterUnit.VelocitySecond,
 				() => ApproachSpeed, p => ApproachSpeed = p,
 				p => { SetBaseApproachSpeed(p); },
 				() =>
@@ -708,19 +708,19 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataApproachSpeed_Name,
 					Desc = Resources.Parameter_EngineDataApproachSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("BrakingDistance", ParameterUnit.mm,
+			cat.CreateParamterNode("BrakingDistance", ParameterUnit.Length,
 				() => BrakingDistance, p => BrakingDistance = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataBrakingDistance_Name,
 					Desc = Resources.Parameter_EngineDataBrakingDistance_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("CmdOption",
@@ -730,8 +730,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataCmdOption_Name,
 					Desc = Resources.Parameter_EngineDataCmdOption_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("EnableCircleLimit",
@@ -741,8 +741,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataEnableCircleLimit_Name,
 					Desc = Resources.Parameter_EngineDataEnableCircleLimit_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("EnableMachineCalmly",
@@ -752,8 +752,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataEnableMachineCalmly_Name,
 					Desc = Resources.Parameter_EngineDataEnableMachineCalmly_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("EnableQEC",
@@ -763,8 +763,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataEnableQEC_Name,
 					Desc = Resources.Parameter_EngineDataEnableQEC_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("EnableSelfAdaptSpeed",
@@ -774,19 +774,19 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataEnableSelfAdaptSpeed_Name,
 					Desc = Resources.Parameter_EngineDataEnableSelfAdaptSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ExactStopTime", ParameterUnit.ms,
+			cat.CreateParamterNode("ExactStopTime", ParameterUnit.Millisecond,
 				() => ExactStopTime, p => ExactStopTime = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataExactStopTime_Name,
 					Desc = Resources.Parameter_EngineDataExactStopTime_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("IgnoreProgSpindleRev",
@@ -796,8 +796,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIgnoreProgSpindleRev_Name,
 					Desc = Resources.Parameter_EngineDataIgnoreProgSpindleRev_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("IJKIncreaseMode",
@@ -807,8 +807,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIJKIncreaseMode_Name,
 					Desc = Resources.Parameter_EngineDataIJKIncreaseMode_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("IsAccuratelyResumption",
@@ -818,8 +818,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIsAccuratelyResumption_Name,
 					Desc = Resources.Parameter_EngineDataIsAccuratelyResumption_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("IsCCAvailability",
@@ -829,8 +829,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIsCCAvailability_Name,
 					Desc = Resources.Parameter_EngineDataIsCCAvailability_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("IsUseIntroSpeed",
@@ -840,8 +840,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIsUseIntroSpeed_Name,
 					Desc = Resources.Parameter_EngineDataIsUseIntroSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("EnableSlowlyStart",
@@ -851,8 +851,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataEnableSlowlyStart_Name,
 					Desc = Resources.Parameter_EngineDataEnableSlowlyStart_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("IsDryRun",
@@ -862,8 +862,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIsDryRun_Name,
 					Desc = Resources.Parameter_EngineDataIsDryRun_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("IsPromptingToolChanger",
@@ -873,19 +873,19 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataIsPromptingToolChanger_Name,
 					Desc = Resources.Parameter_EngineDataIsPromptingToolChanger_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("LookAheadDistance", ParameterUnit.mm,
+			cat.CreateParamterNode("LookAheadDistance", ParameterUnit.Length,
 				() => LookAheadDistance, p => LookAheadDistance = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataLookAheadDistance_Name,
 					Desc = Resources.Parameter_EngineDataLookAheadDistance_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("PrePeekNum",
@@ -895,22 +895,22 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataPrePeekNum_Name,
 					Desc = Resources.Parameter_EngineDataPrePeekNum_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("MaxConnectAngle", ParameterUnit.deg,
+			cat.CreateParamterNode("MaxConnectAngle", ParameterUnit.Degree,
 				() => MaxConnectAngle, p => MaxConnectAngle = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataMaxConnectAngle_Name,
 					Desc = Resources.Parameter_EngineDataMaxConnectAngle_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("MinSpeedOfSpeedTable", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("MinSpeedOfSpeedTable", ParameterUnit.VelocitySecond,
 				() => MinSpeedOfSpeedTable, p => MinSpeedOfSpeedTable = p,
 				p => { SetBaseMinSpeedOfSpeedTable(p); },
 				() =>
@@ -918,8 +918,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataMinSpeedOfSpeedTable_Name,
 					Desc = Resources.Parameter_EngineDataMinSpeedOfSpeedTable_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("OptimizeZUpSpeed",
@@ -929,22 +929,22 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataOptimizeZUpSpeed_Name,
 					Desc = Resources.Parameter_EngineDataOptimizeZUpSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("RadiusTolerance", ParameterUnit.mm,
+			cat.CreateParamterNode("RadiusTolerance", ParameterUnit.Length,
 				() => RadiusTolerance, p => RadiusTolerance = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataRadiusTolerance_Name,
 					Desc = Resources.Parameter_EngineDataRadiusTolerance_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("RefMaxSpeed", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("RefMaxSpeed", ParameterUnit.VelocitySecond,
 				() => RefMaxSpeed, p => RefMaxSpeed = p,
 				p => { SetBaseRefMaxSpeed(p); },
 				() =>
@@ -952,11 +952,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataRefMaxSpeed_Name,
 					Desc = Resources.Parameter_EngineDataRefMaxSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("RefMinSpeed", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("RefMinSpeed", ParameterUnit.VelocitySecond,
 				() => RefMinSpeed, p => RefMinSpeed = p,
 				p => { SetBaseRefMinSpeed(p); },
 				() =>
@@ -964,22 +964,22 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataRefMinSpeed_Name,
 					Desc = Resources.Parameter_EngineDataRefMinSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SafeHeight", ParameterUnit.mm,
+			cat.CreateParamterNode("SafeHeight", ParameterUnit.Length,
 				() => SafeHeight, p => SafeHeight = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataSafeHeight_Name,
 					Desc = Resources.Parameter_EngineDataSafeHeight_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedG00", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("SpeedG00", ParameterUnit.VelocitySecond,
 				() => SpeedG00, p =>
 				{
 					SpeedG00 = p;
@@ -995,11 +995,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedG00_Name,
 					Desc = Resources.Parameter_EngineDataSpeedG00_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedG00Rev", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("SpeedG00Rev", ParameterUnit.VelocitySecond,
 				() => SpeedG00Rev, p =>
 				{
 					SpeedG00Rev = p;
@@ -1013,11 +1013,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedG00Rev_Name,
 					Desc = Resources.Parameter_EngineDataSpeedG00Rev_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedGxx", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("SpeedGxx", ParameterUnit.VelocitySecond,
 				() => SpeedGxx, p =>
 				{
 					SpeedGxx = p;
@@ -1031,11 +1031,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedGxx_Name,
 					Desc = Resources.Parameter_EngineDataSpeedGxx_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedEnterIntro", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("SpeedEnterIntro", ParameterUnit.VelocitySecond,
 				() => SpeedEnterIntro, p =>
 				{
 					SpeedEnterIntro = p;
@@ -1049,11 +1049,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedEnterIntro_Name,
 					Desc = Resources.Parameter_EngineDataSpeedEnterIntro_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedExitIntro", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("SpeedExitIntro", ParameterUnit.VelocitySecond,
 				() => SpeedExitIntro, p =>
 				{
 					SpeedExitIntro = p;
@@ -1067,19 +1067,19 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedExitIntro_Name,
 					Desc = Resources.Parameter_EngineDataSpeedExitIntro_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedSlideTime", ParameterUnit.ms,
+			cat.CreateParamterNode("SpeedSlideTime", ParameterUnit.Millisecond,
 				() => SpeedSlideTime, p => SpeedSlideTime = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataSpeedSlideTime_Name,
 					Desc = Resources.Parameter_EngineDataSpeedSlideTime_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("SpeedSlideTimeIntervalRate",
@@ -1089,30 +1089,30 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataSpeedSlideTimeIntervalRate_Name,
 					Desc = Resources.Parameter_EngineDataSpeedSlideTimeIntervalRate_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("TrackSlideTime", ParameterUnit.ms,
+			cat.CreateParamterNode("TrackSlideTime", ParameterUnit.Millisecond,
 				() => TrackSlideTime, p => TrackSlideTime = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataTrackSlideTime_Name,
 					Desc = Resources.Parameter_EngineDataTrackSlideTime_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("TrackTolerance", ParameterUnit.mm,
+			cat.CreateParamterNode("TrackTolerance", ParameterUnit.Length,
 				() => TrackTolerance, p => TrackTolerance = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataTrackTolerance_Name,
 					Desc = Resources.Parameter_EngineDataTrackTolerance_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			cat.CreateParamterNode("VelocityAssignmentStyle",
@@ -1130,8 +1130,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataVelocityAssignmentStyle_Name,
 					Desc = Resources.Parameter_EngineDataVelocityAssignmentStyle_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("VelocityProfileStyle",
@@ -1147,11 +1147,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataVelocityProfileStyle_Name,
 					Desc = Resources.Parameter_EngineDataVelocityProfileStyle_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ZAcc", ParameterUnit.mmpss,
+			cat.CreateParamterNode("ZAcc", ParameterUnit.Accelerator,
 				() => ZAcc, p => ZAcc = p,
 				p => { SetBaseZAcc(p); },
 				() =>
@@ -1159,8 +1159,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataZAcc_Name,
 					Desc = Resources.Parameter_EngineDataZAcc_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("ZAxisDownOptionStyle",
@@ -1176,11 +1176,11 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataZAxisDownOptionStyle_Name,
 					Desc = Resources.Parameter_EngineDataZAxisDownOptionStyle_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ZDownSpeed", ParameterUnit.mmpmin,
+			cat.CreateParamterNode("ZDownSpeed", ParameterUnit.VelocitySecond,
 				() => ZDownSpeed, p => ZDownSpeed = p,
 				p => { SetBaseZDownSpeed(p); },
 				() =>
@@ -1188,8 +1188,8 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataZDownSpeed_Name,
 					Desc = Resources.Parameter_EngineDataZDownSpeed_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Normal
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("RevAxisProgUnit", ParameterUnit.None,
@@ -1199,23 +1199,23 @@ namespace Bravevia.Motion.Task
 				{
 					Name = Resources.Parameter_EngineDataRevAxisProgUnit_Name,
 					Desc = Resources.Parameter_EngineDataRevAxisProgUnit_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.General
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manager
 				});
 
 			cat.CreateParamterNode("EnableAngleToArc", ParameterUnit.None,
 				() => GetEnableAngleToArc(), p => SetEnableAngleToArc(p)
 				);
 
-			cat.CreateParamterNode("BezierError", ParameterUnit.mm,
+			cat.CreateParamterNode("BezierError", ParameterUnit.Length,
 				() => BezierError, p => BezierError = p,
 				() =>
 				new ParameterProperty
 				{
 					Name = Resources.Parameter_EngineDataBezierError_Name,
 					Desc = Resources.Parameter_EngineDataBezierError_Desc,
-					EffectTime = ParameterEffectTime.Immediate,
-					Level = ParameterLevel.Elevate
+					EffectTime = ParameterEffectTime.Now,
+					Level = ParameterLevel.Manufacturer
 				});
 
 			// Dynamic work-coordinate adjustments for X, Y, Z and rotation are registered without

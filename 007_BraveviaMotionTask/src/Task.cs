@@ -103,7 +103,7 @@ namespace Bravevia.Motion.Task
             this.cmd = InterpBuildCommand;
             
             this.InterpEngine = new InterpEngine(this.EngineData);            
-            this.InterpEngine.CreateEngine(this.cmd, null, TaskType.E_Interp);
+            this.InterpEngine.CreateEngine(this.cmd, null, TaskType.Machining);
 
             if (!string.IsNullOrWhiteSpace(this.PublicPath))
             {
@@ -160,6 +160,13 @@ namespace Bravevia.Motion.Task
                         this.CodePosition = (long)positionG->FilePosition;
                         break;
                     }
+                case CommandType.End:
+                    // A machining run that reached its end makes one more piece.
+                    if (this.CurrentMotion is ITaskReal)
+                    {
+                        this.IncreaseWorkCount();
+                    }
+                    break;
             }
 
             return base.Process(commandPtr);
@@ -177,7 +184,7 @@ namespace Bravevia.Motion.Task
             }
 
             /// 解析系统资源字符串
-            logStr = logStr.Parse();
+            logStr = StringParser.Parse(logStr);
 
             /// 检查特殊的输出消息 例如 {#RETURN:%.3f}，需要调用InterpreterEngine接口获取预定义宏变量进行字符串格式化
             System.Action action = new System.Action(() =>
@@ -246,7 +253,7 @@ namespace Bravevia.Motion.Task
 
                 FileInfo mfile = new FileInfo(fileNamePath);
 
-                Log.ShowEvent("p.message.loadFile", LogLevel.Debug, string.Format(Bravevia.Motion.Task.Properties.Resources.Log_LoadFile, mfile.Name + "(" + mfile.Length + "bytes)"));
+                Log.ShowEvent("p.message.loadFile", LogLevel.Information, string.Format(Bravevia.Motion.Task.Properties.Resources.Log_LoadFile, mfile.Name + "(" + mfile.Length + "bytes)"));
             }
 
             return hr;
@@ -311,7 +318,7 @@ namespace Bravevia.Motion.Task
 
         public override void SetTracking()
         {
-            this.InterpEngine.SetTaskType(TaskType.E_Track);
+            this.InterpEngine.SetTaskType(TaskType.Tracking);
         }
 
         public override void UpdateSynInformation(uint synResultSynNo)
@@ -428,7 +435,7 @@ namespace Bravevia.Motion.Task
                 string[] stringInfo = message.Split('|');
                 string LogName;
                 string LogString;
-                LogLevel LogLevel = LogLevel.Debug;
+                LogLevel LogLevel = LogLevel.Information;
 
                 if (stringInfo.Length > 1)
                 {
@@ -464,32 +471,32 @@ namespace Bravevia.Motion.Task
                     switch (stringInfo[1])
                     {
                         case "D":
-                            LogLevel = LogLevel.Debug;
+                            LogLevel = LogLevel.Information;
                             break;
                         case "E":
-                            LogLevel = LogLevel.Fatal;
+                            LogLevel = LogLevel.Error;
                             break;
                         case "F":
-                            LogLevel = LogLevel.Fatal;
+                            LogLevel = LogLevel.Error;
                             break;
                         case "M":
-                            LogLevel = LogLevel.Debug;
+                            LogLevel = LogLevel.Information;
                             break;
                         case "S":
-                            LogLevel = LogLevel.Debug;
+                            LogLevel = LogLevel.Information;
                             break;
                         case "W":
-                            LogLevel = LogLevel.Warn;
+                            LogLevel = LogLevel.Warning;
                             break;
                         default:
-                            LogLevel = LogLevel.Debug;
+                            LogLevel = LogLevel.Information;
                             break;
                     }
                 }
                 else
                 {
                     LogName = "p.kernel";
-                    LogLevel = LogLevel.Debug;
+                    LogLevel = LogLevel.Information;
                     LogString = message;
                 }
 
@@ -505,7 +512,7 @@ namespace Bravevia.Motion.Task
             }
             catch (Exception)
             {
-                Log.ShowEvent("p.task.message", LogLevel.Warn, Bravevia.Motion.Task.Properties.Resources.Log_UnknowInfo);
+                Log.ShowEvent("p.task.message", LogLevel.Warning, Bravevia.Motion.Task.Properties.Resources.Log_UnknowInfo);
             }
         }
 

@@ -21,7 +21,7 @@ namespace Bravevia.Motion.Task
             // is loaded at that moment.
             ParameterCategoryNode temp = MCRuntime.Instance.DataManager.State.Create(Name);
             temp.CreateParamterNode<long>("UiEndPostion", () => UiEndPostion);
-            temp.CreateParamterNode<long>("TaskEndPostion", ParameterUnit.microMeter, () => TaskEndPostion);
+            temp.CreateParamterNode<long>("TaskEndPostion", ParameterUnit.Micrometer, () => TaskEndPostion);
             temp.CreateParamterNode<bool>("IsLoad", () => IsLoad);
             // Falls back to an empty string so the status value is never null while no file is
             // loaded.

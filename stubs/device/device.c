@@ -37,7 +37,7 @@ typedef struct { CommandHeader Header; int32_t PlcAddress, Value; } CommandPort;
 typedef struct { CommandHeader Header; int32_t PlcAddress, TimeOut; } CommandSyn;
 
 enum { Invalid = 0, Idle, Pausing, Lock, Estop, Braking, Cranking, Running, Rising, Falling };  /* ChannelState */
-enum { PromptNone = 0, RunNormal = 2, RunContinue = 3, StopNormal = 5, PauseOnSbl = 12, PauseOnFeedHold = 13,
+enum { PromptNone = 0, RunNormal = 2, RunContinue = 3, RunSimulation = 4, StopNormal = 5, PauseOnSbl = 12, PauseOnFeedHold = 13,
        PauseOnZeroFrp = 14, LockOutOfLimit = 15, LockWPTimeOut = 17 };                        /* PromptType */
 enum { FifoNormal = 0, FifoPause, FifoJiggle, FifoCount };                                    /* ShareDownFifoType */
 enum { ResChannel = 0, ResAxis };                                                              /* ResourceType */
@@ -344,6 +344,12 @@ static int frame_due(Channel *c)
     return 1;
 }
 
+/* The normal FIFO runs when idle or running, and while the channel is locked for a simulation run. */
+static int runs_program(const Channel *c)
+{
+    return c->state == Idle || c->state == Running || (c->state == Lock && c->prompt == RunSimulation);
+}
+
 static void cycle(Device *d)
 {
     d->interrupts++;
@@ -357,7 +363,7 @@ static void cycle(Device *d)
     for (int i = 0; i < d->nchannels; i++) {
         Channel *c = &d->channels[i];
         if (!c->configured) continue;
-        if ((c->state == Idle || c->state == Running) && frame_due(c)) run_fifo(d, c, FifoNormal);
+        if (runs_program(c) && frame_due(c)) run_fifo(d, c, FifoNormal);
         run_fifo(d, c, FifoPause);
         run_fifo(d, c, FifoJiggle);
     }

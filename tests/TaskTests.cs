@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Running NC programs on Channel0 of the shipped configuration: the task (007), its interpreter (004 on
+    /// the stand-in in stubs/interp) and the task motions, entered as 006's task commands enter them.
+    /// Output PLC addresses: 257 laser, 258 gas (the start code switches the gas on, the stop code off).
+    /// </summary>
+    public class TaskTests
+    {
+        private const int Laser = 257, Gas = 258;
+
+        private class Rig : IDisposable
+        {
+            /// <summary>
+            /// The file the log writes: a runtime points LogSetting at its own directory, which names
+            /// the log file only before the log's first use, so the setting is put back afterwards.
+            /// </summary>
+            private readonly string logFile = LogFile();
+            public readonly RuntimeFixture Rt = new RuntimeFixture();
+
+            public Rig()
+            {
+                // The kernel sets the outputs to their reset values on its timer after starting: a run
+                // begins after that.
+                bool ready = false;
+                Rt.Kernel.MultimediaTimer.Post(o => ready = true, null);
+                Assert.True(RuntimeFixture.WaitFor(() => ready));
+            }
+
+            public Bravevia.Motion.Task.Task Task { get { return Rt.Get<Bravevia.Motion.Task.Task>("/Kernel0/Channel0/Task0"); } }
+            public TaskReal Real { get { return Rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0"); } }
+            public Channel Channel { get { return Rt.Channel0; } }
+            public double X { get { return Channel.Axes[0].Position; } }
+            public double Y { get { return Channel.Axes[1].Position; } }
+
+            public bool Port(int address)
+            {
+                return Rt.Kernel.BitPortManager.GetBitValue(address);
+            }
+
+            /// <summary>Writes a program into the runtime's directory and loads it (TaskLoadFileCommand).</summary>
+            public string Load(params string[] lines)
+            {
+                string file = Path.Combine(Rt.Directory, "program" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".nc");
+                File.WriteAllLines(file, lines);
+                Assert.True(Task.LoadFile(file));
+                return file;
+            }
+
+            /// <summary>Waits until the motion has left and the channel and the task are idle again.</summary>
+            public bool WaitEnd(AbstractMotion motion, int timeout = 5000)
+            {
+                return RuntimeFixture.WaitFor(() => !motion.IsEntered && !motion.IsLeaving && Task.IsIdle
+                    && Channel.ChannelState == ChannelState.Idle, timeout);
+            }
+
+            public void Dispose()
+            {
+                Rt.Dispose();
+                LogSetting.FullLogFileName = logFile;
+            }
+
+            private static string LogFile()
+            {
+                Log.GetBuffer();
+                return LogSetting.FullLogFileName;
+            }
+        }
+
+        [Fact]
+        public void LoadsAndUnloadsProgramFile()
+        {
+            using (Rig rig = new Rig())
+            {
+                string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.nc");
+                string[] lines = File.ReadAllLines(sample);
+
+                Assert.True(rig.Task.LoadFile(sample));
+
+                ITaskFile file = rig.Task.CodeFileInformation;
+                Assert.True(file.IsLoad);
+                Assert.Equal(sample, file.FileName);
+                Assert.Equal(lines.Length, file.UiEndPostion);
+                Assert.Equal(lines.Skip(2).Take(3), file.GetLines(2, 3).Cast<string>());
+                Assert.Equal(true, rig.Rt.Runtime.DataManager.GetParameterValue("Task0_IsLoad"));
+
+                rig.Task.UnloadFile();
+
+                Assert.False(rig.Task.CodeFileInformation.IsLoad);
+                Assert.Equal(0, rig.Task.CodeFileInformation.UiEndPostion);
+            }
+        }
+
+        [Fact]
+        public void RunsProgramUntilIdleAtProgrammedPositions()
+        {
+            using (Rig rig = new Rig())
+            {
+                Assert.True(rig.Task.LoadFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.nc")));
+
+                Assert.True(rig.Real.Enter());
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(2, rig.X, 3);
+                Assert.Equal(1, rig.Y, 3);
+                Assert.Equal(PromptType.StopNormal, rig.Channel.PromptType);
+                Assert.False(rig.Port(Laser));
+                Assert.False(rig.Port(Gas));
+            }
+        }
+
+        [Fact]
+        public void PausesAndContinues()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G01 X10 F1200");
+                Assert.True(rig.Real.Enter());
+                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 1));
+
+                rig.Channel.Pause();
+
+                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
+                double x = rig.X;
+                System.Threading.Thread.Sleep(50);
+                Assert.Equal(x, rig.X);
+                Assert.True(x < 10);
+                Assert.True(rig.Port(Gas));
+
+                rig.Channel.Continue();
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(10, rig.X, 3);
+                Assert.False(rig.Port(Gas));
+            }
+        }
+
+        [Fact]
+        public void SingleBlockStopsAtEachLine()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X3", "G00 Y2");
+                rig.Channel.IsSingleBlock = true;
+                Assert.True(rig.Real.Enter());
+
+                Func<bool> stopped = () => rig.Channel.ChannelState == ChannelState.Pausing && rig.Channel.PromptType == PromptType.PauseOnSbl;
+                Assert.True(RuntimeFixture.WaitFor(stopped));
+                Assert.Equal(0, rig.X, 3);
+                Assert.Equal(0, rig.Task.CurrentLine);
+
+                rig.Channel.Continue();
+                Assert.True(RuntimeFixture.WaitFor(() => rig.Task.CurrentLine == 1 && stopped()));
+                Assert.Equal(3, rig.X, 3);
+                Assert.Equal(0, rig.Y, 3);
+
+                rig.Channel.Continue();
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(2, rig.Y, 3);
+            }
+        }
+
+        [Fact]
+        public void FeedOverrideGovernsTheRun()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X4");
+                rig.Channel.UserFrp100 = 0;
+                Assert.True(rig.Real.Enter());
+                System.Threading.Thread.Sleep(100);
+                Assert.Equal(0, rig.X);
+
+                rig.Channel.UserFrp100 = 100;
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(4, rig.X, 3);
+            }
+        }
+
+        [Fact]
+        public void StopEndsTheRunWhereTheAxesAre()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X1", "G01 X10 F1200", "G00 Y5");
+                Assert.True(rig.Real.Enter());
+                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 2));
+                rig.Channel.Pause();
+                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
+
+                rig.Channel.CurrentMotion.BeginLeave(false, null, null);
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(PromptType.StopFeedStop, rig.Channel.PromptType);
+                double x = rig.X;
+                System.Threading.Thread.Sleep(50);
+                Assert.Equal(x, rig.X);
+                Assert.True(x < 10);
+                Assert.Equal(0, rig.Y);
+                Assert.Equal(1, rig.Task.CodePosition);
+            }
+        }
+
+        [Fact]
+        public void SimulationRestoresThePositions()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X6 Y3", "M64 P257");
+                TaskSimulation simulation = rig.Rt.Get<TaskSimulation>("/Kernel0/Channel0/TaskSimulation0");
+
+                Assert.True(simulation.Enter());
+
+                Assert.True(rig.WaitEnd(simulation));
+                Assert.Equal(6, rig.Channel.GetMax(0), 3);
+                Assert.Equal(3, rig.Channel.GetMax(1), 3);
+                Assert.Equal(0, rig.X);
+                Assert.Equal(0, rig.Y);
+                Assert.False(rig.Port(Laser));
+            }
+        }
+
+        [Fact]
+        public void EmptyRunLeavesOutDwellsAndFilteredPorts()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("M64 P257", "G04 P5000", "G01 X10 F1200");
+                TaskEmptyRunning emptyRun = rig.Rt.Get<TaskEmptyRunning>("/Kernel0/Channel0/TaskEmptyRunning0");
+
+                Assert.True(emptyRun.Enter());
+
+                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 1, 2000));
+                Assert.False(rig.Port(Laser));
+                Assert.True(rig.Port(Gas));
+                Assert.True(rig.WaitEnd(emptyRun));
+                Assert.Equal(10, rig.X, 3);
+            }
+        }
+
+        [Fact]
+        public void RunsSelectedLinesOnly()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X1", "G00 Y2", "G00 X3");
+
+                rig.Real.ClearAllSelection();
+                rig.Real.AddSelection(1, 1);
+                rig.Real.StartSelection();
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(0, rig.X, 3);
+                Assert.Equal(2, rig.Y, 3);
+            }
+        }
+
+        [Fact]
+        public void ResumesFromTheBreakPosition()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G91 G00 Y1", "G90 G01 X10 F1200", "G00 X12");
+                Assert.True(rig.Real.Enter());
+                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 2));
+                rig.Channel.Pause();
+                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
+                rig.Channel.CurrentMotion.BeginLeave(false, null, null);
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(1, rig.Task.CodePosition);
+
+                Assert.True(((ITaskReal)rig.Real).Resume());
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(12, rig.X, 3);
+                Assert.Equal(1, rig.Y, 3);
+            }
+        }
+
+        [Fact]
+        public void RunsStoredMemoryCodeByName()
+        {
+            using (Rig rig = new Rig())
+            {
+                TaskMultipleMemoryCode codes = rig.Rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel0/TaskMemoryCode0");
+
+                codes.Run("Park");
+
+                Assert.Equal("Park", codes.CurrentCode);
+                Assert.True(rig.WaitEnd(codes));
+                Assert.Equal(5, rig.X, 3);
+                Assert.Equal(5, rig.Y, 3);
+            }
+        }
+
+        [Fact]
+        public void RepeatedRunsAreCountedAndRecorded()
+        {
+            using (Rig rig = new Rig())
+            {
+                SimpleTaskManager manager = rig.Rt.Get<SimpleTaskManager>("/Kernel0/Channel0/SimpleTaskManager0");
+                TaskHistroyStatisticManager history = rig.Rt.Get<TaskHistroyStatisticManager>("/Kernel0/Channel0/SimpleTaskManager0/TaskHistroy0");
+                TaskRecentStatisticManager recent = rig.Rt.Get<TaskRecentStatisticManager>("/Kernel0/Channel0/SimpleTaskManager0/TaskRecent0");
+                string file = rig.Load("G91 G00 X1");
+                manager.Internal = 0.001;
+                manager.Count = 2;
+
+                Assert.True(rig.Real.Enter());
+
+                Assert.True(RuntimeFixture.WaitFor(() => history.Records.Count == 2 && !manager.IsSimpleTMEntered && !rig.Real.IsEntered));
+                Assert.Equal(2, rig.X, 3);
+                Assert.Equal(2, rig.Task.WorkCount);
+                Assert.Equal(2, manager.CurrentWorkcount);
+                Assert.Equal(0, manager.Count);
+                Assert.All(history.Records, d => Assert.True(d.Normal && d.IsReal && d.FullFileName == file));
+                Assert.Single(recent.Records);
+                Assert.True(File.Exists(Path.Combine(rig.Rt.Directory, "User", "TaskMotionStatisticHistroy.histroy")));
+            }
+        }
+
+        [Fact]
+        public void NcMessagesReachTheLog()
+        {
+            using (Rig rig = new Rig())
+            {
+                List<string> log = new List<string>();
+                EventHandler<LogItemEventArgs> collect = (s, e) => { lock (log) log.Add(e.LogItem.Text); };
+                Log.AddNewLogEvent += collect;
+                try
+                {
+                    rig.Load("#PARTS=3", "(MSG,Parts {#PARTS:F0})", "G65 P\"NONE\" L1");
+
+                    Assert.True(rig.Real.Enter());
+
+                    Assert.True(rig.WaitEnd(rig.Real));
+                    Assert.True(RuntimeFixture.WaitFor(() => { lock (log) return log.Contains("Parts 3") && log.Any(d => d.Contains("NONE")); }));
+                }
+                finally
+                {
+                    Log.AddNewLogEvent -= collect;
+                }
+            }
+        }
+
+        [Fact]
+        public void FullFifoIsWrittenAgainOnceThereIsRoom()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G01 X1000 F6000");
+                ChannelFifo fifo = rig.Channel.GetDownChannelFifo(ShareDownFifoType.Normal);
+                rig.Channel.UserFrp100 = 0;
+                Assert.True(rig.Real.Enter());
+                int full = 0;
+                Assert.True(RuntimeFixture.WaitFor(() =>
+                {
+                    int count = fifo.GetCount();
+                    System.Threading.Thread.Sleep(20);
+                    full = fifo.GetCount();
+                    return full > 60000 && full == count;
+                }));
+                Assert.False(rig.Task.IsIdle);
+
+                rig.Channel.UserFrp100 = 100;
+                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 20));
+
+                Assert.True(fifo.GetCount() > full - 800);
+                rig.Channel.Pause();
+                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
+                rig.Channel.CurrentMotion.BeginLeave(false, null, null);
+                Assert.True(rig.WaitEnd(rig.Real));
+            }
+        }
+
+        [Fact]
+        public void MissingFileIsNotLoaded()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X1");
+
+                Assert.False(rig.Task.LoadFile(Path.Combine(rig.Rt.Directory, "missing.nc")));
+
+                Assert.False(rig.Task.CodeFileInformation.IsLoad);
+                Assert.Equal(0, rig.Task.CodeFileInformation.UiEndPostion);
+            }
+        }
+
+        [Fact]
+        public void SelectionOutsideTheFileRunsNoLine()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Load("G00 X1", "G00 Y2");
+
+                rig.Real.ClearAllSelection();
+                rig.Real.AddSelection(100, 200);
+                rig.Real.StartSelection();
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(PromptType.StopNormal, rig.Channel.PromptType);
+                Assert.Equal(0, rig.X);
+                Assert.Equal(0, rig.Y);
+            }
+        }
+    }
+}
