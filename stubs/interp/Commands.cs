@@ -1,8 +1,6 @@
-// Stand-in for the native interpreter core's command layouts (NcInterpAxes3::CMD_HEADER, NCNODE) and the
-// device commands it emits. The layouts mirror 008's Commands.cs (CommandHeader and the Command* structs,
-// CommandType 20..35) byte for byte, because 007's Task reads the same pointer as a 008 CommandHeader.
-// They are mirrored rather than referenced: the interpreter core knew the device protocol itself, and
-// 004 uses no other module.
+// Stand-in for the native interpreter core's command layouts (NcInterpAxes3::CMD_HEADER, NCNODE). The
+// device commands it emits are 008's (Commands.cs), because 007's Task reads the same pointer as a 008
+// CommandHeader.
 using System.Runtime.InteropServices;
 
 namespace NcInterpAxes3
@@ -51,71 +49,5 @@ namespace NcInterpAxes3
     public struct NCNODE
     {
         public int axisNum;
-    }
-
-    /// <summary>Command codes: 008 CommandType.</summary>
-    internal static class Cmd
-    {
-        public const ushort Begin = 20, Down = 21, End = 24, Delay = 25, Port = 26, Message = 32, FilePositionG = 35;
-        /// <summary>008 MotionType: Gxx | G01 for a linear feed move, 0 for a rapid move.</summary>
-        public const byte MotionG01 = 0x01 | 0x08, MotionG00 = 0;
-        /// <summary>008 CommandMessage.MaxLength</summary>
-        public const int MessageLength = 256;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct Header
-    {
-        public ushort CommandType;
-        public ushort Size;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandBegin
-    {
-        public Header Header;
-        public int nMSN;
-        public int nReserved;
-    }
-
-    /// <summary>A frame: followed by one double per axis, the axis displacement in mm for one device period.</summary>
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandMotion
-    {
-        public Header Header;
-        public byte MotionType;
-        public byte Reserved;
-        /// <summary>frame time in microseconds</summary>
-        public ushort Time;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandEnd
-    {
-        public Header Header;
-        public int EndType;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandDelay
-    {
-        public Header Header;
-        /// <summary>milliseconds</summary>
-        public int Time;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandPort
-    {
-        public Header Header;
-        public int PlcAddress;
-        public int Value;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct CommandFilePositionG
-    {
-        public Header Header;
-        public long FilePosition;
     }
 }

@@ -35,6 +35,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using Bravevia.MotionControl.Core;
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 [return: MarshalAs(UnmanagedType.U1)]
@@ -331,7 +332,7 @@ namespace NcInterpAxes3
             if (filePosition >= 0)
             {
                 CommandFilePositionG marker = default(CommandFilePositionG);
-                marker.Header.CommandType = Cmd.FilePositionG;
+                marker.Header.CommandType = CommandType.FilePositionG;
                 marker.FilePosition = filePosition;
                 Emit(&marker.Header, sizeof(CommandFilePositionG));
             }
@@ -392,7 +393,7 @@ namespace NcInterpAxes3
             if (dwell)
             {
                 CommandDelay delay = default(CommandDelay);
-                delay.Header.CommandType = Cmd.Delay;
+                delay.Header.CommandType = CommandType.Delay;
                 delay.Time = (int)(p ?? 0);
                 if (!simulating) Emit(&delay.Header, sizeof(CommandDelay));
             }
@@ -429,7 +430,7 @@ namespace NcInterpAxes3
                     case 65:
                         if (!p.HasValue) throw new ProgramError("M" + m + " without P");
                         CommandPort port = default(CommandPort);
-                        port.Header.CommandType = Cmd.Port;
+                        port.Header.CommandType = CommandType.Port;
                         port.PlcAddress = (int)p.Value;
                         port.Value = m == 64 ? 1 : 0;
                         if (!simulating) Emit(&port.Header, sizeof(CommandPort));
@@ -598,8 +599,8 @@ namespace NcInterpAxes3
             byte* frame = stackalloc byte[sizeof(CommandMotion) + ProcessData.Axes * sizeof(double)];
             CommandMotion* motion = (CommandMotion*)frame;
             double* displacement = (double*)(frame + sizeof(CommandMotion));
-            motion->Header.CommandType = Cmd.Down;
-            motion->MotionType = rapid ? Cmd.MotionG00 : Cmd.MotionG01;
+            motion->Header.CommandType = CommandType.Down;
+            motion->MotionType = rapid ? default(MotionType) : MotionType.Gxx | MotionType.G01;
             motion->Reserved = 0;
             motion->Time = (ushort)(cycle * 1000000);
             for (int k = 1; k <= frames; k++)
@@ -627,7 +628,7 @@ namespace NcInterpAxes3
         private void Begin()
         {
             CommandBegin begin = default(CommandBegin);
-            begin.Header.CommandType = Cmd.Begin;
+            begin.Header.CommandType = CommandType.Begin;
             begin.nMSN = 1;
             Emit(&begin.Header, sizeof(CommandBegin));
         }
@@ -635,23 +636,23 @@ namespace NcInterpAxes3
         private void End()
         {
             CommandEnd end = default(CommandEnd);
-            end.Header.CommandType = Cmd.End;
+            end.Header.CommandType = CommandType.End;
             Emit(&end.Header, sizeof(CommandEnd));
         }
 
         private void Message(string text)
         {
             byte[] bytes = Encoding.Default.GetBytes(text);
-            int length = Math.Min(bytes.Length, Cmd.MessageLength - 1);
-            byte* message = stackalloc byte[sizeof(Header) + Cmd.MessageLength];
-            ((Header*)message)->CommandType = Cmd.Message;
-            Marshal.Copy(bytes, 0, (IntPtr)(message + sizeof(Header)), length);
-            message[sizeof(Header) + length] = 0;
-            Emit((Header*)message, sizeof(Header) + length + 1);
+            int length = Math.Min(bytes.Length, CommandMessage.MaxLength - 1);
+            byte* message = stackalloc byte[sizeof(CommandHeader) + CommandMessage.MaxLength];
+            ((CommandHeader*)message)->CommandType = CommandType.Message;
+            Marshal.Copy(bytes, 0, (IntPtr)(message + sizeof(CommandHeader)), length);
+            message[sizeof(CommandHeader) + length] = 0;
+            Emit((CommandHeader*)message, sizeof(CommandHeader) + length + 1);
         }
 
         /// <summary>Hands a command to the callback, offering it again while it is refused.</summary>
-        private void Emit(Header* header, int size)
+        private void Emit(CommandHeader* header, int size)
         {
             header->Size = (ushort)size;
             byte* source = (byte*)header;
