@@ -149,7 +149,7 @@ namespace GuttaPlcManager
 
         /// <summary>
         /// The code is put into the message only when the text holds a "{0}" placeholder. Any
-        /// Appear value other than Log, Show or PopBox writes nothing.
+        /// Appear value other than None, Show or Box writes nothing.
         /// </summary>
         public void WriteLog (int code)
         {
@@ -158,23 +158,23 @@ namespace GuttaPlcManager
                 msg = string.Format (msg, code);
             }
 
-            if (Appear == LogAppearLevel.Log) {
-                if (State == LogState.Default) {
+            if (Appear == LogAppearLevel.None) {
+                if (State == LogState.Event) {
                     Log.LogEvent (Source, Level, msg);
                 } else {
-                    Log.LogStatus (Source, Level, State == LogState.Start, msg);
+                    Log.LogStatus (Source, Level, State == LogState.StatusIn, msg);
                 }
             } else if (Appear == LogAppearLevel.Show) {
-                if (State == LogState.Default) {
+                if (State == LogState.Event) {
                     Log.ShowEvent (Source, Level, msg);
                 } else {
-                    Log.ShowStatus (Source, Level, State == LogState.Start, msg);
+                    Log.ShowStatus (Source, Level, State == LogState.StatusIn, msg);
                 }
-            } else if (Appear == LogAppearLevel.PopBox) {
-                if (State == LogState.Default) {
+            } else if (Appear == LogAppearLevel.Box) {
+                if (State == LogState.Event) {
                     Log.BoxEvent (Source, Level, msg);
                 } else {
-                    Log.BoxStatus (Source, Level, State == LogState.Start, msg);
+                    Log.BoxStatus (Source, Level, State == LogState.StatusIn, msg);
                 }
             }
         }

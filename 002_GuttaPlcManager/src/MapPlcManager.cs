@@ -108,12 +108,12 @@ namespace GuttaPlcManager
             var indexToParameter = item.GetAttribute ("IsIndexToParameter");
             var clientParam = !string.IsNullOrWhiteSpace (indexToParameter) && bool.Parse (indexToParameter);
             if (item.ChildNodes.Count > 0) {
-                // This branch never sets PlcPort, so the item keeps PlcPort.Empty.
                 var mc = new MapCommandItem ();
                 mc.CommandName = name;
                 mc.IsValidParameter = true;
                 mc.IsIndexToParameter = clientParam;
                 mc.Plc = plc;
+                mc.PlcPort = PlcPort.Parse (plc);
                 var parameters = item.ChildNodes;
                 for (int i = parameters.Count, j = 0; j < i; j++) {
                     var pm = parameters[j] as XmlElement;

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Bravevia.Motion.PLC;
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using GuttaPlcManager;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The soft PLC (002) of the shipped configuration (config/Plc.addin, program config/Machine.plc) on the
+    /// PLC runtime stand-in in stubs/plc: X9 door, Y6 lamp (output 262), M0 start request (SBP.Start).
+    /// </summary>
+    public class PlcTests
+    {
+        private const int Door = 9, Lamp = 262;
+
+        /// <summary>Waits for a few kernel ticks, so that every scan started before has ended.</summary>
+        private static void WaitForTicks(RuntimeFixture rt, int ticks = 3)
+        {
+            for (int i = 0; i < ticks; i++)
+            {
+                using (ManualResetEventSlim done = new ManualResetEventSlim())
+                {
+                    rt.Kernel.MultimediaTimer.Post(o => done.Set(), null);
+                    Assert.True(done.Wait(5000));
+                }
+            }
+        }
+
+        private static unsafe int Resource(MapPlcManager map, string address)
+        {
+            return ((IO_BLOCK*)map.IoBlock)->GetResourceValue(PlcPort.Parse(address));
+        }
+
+        [Fact]
+        public void ScansAfterLoadedMirroringPortsParametersAndMessages()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MapPlcManager map = rt.Get<MapPlcManager>("/Kernel0/PlcManager0/MapPlcManager0");
+                AbstractBitPortManager ports = rt.Kernel.BitPortManager;
+                IMCBitPort lamp = ports.GetBitPort("OBP.Lamp");
+                List<LogItem> shown = new List<LogItem>();
+                EventHandler<LogItemEventArgs> collect = (s, e) => { lock (shown) shown.Add(e.LogItem); };
+                Log.AddNewLogEvent += collect;
+                try
+                {
+                    // Before the application has loaded nothing is scanned, and the PLC's output only
+                    // stages what others write to it.
+                    ports.GetBitPort("IBP.Door").Value = true;
+                    Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(Door)));
+                    lamp.Value = true;
+                    WaitForTicks(rt);
+                    Assert.Equal(0, Resource(map, "X9"));
+                    Assert.Equal(0, Resource(map, "D3"));
+                    Assert.False(ports.GetBitValue(Lamp));
+
+                    rt.Application.Run();
+                    // Inputs, states, parameters and constants reach the block before each scan.
+                    WaitForTicks(rt);
+                    Assert.Equal(1, Resource(map, "X9"));
+                    Assert.Equal((int)ChannelState.Idle, Resource(map, "D0"));
+                    Assert.Equal((int)((double)rt.Runtime.DataManager.GetParameterValue("AxisX/MaxVelocity") * 1000), Resource(map, "D2"));
+                    Assert.Equal(2500, Resource(map, "D3"));
+                    // The program's results come back: the lamp lights, the global state is written on the
+                    // application's thread and message 1 shows its entry once.
+                    Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(Lamp)));
+                    IParameterNode doorOpen = rt.Runtime.DataManager.GetParaemterNode("GlobalState/DoorOpen");
+                    Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 1));
+                    WaitForTicks(rt);
+                    rt.Application.Flush();
+                    lock (shown)
+                    {
+                        LogItem entry = Assert.Single(shown, e => e.Source == "m.plc.message.door");
+                        Assert.Equal("安全门已打开（输入 X9）", entry.Text);
+                        Assert.Equal(LogLevel.Warning, entry.Level);
+                    }
+
+                    ports.GetBitPort("IBP.Door").Value = false;
+                    Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(Lamp)));
+                    Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 0));
+                    // The PLC owns its output: a write from elsewhere does not outlast the next scan.
+                    lamp.Value = true;
+                    WaitForTicks(rt);
+                    Assert.False(ports.GetBitValue(Lamp));
+                }
+                finally
+                {
+                    Log.AddNewLogEvent -= collect;
+                }
+            }
+        }
+    }
+}
