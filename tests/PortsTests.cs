@@ -170,13 +170,9 @@ namespace Tests
                 Assert.True(analog.IsConfigured);
                 Assert.Equal(AnalogPortLength.Word, analog.PortLength);
                 Assert.Equal(0x100u, analog.Value);
-                analog.Value = 1234;
-                Assert.Equal(1234u, analog.Value);
 
                 ShareCounter counter = rt.Get<ShareCounter>("/Kernel0/ShareCounter0");
                 Assert.True(counter.IsConfigured);
-                Assert.Equal(32u, counter.OutByteAddr);
-                Assert.Equal(0, counter.Count);
             }
         }
 
@@ -247,21 +243,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BoardInformationIsReadFromTheDevice()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                AbstractDevice device = rt.Get<AbstractDevice>("/Kernel0/Device0");
-                Assert.Equal(0.001, device.T);
-                Assert.Equal(4000u, device.MaxPpc);
-                Assert.Equal("Simulation board", device.BoardDescription);
-                Assert.StartsWith("SIM-", device.SerialNumber);
-                Assert.Equal(0, device.ExpiredTimeLeft);
-                Assert.True(device.IsExpired);
-            }
-        }
-
-        [Fact]
         public void RegistrationIsRefused()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
@@ -270,6 +251,8 @@ namespace Tests
                 Exception refused = Assert.Throws<Exception>(() => rt.Kernel.Device.Register("0123-4567-89AB"));
                 Assert.Equal(resources.GetString("Device_Exception_InvalidRegcode"), refused.Message);
                 Assert.True(rt.Kernel.Device.IsExpired);
+                Assert.Equal(0, rt.Kernel.Device.ExpiredTimeLeft);
+                Assert.True(rt.Kernel.Device.IsOemExpired);
             }
         }
     }

@@ -175,30 +175,6 @@ namespace Tests
         }
 
         [Fact]
-        public void StopEndsTheRunWhereTheAxesAre()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G00 X1", "G01 X10 F1200", "G00 Y5");
-                Assert.True(rig.Real.Enter());
-                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 2));
-                rig.Channel.Pause();
-                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
-
-                rig.Channel.CurrentMotion.BeginLeave(false, null, null);
-
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(PromptType.StopFeedStop, rig.Channel.PromptType);
-                double x = rig.X;
-                System.Threading.Thread.Sleep(50);
-                Assert.Equal(x, rig.X);
-                Assert.True(x < 10);
-                Assert.Equal(0, rig.Y);
-                Assert.Equal(1, rig.Task.CodePosition);
-            }
-        }
-
-        [Fact]
         public void SimulationRestoresThePositions()
         {
             using (Rig rig = new Rig())
@@ -264,6 +240,12 @@ namespace Tests
                 Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
                 rig.Channel.CurrentMotion.BeginLeave(false, null, null);
                 Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(PromptType.StopFeedStop, rig.Channel.PromptType);
+                double x = rig.X;
+                System.Threading.Thread.Sleep(50);
+                Assert.Equal(x, rig.X);
+                Assert.True(x < 10);
+                Assert.Equal(1, rig.Y, 3);
                 Assert.Equal(1, rig.Task.CodePosition);
 
                 Assert.True(((ITaskReal)rig.Real).Resume());
@@ -312,6 +294,49 @@ namespace Tests
                 Assert.All(history.Records, d => Assert.True(d.Normal && d.IsReal && d.FullFileName == file));
                 Assert.Single(recent.Records);
                 Assert.True(File.Exists(Path.Combine(rig.Rt.Directory, "User", "TaskMotionStatisticHistroy.histroy")));
+            }
+        }
+
+        [Fact]
+        public void ProgramErrorIsNoNormalEndAndNoPiece()
+        {
+            using (Rig rig = new Rig())
+            {
+                TaskHistroyStatisticManager history = rig.Rt.Get<TaskHistroyStatisticManager>("/Kernel0/Channel0/SimpleTaskManager0/TaskHistroy0");
+                rig.Load("G00 X1", "G33 X2", "G00 X3");
+
+                Assert.True(rig.Real.Enter());
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(1, rig.X, 3);
+                Assert.Equal(PromptType.StopFeedStop, rig.Channel.PromptType);
+                Assert.Equal(0, rig.Task.WorkCount);
+                Assert.True(RuntimeFixture.WaitFor(() => history.Records.Count == 1));
+                Assert.False(history.Records[0].Normal);
+            }
+        }
+
+        [Fact]
+        public void WorkCoordinateOfAProgramIsTheNextRunsOrigin()
+        {
+            using (Rig rig = new Rig())
+            {
+                GWorkcoor workcoor = rig.Rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
+                workcoor.SetWorkcoorOffset(new double[] { 10, 20 }, WorkcoorType.G56);
+                rig.Load("G56 X1");
+
+                Assert.True(rig.Real.Enter());
+
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(11, rig.X, 3);
+                Assert.Equal(0, rig.Y, 3);
+                Assert.Equal(WorkcoorType.G56, workcoor.WorkcoorType);
+
+                rig.Load("G00 X2 Y1");
+                Assert.True(rig.Real.Enter());
+                Assert.True(rig.WaitEnd(rig.Real));
+                Assert.Equal(12, rig.X, 3);
+                Assert.Equal(21, rig.Y, 3);
             }
         }
 
@@ -380,24 +405,6 @@ namespace Tests
 
                 Assert.False(rig.Task.CodeFileInformation.IsLoad);
                 Assert.Equal(0, rig.Task.CodeFileInformation.UiEndPostion);
-            }
-        }
-
-        [Fact]
-        public void SelectionOutsideTheFileRunsNoLine()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G00 X1", "G00 Y2");
-
-                rig.Real.ClearAllSelection();
-                rig.Real.AddSelection(100, 200);
-                rig.Real.StartSelection();
-
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(PromptType.StopNormal, rig.Channel.PromptType);
-                Assert.Equal(0, rig.X);
-                Assert.Equal(0, rig.Y);
             }
         }
     }

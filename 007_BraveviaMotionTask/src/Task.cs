@@ -161,8 +161,8 @@ namespace Bravevia.Motion.Task
                         break;
                     }
                 case CommandType.End:
-                    // A machining run that reached its end makes one more piece.
-                    if (this.CurrentMotion is ITaskReal)
+                    // A machining run that reached its end normally makes one more piece.
+                    if (this.CurrentMotion is ITaskReal && ((CommandEnd*)header)->EndType == EndType.NormalEnd)
                     {
                         this.IncreaseWorkCount();
                     }

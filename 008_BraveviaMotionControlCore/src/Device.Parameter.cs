@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// Holds one offset per axis of the owner's owner and publishes each as a parameter, so the
     /// array length fixes the valid index range.
     /// </summary>
-    public class PublicOffset : MCAbstractComponent<WorkcoorManager>, ICoorOffset
+    public class PublicOffset : MCAbstractComponent<WorkcoorManager>, ICoorOffset, IMCReadInstruction
     {
         double[] publicOffset; // 公共坐标系偏移
 
@@ -57,6 +57,14 @@ namespace Bravevia.MotionControl.Core
             Owner.VerifyIndex(index);
             publicOffset[index] = value;
             RaiseOffsetChanged();
+        }
+
+        /// <summary>
+        /// 指令处理：公共偏移由参数设定，没有指令改变它
+        /// </summary>
+        public bool Process(IntPtr commandPtr)
+        {
+            return true;
         }
 
         protected void RaiseOffsetChanged()

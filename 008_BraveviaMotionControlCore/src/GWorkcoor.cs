@@ -8,7 +8,7 @@ namespace Bravevia.MotionControl.Core
     /// This holds six selectable work offsets (G54..G59) plus one public offset per axis. The
     /// origin is always work offset + public offset + the CoorOffset component's offset.
     /// </summary>
-    public class GWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit
+    public class GWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit, IMCReadInstruction
     {
         private ICoorOffset coorOffset;
         private WorkcoorType workcoorType;
@@ -287,6 +287,20 @@ namespace Bravevia.MotionControl.Core
                     this.RaiseWorkcoorTypeChange();
                 }
             }
+        }
+
+        /// <summary>
+        /// 指令处理：程序选择的工件坐标系（G54～G59）成为当前工件坐标系
+        /// </summary>
+        public unsafe bool Process(IntPtr commandPtr)
+        {
+            CommandHeader* cmd = (CommandHeader*)commandPtr.ToPointer();
+            if (cmd->CommandType == CommandType.WorkCoorNo)
+            {
+                this.WorkcoorType = (WorkcoorType)((CommandWorkcoorNo*)cmd)->WorkcoorNo;
+            }
+
+            return true;
         }
 
         #endregion

@@ -119,6 +119,10 @@ namespace Bravevia.MotionControl.Core
         /// 正常结束
         /// </summary>
         NormalEnd = 0,
+        /// <summary>
+        /// 程序出错结束
+        /// </summary>
+        ErrorEnd = 1,
     }
 
     /// <summary>

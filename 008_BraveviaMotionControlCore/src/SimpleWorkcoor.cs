@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// <summary>
     /// 单一坐标系统类
     /// </summary>
-    public class SimpleWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit
+    public class SimpleWorkcoor : MCAbstractComponent<Channel>, ICoor, IWorkcoorLimit, IMCReadInstruction
     {
         /// <summary>
         /// All these arrays are sized to the channel's axis count in Initialize and are null before
@@ -158,6 +158,14 @@ namespace Bravevia.MotionControl.Core
             {
                 throw new Exception(Resources.Exception_SimpleModeDontSupportAction);
             }
+        }
+
+        /// <summary>
+        /// 指令处理：单一坐标系统只有G54，工件坐标系指令不改变它
+        /// </summary>
+        public bool Process(IntPtr commandPtr)
+        {
+            return true;
         }
 
         /// <summary>

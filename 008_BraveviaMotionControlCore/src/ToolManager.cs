@@ -7,7 +7,7 @@ namespace Bravevia.MotionControl.Core
     /// <summary>
     /// 刀具管理类
     /// </summary>
-    public class ToolManager : MCAbstractComponent<Channel>,ITool, ICoorOffset
+    public class ToolManager : MCAbstractComponent<Channel>,IMCReadInstruction,ITool, ICoorOffset
     {
         /// <summary>
         /// 构建刀具管理器
@@ -244,6 +244,14 @@ namespace Bravevia.MotionControl.Core
         public void SetOffset(int index, double value)
         {
             Tools[this.Index].SetOffset(index, value);
+        }
+
+        /// <summary>
+        /// 指令处理：没有指令携带刀具号，刀具由参数选择
+        /// </summary>
+        public bool Process(IntPtr commandPtr)
+        {
+            return true;
         }
 
         /// <summary>

@@ -4,8 +4,8 @@
  * dllmap of Bravevia.MotionControl.Core.dll.config. It is a simulation board: it answers the Fnap
  * commands by name, hands out the FIFOs and shared memory the kernel binds, and runs a cycle thread
  * that moves what the kernel writes into the down FIFOs to the up FIFOs, drives the channel states
- * and keeps the axis positions, ports and counters. Licence calls always refuse and no licence time
- * is left. TurnCounter stands in for the hand wheel's encoder, for tests.
+ * and keeps the axis positions, ports and counters. Licence calls always refuse, no licence time is
+ * left and the OEM limit is on. TurnCounter stands in for the hand wheel's encoder, for tests.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -33,6 +33,7 @@ enum { CmdBegin = 20, CmdDown, CmdUp, CmdDownAndUp, CmdEnd, CmdDelay, CmdPort, C
        CmdString, CmdSynNo, CmdWorkCoorNo, CmdMessage, CmdRawInt, CmdFilePositionNce, CmdFilePositionG };
 typedef struct { CommandHeader Header; int32_t State, Prompt, ExtInfo; } CommandState;
 typedef struct { CommandHeader Header; int32_t Time; } CommandDelay;
+typedef struct { CommandHeader Header; int32_t EndType; } CommandEnd;                       /* EndType 0: NormalEnd */
 typedef struct { CommandHeader Header; int32_t PlcAddress, Value; } CommandPort;
 typedef struct { CommandHeader Header; int32_t PlcAddress, TimeOut; } CommandSyn;
 typedef struct { CommandHeader Header; int32_t PauseState; } CommandPauseState;
@@ -351,7 +352,8 @@ static void run_fifo(Device *d, Channel *c, int fifo)
         case CmdEnd:
             if (fifo == FifoNormal && c->state == Running) {
                 ring_write(c->up, command);
-                report_state(c, Idle, StopNormal, 0);
+                /* a run that ended on an error is no normal stop: the kernel's leave stops the channel */
+                if (((CommandEnd *)command)->EndType == 0) report_state(c, Idle, StopNormal, 0);
                 continue;
             }
             break;
@@ -813,7 +815,7 @@ int GetNcBoardInfo(void *handle, int *version, int *usCycleTime, int *ppc, int *
     *version = 1; *usCycleTime = CYCLE_US; *ppc = MAX_PPC; *integerVelocity = 0;
     strcpy(description, "Simulation board");
     strcpy(selfTest, "");
-    *regType = 0; *oemRegType = 0; *remainTime = 0; *oemRemainTime = 0; *limited = 0;
+    *regType = 0; *oemRegType = 0; *remainTime = 0; *oemRemainTime = 0; *limited = 1;
     strcpy(serialNumber, d->serial);
     strcpy(oemSerialNumber, "");
     return 1;

@@ -15,6 +15,7 @@
 //                       target. Work position + work coordinate offset (G54..G59 as ProcessData selects)
 //                       + public offset + tool offset = machine position.
 //   G04 P<ms>           dwell: a Delay command.
+//   G54..G59            work coordinate of the following moves: a WorkCoorNo command.
 //   M64 P<address>      output on: a Port command for that PLC address with Value 1 (the address of an
 //   M65 P<address>      output bit is its bit port Index); M65 switches it off (Value 0).
 //   M30, M02            program end: the rest of the program is skipped; the code after it runs and the
@@ -28,7 +29,8 @@
 // (0-based), before its commands: the task follows the running line with it and the device stops there
 // in single block. A run is: Begin, the code before, the program's lines (a file's selected lines, or a
 // code string), the code after, End. In simulation no Port or Delay command is sent. Errors (an unknown
-// word, a missing sub-program) are reported through the message hook as "line|E|text" and end the run.
+// word, a missing sub-program) are reported through the message hook as "line|E|text" and end the run
+// with an End command of type ErrorEnd.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -253,7 +255,7 @@ namespace NcInterpAxes3
                 RunText(before, false, 0, ref line);
                 RunText(program, isFile, 0, ref line);
                 RunText(after, false, 0, ref line);
-                End();
+                End(EndType.NormalEnd);
             }
             catch (Stopped)
             {
@@ -261,7 +263,7 @@ namespace NcInterpAxes3
             catch (ProgramError error)
             {
                 CInterpEngineInterface.ShowMessage(line + "|E|" + error.Message);
-                try { End(); } catch (Stopped) { }
+                try { End(EndType.ErrorEnd); } catch (Stopped) { }
             }
             catch (Exception error)
             {
@@ -384,6 +386,7 @@ namespace NcInterpAxes3
                     case 0: rapid = true; break;
                     case 1: rapid = false; break;
                     case 4: dwell = true; break;
+                    case 54: case 55: case 56: case 57: case 58: case 59: SelectWorkcoor(g - 54); break;
                     case 65: callSub = true; break;
                     case 90: incremental = false; break;
                     case 91: incremental = true; break;
@@ -544,6 +547,20 @@ namespace NcInterpAxes3
             if (engineData != null) engineData.SetNamedParam(name, value);
         }
 
+        /// <summary>
+        /// G54..G59: the following moves use that work coordinate (an axis they leave out stays where it
+        /// is), and the kernel follows it.
+        /// </summary>
+        private void SelectWorkcoor(int workcoorNo)
+        {
+            data->m_nWorkcoorNo = workcoorNo;
+            for (int i = 0; i < ProcessData.Axes; i++) position[i] = machine[i] - Offset(i);
+            CommandWorkcoorNo select = default(CommandWorkcoorNo);
+            select.Header.CommandType = CommandType.WorkCoorNo;
+            select.WorkcoorNo = workcoorNo;
+            Emit(&select.Header, sizeof(CommandWorkcoorNo));
+        }
+
         private double Offset(int axis)
         {
             int workcoor = data->m_nWorkcoorNo;
@@ -633,10 +650,11 @@ namespace NcInterpAxes3
             Emit(&begin.Header, sizeof(CommandBegin));
         }
 
-        private void End()
+        private void End(EndType type)
         {
             CommandEnd end = default(CommandEnd);
             end.Header.CommandType = CommandType.End;
+            end.EndType = type;
             Emit(&end.Header, sizeof(CommandEnd));
         }
 
