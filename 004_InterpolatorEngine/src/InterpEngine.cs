@@ -33,6 +33,10 @@ namespace InterpolatorEngine
         BD_NK300A = 3
     }
 
+    /// <summary>
+    /// Values of this enum and the two after it match the integers stored in native memory; a new
+    /// member must keep the same number on both sides.
+    /// </summary>
     public enum ZDownOption
     {
         NOT = 0,
@@ -185,8 +189,8 @@ namespace InterpolatorEngine
         }
 
         /// <summary>
-        /// These file and selection calls go straight to the code file. They need one to have been
-        /// supplied, either through a constructor or CodeFileWarp.
+        /// These file and selection calls go straight to the code file: the one supplied through a
+        /// constructor or CodeFileWarp, or else the one Init creates.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool LoadFile(string fileName)

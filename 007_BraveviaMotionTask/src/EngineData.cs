@@ -700,7 +700,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ApproachSpeed", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("ApproachSpeed", ParameterUnit.VelocityMinute,
 				() => ApproachSpeed, p => ApproachSpeed = p,
 				p => { SetBaseApproachSpeed(p); },
 				() =>
@@ -910,7 +910,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("MinSpeedOfSpeedTable", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("MinSpeedOfSpeedTable", ParameterUnit.VelocityMinute,
 				() => MinSpeedOfSpeedTable, p => MinSpeedOfSpeedTable = p,
 				p => { SetBaseMinSpeedOfSpeedTable(p); },
 				() =>
@@ -944,7 +944,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("RefMaxSpeed", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("RefMaxSpeed", ParameterUnit.VelocityMinute,
 				() => RefMaxSpeed, p => RefMaxSpeed = p,
 				p => { SetBaseRefMaxSpeed(p); },
 				() =>
@@ -956,7 +956,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("RefMinSpeed", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("RefMinSpeed", ParameterUnit.VelocityMinute,
 				() => RefMinSpeed, p => RefMinSpeed = p,
 				p => { SetBaseRefMinSpeed(p); },
 				() =>
@@ -979,7 +979,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedG00", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("SpeedG00", ParameterUnit.VelocityMinute,
 				() => SpeedG00, p =>
 				{
 					SpeedG00 = p;
@@ -999,7 +999,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedG00Rev", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("SpeedG00Rev", ParameterUnit.VelocityMinute,
 				() => SpeedG00Rev, p =>
 				{
 					SpeedG00Rev = p;
@@ -1017,7 +1017,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedGxx", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("SpeedGxx", ParameterUnit.VelocityMinute,
 				() => SpeedGxx, p =>
 				{
 					SpeedGxx = p;
@@ -1035,7 +1035,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedEnterIntro", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("SpeedEnterIntro", ParameterUnit.VelocityMinute,
 				() => SpeedEnterIntro, p =>
 				{
 					SpeedEnterIntro = p;
@@ -1053,7 +1053,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manager
 				});
 
-			cat.CreateParamterNode("SpeedExitIntro", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("SpeedExitIntro", ParameterUnit.VelocityMinute,
 				() => SpeedExitIntro, p =>
 				{
 					SpeedExitIntro = p;
@@ -1180,7 +1180,7 @@ namespace Bravevia.Motion.Task
 					Level = ParameterLevel.Manufacturer
 				});
 
-			cat.CreateParamterNode("ZDownSpeed", ParameterUnit.VelocitySecond,
+			cat.CreateParamterNode("ZDownSpeed", ParameterUnit.VelocityMinute,
 				() => ZDownSpeed, p => ZDownSpeed = p,
 				p => { SetBaseZDownSpeed(p); },
 				() =>

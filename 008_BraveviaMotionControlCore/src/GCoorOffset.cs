@@ -47,7 +47,7 @@ namespace Bravevia.MotionControl.Core
 
 					// 工件偏移参数描述
 					paramterCategoryNode.CreateParamterNode<double>(workcoorTypeNames[type] + "Offset" + axis.Description,
-							  ParameterUnit.Degree,
+							  ParameterUnit.Length,
 							  () =>
 							  {
 								  return GetOffset(index, curr);

@@ -298,7 +298,7 @@ namespace Bravevia.MotionControl.Core
                         Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("PauseZMachCoor", ParameterUnit.Micrometer,
+            parameter.CreateParamterNode("PauseZMachCoor", ParameterUnit.Length,
                 () => { return this.PauseZMachCoor; },
                 pmValue => { this.PauseZMachCoor = pmValue; },
                 pmValue => { this.pauseZMachCoor = pmValue; },
@@ -312,7 +312,7 @@ namespace Bravevia.MotionControl.Core
                         Level=ParameterLevel.Manufacturer
                     };
                 });
-            parameter.CreateParamterNode("PauseZOffset", ParameterUnit.Micrometer,
+            parameter.CreateParamterNode("PauseZOffset", ParameterUnit.Length,
                 () => { return this.PauseZOffset; },
                 pmValue => { this.PauseZOffset = pmValue; },
                 () =>
