@@ -20,7 +20,10 @@ namespace Bravevia.MotionControl.Core
 
         private readonly object syncRoot = new object();
 
-        private double frpPerPulse = 10;
+        /// <summary>
+        /// 时间窗口内手轮每转一格对应的进给倍率（%）：每100毫秒转10格为100%
+        /// </summary>
+        private const double FrpPerPulse = 10;
 
         /// <summary>
         /// 进入前的进给倍率
@@ -41,44 +44,9 @@ namespace Bravevia.MotionControl.Core
         }
 
         /// <summary>
-        /// 时间窗口内手轮每转一格对应的进给倍率（%），默认10：每100毫秒转10格为100%
-        /// </summary>
-        public double FrpPerPulse
-        {
-            get { return frpPerPulse; }
-            set
-            {
-                if (value <= 0 || value > 1000)
-                {
-                    throw new ParameterRangeOutOfArgumentException(value, 0, 1000);
-                }
-                frpPerPulse = value;
-            }
-        }
-
-        /// <summary>
         /// 是否已进入手摇倍率
         /// </summary>
         public bool IsEntered { get; private set; }
-
-        /// <summary>
-        /// 初始化
-        /// </summary>
-        public override void Initialize()
-        {
-            ParameterCategoryNode node = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            node.CreateParamterNode<double>("FrpPerPulse", ParameterUnit.Percent
-                , () => FrpPerPulse
-                , (d) => FrpPerPulse = d
-                , () => new ParameterProperty()
-                {
-                    Name = "手摇倍率每格倍率",
-                    Desc = "手摇倍率时，100毫秒内手轮每转一格对应的进给倍率。",
-                    EffectTime = ParameterEffectTime.Now,
-                    Level = ParameterLevel.Manufacturer
-                });
-            base.Initialize();
-        }
 
         /// <summary>
         /// 配置：取内核的手轮计数器，没有计数器时保持未配置

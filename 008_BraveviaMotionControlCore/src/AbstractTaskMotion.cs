@@ -376,6 +376,25 @@ namespace Bravevia.MotionControl.Core
         }
 
         /// <remarks
+        /// 以加工方式运行一段代码（存储代码的任务动作进入时）。
+        /// </remarks
+        protected void StartCode(string code)
+        {
+            // The task must be idle, and the current motions are set before start so the start
+            // sees this motion.
+            OwnerTask.VerifyIdle();
+            Owner.CurrentMotion = this;
+            OwnerTask.CurrentMotion = this;
+            OnPrepareStart();
+            OwnerTask.SetMachining();
+            // A failed start throws.
+            if (!OwnerTask.Start(code))
+            {
+                throw new NotSupportedException(Properties.Resources.Exception_NamedSonProgramHasNotRun);
+            }
+        }
+
+        /// <remarks
         /// 1。触发解析指令的事件参数。
         /// </remarks
         protected virtual bool OnRaiseParserCommand(IntPtr commandPtr)

@@ -85,8 +85,7 @@ namespace Bravevia.MotionControl.Core
         private static double ParseNumber(string text, int lineNo)
         {
             double value;
-            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
-                || double.IsNaN(value) || double.IsInfinity(value))
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 throw new FormatException(string.Format("第{0}行：{1} 不是数字", lineNo, text));
             }

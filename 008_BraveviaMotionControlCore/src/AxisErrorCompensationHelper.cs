@@ -33,10 +33,6 @@ namespace Bravevia.MotionControl.Core
         /// </summary>
         public AxisErrorCompensationHelper(AbstractAxis axis)
         {
-            if (axis == null)
-            {
-                throw new ArgumentNullException("axis");
-            }
             this.axis = axis;
         }
 

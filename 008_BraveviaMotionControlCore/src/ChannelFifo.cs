@@ -43,11 +43,6 @@ namespace Bravevia.MotionControl.Core
             data = null;
         }
 
-        public bool IsBound
-        {
-            get { return buffer != null; }
-        }
-
         /// <summary>
         /// FIFO中的字节数
         /// </summary>

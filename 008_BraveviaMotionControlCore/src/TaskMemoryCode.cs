@@ -40,15 +40,7 @@ namespace Bravevia.MotionControl.Core
 
         protected override void OnEntered(object sender, EventArgs e)
         {
-            OwnerTask.VerifyIdle();
-            Owner.CurrentMotion = this;
-            OwnerTask.CurrentMotion = this;
-            OnPrepareStart();
-            OwnerTask.SetMachining();
-            if (!OwnerTask.Start(MemoryCode))
-            {
-                throw new NotSupportedException(Properties.Resources.Exception_NamedSonProgramHasNotRun);
-            }
+            StartCode(MemoryCode);
             base.OnEntered(sender, e);
         }
     }

@@ -110,18 +110,8 @@ namespace Bravevia.MotionControl.Core
         private bool isFromOther = false;
         protected override void OnEntered(object sender, EventArgs e)
         {
-            // The task must be idle, and the current motions are set before start so the start
-            // sees this motion.
-            OwnerTask.VerifyIdle();
-            Owner.CurrentMotion = this;
-            OwnerTask.CurrentMotion = this;
-            OnPrepareStart();
-            OwnerTask.SetMachining();
-            // Starts the subprogram named by the selected code; a failed start throws.
-            if (!OwnerTask.Start(currentCode.Code))
-            {
-                throw new NotSupportedException(Properties.Resources.Exception_NamedSonProgramHasNotRun);
-            }
+            // Starts the subprogram named by the selected code.
+            StartCode(currentCode.Code);
             base.OnEntered(sender, e);
         }
         protected override bool OnEnterImplement()

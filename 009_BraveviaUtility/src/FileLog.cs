@@ -13,12 +13,11 @@ namespace Bravevia.Utility
         private static string fullLogFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "system.log");
 
         /// <summary>
-        /// 日志文件的完整路径，须在第一次使用 Log 之前设置
+        /// 日志文件的完整路径
         /// </summary>
         public static string FullLogFileName
         {
             get { return fullLogFileName; }
-            set { fullLogFileName = value; }
         }
     }
 

@@ -46,34 +46,11 @@ namespace Bravevia.Utility
         }
 
         /// <summary>
-        /// 分辨率（毫秒），计时时不能修改
-        /// </summary>
-        public uint Resolution
-        {
-            get { return resolution; }
-            set
-            {
-                if (IsRunning)
-                    throw new InvalidOperationException(Resources.Exception_CantModifyResolutionWhenTicking);
-                resolution = value;
-            }
-        }
-
-        /// <summary>
-        /// 周期（毫秒），计时中修改时重新开始计时
+        /// 周期（毫秒）
         /// </summary>
         public uint Interval
         {
             get { return interval; }
-            set
-            {
-                interval = value;
-                if (IsRunning)
-                {
-                    Stop();
-                    Start();
-                }
-            }
         }
 
         public void Start()

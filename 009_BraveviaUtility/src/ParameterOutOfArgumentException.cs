@@ -30,9 +30,6 @@ namespace Bravevia.Utility
         public ParameterOptionalOutOfArgumentException(object value, string[] options)
             : base(null, value, string.Format(Resources.Log_InputValueOuOfRange, value, options[0], options[options.Length - 1]))
         {
-            this.Options = options;
         }
-
-        public string[] Options { get; private set; }
     }
 }

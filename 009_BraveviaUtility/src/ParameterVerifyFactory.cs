@@ -139,14 +139,6 @@ namespace Bravevia.Utility
             }
         }
 
-        /// <summary>
-        /// 可选值
-        /// </summary>
-        public string[] Options
-        {
-            get { return options; }
-        }
-
         public bool Verify(object value)
         {
             if (value == null) return false;

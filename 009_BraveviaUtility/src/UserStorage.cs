@@ -18,22 +18,14 @@ namespace Bravevia.Utility
 
         private UserStorage()
         {
-            try
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly())
             {
-                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly())
+                if (!store.FileExists(FileName)) return;
+                using (Stream stream = store.OpenFile(FileName, FileMode.Open, FileAccess.Read))
                 {
-                    if (!store.FileExists(FileName)) return;
-                    using (Stream stream = store.OpenFile(FileName, FileMode.Open, FileAccess.Read))
-                    {
-                        foreach (XElement item in XDocument.Load(stream).Root.Elements("Item"))
-                            values[new Guid((string)item.Attribute("Key"))] = (string)item.Attribute("Value");
-                    }
+                    foreach (XElement item in XDocument.Load(stream).Root.Elements("Item"))
+                        values[new Guid((string)item.Attribute("Key"))] = (string)item.Attribute("Value");
                 }
-            }
-            catch (Exception)
-            {
-                // 存储损坏时从空存储开始
-                values.Clear();
             }
         }
 
