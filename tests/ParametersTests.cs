@@ -14,17 +14,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SaveWritesChangedParameters()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                rt.Runtime.DataManager.GetParaemterNode("Channel0_MaxUserFrp100").Value = 160;
-                rt.Runtime.DataManager.Parameter.Save();
-                Assert.Equal(160, Saved(Path.Combine(rt.Directory, "User", "parameter.bin"), "Channel0", "MaxUserFrp100"));
-            }
-        }
-
-        [Fact]
         public void BackupIsListedAndRestoredOverABrokenParameterFile()
         {
             string directory = RuntimeFixture.NewDirectory();

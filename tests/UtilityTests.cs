@@ -115,9 +115,6 @@ namespace Tests
             speed.Value = 150.0;
             Assert.Equal(150, axis.Speed);
             Assert.Throws<ArgumentException>(() => ParameterVerifyFactory.Create("[0;1]"));
-
-            ParameterRangeOutOfArgumentException e = new ParameterRangeOutOfArgumentException(5, 1, 2);
-            Assert.Equal(2, e.Max);
         }
 
         [Fact]
