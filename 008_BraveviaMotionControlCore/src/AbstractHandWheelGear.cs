@@ -1,5 +1,4 @@
 using System;
-using Bravevia.Utility;
 
 namespace Bravevia.MotionControl.Core
 {
