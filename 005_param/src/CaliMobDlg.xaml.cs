@@ -46,15 +46,15 @@ namespace param
 
                         var caliResult = Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_CaliMobResult") as Bravevia.Utility.ParameterNode<Int32>;
                         string _strResutl;
-                        if (caliResult.Value == 1)
+                        if ((int)caliResult.Value == 1)
                         {
                             _strResutl = "优";
                         }
-                        else if (caliResult.Value == 2)
+                        else if ((int)caliResult.Value == 2)
                         {
                             _strResutl = "良";
                         }
-                        else if (caliResult.Value == 3)
+                        else if ((int)caliResult.Value == 3)
                         {
                             _strResutl = "差";
                         }

@@ -46,7 +46,7 @@ namespace param
         public override void Execute(object parameter)
         {
             ParameterNode<bool> isConnectedParam = (ParameterNode<bool>)Ui.GetParameter("FTCGallelin0_IsConnected");
-            bool isConnected = isConnectedParam.Value;
+            bool isConnected = (bool)isConnectedParam.Value;
             if (!isConnected)
             {
                 string paramName = isConnectedParam.ParameterProperty.Name;
@@ -55,7 +55,7 @@ namespace param
                 // The parameter is read again after the modal connect dialog returns, so the
                 // control dialog opens only if that dialog actually brought the link up.
                 isConnectedParam = (ParameterNode<bool>)Ui.GetParameter("FTCGallelin0_IsConnected");
-                isConnected = isConnectedParam.Value;
+                isConnected = (bool)isConnectedParam.Value;
             }
 
             if(isConnected)

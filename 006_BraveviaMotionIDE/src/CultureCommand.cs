@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Bravevia.Utility;
-using Bravevia.Motion.IDE.Core;
 using Bravevia.MotionControl.Core;
 using System.Windows.Controls;
 using System.Diagnostics;

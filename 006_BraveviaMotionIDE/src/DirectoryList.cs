@@ -350,7 +350,7 @@ namespace Bravevia.Motion.IDE
                         return;
                     }
 
-                    if (this.selectedItems[0].NcFileInfoType == FileType.Directory)
+                    if (this.selectedItems[0].NcFileInfoType == FileType.Folder)
                     {
                         DirectoryInfo d = new DirectoryInfo(this.selectedItems[0].FullName);
                         d.MoveTo(d.Parent.FullName + "\\" + newName);
@@ -396,7 +396,7 @@ namespace Bravevia.Motion.IDE
                 return;
             }
 
-            if (this.selectedItems[0].NcFileInfoType == FileType.Root || this.selectedItems[0].NcFileInfoType == FileType.Directory)
+            if (this.selectedItems[0].NcFileInfoType == FileType.Root || this.selectedItems[0].NcFileInfoType == FileType.Folder)
             {
                 // The second argument is false only when the opened folder is the root folder
                 // itself.

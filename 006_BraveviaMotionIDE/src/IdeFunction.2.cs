@@ -325,10 +325,10 @@ namespace Bravevia.Motion.IDE
             {
                 var auto = ManualMotion as IAutoReleaseLimit;
                 var channel = ManualMotion.Owner;
-                if (channel.ChannelState == ChannelState.Ready ||
-                    (channel.ChannelState == ChannelState.Busy 
+                if (channel.ChannelState == ChannelState.Idle ||
+                    (channel.ChannelState == ChannelState.Running 
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Stoped && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }
@@ -346,7 +346,7 @@ namespace Bravevia.Motion.IDE
             {
                 return; 
             }
-            IncMotion.RunAxis(Direction.None, AxisIndex);
+            IncMotion.RunAxis(Direction.Undefined, AxisIndex);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Bravevia.Motion.IDE
 
        // Using a DependencyProperty as the backing store for Direction.  This enables animation, styling, binding, etc...
        public static readonly DependencyProperty DirectionProperty =
-           DependencyProperty.Register("Direction", typeof(Direction), typeof(IdeInc), new PropertyMetadata(Direction.None));
+           DependencyProperty.Register("Direction", typeof(Direction), typeof(IdeInc), new PropertyMetadata(Direction.Undefined));
 
        // Using a DependencyProperty as the backing store for AxisIndex.  This enables animation, styling, binding, etc...
        public static readonly DependencyProperty AxisIndexProperty =
@@ -517,10 +517,10 @@ namespace Bravevia.Motion.IDE
             {
                 var auto = ManualMotion as IAutoReleaseLimit;
                 var channel = ManualMotion.Owner;
-                if (channel.ChannelState == ChannelState.Ready ||
-                    (channel.ChannelState == ChannelState.Busy
+                if (channel.ChannelState == ChannelState.Idle ||
+                    (channel.ChannelState == ChannelState.Running
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Stoped && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }
@@ -533,7 +533,7 @@ namespace Bravevia.Motion.IDE
             {
                 return;
             }
-            JogMotion.RunAxis(Direction.None, AxisIndex);
+            JogMotion.RunAxis(Direction.Undefined, AxisIndex);
         }
 
         /// <summary>
@@ -553,7 +553,7 @@ namespace Bravevia.Motion.IDE
 
         /// <summary>
         /// Jog continues only while the button is held. Releasing it always sends the
-        /// Direction.None stop.
+        /// Direction.Undefined stop.
         /// </summary>
         protected override void OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -562,7 +562,7 @@ namespace Bravevia.Motion.IDE
             {
                 return;
             }
-            JogMotion.RunAxis(Direction.None, AxisIndex);
+            JogMotion.RunAxis(Direction.Undefined, AxisIndex);
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace Bravevia.Motion.IDE
             {
                 if (isRun == true && IsBusy == false)
                 {
-                    JogMotion.RunAxis(Direction.None, AxisIndex);
+                    JogMotion.RunAxis(Direction.Undefined, AxisIndex);
                 }
                 return;
             }
@@ -600,7 +600,7 @@ namespace Bravevia.Motion.IDE
 
         // Using a DependencyProperty as the backing store for Direction.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty DirectionProperty =
-            DependencyProperty.Register("Direction", typeof(Direction), typeof(IdeJog), new PropertyMetadata(Direction.None));
+            DependencyProperty.Register("Direction", typeof(Direction), typeof(IdeJog), new PropertyMetadata(Direction.Undefined));
 
         // Using a DependencyProperty as the backing store for AxisIndex.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty AxisIndexProperty =
@@ -637,10 +637,10 @@ namespace Bravevia.Motion.IDE
             {
                 var auto = ManualMotion as IAutoReleaseLimit;
                 var channel = ManualMotion.Owner;
-                if (channel.ChannelState == ChannelState.Ready ||
-                    (channel.ChannelState == ChannelState.Busy
+                if (channel.ChannelState == ChannelState.Idle ||
+                    (channel.ChannelState == ChannelState.Running
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Stoped && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }

@@ -16,7 +16,7 @@ namespace Bravevia.Motion.IDE
         /// <summary>
         /// 目标Ide功能属性
         /// </summary>
-        public static readonly DependencyProperty TargetProperty =
+        public static readonly DependencyProperty TargetFunctionProperty =
             DependencyProperty.Register("TargetFunction",
                                         typeof(IdeFunction),
                                         typeof(IdeFunctionAction),
@@ -31,12 +31,12 @@ namespace Bravevia.Motion.IDE
         {
             get
             {
-                return (IdeFunction)GetValue(TargetProperty);
+                return (IdeFunction)GetValue(TargetFunctionProperty);
             }
 
             set
             {
-                SetValue(TargetProperty, value);
+                SetValue(TargetFunctionProperty, value);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Bravevia.Motion.IDE
         /// <summary>
         /// 目标Ide功能属性
         /// </summary>
-        public static readonly DependencyProperty TargetProperty =
+        public static readonly DependencyProperty TargetFunctionProperty =
             DependencyProperty.Register("TargetFunction",
                                         typeof(IdeFunction),
                                         typeof(IdeFunctionBehavior),
@@ -29,12 +29,12 @@ namespace Bravevia.Motion.IDE
         {
             get
             {
-                return (IdeFunction)GetValue(TargetProperty);
+                return (IdeFunction)GetValue(TargetFunctionProperty);
             }
 
             set
             {
-                SetValue(TargetProperty, value);
+                SetValue(TargetFunctionProperty, value);
             }
         }
 

@@ -146,7 +146,7 @@ namespace Bravevia.Motion.IDE
                 {
                     if (MCRuntime.Instance.Machine.IsRunning)
                     {
-                        Log.ShowEvent("s.system.busing", LogLevel.Debug, Properties.Resources.Log_SystemBusy);
+                        Log.ShowEvent("s.system.busing", LogLevel.Information, Properties.Resources.Log_SystemBusy);
                         return;
                     }
                     this.Invoke(null); this.AssociatedObject.Focus();

@@ -63,10 +63,9 @@ namespace Bravevia.Motion.IDE
 
 
         /// <summary>
-        /// Registered under the name IsValueOrString, which XAML must use. False asks for a string,
-        /// true for a double.
+        /// False asks for a string, true for a double.
         /// </summary>
-        public static readonly DependencyProperty DialogModeProperty = DependencyProperty.Register("IsValueOrString", typeof(bool), typeof(IdeShowDialog));
+        public static readonly DependencyProperty IsValueOrStringProperty = DependencyProperty.Register("IsValueOrString", typeof(bool), typeof(IdeShowDialog));
         /// <summary>
         /// 是否是数值模式
         /// </summary>
@@ -74,12 +73,12 @@ namespace Bravevia.Motion.IDE
         {
             get
             {
-                return (bool)this.GetValue(IdeShowDialog.DialogModeProperty);
+                return (bool)this.GetValue(IdeShowDialog.IsValueOrStringProperty);
             }
             set
             {
                 if (IsValueOrString != value)
-                    this.SetValue(IdeShowDialog.DialogModeProperty, value);
+                    this.SetValue(IdeShowDialog.IsValueOrStringProperty, value);
             }
         }
         #endregion

@@ -66,7 +66,7 @@ namespace Bravevia.Motion.IDE
                 && ManualMotion != null
                 && ManualMotion is IIncreaseMotion
                 && ManualMotion.Owner != null
-                && (ManualMotion.Owner.ChannelState == ChannelState.Idle || (ManualMotion.Owner.ChannelState == ChannelState.MotionRunning && ManualMotion.Owner.CurrentMotion == ManualMotion));
+                && (ManualMotion.Owner.ChannelState == ChannelState.Idle || (ManualMotion.Owner.ChannelState == ChannelState.Running && ManualMotion.Owner.CurrentMotion == ManualMotion));
         }
 
         /// <summary>

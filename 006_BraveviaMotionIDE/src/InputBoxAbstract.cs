@@ -24,25 +24,25 @@ namespace Bravevia.Motion.IDE
         #region Dependency
         public static readonly DependencyProperty CancelButtonContentProperty = DependencyProperty.Register(
                             "CancelButtonContent", typeof(object), typeof(InputBoxAbstract<T>)
-                            , new UIPropertyMetadata(Resources.PropMetadata_Cancel1));
+                            , new UIPropertyMetadata(Properties.Resources.PropMetadata_Cancel1));
 
 
         public static readonly DependencyProperty OkButtonContentProperty = DependencyProperty.Register(
                             "OkButtonContent", typeof(object), typeof(InputBoxAbstract<T>)
-                            , new UIPropertyMetadata(Resources.PropMetadata_OK1));
+                            , new UIPropertyMetadata(Properties.Resources.PropMetadata_OK1));
 
         public static readonly DependencyProperty CopyButtonContentProperty = DependencyProperty.Register(
                             "CopyButtonContent", typeof(object), typeof(InputBoxAbstract<T>)
-                            , new UIPropertyMetadata(Resources.PropMetadata_Copy));
+                            , new UIPropertyMetadata(Properties.Resources.PropMetadata_Copy));
 
         public static readonly DependencyProperty PasteButtonContentProperty = DependencyProperty.Register(
                             "PasteButtonContent", typeof(object), typeof(InputBoxAbstract<T>)
-                            , new UIPropertyMetadata(Resources.PropMetadata_Paste));
+                            , new UIPropertyMetadata(Properties.Resources.PropMetadata_Paste));
 
 
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
                             "Text", typeof(string), typeof(InputBoxAbstract<T>)
-                            , new UIPropertyMetadata(Resources.PropMetadata_Input));
+                            , new UIPropertyMetadata(Properties.Resources.PropMetadata_Input));
 
         public static readonly DependencyProperty CurrentProperty = DependencyProperty.Register(
                                             "Current", typeof(T), typeof(InputBoxAbstract<T>));

@@ -61,14 +61,14 @@ namespace Bravevia.Motion.IDE
                     int id = int.Parse(jog[0]);
                     int dir = int.Parse(jog[1]);
                     // Any direction other than 1 or -1 stays None and is passed on as such.
-                    Direction direction = Direction.None;
+                    Direction direction = Direction.Undefined;
                     if (dir == 1)
                     {
-                        direction = Direction.Forward;
+                        direction = Direction.Positive;
                     }
                     if (dir == -1)
                     {
-                        direction = Direction.Backward;
+                        direction = Direction.Negative;
                     }
                     // Distance is set before RunAxis because the motion reads it when the run
                     // starts.

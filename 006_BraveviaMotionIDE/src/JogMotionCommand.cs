@@ -60,7 +60,7 @@ namespace Bravevia.Motion.IDE
                 && ManualMotion != null
                 && ManualMotion is IJogMotion
                 && ManualMotion.Owner != null
-                && (ManualMotion.Owner.ChannelState == ChannelState.Idle || (ManualMotion.Owner.ChannelState == ChannelState.MotionRunning && ManualMotion.Owner.CurrentMotion == ManualMotion));
+                && (ManualMotion.Owner.ChannelState == ChannelState.Idle || (ManualMotion.Owner.ChannelState == ChannelState.Running && ManualMotion.Owner.CurrentMotion == ManualMotion));
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Bravevia.Motion.IDE
             // Same state rule as the last term of CanExecute(object).
             if (ManualMotion.Owner.ChannelState == ChannelState.Idle)
                 return true;
-            if ((ManualMotion.Owner.CurrentMotion == ManualMotion) && ManualMotion.Owner.ChannelState == ChannelState.MotionRunning)
+            if ((ManualMotion.Owner.CurrentMotion == ManualMotion) && ManualMotion.Owner.ChannelState == ChannelState.Running)
             {
                 return true;
             }

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Bravevia.MotionControl.Core;
 using System.ComponentModel;
 using System.Windows.Threading;
-using Bravevia.Utility.UI;
 
 namespace Bravevia.Motion.IDE
 {
@@ -189,7 +188,7 @@ namespace Bravevia.Motion.IDE
             if (currentInternalLogItem == null)
                 return;
             // An entry still in progress stays on screen until its end arrives.
-            if ( currentInternalLogItem.LogItem.State != LogState.End)
+            if ( currentInternalLogItem.LogItem.State != LogState.Event)
                 return;
             currentInternalLogItem.Time -= PumpInterval;
             // New logs waiting, or a changed clear counter, cut the current display short at once.
@@ -208,7 +207,7 @@ namespace Bravevia.Motion.IDE
             }
             if (cacheLogs != null && cacheLogs.Count > 0)
             {
-                var item = cacheLogs.FirstOrDefault(d => d.LogItem.State == LogState.End);
+                var item = cacheLogs.FirstOrDefault(d => d.LogItem.State == LogState.Event);
                 if (item != null)
                 {
                     UpdateCurrent();
@@ -217,7 +216,7 @@ namespace Bravevia.Motion.IDE
             }
             // First expiry: grant display time by level, 2000ms error, 1000ms warning, 500ms
             // information, e.g. a warning shows about four more 300ms ticks.
-            if (currentInternalLogItem.LogItem.Appear != LogAppearLevel.Forever)
+            if (currentInternalLogItem.LogItem.Appear != LogAppearLevel.Always)
             {
                 if (currentInternalLogItem.LogItem.Level == LogLevel.Error)
                 {
@@ -238,7 +237,7 @@ namespace Bravevia.Motion.IDE
             }
             else
             {
-                // Forever entries get int.MaxValue, which the 300ms decrement never brings to zero
+                // Always entries get int.MaxValue, which the 300ms decrement never brings to zero
                 // in practice, so they stay until new logs or a clear force a change.
                 currentInternalLogItem.Time = int.MaxValue;//永久显示的日志
                 currentInternalLogItem.isOutdate = true;
@@ -283,13 +282,13 @@ namespace Bravevia.Motion.IDE
             current = NextCurrent();
 
             //日志已经结束
-            if (current.LogItem.State == LogState.End)
+            if (current.LogItem.State == LogState.Event)
             {
                 // A finished entry leaves the cache as it is picked, so it is shown only this one
                 // time.
                 cacheLogs.Remove(current);
             }
-            else if (current.LogItem.State == LogState.Activation)
+            else if (current.LogItem.State == LogState.StatusIn)
             {
                 // The description joins the texts of at most the first five cached entries.
                 int countTemp = cacheLogs.Count > 5 ? 5 : cacheLogs.Count;
@@ -317,10 +316,10 @@ namespace Bravevia.Motion.IDE
                 Logs.Add(logItem);
 
             //适合于异常情况，显示在状态栏上。
-            if (logItem.Appear == LogAppearLevel.StatusBar || logItem.Appear == LogAppearLevel.Forever)
+            if (logItem.Appear == LogAppearLevel.Show || logItem.Appear == LogAppearLevel.Always)
                 AddNewLogItem(logItem);
 
-            if (logItem.Appear == LogAppearLevel.Dialog)
+            if (logItem.Appear == LogAppearLevel.Box)
                 MCMessageBox.Show(logItem.Text);
 
         }
@@ -331,7 +330,7 @@ namespace Bravevia.Motion.IDE
             int countItem = cacheLogs.Count;
             // A Change entry drops every cached entry from the same source; the display is rebuilt
             // if the shown one was among them.
-            if (logItem.State == LogState.Change && countItem > 0)
+            if (logItem.State == LogState.StatusOut && countItem > 0)
             {
                 InternalLogItem[] items = cacheLogs.Where(d => d.LogItem.Source == logItem.Source).ToArray();
                 bool isRemve = false;
@@ -346,7 +345,7 @@ namespace Bravevia.Motion.IDE
                 if (isRemve)
                     bf = null;
             }
-            else if (logItem.State == LogState.Activation)
+            else if (logItem.State == LogState.StatusIn)
             {
                 InternalLogItem item = new InternalLogItem();
                 item.LogItem = logItem;
@@ -355,7 +354,7 @@ namespace Bravevia.Motion.IDE
                 cacheLogs.Add(item);
 
             }
-            else if (logItem.State == LogState.End) //结束日志
+            else if (logItem.State == LogState.Event) //结束日志
             {
                 InternalLogItem item = new InternalLogItem();
                 item.LogItem = logItem;
@@ -363,7 +362,7 @@ namespace Bravevia.Motion.IDE
                 cacheLogs.Add(item);
                 // Only information-level running entries are cleared by an end; running warnings
                 // and errors stay.
-                InternalLogItem[] items = cacheLogs.Where(d => d.LogItem.State == LogState.Activation && d.LogItem.Level == LogLevel.Information).ToArray();//只有信息级别才删除进行中的
+                InternalLogItem[] items = cacheLogs.Where(d => d.LogItem.State == LogState.StatusIn && d.LogItem.Level == LogLevel.Information).ToArray();//只有信息级别才删除进行中的
 
                 if (items != null)
                 {
@@ -372,7 +371,7 @@ namespace Bravevia.Motion.IDE
                         cacheLogs.Remove(dd);
                     }
                 }
-                if (bf != null && bf.LogItem.State == LogState.Activation)
+                if (bf != null && bf.LogItem.State == LogState.StatusIn)
                     bf = null;
             }
             // Picks a new entry only when nothing is shown or the shown one was removed or ended.

@@ -60,7 +60,7 @@ namespace Bravevia.Motion.IDE
             {
                 foreach (Channel channel in MCRuntime.Instance.CurrentKernel.Channels)
                 {
-                    channel.SetState(ChannelState.Exit, PromptType.None, 0);
+                    channel.SetState(ChannelState.Lock, PromptType.None, 0);
                 }
 
                 MCMessageBox.Show(this.Message[3], "NcStudio");

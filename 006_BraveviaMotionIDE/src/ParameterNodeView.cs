@@ -52,7 +52,7 @@ namespace Bravevia.Motion.IDE
 
         public ParameterNodeView(IParameterNode ipn, int indent, bool notify)
         {
-            Indent = 0;
+            Indent = indent;
             ParameterNode = ipn;
             if (notify)
             {
@@ -168,7 +168,7 @@ namespace Bravevia.Motion.IDE
                 if (ipn == null || ipn.ParameterProperty == null)
                 {
                     // Fallback when there is no node or property.
-                    return ParameterEffectTime.T6;
+                    return ParameterEffectTime.Reserved3;
                 }
                 return ipn.ParameterProperty.EffectTime;
             }
@@ -217,7 +217,7 @@ namespace Bravevia.Motion.IDE
                 if (ipn == null || ipn.ParameterProperty == null)
                 {
                     // Fallback when there is no node or property.
-                    return ParameterLevel.Operator;
+                    return ParameterLevel.Manager;
                 }
                 return ipn.ParameterProperty.Level;
             }
@@ -264,7 +264,7 @@ namespace Bravevia.Motion.IDE
                 if (ipn == null || ipn.ParameterProperty == null)
                 {
                     // Fallback when there is no node or property.
-                    return ParameterOperateWay.BothEdit;
+                    return ParameterOperateWay.Show;
                 }
                 return ipn.ParameterProperty.ShowType;
             }
@@ -428,8 +428,8 @@ namespace Bravevia.Motion.IDE
         }
 
         /// <summary>
-        /// Shared placeholder with no node; every getter returns its fallback (T6, Operator,
-        /// BothEdit, 0, None or an empty string). No listener is registered because the node is
+        /// Shared placeholder with no node; every getter returns its fallback (Reserved3, Manager,
+        /// Show, 0, None or an empty string). No listener is registered because the node is
         /// null.
         /// </summary>
         public static readonly ParameterNodeView Empty = new ParameterNodeView(null);

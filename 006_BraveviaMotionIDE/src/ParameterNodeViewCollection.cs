@@ -36,7 +36,7 @@ namespace Bravevia.Motion.IDE
         /// <summary>
         /// 视图层次类型
         /// </summary>
-        private ParameterLevel level = ParameterLevel.F3;
+        private ParameterLevel level = ParameterLevel.Develop;
 
         /// <summary>
         /// 参数集合节对应的类型

@@ -296,7 +296,7 @@ namespace Bravevia.Motion.IDE
                 col = new ParameterNodeViewCollection();
                 // The header level starts at F3 and drops to the lowest level among its
                 // parameters, so its visibility follows the most visible child.
-                col.Level = ParameterLevel.F3;
+                col.Level = ParameterLevel.Develop;
                 col.Name = strs.Length > 1 ? strs[1]:strs[0];
                 col.IsCategory = true;
                 // An empty placeholder item gives the header row a cell to bind to.

@@ -150,7 +150,7 @@ namespace Bravevia.Motion.IDE
                 // Edits are refused while the machine forbids parameter changes.
                 if (!MCRuntime.Instance.Machine.CanModifyParameter)
               {
-                  Log.ShowEvent("p.parameter.update", LogLevel.Debug, Properties.Resources.Log_SystemBusy);
+                  Log.ShowEvent("p.parameter.update", LogLevel.Information, Properties.Resources.Log_SystemBusy);
                   e.Cancel = true;
                   return;
               }

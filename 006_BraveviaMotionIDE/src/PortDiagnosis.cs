@@ -15,7 +15,7 @@ namespace Bravevia.Motion.IDE
     {
         private IPortAnalyze portAnalyze;
         private ObservableCollection<MonitoredBitPortItem> monitoredBitPorts;
-        private double sampleInterval = 0.02;
+        private double sampleInterval = 20;
 
         public PortDiagnosis()
         {
@@ -91,7 +91,7 @@ namespace Bravevia.Motion.IDE
             }
             // The dialog works in milliseconds and takes the analyzer's current value to preselect
             // a choice.
-            int sampleInterval = BitPortPropertySetDialog.Show(MCApplicationHelper.GetActiveWindow(Application.Current), Bravevia.Motion.IDE.Properties.Resources.AddinManager_SetSampleInterval, this.portAnalyze.SampleInterval);
+            int sampleInterval = PortDiagnosisSetDialog.Show(MCApplicationHelper.GetActiveWindow(Application.Current), Bravevia.Motion.IDE.Properties.Resources.AddinManager_SetSampleInterval, this.portAnalyze.SampleInterval);
             this.SampleInterval = sampleInterval;
         }
 
@@ -162,13 +162,12 @@ namespace Bravevia.Motion.IDE
                 return this.sampleInterval;
             }
             
-            // The value is in milliseconds; the analyzer gets it as an int while the field stores
-            // seconds, e.g. 100 gives 0.1. Old samples are cleared since they were taken at the
-            // previous rate.
+            // The value is in milliseconds, as the analyzer takes it. Old samples are cleared
+            // since they were taken at the previous rate.
             set
             {
                 this.portAnalyze.SampleInterval = (int)value;
-                this.sampleInterval = value / 1000.0;
+                this.sampleInterval = value;
                 this.Clear();
                 this.OnPropertyChanged("SampleInterval");
             }

@@ -6,7 +6,10 @@ namespace Bravevia.Motion.IDE
 {
     public partial class PortDiagnosisSetDialog : Window
     {
-        private int SampleInterval=20;
+        /// <summary>
+        /// 选中的采样周期（ms）
+        /// </summary>
+        public int SampleInterval { get; private set; }
 
         /// <summary>
         /// Preselects the radio button matching the current interval in ms; other values leave none
@@ -35,6 +38,21 @@ namespace Bravevia.Motion.IDE
                 default:
                     break;
             }
+        }
+
+        /// <summary>
+        /// 选择采样周期（ms）：确定时返回选中的周期，取消时返回 interval
+        /// </summary>
+        public static int Show(Window owner, string caption, int interval)
+        {
+            PortDiagnosisSetDialog dialog = new PortDiagnosisSetDialog(interval);
+            if (owner != null)
+            {
+                dialog.Owner = owner;
+            }
+            dialog.Title = caption;
+            dialog.ShowDialog();
+            return dialog.SampleInterval;
         }
 
         /// <summary>

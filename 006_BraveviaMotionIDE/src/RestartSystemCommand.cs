@@ -28,7 +28,7 @@ namespace Bravevia.Motion.IDE
 
                 if (result == MessageBoxResult.Yes)
                 {
-                    Log.ShowEvent("s.main.restart", LogLevel.Informance, "Ncstudio End.");
+                    Log.ShowEvent("s.main.restart", LogLevel.Information, "Ncstudio End.");
                     // The log is closed before shutdown so the end message is written.
                     Log.Abort();
                     Application.Current.Shutdown();
@@ -41,7 +41,7 @@ namespace Bravevia.Motion.IDE
             }
             else
             {
-                Log.ShowEvent("s.main.restart", LogLevel.Informance, "Ncstudio End.");
+                Log.ShowEvent("s.main.restart", LogLevel.Information, "Ncstudio End.");
                 Log.Abort();
                 Application.Current.Shutdown();
                 //Restart.

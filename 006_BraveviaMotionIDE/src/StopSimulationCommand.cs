@@ -14,7 +14,7 @@ namespace Bravevia.Motion.IDE
             return base.CanExecute(parameter)
                 && this.AbstrackTask.Owner.CurrentMotion != null
                 && this.AbstrackTask.Owner.CurrentMotion is TaskSimulation
-                && this.AbstrackTask.Owner.ChannelState == ChannelState.Executing
+                && this.AbstrackTask.Owner.ChannelState == ChannelState.Running
                 && this.AbstrackTask.CodeFileInformation.IsLoad
                 && this.AbstractTaskMotion != null
                 && this.AbstractTaskMotion is TaskSimulation;

@@ -50,8 +50,8 @@ namespace Bravevia.Motion.IDE
             // channel it is always disabled.
             return (channel != null)
                        ? (channel.CurrentMotion != null &&
-                          (channel.ChannelState == ChannelState.Pause ||
-                           channel.ChannelState == ChannelState.WaitContinue))
+                          (channel.ChannelState == ChannelState.Pausing ||
+                           channel.ChannelState == ChannelState.Running))
                        : false;
         }
 

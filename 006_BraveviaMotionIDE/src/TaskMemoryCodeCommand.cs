@@ -96,7 +96,7 @@ namespace Bravevia.Motion.IDE
         public override void Execute(object parameter)
         {
             // When paused, the parameter is ignored and the channel simply continues.
-            if (base.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pause)
+            if (base.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pausing)
             {
                 base.AbstractTaskMotion.Owner.Continue();
             }

@@ -12,7 +12,7 @@ namespace Bravevia.Motion.IDE
             return base.CanExecute(parameter)
                    && this.AbstrackTask.Owner.CurrentMotion != null
                    && this.AbstrackTask.Owner.CurrentMotion is AbstractTaskMotion
-                   && this.AbstrackTask.Owner.ChannelState == ChannelState.WaitContinue;
+                   && this.AbstrackTask.Owner.ChannelState == ChannelState.Running;
         }
         ///<summary>执行</summary>
         public override void Execute(object parameter)

@@ -38,7 +38,7 @@ namespace Bravevia.Motion.IDE
                 if (i > 200)
                 {
                     Log.ShowEvent("s.task.TaskResumeCommand",
-                        LogLevel.Warn,
+                        LogLevel.Warning,
                         "当前通道不空闲，停止进入加工");
                     break;
                 }

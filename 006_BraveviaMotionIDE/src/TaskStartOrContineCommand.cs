@@ -48,12 +48,12 @@ namespace Bravevia.Motion.IDE
             return base.CanExecute(parameter)
                    && this.AbstractTaskMotion != null
                    && this.AbstrackTask.Owner != null &&
-                ((this.AbstrackTask.Owner.ChannelState == ChannelState.Pause && this.CanPauseContinue) ||//ContinueCycle
+                ((this.AbstrackTask.Owner.ChannelState == ChannelState.Pausing && this.CanPauseContinue) ||//ContinueCycle
                   (this.AbstrackTask.CodeFileInformation.IsLoad
                    && ((this.AbstrackTask.Owner.IsRefered || !this.IsRefered)
                        && (this.AbstractTaskMotion != null && this.AbstractTaskMotion is ITaskReal
                        && this.AbstrackTask.Owner.ChannelState == ChannelState.Idle))//ContinueMachine
-                       || ((this.AbstrackTask.Owner.ChannelState == ChannelState.Pause
+                       || ((this.AbstrackTask.Owner.ChannelState == ChannelState.Pausing
                                && this.AbstrackTask.Owner.CurrentMotion == this.AbstractTaskMotion
                                && this.AbstractTaskMotion.IsLeaving == false))));//Resume
         }
@@ -63,7 +63,7 @@ namespace Bravevia.Motion.IDE
         {
             // Resuming uses the same test as the Resume case in CanExecute, so resuming a paused
             // motion never restarts it through Enter.
-            if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pause &&
+            if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pausing &&
                   this.AbstractTaskMotion.Owner.CurrentMotion == this.AbstractTaskMotion &&
                   this.AbstractTaskMotion.IsLeaving == false)
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
 using Bravevia.Motion.IDE.Properties;
 
 namespace Bravevia.Motion.IDE

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
-using Bravevia.Utility.Interaction;
 
 namespace Bravevia.Motion.IDE
 {
