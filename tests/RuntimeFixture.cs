@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Bravevia.MotionControl.Core;
 
@@ -22,11 +23,22 @@ namespace Tests
                 foreach (Action action in queue.GetConsumingEnumerable())
                 {
                     try { action(); }
-                    catch (Exception ex) { failure = failure ?? ex; }
+                    catch (Exception ex) { if (!WantsWpf(ex)) failure = failure ?? ex; }
                 }
             });
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        /// <summary>
+        /// A call into WPF (the IDE's commands ask WPF's CommandManager to requery on channel events) fails
+        /// under Mono for want of the WPF assemblies; such a call is skipped.
+        /// </summary>
+        private static bool WantsWpf(Exception ex)
+        {
+            if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+            FileNotFoundException missing = ex as FileNotFoundException;
+            return missing != null && missing.FileName != null && missing.FileName.StartsWith("Presentation");
         }
 
         public event EventHandler<EventArgs> Loaded;

@@ -180,7 +180,7 @@ namespace Bravevia.Motion.IDE
                 "WindowOpacity",
                 typeof(double),
                 typeof(DialogDecorator),
-                 new PropertyMetadata(null));
+                 new PropertyMetadata(1.0));
 
         /// <summary>
         /// 用于标识 <see cref="Caption"/> 依赖项属性。

@@ -10,11 +10,12 @@ namespace Bravevia.Motion.IDE
         public override bool CanExecute(object parameter)
         {
             // Enabled only while a simulation is the channel's current motion and is executing
-            // with a file loaded; any other running motion keeps this command disabled.
+            // (the simulation locks the channel) with a file loaded; any other running motion keeps
+            // this command disabled.
             return base.CanExecute(parameter)
                 && this.AbstrackTask.Owner.CurrentMotion != null
                 && this.AbstrackTask.Owner.CurrentMotion is TaskSimulation
-                && this.AbstrackTask.Owner.ChannelState == ChannelState.Running
+                && this.AbstrackTask.Owner.ChannelState == ChannelState.Lock
                 && this.AbstrackTask.CodeFileInformation.IsLoad
                 && this.AbstractTaskMotion != null
                 && this.AbstractTaskMotion is TaskSimulation;

@@ -69,14 +69,14 @@ namespace Bravevia.Motion.IDE
         }
 
         /// <summary>
-        /// 验证带验证的参数分类：某一分类的验证成立（参数组合不合法）时返回 false，并给出该分类的提示信息
+        /// 验证带验证的参数分类（如点动速度不大于快速点动速度）：某一分类的验证不通过时返回 false，并给出该分类的提示信息
         /// </summary>
         public static bool VerifyPara(out string message)
         {
             message = string.Empty;
             foreach (ParameterCategoryNodeContainsVerify category in MCRuntime.Instance.DataManager.Parameter.VerifyCategory.Values)
             {
-                if (category.ExpressPara != null && category.ExpressPara())
+                if (category.ExpressPara != null && !category.ExpressPara())
                 {
                     message = category.ExceptionMessage;
                     return false;

@@ -178,7 +178,7 @@ namespace Bravevia.MotionControl.Core
         }
 
         /// <summary>
-        /// 构建并启动运行时：Build、Initialize、加载参数、Configure、Initiate 内核，创建应用程序，
+        /// 构建并启动运行时：Build、Initialize、加载参数，创建应用程序，Configure、Initiate 内核，
         /// 最后配置数据管理器（动态数据的定时保存经由应用程序执行）
         /// </summary>
         public void Start()
@@ -218,6 +218,11 @@ namespace Bravevia.MotionControl.Core
             // 所有组件都已注册参数，再将文件中的参数值加载到组件
             DataManager.Load();
 
+            // 组件在 Configure 中订阅应用程序的 Loaded 事件，所以应用程序在配置内核之前创建
+            if (Application == null)
+            {
+                Application = BuildPart(AddIns.GetAddInTypes(RuntimePath + "/Application", true)[0]) as IMCApplication;
+            }
             foreach (MCKernel kernel in kernels)
             {
                 kernel.Configure();
@@ -235,10 +240,6 @@ namespace Bravevia.MotionControl.Core
                     string.Join(" ", kernel.Channels.Select(d => d.Name + "=" + d.ChannelState.GetDescription()))));
             }
 
-            if (Application == null)
-            {
-                Application = BuildPart(AddIns.GetAddInTypes(RuntimePath + "/Application", true)[0]) as IMCApplication;
-            }
             DataManager.Configure();
         }
 

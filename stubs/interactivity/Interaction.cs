@@ -2,7 +2,9 @@
 // behaviours and trigger actions that attach to an element, the attached collections Interaction.Behaviors
 // and Interaction.Triggers that XAML fills, and an EventTrigger that invokes its actions when an event of
 // the element is raised. Only what 006 and its pages use.
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
@@ -133,13 +135,21 @@ namespace System.Windows.Interactivity
     [ContentProperty("Actions")]
     public abstract class TriggerBase : AttachedObject
     {
+        private static readonly DependencyPropertyKey ActionsPropertyKey =
+            DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata());
+
+        public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
+
         internal TriggerBase()
             : base(typeof(DependencyObject))
         {
-            Actions = new TriggerActionCollection();
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
         }
 
-        public TriggerActionCollection Actions { get; private set; }
+        public TriggerActionCollection Actions
+        {
+            get { return (TriggerActionCollection)GetValue(ActionsProperty); }
+        }
 
         protected void InvokeActions(object parameter)
         {
@@ -206,83 +216,89 @@ namespace System.Windows.Interactivity
         }
     }
 
-    /// <summary>A collection whose items attach to the collection's element.</summary>
-    public class AttachableCollection<T> : Collection<T> where T : IAttachedObject
+    /// <summary>
+    /// A collection whose items attach to the collection's element. It is a freezable collection held in an
+    /// attached property of the element, so bindings in its items see the element's data context.
+    /// </summary>
+    public abstract class AttachableCollection<T> : FreezableCollection<T> where T : DependencyObject, IAttachedObject
     {
+        private readonly List<T> attached = new List<T>();
         private DependencyObject owner;
+
+        internal AttachableCollection()
+        {
+            ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
+        }
 
         internal void Attach(DependencyObject dependencyObject)
         {
             owner = dependencyObject;
             foreach (T item in this)
             {
-                item.Attach(owner);
+                AttachItem(item);
             }
         }
 
         internal void Detach()
         {
-            foreach (T item in this)
+            foreach (T item in attached.ToArray())
             {
-                item.Detach();
+                DetachItem(item);
             }
             owner = null;
         }
 
-        protected override void InsertItem(int index, T item)
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            base.InsertItem(index, item);
-            if (owner != null)
+            // 重置时旧的项目不在参数中，按已附加的项目解除
+            foreach (T item in attached.Where(d => !Contains(d)).ToArray())
+            {
+                DetachItem(item);
+            }
+            foreach (T item in this.Where(d => !attached.Contains(d)).ToArray())
+            {
+                AttachItem(item);
+            }
+        }
+
+        private void AttachItem(T item)
+        {
+            if (owner != null && !attached.Contains(item))
             {
                 item.Attach(owner);
+                attached.Add(item);
             }
         }
 
-        protected override void SetItem(int index, T item)
+        private void DetachItem(T item)
         {
-            if (owner != null)
-            {
-                this[index].Detach();
-            }
-            base.SetItem(index, item);
-            if (owner != null)
-            {
-                item.Attach(owner);
-            }
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            if (owner != null)
-            {
-                this[index].Detach();
-            }
-            base.RemoveItem(index);
-        }
-
-        protected override void ClearItems()
-        {
-            if (owner != null)
-            {
-                foreach (T item in this)
-                {
-                    item.Detach();
-                }
-            }
-            base.ClearItems();
+            item.Detach();
+            attached.Remove(item);
         }
     }
 
     public sealed class BehaviorCollection : AttachableCollection<Behavior>
     {
+        protected override Freezable CreateInstanceCore()
+        {
+            return new BehaviorCollection();
+        }
     }
 
     public sealed class TriggerCollection : AttachableCollection<TriggerBase>
     {
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerCollection();
+        }
     }
 
     public class TriggerActionCollection : AttachableCollection<TriggerAction>
     {
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerActionCollection();
+        }
     }
 
     /// <summary>The attached collections Interaction.Behaviors and Interaction.Triggers of an element.</summary>

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Input;
+using Bravevia.Motion.IDE;
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using Bravevia.Utility.ExpressionAnalyzer;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The IDE's (006) commands that name no WPF type, taken by name from the shipped configuration
+    /// (IDE.addin) as the windows take them, and the IDE's parameter, port, file and expression helpers.
+    /// </summary>
+    public class IdeTests
+    {
+        private static ICommand Command(string name)
+        {
+            ICommand command = MCCommands.GetCommand(name);
+            Assert.IsNotType<DefaultCommand>(command);
+            return command;
+        }
+
+        /// <summary>Runs a command as a button does: Execute only when CanExecute allows it.</summary>
+        private static void Run(string name, object parameter = null)
+        {
+            Assert.True(MCCommands.ExecuteCommand(Command(name), parameter), name + " cannot execute");
+        }
+
+        private static void WaitReady(RuntimeFixture rt)
+        {
+            bool ready = false;
+            rt.Kernel.MultimediaTimer.Post(o => ready = true, null);
+            Assert.True(RuntimeFixture.WaitFor(() => ready));
+        }
+
+        [Fact]
+        public void CommandsAreFoundUnderTheNamesTheCodeAsksFor()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.IsType<TaskStartOrContineCommand>(MCCommands.TaskStartOrContine);
+                Assert.IsType<TaskUnLoadFileCommand>(MCCommands.TaskUnloadFile);
+                Assert.IsType<CloseSystemCommand>(MCCommands.CloseSystemCommand);
+                Assert.IsType<DirectSetReferenceCommand>(MCCommands.DirectSet);
+                Assert.IsType<DefaultCommand>(MCCommands.GetCommand("NoSuchCommand"));
+                Assert.IsType<DefaultCommand>(MCCommands.GetCommand(" "));
+
+                // Names without a class in the IDE, and the theme command, whose theme manager is WPF.
+                string[] unresolved = typeof(MCCommands).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                    .Where(p => p.GetValue(null) is DefaultCommand).Select(p => p.Name).OrderBy(d => d).ToArray();
+                Assert.Equal(new[] { "BackMachineOrgin", "BackToFixedPoint", "BackToWorkcoor", "Calibration", "SelectTheme",
+                    "SetPublicOffsetZNegative", "SetPublicOffsetZPositive", "WorkcoorClearZero" }, unresolved);
+            }
+        }
+
+        [Fact]
+        public void ManualMotionCommandsJogAndStep()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                AbstractAxis x = rt.Kernel.Axes[0];
+                Assert.False(Command("SelectManualMotion").CanExecute("HandWheelMotion0"));
+                Assert.False(Command("SelectManualMotion").CanExecute("NoSuchMotion"));
+                Run("SelectManualMotion", "JogMotion0");
+                Assert.False(Command("Jog").CanExecute("0"));
+
+                Run("Jog", "0,1");
+                Assert.True(RuntimeFixture.WaitFor(() => x.Position > 1));
+                Assert.Equal(ChannelState.Running, rt.Channel0.ChannelState);
+                Run("Jog", "0,0");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
+
+                IncreaseMotion increase = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
+                double start = x.Position;
+                Run("SelectManualMotion", "IncreaseMotion0");
+                Run("Increase", "0,-1");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && Math.Abs(x.Position - (start - increase.Distance)) < 1e-3));
+                rt.Application.Flush();
+            }
+        }
+
+        [Fact]
+        public void DirectSetMarksTheReferencePoint()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.False(rt.Channel0.IsRefered);
+                Run("DirectSet");
+                Assert.True(rt.Channel0.IsRefered);
+                rt.Application.Flush();
+            }
+        }
+
+        [Fact]
+        public void ProgramRunsPausesStopsAndResumesThroughTheTaskCommands()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitReady(rt);
+                AbstractTask task = rt.Get<AbstractTask>("/Kernel0/Channel0/Task0");
+                Assert.False(Command("TaskStartOrContine").CanExecute(null));
+                string file = Path.Combine(rt.Directory, "ide.nc");
+                File.WriteAllLines(file, new[] { "G91 G00 Y1", "G90 G01 X10 F600", "G00 X0" });
+                Assert.True(task.LoadFile(file));
+                double x() { return rt.Channel0.Axes[0].Position; }
+                // A program starts only on a channel with its reference point.
+                Assert.False(Command("TaskStartOrContine").CanExecute(null));
+                Run("DirectSet");
+
+                Assert.False(Command("TaskPause").CanExecute(null));
+                Run("TaskStartOrContine");
+                Assert.True(RuntimeFixture.WaitFor(() => x() > 1));
+                Run("TaskPause");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing));
+                Run("TaskStartOrContine");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running && x() > 3));
+                Run("TaskPause");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing));
+
+                Run("SystemStop");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && task.IsIdle));
+                double stopped = x();
+                Assert.True(stopped > 3 && stopped < 10);
+                Assert.Equal(1, task.CodePosition);
+                Run("TaskResume");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && task.IsIdle
+                    && Math.Abs(x()) < 1e-3, 10000));
+                Assert.Equal(1, rt.Channel0.Axes[1].Position, 3);
+
+                Run("TaskSingleStep");
+                Assert.True(rt.Channel0.IsSingleBlock);
+                Run("TaskSingleStep", false);
+                Assert.False(rt.Channel0.IsSingleBlock);
+                Run("TaskHandwheelGrear");
+                Assert.True(rt.Get<HandWheelGear>("/Kernel0/Channel0/HandWheelGear0").IsEntered);
+                Run("TaskHandwheelGrear", false);
+
+                Run("TaskUnLoadFileCommand");
+                Assert.False(task.CodeFileInformation.IsLoad);
+                Assert.False(Command("TaskSingleStep").CanExecute(null));
+                rt.Application.Flush();
+            }
+        }
+
+        [Fact]
+        public void StoredCodeAndSimulationRunByName()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitReady(rt);
+                Run("SelectManualMotion", "IncreaseMotion0");
+                Run("Increase", "0,1");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && rt.Channel0.Axes[0].Position > 0));
+                Run("RunCode", "Origin");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && Math.Abs(rt.Channel0.Axes[0].Position) < 1e-3));
+
+                AbstractTask task = rt.Get<AbstractTask>("/Kernel0/Channel0/Task0");
+                string file = Path.Combine(rt.Directory, "simulation.nc");
+                File.WriteAllLines(file, new[] { "G01 X10 F600" });
+                Assert.True(task.LoadFile(file));
+                TaskSimulation simulation = rt.Get<TaskSimulation>("/Kernel0/Channel0/TaskSimulation0");
+                Run("StartSimulation");
+                // The simulation locks the channel while it runs, and puts the axes back when it stops.
+                Assert.True(RuntimeFixture.WaitFor(() => simulation.IsEntered && rt.Channel0.ChannelState == ChannelState.Lock && rt.Channel0.Axes[0].Position > 1));
+                Run("StopSimulation");
+                Assert.True(RuntimeFixture.WaitFor(() => !simulation.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle && Math.Abs(rt.Channel0.Axes[0].Position) < 1e-3));
+                rt.Application.Flush();
+            }
+        }
+
+        [Fact]
+        public void ParameterCommandsSaveAndRefuseARevertWithoutBackup()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                string saved = Path.Combine(rt.Directory, "User", "parameter.bin");
+                File.Delete(saved);
+                rt.Channel0.MaxUserFrp100 = 120;
+                Run("ParameterSave");
+                Assert.True(File.Exists(saved));
+
+                Assert.False(Command("ParameterRevert").CanExecute(" "));
+                // A backup that does not exist: the parameters stay, and the program is not restarted.
+                Run("ParameterRevert", Path.Combine(rt.Directory, "User", "missing.bak"));
+                Assert.Equal(120, rt.Channel0.MaxUserFrp100);
+            }
+        }
+
+        [Fact]
+        public void WorkcoorAndBitPortCommandsByName()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitReady(rt);
+                GWorkcoor coor = rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
+                rt.Runtime.DataManager.SetParameterValue("GWorkcoor0_G55OffsetX", 12.5);
+                Run("SetWorkcoorOffset", "0,GWorkcoor0_G55OffsetX");
+                Assert.Equal(12.5, coor.GetWorkcoorOffset(0));
+
+                IBitPort laser = (IBitPort)rt.Kernel.BitPortManager.GetBitPort("OBP.Laser");
+                Assert.False(Command("TestOnBitPortCommand").CanExecute("OBP.NoSuchPort"));
+                Run("TestOnBitPortCommand", "OBP.Laser");
+                Assert.True(laser.IsTested && laser.TestValue);
+                Run("TestOffBitPortCommand", "OBP.Laser");
+                Assert.True(laser.IsTested && !laser.TestValue);
+                // Ports picked in a list, as the port page passes them.
+                Run("CancelTestCommand", new[] { new PortModel(laser) });
+                Assert.False(laser.IsTested);
+                bool polarity = laser.Polarity;
+                Run("ModifyPolarityCommand", new[] { new PortModel(laser) });
+                Assert.Equal(!polarity, laser.Polarity);
+                Assert.False(Command("SetBitPort").CanExecute("OBP.Laser"));
+            }
+        }
+
+        [Fact]
+        public void ParameterViewWritesThroughTheUiAndRollsBackWhatFailsVerification()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.Null(ParameterNodeView.Create("Channel0_NoSuchParameter"));
+                ParameterNodeView view = ParameterNodeView.Create("Channel0_MaxUserFrp100", 2, false);
+                Assert.Equal("\t\t" + view.Name, view.IndentName);
+                Assert.Equal("立即生效", view.EffectDes);
+                Assert.Equal("厂商", view.LevelDesc);
+                view.Value = 130;
+                Assert.Equal(130, rt.Channel0.MaxUserFrp100);
+                Assert.Equal(130, view.Value);
+
+                // A category check of the parameters that fails: the value is put back and the check's message thrown.
+                rt.Runtime.DataManager.Parameter.Create("IdeTestsCheck", () => rt.Channel0.MaxUserFrp100 <= 150, "倍率不能大于 150");
+                Exception ex = Assert.Throws<Exception>(() => view.Value = 160);
+                Assert.Equal("倍率不能大于 150", ex.Message);
+                Assert.Equal(130, rt.Channel0.MaxUserFrp100);
+            }
+        }
+
+        [Fact]
+        public void PortDiagnosisKeepsTheSampleIntervalInMilliseconds()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                PortDiagnosis diagnosis = new PortDiagnosis();
+                Assert.NotEmpty(diagnosis.MonitoredBitPorts);
+                diagnosis.SampleInterval = 100;
+                Assert.Equal(100, diagnosis.SampleInterval);
+                Assert.Equal(100, rt.Get<IPortAnalyze>("/Kernel0/BitPortManager0/PortAnalyze0").SampleInterval);
+            }
+        }
+
+        [Fact]
+        public void CalculatorTakesOperandsFromParameters()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                rt.Channel0.MaxUserFrp100 = 150;
+                GrammerAnalyzer lexer = new GrammerAnalyzer("1+2*3");
+                lexer.Analyze();
+                SyntaxAnalyzer syntax = new SyntaxAnalyzer(lexer.TokenList);
+                syntax.Analyze();
+                Assert.Equal(7, new IdeCalculator(syntax.SyntaxTree).Calc());
+
+                // "F*2" with F the parameter, and an unknown name, which counts 0.
+                lexer = new GrammerAnalyzer("1*2");
+                lexer.Analyze();
+                IdeParameterOperand f = new IdeParameterOperand { Name = "F", ParameterPath = "Channel0_MaxUserFrp100" };
+                SyntaxTreeNode tree = new SyntaxTreeNode(lexer.TokenList[1], new SyntaxTreeNode(new IdeSubstitute(f), null, null),
+                    new SyntaxTreeNode(lexer.TokenList[2], null, null));
+                Assert.Equal(300, new IdeCalculator(tree).Calc());
+                tree = new SyntaxTreeNode(lexer.TokenList[1], new SyntaxTreeNode(new IdeSubstitute(null), null, null),
+                    new SyntaxTreeNode(lexer.TokenList[2], null, null));
+                Assert.Equal(0, new IdeCalculator(tree).Calc());
+            }
+        }
+    }
+}
