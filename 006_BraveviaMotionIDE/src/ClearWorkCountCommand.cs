@@ -13,11 +13,11 @@ namespace Bravevia.Motion.IDE
 
         public override void Execute(object parameter)
         {
-            // The confirmation prompt appears only when EnableToolTip is set.
-            if (EnableToolTip)
+            // The confirmation prompt appears only when EnableToolTip is set; No keeps the count.
+            if (EnableToolTip && MCMessageBox.Show(Properties.Resources.MC_SetWookCountZero, Properties.Resources.MC_Clew,
+                    MessageBoxButton.YesNo, MessageBoxImage.Asterisk) != MessageBoxResult.Yes)
             {
-                MCMessageBox.Show(Properties.Resources.MC_SetWookCountZero, Properties.Resources.MC_Clew,
-                    MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+                return;
             }
             AbstrackTask.WorkCount = 0;
         }
