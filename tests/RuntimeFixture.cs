@@ -84,8 +84,11 @@ namespace Tests
             Directory = directory;
             string config = Path.Combine(directory, "config");
             System.IO.Directory.CreateDirectory(config);
+            // ZFollow.addin stays out: its ZFollow0 and 010's Channel1 jog and step name WPF types in their Build,
+            // Initialize and parameter setters, which throw under Mono (so Channel1 keeps Runtime.addin's motions).
             foreach (string file in System.IO.Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config")))
-                File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
+                if (Path.GetFileName(file) != "ZFollow.addin")
+                    File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
             Application = new TestApplication();
             Runtime = new MCRuntime(directory) { Application = Application };
             Runtime.Start();

@@ -38,7 +38,18 @@ namespace Bravevia.MotionControl.Core
                         XmlElement element = node as XmlElement;
                         if (element != null)
                         {
-                            addInTypes.Add(new AddInType(file, element, virtualDirectory));
+                            // 后读的文件中同一路径、同一所有者的同名组件替换先读的（如 ZFollow.addin 中通道1的点动和步进）
+                            int same = addInTypes.FindIndex(d => d.VirtualDirectory == virtualDirectory && element.HasAttribute("ComponentName")
+                                && d.Element.GetAttribute("ComponentName") == element.GetAttribute("ComponentName")
+                                && d.Element.GetAttribute("OwnerName") == element.GetAttribute("OwnerName"));
+                            if (same >= 0)
+                            {
+                                addInTypes[same] = new AddInType(file, element, virtualDirectory);
+                            }
+                            else
+                            {
+                                addInTypes.Add(new AddInType(file, element, virtualDirectory));
+                            }
                         }
                     }
                 }

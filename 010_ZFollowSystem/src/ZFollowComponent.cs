@@ -385,10 +385,10 @@ namespace ZFollowSystem
                 }
 
                 ActionAfterUi = new ActionAfterUi(this);
-                Application app = MCRuntime.Instance.Application;
+                IMCApplication app = MCRuntime.Instance.Application;
                 // UI-dependent work waits for application startup, since Configure runs before the
                 // UI exists.
-                app.Startup += (o, e) =>
+                app.Loaded += (o, e) =>
                                    {
                                        ActionAfterUi.Initilize();
                                    };
@@ -522,7 +522,7 @@ namespace ZFollowSystem
 
             //实时动作组件
             _prmtsObjects.Add(
-                new Actions.RealTimeActions.DetectRealTimeCptValue.OutEdgeDetect());
+                new Actions.RealTimeActions.DetectRealTimeCptValue.CuttingFromOutOfEdge());
             _prmtsObjects.Add(
                 new Actions.RealTimeActions.DetectRealTimeStatus());
 

@@ -181,7 +181,7 @@ namespace ZFollowSystem.Axes
         /// <summary>
         /// 坐标系是否与坐标计坐标系同在
         /// </summary>
-        [Parameter(Name = "IsSynZCoor", Desc = "坐标系是否与坐标计坐标系同在", EffectTime = ParameterEffectTime.Always)]
+        [Parameter(Name = "IsSynZCoor", Desc = "坐标系是否与坐标计坐标系同在", EffectTime = ParameterEffectTime.Now)]
         public bool IsSynZCoor
         {
             get { return this._isSynZCoor; }
@@ -274,9 +274,9 @@ namespace ZFollowSystem.Axes
                                                                 new ParameterProperty
                                                                     {
                                                                         Name = "是否使用编码器反馈",
-                                                                        EffectTime = ParameterEffectTime.Static,
+                                                                        EffectTime = ParameterEffectTime.Load,
                                                                         Desc = "使用编码器反馈能提高机床走的精度。选择是后，一定要设置PG分率比。这个功能只能在有编码器的机器上使用。",
-                                                                        Level = ParameterLevel.Default
+                                                                        Level = ParameterLevel.Manager
                                                                     });
 
             nnt.CreateParamterNode("IsSynZCoor",

@@ -166,7 +166,7 @@ namespace ZFollowSystem.DeviceConnect
                 // stored and sent to the device.
                 if(value <= 0)
                 {
-                    ZfsLog.ShowEvent("o.zfs", LogLevel.Info, Resources.Log_Warning_PunchHeightMustUperTheFollowHeight);
+                    ZfsLog.ShowEvent("o.zfs", LogLevel.Information, Resources.Log_Warning_PunchHeightMustUperTheFollowHeight);
                     _stopOrEstop.StopSystem ( "" ) ;
                 }
                 _punchHeight = value;
@@ -177,7 +177,7 @@ namespace ZFollowSystem.DeviceConnect
                 }
                 catch (ParameterRangeOutOfArgumentException ex)
                 {
-                    ZfsLog.ShowEvent("o.zfs", LogLevel.Info, string.Format(Resources.Log_Information_PunchHeightRangePromt, ex.Min, ex.Max));
+                    ZfsLog.ShowEvent("o.zfs", LogLevel.Information, string.Format(Resources.Log_Information_PunchHeightRangePromt, ex.Min, ex.Max));
                     _stopOrEstop.StopSystem ( "" ) ;
                 }
             }
@@ -240,7 +240,7 @@ namespace ZFollowSystem.DeviceConnect
             PrePrmtMgr.ConfigureDevice ( Owner.Owner.Device  ) ;
             OtherPrmtMgr.Configure ( PrePrmtMgr ) ;
             DwnldLmbdPckgMgr.ConfigureDevice ( Owner.Owner.Device  ) ;
-            StatusMgr.ConfigureDevice ( Owner.Owner.Device  ) ;
+            StatusMgr.ConfigureDevice ( Owner.Owner.Device, this ) ;
             CptValueMgr.Configure ( PrePrmtMgr  );
 
             if(AppMode.IsSimulatedDriver)

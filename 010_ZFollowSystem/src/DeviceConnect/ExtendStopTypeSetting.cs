@@ -89,18 +89,18 @@ namespace ZFollowSystem.DeviceConnect
                                    () => new ParameterProperty
                                              {
                                                  Name = "未初始化",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "未初始化",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
             nnt.CreateParamterNode("StopTypeIsCollided",
                                    () => StopTypeIsCollided, (Action<bool>) (d => StopTypeIsCollided = d),
                                    () => new ParameterProperty
                                              {
                                                  Name = "碰板",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "碰板",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
             nnt.CreateParamterNode("StopTypeIsCpctValueSmall",
                                    () => StopTypeIsCpctValueSmall,
@@ -108,36 +108,36 @@ namespace ZFollowSystem.DeviceConnect
                                    () => new ParameterProperty
                                              {
                                                  Name = "电容值过小",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "电容值过小",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
             nnt.CreateParamterNode("StopTypeIsJump",
                                    () => StopTypeIsJump, (Action<bool>) (d => StopTypeIsJump = d),
                                    () => new ParameterProperty
                                              {
                                                  Name = "瞬间高度变化过大",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "瞬间高度变化过大",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
             nnt.CreateParamterNode("StopTypeIsDynErrorBig",
                                    () => StopTypeIsDynErrorBig, (Action<bool>) (d => StopTypeIsDynErrorBig = d),
                                    () => new ParameterProperty
                                              {
                                                  Name = "动态误差过大",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "动态误差过大",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
             nnt.CreateParamterNode("StopTypeIsSpeedBig",
                                    () => StopTypeIsSpeedBig, (Action<bool>) (d => StopTypeIsSpeedBig = d),
                                    () => new ParameterProperty
                                              {
                                                  Name = "跟随速度过大",
-                                                 EffectTime = ParameterEffectTime.StartNew,
+                                                 EffectTime = ParameterEffectTime.Load,
                                                  Desc = "跟随速度过大",
-                                                 Level = ParameterLevel.Normal
+                                                 Level = ParameterLevel.Manager
                                              });
         }
 

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Security;
 using Bravevia.MotionControl.Core;
-using Bravevia.MotionControl.Controls;
 
 namespace ZFollowSystem.DeviceConnect
 {
@@ -48,6 +47,21 @@ namespace ZFollowSystem.DeviceConnect
                 while (ReadPacket(packet2, (byte)sizeof(FAReceivePacket)))
                 {
                 }
+            }
+        }
+
+        /// <summary>
+        /// 读出一个应答包，返回其结果（0 为成功）；没有应答时返回 255
+        /// </summary>
+        public unsafe byte ReadResult()
+        {
+            fixed (FAReceivePacket* packet = &receivePacket)
+            {
+                if (!ReadPacket((byte*)packet, (byte)sizeof(FAReceivePacket)))
+                {
+                    return 255;
+                }
+                return packet->succeed;
             }
         }
 

@@ -5,8 +5,6 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using ZFollowSystem.Actions.RealTimeActions;
 using ZFollowSystem.Actions.ZAxeActions.PunchAction;
-using ZFollowSystem.Actions.ZAxeActions.StopAction;
-using ZFollowSystem.DeviceConnect.Device;
 
 namespace ZFollowSystem.DeviceConnect
 {
@@ -185,9 +183,51 @@ namespace ZFollowSystem.DeviceConnect
             state.CreateParamterNode("IsDynErrorBig", () => IsDynErrorBig, d => IsDynErrorBig = d);
             state.CreateParamterNode("IsSpeedBig", () => IsSpeedBig, d => IsSpeedBig = d);
         }
-        public void ConfigureDevice(AbstractDevice abstractDevice)
-        {
+        private DeviceControl _deviceControl;
+        private AnalogPort _followStatePort;
 
+        /// <summary>
+        /// 每20毫秒读取一次随动状态端口 /Kernel0/FollowState；仿真板卡上已启动取随动开关、已到位取仿真到位状态。
+        /// </summary>
+        public void ConfigureDevice(AbstractDevice abstractDevice, DeviceControl deviceControl)
+        {
+            _deviceControl = deviceControl;
+            _followStatePort = MCRuntime.Instance.GetComponent<AnalogPort>("/Kernel0/FollowState");
+            Override.DeviceTimer20.Instance.AddElapsedEventHandler(ReadStatus);
+        }
+
+        private void ReadStatus(object o, EventArgs e)
+        {
+            uint state = _followStatePort == null ? 0 : _followStatePort.Value;
+            if (AppMode.IsSimulatedDriver)
+            {
+                state &= ~6u;
+                state |= (_deviceControl.OpenOrCloseFollowing ? 2u : 0) | (_deviceControl.SimSt.IsSimuInPlace ? 4u : 0);
+            }
+            UpdateStatus(state);
+        }
+
+        /// <summary>
+        /// 按位解出状态字（位0已初始化、1已启动、2已到位、3碰板、4电容值过小、5跳变、6动态误差过大、7速度过大），
+        /// 然后发出全部状态和随动启动状态的反馈。
+        /// </summary>
+        public void UpdateStatus(uint state)
+        {
+            IsInitialized = (state & 0x01) != 0;
+            IsStarted = (state & 0x02) != 0;
+            IsReady = (state & 0x04) != 0;
+            IsCollided = (state & 0x08) != 0;
+            IsCpctValueSmall = (state & 0x10) != 0;
+            IsJump = (state & 0x20) != 0;
+            IsDynErrorBig = (state & 0x40) != 0;
+            IsSpeedBig = (state & 0x80) != 0;
+
+            var update = UpdateStatusChangedAction;
+            if (update != null)
+                update(this, new StatusEventArgs(IsInitialized, IsStarted, IsReady, IsCollided, IsCpctValueSmall, IsJump, IsDynErrorBig, IsSpeedBig));
+            var feedback = FollowStateFeedback;
+            if (feedback != null)
+                feedback(this, new OneEventArgs<bool>(IsStarted));
         }
     }
 }

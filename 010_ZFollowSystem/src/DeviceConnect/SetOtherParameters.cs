@@ -181,29 +181,29 @@ namespace ZFollowSystem.DeviceConnect
             // the device.
             FollowHeight = 1;
             ZDeviceMaxVelocity = 20000;
-            nnt.CreateParamterNode("ZDeviceMaxVelocity", ParameterUnit.SpeedUmPerSec,
+            nnt.CreateParamterNode("ZDeviceMaxVelocity", ParameterUnit.VelocityMinute,
                 () => ZDeviceMaxVelocity,
                 d => ZDeviceMaxVelocity = d,
                 d => _zDeviceMaxVelocity = d,
                 () => new ParameterProperty
                 {
                     Name = Resources.Parameter_ZDeviceMaxVelocity_Name,
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = Resources.Parameter_ZDeviceMaxVelocity_Desc,
-                    Level = ParameterLevel.OrdinaryUser
+                    Level = ParameterLevel.Manager
                 });
-            nnt.CreateParamterNode("FollowHeight", ParameterUnit.LengthUm,
+            nnt.CreateParamterNode("FollowHeight", ParameterUnit.Length,
                 () => FollowHeight,
                 d => FollowHeight = d,
                 d => _followHeight = d,
                 () => new ParameterProperty
                 {
                     Name = Resources.Parameter_FollowHeight_Name,
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = Resources.Parameter_FollowHeight_Desc,
-                    Level = ParameterLevel.OrdinaryUser
+                    Level = ParameterLevel.Manager
                 });
-            state.CreateParamterNode("ActualSampleLength", ParameterUnit.LengthUm,
+            state.CreateParamterNode("ActualSampleLength", ParameterUnit.Length,
                 () => ActualSampleLength);
         }
 

@@ -386,8 +386,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_CnfgKp_Name,
                     Desc = Resources.Parameter_CnfgKp_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Normal,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manager,
                 });
             nnt.CreateParamterNode(
                 "CnfgKpWrap",
@@ -397,8 +397,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_CnfgKpWrap_Name,
                     Desc = Resources.Parameter_CnfgKpWrap_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Normal,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manager,
                 });
             nnt.CreateParamterNode(
                 "CnfgKi",
@@ -408,8 +408,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_CnfgKi_Name,
                     Desc = Resources.Parameter_CnfgKi_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "CnfgKd",
@@ -419,8 +419,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = "跟随下行速度",
                     Desc = "跟随下行速度，mm/min",
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Normal,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manager,
                 });
             nnt.CreateParamterNode(
                "CnfgFilteringValue",
@@ -431,8 +431,8 @@ namespace ZFollowSystem.DeviceConnect
                {
                    Name = Resources.Parameter_CnfgFilteringValue_Name,
                    Desc = Resources.Parameter_CnfgFilteringValue_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Advanced,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manufacturer,
                });
             nnt.CreateParamterNode(
               "ServantDirection",
@@ -442,11 +442,11 @@ namespace ZFollowSystem.DeviceConnect
               {
                   Name = "伺服方向",
                   Desc = "1表示正方向，-1表示负方向",
-                  EffectTime = ParameterEffectTime.WhenIdle,
-                  Level = ParameterLevel.Advanced,
+                  EffectTime = ParameterEffectTime.Now,
+                  Level = ParameterLevel.Manufacturer,
               }); nnt.CreateParamterNode(
                "InPlaceValue",
-               ParameterUnit.Millimiter,
+               ParameterUnit.Length,
                () => InPlaceValue,
                d => InPlaceValue = d,
                d => {
@@ -457,12 +457,12 @@ namespace ZFollowSystem.DeviceConnect
                {
                    Name = Resources.Parameter_InPlaceValue_Name,
                    Desc = Resources.Parameter_InPlaceValue_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Advanced,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manufacturer,
                });
             nnt.CreateParamterNode(
                "OutPlaceValue",
-               ParameterUnit.Millimiter,
+               ParameterUnit.Length,
                () => OutPlaceValue,
                d => OutPlaceValue = d,
                d =>
@@ -474,12 +474,12 @@ namespace ZFollowSystem.DeviceConnect
                {
                    Name = Resources.Parameter_OutPlaceValue_Name,
                    Desc = Resources.Parameter_OutPlaceValue_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Advanced,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manufacturer,
                });
             nnt.CreateParamterNode(
                "FollowMaxSpeed",
-               ParameterUnit.MillimiterPerMinue,
+               ParameterUnit.VelocityMinute,
                () => FollowMaxSpeed,
                d => FollowMaxSpeed = d,
               d =>
@@ -491,20 +491,20 @@ namespace ZFollowSystem.DeviceConnect
                {
                    Name = Resources.Parameter_FollowMaxSpeed_Name,
                    Desc = Resources.Parameter_FollowMaxSpeed_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Normal,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manager,
                });
             nnt.CreateParamterNode(
                "FollowAcc",
-               ParameterUnit.MillimiterPerMinueSquare,
+               ParameterUnit.Accelerator,
                () => FollowAcc,
                d => FollowAcc = d,
                () => new ParameterProperty
                {
                    Name = Resources.Parameter_FollowAcc_Name,
                    Desc = Resources.Parameter_FollowAcc_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Normal,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manager,
                });
             nnt.CreateParamterNode(
                 "StopType",         
@@ -514,19 +514,19 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = "停止类状态",
                     Desc = "停止类状态",
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 }); nnt.CreateParamterNode(
                "CollideValue",
-               ParameterUnit.CapacitanceValue,
+               ParameterUnit.VoltFactor,
                () => CollideValue,
                d => CollideValue = d,
                () => new ParameterProperty
                {
                    Name = Resources.Parameter_CollideValue_Name,
                    Desc = Resources.Parameter_CollideValue_Desc,
-                   EffectTime = ParameterEffectTime.WhenIdle,
-                   Level = ParameterLevel.Normal,
+                   EffectTime = ParameterEffectTime.Now,
+                   Level = ParameterLevel.Manager,
                });
             nnt.CreateParamterNode(
                 "PerPulse",
@@ -536,8 +536,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = "脉冲当量",
                     Desc = "脉冲当量，一个脉冲跟随走的距离",
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "EnableDynKp",
@@ -547,8 +547,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_EnableDynKp_Name,
                     Desc = Resources.Parameter_EnableDynKp_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "SerZeroCom",
@@ -558,8 +558,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_SerZeroCom_Name,
                     Desc = Resources.Parameter_SerZeroCom_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "DepressRation",
@@ -569,8 +569,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_DepressRation_Name,
                     Desc = Resources.Parameter_DepressRation_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "FeedForRation",
@@ -580,8 +580,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_FeedForRation_Name,
                     Desc = Resources.Parameter_FeedForRation_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "CapacitanceCom",
@@ -591,8 +591,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_CapacitanceCom_Name,
                     Desc = Resources.Parameter_CapacitanceCom_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "RPMPerVoltage",
@@ -602,8 +602,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_RPMPerVoltage_Name,
                     Desc = Resources.Parameter_RPMPerVoltage_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
             nnt.CreateParamterNode(
                 "PulsePerRound",
@@ -613,8 +613,8 @@ namespace ZFollowSystem.DeviceConnect
                 {
                     Name = Resources.Parameter_PulsePerRound_Name,
                     Desc = Resources.Parameter_PulsePerRound_Desc,
-                    EffectTime = ParameterEffectTime.WhenIdle,
-                    Level = ParameterLevel.Advanced,
+                    EffectTime = ParameterEffectTime.Now,
+                    Level = ParameterLevel.Manufacturer,
                 });
         }
 

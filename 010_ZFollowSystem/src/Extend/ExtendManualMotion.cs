@@ -48,11 +48,11 @@ namespace ZFollowSystem.Extend
                 () => new ParameterProperty
                 {
                     Name = "自定义步进长度",
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = "自定义步进长度",
-                    Level = ParameterLevel.OrdinaryUser
+                    Level = ParameterLevel.Manager
                 });
-            nnt.CreateParamterNode("XyManualAcc", ParameterUnit.AccMmPerSec,
+            nnt.CreateParamterNode("XyManualAcc", ParameterUnit.Accelerator,
                 () => XyManualAcc,
                 d =>
                 {
@@ -67,11 +67,11 @@ namespace ZFollowSystem.Extend
                     MCRuntime.Instance.DataManager.SetParameterValue("IncreaseMotion0/IncAcc", d);
                 }, () => new ParameterProperty
                 {
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = "Xy的手动加速度",
                     Name = "Xy的手动加速度",
                 });
-            nnt.CreateParamterNode("ZManualAcc", ParameterUnit.AccMmPerSec,
+            nnt.CreateParamterNode("ZManualAcc", ParameterUnit.Accelerator,
                 () => ZManualAcc,
                 d =>
                 {
@@ -86,7 +86,7 @@ namespace ZFollowSystem.Extend
                     MCRuntime.Instance.DataManager.SetParameterValue("IncreaseMotion1/IncAcc", d);
                 }, () => new ParameterProperty
                 {
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = Resources.Parameter_ZManualAcc_Desc,
                     Name = Resources.Parameter_ZManualAcc_Name
                 });

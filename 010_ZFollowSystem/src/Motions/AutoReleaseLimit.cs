@@ -98,7 +98,7 @@ namespace ZFollowSystem.Motions
                 if(index >= 0)
                 {
                     // For the add-in source, ports are matched by name prefix: axis description +
-                    // "LIM", then "P" or "N". With Direction.Both no suffix is added, so both
+                    // "LIM", then "P" or "N". With Direction.Undefined no suffix is added, so both
                     // limits of the axis match.
                     axisName = Owner.Axes[index].Description +"LIM";
                 }
@@ -166,12 +166,12 @@ namespace ZFollowSystem.Motions
             {
 
                 var axis = Owner.Axes[index] as IAxisPort;
-                if (direction == Direction.Positive || direction == Direction.Both)
+                if (direction == Direction.Positive || direction == Direction.Undefined)
                 {
                     yield return axis.PositiveLimit;
                 }
 
-                if (direction == Direction.Negative || direction == Direction.Both)
+                if (direction == Direction.Negative || direction == Direction.Undefined)
                 {
                     yield return axis.NegativeLimit;
                 }
@@ -188,12 +188,12 @@ namespace ZFollowSystem.Motions
                     {
                         continue;
                     }
-                    if (direction == Direction.Positive || direction == Direction.Both)
+                    if (direction == Direction.Positive || direction == Direction.Undefined)
                     {
                         yield return Axis.PositiveLimit;
                     }
 
-                    if (direction == Direction.Negative || direction == Direction.Both)
+                    if (direction == Direction.Negative || direction == Direction.Undefined)
                     {
                         yield return Axis.NegativeLimit;
                     }
@@ -211,12 +211,12 @@ namespace ZFollowSystem.Motions
                     {
                         continue;
                     }
-                    if (direction == Direction.Positive || direction == Direction.Both)
+                    if (direction == Direction.Positive || direction == Direction.Undefined)
                     {
                         yield return Axis.PositiveLimit;
                     }
 
-                    if (direction == Direction.Negative || direction == Direction.Both)
+                    if (direction == Direction.Negative || direction == Direction.Undefined)
                     {
                         yield return Axis.NegativeLimit;
                     }
@@ -237,7 +237,7 @@ namespace ZFollowSystem.Motions
         {
             // True if any positive or negative limit input of the axis, or of all axes when the
             // index is -1, is currently active.
-            return this.GetLimitPorts(Direction.Both, index).Count(d => d.Value) > 0;
+            return this.GetLimitPorts(Direction.Undefined, index).Count(d => d.Value) > 0;
         }
         /// <summary>
         /// 查询是否可以释放限位
@@ -271,7 +271,7 @@ namespace ZFollowSystem.Motions
             {
                 if (ChannelStateHelper.IsEstop(Owner.ChannelState))
                 {
-                    Owner.SetState(Bravevia.MotionControl.Core.ChannelState.Offline);
+                    Owner.SetState(Bravevia.MotionControl.Core.ChannelState.Idle);
                     // Waits three timer periods so the cyclic loop can run on the new state before
                     // the caller continues.
                     Thread.Sleep((int)Owner.Owner.MultimediaTimer.Interval * 3);
@@ -284,7 +284,7 @@ namespace ZFollowSystem.Motions
                 {
                     if (ChannelStateHelper.IsEstop(channel.ChannelState))
                     {
-                        channel.SetState(Bravevia.MotionControl.Core.ChannelState.Offline);
+                        channel.SetState(Bravevia.MotionControl.Core.ChannelState.Idle);
                     }
                 }
                 // With the kernel or add-in source, every channel of the owner is cleared, and the
@@ -308,7 +308,7 @@ namespace ZFollowSystem.Motions
             _alarmPorts.Clear();
             // Only limits that are active at this moment are masked. A limit that trips later is
             // still reported.
-            foreach (var port in this.GetLimitPorts(Direction.Both, -1))
+            foreach (var port in this.GetLimitPorts(Direction.Undefined, -1))
             {
                 if (port.Value)
                 {

@@ -28,7 +28,7 @@ namespace ZFollowSystem.Motions
 
                 if(AutoReleaseLimit != null)
                 {
-                    if (this.Owner.ChannelState == ChannelState.Opening)
+                    if (this.Owner.ChannelState == ChannelState.Cranking)
                     {
                         if (!AutoReleaseLimit.CanReleaseLimit())
                         {
@@ -79,7 +79,7 @@ namespace ZFollowSystem.Motions
                 {
                     ParameterProperty prop = new ParameterProperty()
                     {
-                        EffectTime = ParameterEffectTime.Immediately,
+                        EffectTime = ParameterEffectTime.Now,
                         Desc = "步进加速度",
                         Name = "步进加速度"
                     };
@@ -157,7 +157,7 @@ namespace ZFollowSystem.Motions
             {
                 // A move with no limit release active, or a zero direction, goes straight to the
                 // base motion.
-                if (!AutoReleaseLimit.IsAutoReleaseLimiting || direction == Direction.Zero)
+                if (!AutoReleaseLimit.IsAutoReleaseLimiting || direction == Direction.Undefined)
                 {
                     base.RunAxis(direction, index);
                     return;

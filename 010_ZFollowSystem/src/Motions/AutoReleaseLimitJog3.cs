@@ -1,5 +1,4 @@
 using System;
-using Bravevia.MotionControl.Controls;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 
@@ -23,7 +22,7 @@ namespace ZFollowSystem.Motions
                 }
                 // While the channel is moving, the jog stays busy until the limit release allows
                 // it to finish.
-                if (Owner.ChannelState == ChannelState.Motion && !AutoReleaseLimit.CanReleaseLimit())
+                if (Owner.ChannelState == ChannelState.Running && !AutoReleaseLimit.CanReleaseLimit())
                 {
                     return true;
                 }
@@ -55,8 +54,8 @@ namespace ZFollowSystem.Motions
             // from the start.
             JogAcc = 800;
             ParameterCategoryNode categoryNode = MCRuntime.Instance.DataManager.Parameter.GetCategory(Name);
-            StateCategoryNode stateCategoryNode = MCRuntime.Instance.DataManager.State.GetCategory(Name);
-            categoryNode.CreateParamterNode<double>("JogAcc", ParameterUnit.AccelerateUnit, () =>
+            ParameterCategoryNode stateCategoryNode = MCRuntime.Instance.DataManager.State.GetCategory(Name);
+            categoryNode.CreateParamterNode<double>("JogAcc", ParameterUnit.Accelerator, () =>
             {
                 return JogAcc;
             }, value =>
@@ -66,7 +65,7 @@ namespace ZFollowSystem.Motions
             {
                 return new ParameterProperty
                 {
-                    EffectTime = ParameterEffectTime.Modified,
+                    EffectTime = ParameterEffectTime.Now,
                     Desc = "连续加速度",
                     Name = "连续加速度"
                 };
@@ -121,7 +120,7 @@ namespace ZFollowSystem.Motions
             {
                 // Stopping, or jogging with auto release off, goes through the normal jog path.
                 if (this.AutoReleaseLimit.IsAutoReleaseLimiting == false
-                    || direction == Direction.Zero)
+                    || direction == Direction.Undefined)
                 {
                     base.RunAxis(direction, index);
                     return;

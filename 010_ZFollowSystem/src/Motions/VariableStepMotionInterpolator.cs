@@ -1,5 +1,4 @@
 using System;
-using Bravevia.MotionControl.Controls;
 using Bravevia.MotionControl.Core;
 
 namespace ZFollowSystem.Motions

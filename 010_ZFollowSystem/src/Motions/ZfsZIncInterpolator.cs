@@ -1,5 +1,4 @@
 using System;
-using Bravevia.MotionControl.Controls;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 
@@ -24,7 +23,7 @@ namespace ZFollowSystem.Motions
             get
             {
                 // Busy only while distance remains and a direction is set.
-                return Left != 0 && Direction != Direction.Zero;
+                return Left != 0 && Direction != Direction.Undefined;
             }
         }
 
@@ -36,7 +35,7 @@ namespace ZFollowSystem.Motions
         {
             current = 0;
             Left = 0;
-            Direction = Direction.Zero;
+            Direction = Direction.Undefined;
         }
 
         public double Next()

@@ -135,7 +135,7 @@ namespace ZFollowSystem.Motions
 
             // 因为限位，如果此时还有数据提交到Channel中，则会带来控制器异常
             this.ClearChannelBuffer();
-            this.Owner.SetState(ChannelState.Closing, PromptType.ActionSuccess, 1);
+            this.Owner.SetState(ChannelState.Idle, PromptType.StopNormal, 1);
         }
     }
 }

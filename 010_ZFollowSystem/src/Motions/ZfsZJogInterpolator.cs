@@ -50,14 +50,14 @@ namespace ZFollowSystem.Motions
                 // The jog is still busy while the speed is decaying, even after the direction has
                 // been cleared.
                 return Current != 0 ||
-                       Direction != Direction.None;
+                       Direction != Direction.Undefined;
             }
         }
 
         public void Reset()
         {
             Current = 0;
-            Direction = Direction.None;
+            Direction = Direction.Undefined;
             WhetherDecrease = false;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Bravevia.MotionControl.Core;
 using ZFollowSystem.DeviceConnect;
-using Bravevia.MotionControl.Protocol;
 using System.Threading;
 using Bravevia.Utility;
 using ZFollowSystem.Actions;
@@ -35,9 +34,9 @@ namespace ZFollowSystem.Motions
         /// </summary>
         /// <value>The velocity.</value>
         [Parameter(Name = "ParaSpaceJogMotionVelocity",
-                    EffectTime = ParameterEffectTime.RunTime,
+                    EffectTime = ParameterEffectTime.Now,
                     Desc = "ParaSpaceJogMotionVelocityDesc",
-                    Level = ParameterLevel.Default)]
+                    Level = ParameterLevel.Manager)]
         public double Velocity
         {
             get { return _velocity; }
@@ -58,9 +57,9 @@ namespace ZFollowSystem.Motions
         /// </summary>
         /// <value>The velocity quick.</value>
         [Parameter(Name = "ParaSpaceJogMotionVelocityQuick",
-                    EffectTime = ParameterEffectTime.RunTime,
+                    EffectTime = ParameterEffectTime.Now,
                     Desc = "ParaSpaceJogMotionVelocityQuickDesc",
-                    Level = ParameterLevel.Default)]
+                    Level = ParameterLevel.Manager)]
         public double VelocityQuick
         {
             get { return _velocityQuick; }
@@ -81,9 +80,9 @@ namespace ZFollowSystem.Motions
         /// </summary>
         /// <value><c>true</c> if this instance is turbo on; otherwise, <c>false</c>.</value>
         [Parameter(Name = "ParaSpaceJogMotionIsTurboOn",
-                    EffectTime = ParameterEffectTime.RunTime,
+                    EffectTime = ParameterEffectTime.Now,
                     Desc = "ParaSpaceJogMotionIsTurboOnDesc",
-                    Level = ParameterLevel.Default)]
+                    Level = ParameterLevel.Manager)]
         public bool IsTurboOn
         {
             get { return _isTurboOn; }
@@ -104,9 +103,9 @@ namespace ZFollowSystem.Motions
         /// </summary>
         /// <value>The jog acc.</value>
         [Parameter(Name = "ParaJogAcc",
-                    EffectTime = ParameterEffectTime.RunTime,
+                    EffectTime = ParameterEffectTime.Now,
                     Desc = "ParaJogAccDesc",
-                    Level = ParameterLevel.Default)]
+                    Level = ParameterLevel.Manager)]
         public double JogAcc
         {
             get { return _jogAcc; }
@@ -155,7 +154,7 @@ namespace ZFollowSystem.Motions
             var state = MCRuntime.Instance.DataManager.State.Create(Name);
 
             main.CreateParamterNode("VelocityQuick",
-                ParameterUnit.MillimeterPerMinute,
+                ParameterUnit.VelocityMinute,
                                     () => VelocityQuick,
                                     d => VelocityQuick = d,
                                     d => _velocityQuick = d,
@@ -163,12 +162,12 @@ namespace ZFollowSystem.Motions
                                              {
                                                  Name = Resources.Parameter_VelocityQuick_Name,
                                                  Desc = Resources.Parameter_VelocityQuick_Desc,
-                                                 EffectTime = ParameterEffectTime.Static,
-                                                 Level = ParameterLevel.Default
+                                                 EffectTime = ParameterEffectTime.Load,
+                                                 Level = ParameterLevel.Manager
                                              });
 
             main.CreateParamterNode("Velocity",
-                ParameterUnit.MillimeterPerMinute,
+                ParameterUnit.VelocityMinute,
                                     () => Velocity,
                                     d => Velocity = d,
                                     d => _velocity = d,
@@ -176,17 +175,17 @@ namespace ZFollowSystem.Motions
                                              {
                                                  Name = Resources.Parameter_Velocity_Name,
                                                  Desc = Resources.Parameter_Velocity_Desc,
-                                                 EffectTime = ParameterEffectTime.Static,
-                                                 Level = ParameterLevel.Default
+                                                 EffectTime = ParameterEffectTime.Load,
+                                                 Level = ParameterLevel.Manager
                                              });
 
             main.CreateParamterNode("JogAcc",
-                                    ParameterUnit.Acceleration,
+                                    ParameterUnit.Accelerator,
                                     () => JogAcc,
                                     d => JogAcc = d,
                                     () => new ParameterProperty
                                     {
-                                        EffectTime = ParameterEffectTime.Static,
+                                        EffectTime = ParameterEffectTime.Load,
                                         Desc = "连续加速度",
                                         Name = "连续加速度"
                                     });
@@ -255,9 +254,9 @@ namespace ZFollowSystem.Motions
 
             // A None direction means the jog key was released. The motion begins to leave and
             // marks the exit as normal for the PG-ratio check.
-            if (_zInterp.Direction == Direction.None)
+            if (_zInterp.Direction == Direction.Undefined)
             {
-                BeginLeave();
+                BeginLeave(false);
                 _autoCheckPgRatio.IsZJogNormalLeaving = true;
             }
 
@@ -295,7 +294,7 @@ namespace ZFollowSystem.Motions
                     && direction == Direction.Negative)
                 {
                     ZfsLog.ShowEvent("o.zfs", LogLevel.Warning, Resources.Log_Warning_FollowIsRunning);
-                    BeginLeave();
+                    BeginLeave(false);
                     return;
                 }
                 if (_deviceControl.IsFollowingStarted
@@ -319,7 +318,7 @@ namespace ZFollowSystem.Motions
                 )
             {
                 _zInterp.Reset();
-                BeginLeave();
+                BeginLeave(false);
                 return;
             }
 
@@ -343,7 +342,7 @@ namespace ZFollowSystem.Motions
 
         protected override void OnLeaving(object sender, MotionLeaveEventAgrs e)
         {
-            _zInterp.Direction = Direction.None;
+            _zInterp.Direction = Direction.Undefined;
 
             base.OnLeaving(sender, e);
         }

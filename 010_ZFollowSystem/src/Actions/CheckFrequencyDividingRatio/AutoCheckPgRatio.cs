@@ -1,6 +1,5 @@
 using System;
 using Bravevia.MotionControl.Core;
-using Bravevia.MotionControl.Controls;
 using ZFollowSystem.Properties;
 using ZFollowSystem.Actions.InitializeAction;
 using ZFollowSystem.DeviceConnect;

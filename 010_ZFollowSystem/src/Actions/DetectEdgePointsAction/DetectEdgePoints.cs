@@ -108,9 +108,9 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
             nnt.CreateParamterNode("VerticalSecndPointX", () => { return EdgePointArray[3].X; }, (d) => { EdgePointArray[3].X = d; });
             nnt.CreateParamterNode("VerticalSecndPointY", () => { return EdgePointArray[3].Y; }, (d) => { EdgePointArray[3].Y = d; });
             nnt.CreateParamterNode("IntervalDist", () => { return IntervalDist; }, d => { IntervalDist = d; },
-               () => { return new ParameterProperty() { Name = "间隔距离", EffectTime = ParameterEffectTime.Immediate, Desc = "自动巡边时两点的间隔距离", Level = ParameterLevel.Technician }; });
+               () => { return new ParameterProperty() { Name = "间隔距离", EffectTime = ParameterEffectTime.Now, Desc = "自动巡边时两点的间隔距离", Level = ParameterLevel.Manufacturer }; });
             nnt.CreateParamterNode("CptValueDifChangeState", () => { return CptDifValueWhenStateChanges; }, d => { CptDifValueWhenStateChanges = d; },
-                () => { return new ParameterProperty() { Name = "出入边时电容变化的差值", EffectTime = ParameterEffectTime.Immediate, Desc = "超出边沿时，状态变化时（出边和入边两种状态）电容变化的差值", Level = ParameterLevel.Technician }; });
+                () => { return new ParameterProperty() { Name = "出入边时电容变化的差值", EffectTime = ParameterEffectTime.Now, Desc = "超出边沿时，状态变化时（出边和入边两种状态）电容变化的差值", Level = ParameterLevel.Manufacturer }; });
 
             state.CreateParamterNode("IsInDetectEdge", () => { return IsInDetectEdge; }, d => { IsInDetectEdge = d; });
         }

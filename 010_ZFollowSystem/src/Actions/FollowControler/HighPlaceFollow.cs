@@ -129,26 +129,26 @@ namespace ZFollowSystem.Actions.FollowControler
                 () => HighPlaceFollowReady,
                 d => HighPlaceFollowReady = d);
 
-            nnt.CreateParamterNode("DirectFollowHeight", ParameterUnit.LengthUm,
+            nnt.CreateParamterNode("DirectFollowHeight", ParameterUnit.Length,
                 () => DirectFollowHeight,
                 d => DirectFollowHeight = d,
                 d => _directFollowHeight = d,
                 () => new ParameterProperty
                 {
                     Name = Resources.Parameter_DirectFollowHeight_Name,
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = Resources.Parameter_DirectFollowHeight_Desc,
-                    Level = ParameterLevel.OrdinaryUser
+                    Level = ParameterLevel.Manager
                 });
-            nnt.CreateParamterNode("HighFollowHeight", ParameterUnit.LengthUm,
+            nnt.CreateParamterNode("HighFollowHeight", ParameterUnit.Length,
                 () => HighFollowHeight,
                 d => HighFollowHeight = d,
                 () => new ParameterProperty
                 {
                     Name = "跟随高度",
-                    EffectTime = ParameterEffectTime.DeviceBootstrap,
+                    EffectTime = ParameterEffectTime.Restart,
                     Desc = "跟随高度。范围[0, 500]。",
-                    Level = ParameterLevel.OrdinaryUser
+                    Level = ParameterLevel.Manager
                 });
         }
 

@@ -120,16 +120,18 @@ namespace ZFollowSystem.Actions.FollowControler
 
         public override void InitializeParameter(ParameterCategoryNode nnt, ParameterCategoryNode state)
         {
-            nnt.CreateParamterNode("LowKp", () => LowKp, v => LowKp = v, () => new ParameterProperty { Name = "低位跟随时的KP", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度小于10mm时跟随使用的KP", Level = ParameterLevel.Advanced });
+            // 加载参数时（Configure之前）设置值也要上传
+            _preParameters = Owner.GetSubComponent<DeviceControl>().PrePrmtMgr;
+            nnt.CreateParamterNode("LowKp", () => LowKp, v => LowKp = v, () => new ParameterProperty { Name = "低位跟随时的KP", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度小于10mm时跟随使用的KP", Level = ParameterLevel.Manufacturer });
             // The extra delegate writes the field directly and skips the range check. It is
             // presumably used when values load, since a check would fail while the paired value is
             // still unset.
-            nnt.CreateParamterNode("LowInPlaceValue", ParameterUnit.Millimetre, () => LowInPlaceValue, v => LowInPlaceValue = v, v => { _lowInPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "低位跟随时的到位允差", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度小于10mm时跟随使用的到位允差" , Level = ParameterLevel.Advanced});
-            nnt.CreateParamterNode("LowOutPlaceValue", ParameterUnit.Millimetre, () => LowOutPlaceValue, v => LowOutPlaceValue = v, v => { _lowOutPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "低位跟随时的零点限速", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度小于10mm时跟随使用的零点限速", Level = ParameterLevel.Advanced });
+            nnt.CreateParamterNode("LowInPlaceValue", ParameterUnit.Length, () => LowInPlaceValue, v => LowInPlaceValue = v, v => { _lowInPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "低位跟随时的到位允差", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度小于10mm时跟随使用的到位允差" , Level = ParameterLevel.Manufacturer});
+            nnt.CreateParamterNode("LowOutPlaceValue", ParameterUnit.Length, () => LowOutPlaceValue, v => LowOutPlaceValue = v, v => { _lowOutPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "低位跟随时的零点限速", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度小于10mm时跟随使用的零点限速", Level = ParameterLevel.Manufacturer });
 
-            nnt.CreateParamterNode("HighKp", () => HighKp, v => HighKp = v, () => new ParameterProperty { Name = "高位跟随时的KP", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度大于10mm时跟随使用的KP", Level = ParameterLevel.Advanced });
-            nnt.CreateParamterNode("HighInPlaceValue", ParameterUnit.Millimetre, () => HighInPlaceValue, v => HighInPlaceValue = v, v => { _highInPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "高位跟随时的到位允差", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度大于10mm时跟随使用的到位允差", Level = ParameterLevel.Advanced });
-            nnt.CreateParamterNode("HighOutPlaceValue", ParameterUnit.Millimetre, () => HighOutPlaceValue, v => HighOutPlaceValue = v, v => { _highOutPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "高位跟随时的零点限速", EffectTime = ParameterEffectTime.Immediately, Desc = "跟随高度大于10mm时跟随使用的零点限速", Level = ParameterLevel.Advanced });
+            nnt.CreateParamterNode("HighKp", () => HighKp, v => HighKp = v, () => new ParameterProperty { Name = "高位跟随时的KP", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度大于10mm时跟随使用的KP", Level = ParameterLevel.Manufacturer });
+            nnt.CreateParamterNode("HighInPlaceValue", ParameterUnit.Length, () => HighInPlaceValue, v => HighInPlaceValue = v, v => { _highInPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "高位跟随时的到位允差", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度大于10mm时跟随使用的到位允差", Level = ParameterLevel.Manufacturer });
+            nnt.CreateParamterNode("HighOutPlaceValue", ParameterUnit.Length, () => HighOutPlaceValue, v => HighOutPlaceValue = v, v => { _highOutPlaceValue = v; _preParameters.UploadCfgParameters(); }, () => new ParameterProperty { Name = "高位跟随时的零点限速", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度大于10mm时跟随使用的零点限速", Level = ParameterLevel.Manufacturer });
            
         }
 

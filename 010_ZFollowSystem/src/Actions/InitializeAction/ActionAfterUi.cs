@@ -3,8 +3,6 @@ using Bravevia.MotionControl.Core;
 using ZFollowSystem.DeviceConnect;
 using ZFollowSystem.Actions.SensitivityLevelAction;
 using ZFollowSystem.Actions.SampleActions;
-using ZFollowSystem.Actions.ScanAction;
-using Bravevia.MotionControl.Controls;
 
 namespace ZFollowSystem.Actions.InitializeAction
 {

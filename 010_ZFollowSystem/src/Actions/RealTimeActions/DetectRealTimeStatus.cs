@@ -1,6 +1,5 @@
 using ZFollowSystem.Actions.StopOrEstopAction;
 using ZFollowSystem.DeviceConnect;
-using ZFollowSystem.DeviceConnect.Device;
 
 namespace ZFollowSystem.Actions.RealTimeActions
 {

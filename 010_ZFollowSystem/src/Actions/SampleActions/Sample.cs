@@ -389,14 +389,14 @@ namespace ZFollowSystem.Actions.SampleActions
                 {
                     return new ParameterProperty()
                     {
-                        EffectTime = ParameterEffectTime.Immediately,
+                        EffectTime = ParameterEffectTime.Now,
                         Name=Properties.Resources.Parameter_IsCollidedValueAutoSetted_Name,
                         Desc=Properties.Resources.Parameter_IsCollidedValueAutoSetted_Desc,
                     };
                 }
                 );
 
-            nnt.CreateParamterNode<double>("SampleReadyVeloctiy", ParameterUnit.Velocity,
+            nnt.CreateParamterNode<double>("SampleReadyVeloctiy", ParameterUnit.VelocityMinute,
                 () =>
                 {
                     return this.SampleReadyVeloctiy;
@@ -408,14 +408,14 @@ namespace ZFollowSystem.Actions.SampleActions
                 {
                     return new ParameterProperty()
                     {
-                        EffectTime = ParameterEffectTime.Immediately,
+                        EffectTime = ParameterEffectTime.Now,
                         Name=Properties.Resources.Parameter_SampleReadyVeloctiy_Name,
                         Desc=Properties.Resources.Parameter_SampleReadyVeloctiy_Desc
                     };
                 }
                 );
 
-            nnt.CreateParamterNode<double>("SampleVeloctiy", ParameterUnit.Velocity,
+            nnt.CreateParamterNode<double>("SampleVeloctiy", ParameterUnit.VelocityMinute,
                 () =>
                 {
                     return this.SampleVeloctiy;
@@ -427,14 +427,14 @@ namespace ZFollowSystem.Actions.SampleActions
                 {
                     return new ParameterProperty()
                     {
-                        EffectTime = ParameterEffectTime.Immediately,
+                        EffectTime = ParameterEffectTime.Now,
                         Name=Properties.Resources.Parameter_SampleVeloctiy_Name,
                         Desc=Properties.Resources.Parameter_SampleVeloctiy_Desc
                     };
                 }
                 );
 
-            nnt.CreateParamterNode<double>("SampleLength", ParameterUnit.Distance,
+            nnt.CreateParamterNode<double>("SampleLength", ParameterUnit.Length,
                 () =>
                 {
                     return this.SampleLength;
@@ -448,9 +448,9 @@ namespace ZFollowSystem.Actions.SampleActions
                     {
                         
                         Name=Properties.Resources.Parameter_SampleLength_Name,
-                        EffectTime = ParameterEffectTime.Immediately,
+                        EffectTime = ParameterEffectTime.Now,
                         Desc=Properties.Resources.Parameter_SampleLength_Desc,
-                        Level=ParameterLevel.Debug
+                        Level=ParameterLevel.Develop
                     };
                 }
                 );

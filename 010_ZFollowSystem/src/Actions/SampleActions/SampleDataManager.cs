@@ -8,7 +8,6 @@ namespace ZFollowSystem.Actions.SampleActions
     using System.Windows.Threading;
     using ZFollowSystem.Actions.RealTimeActions;
     using ZFollowSystem.Actions.SampleActions.DataProcess;
-    using ZFollowSystem.Actions.SensorCfgActions;
     using ZFollowSystem.Axes;
     using ZFollowSystem.DeviceConnect;
     using ZFollowSystem.DeviceConnect.DeviceSimu;

@@ -48,7 +48,7 @@ namespace ZFollowSystem.Actions.SensitivityLevelAction
             // Each comma-separated entry becomes one Kp step, tried in this order from lowest to
             // highest.
             this.SensitivityList = "100,150,200,250,300,350,400,450";
-            nnt.CreateParamterNode("SensitivityLevel", ParameterUnit.@int,
+            nnt.CreateParamterNode("SensitivityLevel", ParameterUnit.None,
                 () => this.SensitivityLevel,
                 d => this.SensitivityLevel = d,
                 () =>
@@ -56,9 +56,9 @@ namespace ZFollowSystem.Actions.SensitivityLevelAction
                         return new ParameterProperty()
                             {
                                 Name = Resources.Parameter_SensitivityLevel_Name,
-                                EffectTime = ParameterEffectTime.NextCycle,
+                                EffectTime = ParameterEffectTime.Load,
                                 Desc = Resources.Parameter_SensitivityLevel_Desc,
-                                Level = ParameterLevel.User
+                                Level = ParameterLevel.Manager
                             };
                     });
 

@@ -4,8 +4,6 @@ using Bravevia.MotionControl.Core;
 using ZFollowSystem.DeviceConnect;
 using ZFollowSystem.Actions.ZAxeActions;
 using System.Windows;
-using ZFollowSystem.Actions.MeasureMask;
-using ZFollowSystem.Actions.MeasureHeight;
 using ZFollowSystem.Override.ZfsLog;
 using ZFollowSystem.Motions;
 using ZFollowSystem.Properties;
@@ -13,8 +11,6 @@ using ZFollowSystem.Actions.SensitivityLevelAction;
 using ZFollowSystem.Axes;
 using ZFollowSystem.Override.ZfsBitPort;
 using ZFollowSystem.Actions.SampleActions;
-using ZFollowSystem.Actions.ModifyDoc;
-using ZFollowSystem.Parameters;
 
 namespace ZFollowSystem.Actions.StopOrEstopAction
 {
@@ -196,7 +192,7 @@ namespace ZFollowSystem.Actions.StopOrEstopAction
         {
             if (!string.IsNullOrEmpty(logText))
             {
-                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warn, logText);
+                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warning, logText);
             }
 
             // Channel 0 is left only when it runs a task motion; other motion kinds keep running.
@@ -242,7 +238,7 @@ namespace ZFollowSystem.Actions.StopOrEstopAction
         {
             if (!string.IsNullOrEmpty(logText))
             {
-                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warn, logText);
+                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warning, logText);
             }
 
             if (Channel0 != null && Channel0.CurrentMotion is AbstractTaskMotion)
@@ -285,7 +281,7 @@ namespace ZFollowSystem.Actions.StopOrEstopAction
         {
             if (!string.IsNullOrEmpty(logText))
             {
-                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warn, logText);
+                ZfsLog.ShowEvent("o.Zfs", LogLevel.Warning, logText);
             }
 
             if (Channel0 != null && Channel0.CurrentMotion is AbstractTaskMotion)
@@ -331,7 +327,7 @@ namespace ZFollowSystem.Actions.StopOrEstopAction
         /// </summary>
         public void EstopSystem(string estopInfo, bool value = true)
         {
-            ZfsLog.ShowEvent("o.zfs", LogLevel.Warn, estopInfo);
+            ZfsLog.ShowEvent("o.zfs", LogLevel.Warning, estopInfo);
             IsInEstopState = value;
         }
         #endregion

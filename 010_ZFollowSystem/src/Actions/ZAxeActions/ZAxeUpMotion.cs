@@ -2,10 +2,6 @@ using System.Windows;
 using Bravevia.MotionControl;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
-using ZFollowSystem.MultiPartEllipse;
-using ZFollowSystem.Actions.ActionInterfaces;
-using ZFollowSystem.Export;
-using ZFollowSystem.Resources;
 
 namespace ZFollowSystem.Actions.ZAxeActions
 {
@@ -151,23 +147,23 @@ namespace ZFollowSystem.Actions.ZAxeActions
             ZDockVelocity = 9000;
             ZDockPosition = -10;
 
-            nnt.CreateParamterNode<int>("UpVelocity", ParameterUnit.Mm,
+            nnt.CreateParamterNode<int>("UpVelocity", ParameterUnit.Length,
                () => { return UpVelocity; },
                d => UpVelocity = d,
                d => _upVelocity = d,
                () => new ParameterProperty
                {
-                   EffectTime = Bravevia.Utility.ParameterEffectTime.Immediate,
+                   EffectTime = Bravevia.Utility.ParameterEffectTime.Now,
                    Name = Properties.Resources.Parameter_UpVelocity_Name,
                    Desc = Properties.Resources.Parameter_UpVelocity_Desc
                });
 
-            nnt.CreateParamterNode<int>("ZDockVelocity", ParameterUnit.Mm,
+            nnt.CreateParamterNode<int>("ZDockVelocity", ParameterUnit.Length,
                 () => { return ZDockVelocity; },
                 d => ZDockVelocity = d,
                 () => new ParameterProperty
                 {
-                    EffectTime = Bravevia.Utility.ParameterEffectTime.Immediate,
+                    EffectTime = Bravevia.Utility.ParameterEffectTime.Now,
                     Name = "Z轴回停靠点速度",
                     Desc = "Z轴回停靠点速度，即是上行速度"
                 });
@@ -177,7 +173,7 @@ namespace ZFollowSystem.Actions.ZAxeActions
                 d => ZDockPosition = d,
                 () => new ParameterProperty
                 {
-                    EffectTime = Bravevia.Utility.ParameterEffectTime.Immediate,
+                    EffectTime = Bravevia.Utility.ParameterEffectTime.Now,
                     Name = Properties.Resources.Parameter_ZDockPosition_Name,
                     Desc = Properties.Resources.Parameter_ZDockPosition_Desc
                 });
@@ -185,7 +181,7 @@ namespace ZFollowSystem.Actions.ZAxeActions
             // This node shares the ZDockVelocity storage with the node above, so both always show
             // the same value. A change here must also pass the ZFollow0_ZDeviceMaxVelocity limit,
             // and it is copied to ZFollow0_CnfgKd.
-            nnt.CreateParamterNode<int>("ZNoloadVelocity", ParameterUnit.Mm,
+            nnt.CreateParamterNode<int>("ZNoloadVelocity", ParameterUnit.Length,
                 () => { return ZDockVelocity; },
                 d =>
                 {
@@ -207,7 +203,7 @@ namespace ZFollowSystem.Actions.ZAxeActions
                 d => _zDockVelocity = d,
                 () => new ParameterProperty
                 {
-                    EffectTime = Bravevia.Utility.ParameterEffectTime.Immediate,
+                    EffectTime = Bravevia.Utility.ParameterEffectTime.Now,
                     Name = Properties.Resources.Parameter_ZNoloadVelocity_Name,
                     Desc = Properties.Resources.Parameter_ZNoloadVelocity_Desc
                 });

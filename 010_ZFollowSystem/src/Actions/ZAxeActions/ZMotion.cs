@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZFollowSystem.Actions.ZAxeActions.PunchAction;
 using ZFollowSystem.DeviceConnect;
 using ZFollowSystem.Axes;
-using ZFollowSystem.Errors;
 using ZFollowSystem.Motions;
 using ZFollowSystem.Properties;
 using Bravevia.MotionControl.Core;
@@ -99,13 +98,13 @@ namespace ZFollowSystem.Actions.ZAxeActions
             SegmentalPunchObject.InitializeParameter(nnt, state);
             state.CreateParamterNode(
                 "CloseFollowBeforeMotion",
-                ParameterUnit.Unknown,
+                ParameterUnit.None,
                 () => IsAutoCloseFollowBeforeMotion,
                 d => IsAutoCloseFollowBeforeMotion = d,
                 () => new ParameterProperty()
                 {
                     Desc = "运动前是否自动关闭随动",
-                    EffectTime = ParameterEffectTime.Immediately,
+                    EffectTime = ParameterEffectTime.Now,
                     Name = "运动前是否自动关闭随动"
                 });
             base.InitializeParameter(nnt, state);
@@ -125,12 +124,12 @@ namespace ZFollowSystem.Actions.ZAxeActions
             
             Owner.Channel0.StateChanged += (o, e) =>
             {
-                if (e.NewState == ChannelState.Ready)//Channel0是否已完成初始化，已完成
+                if (e.NewState == ChannelState.Idle)//Channel0是否已完成初始化，已完成
                     _isUpSafeHeight = true;
             };
             Owner.Channel1.StateChanged += (o, e) =>
                 {
-                    if (e.NewState == ChannelState.Ready)
+                    if (e.NewState == ChannelState.Idle)
                     {
                         if (Owner.Channel1.CurrentMotion is VariableStepMotion)
                         {
@@ -241,8 +240,8 @@ namespace ZFollowSystem.Actions.ZAxeActions
             }
             else//遇到紧停，清空_actionList
             {
-                if (Owner.Channel0.ChannelState == ChannelState.EmergencyStop ||
-                    Owner.Channel1.ChannelState == ChannelState.EmergencyStop)
+                if (Owner.Channel0.ChannelState == ChannelState.Estop ||
+                    Owner.Channel1.ChannelState == ChannelState.Estop)
                 {
                     lock (_actionListLocker)
                     {
@@ -264,8 +263,8 @@ namespace ZFollowSystem.Actions.ZAxeActions
         /// </summary>
         private bool CanInvoke(MotionAction curAct)
         {
-            if (Owner.Channel0.ChannelState == ChannelState.EmergencyStop ||
-                Owner.Channel1.ChannelState == ChannelState.EmergencyStop)
+            if (Owner.Channel0.ChannelState == ChannelState.Estop ||
+                Owner.Channel1.ChannelState == ChannelState.Estop)
             {
                 lock (_actionListLocker)
                 {
@@ -468,7 +467,7 @@ namespace ZFollowSystem.Actions.ZAxeActions
                 // set so anyone waiting on it is released.
                 if (distValue <= 0)
                 {
-                    ZfsLog.ShowEvent("o.zfs", LogLevel.Hint, Resources.Log_Warning_UnderDockPos);
+                    ZfsLog.ShowEvent("o.zfs", LogLevel.Information, Resources.Log_Warning_UnderDockPos);
                     RecordData.RecordRunString(Resources.Log_Warning_UnderDockPos);
                     OnReturnFalseAction();
 

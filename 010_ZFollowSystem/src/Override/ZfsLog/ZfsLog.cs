@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Bravevia.MotionControl.Core;
-using Bravevia.MotionControl.Controls;
 using Bravevia.Utility;
 
 namespace ZFollowSystem.Override.ZfsLog

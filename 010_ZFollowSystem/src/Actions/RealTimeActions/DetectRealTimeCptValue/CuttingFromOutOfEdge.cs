@@ -169,7 +169,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                             {
                                 return new ParameterProperty
                                 {
-                                    EffectTime = ParameterEffectTime.ActionInProgress,
+                                    EffectTime = ParameterEffectTime.Now,
                                     Name = "开启板外切割行为",
                                     Desc = "随动没有开的情况下，检测电容值变成跟随高度处的电容值就认为是入边了"
                                 };
@@ -184,7 +184,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                             {
                                 return new ParameterProperty
                                 {
-                                    EffectTime = ParameterEffectTime.ActionInProgress,
+                                    EffectTime = ParameterEffectTime.Now,
                                     Name = "板外切割时入边灵敏度",
                                     Desc = "敏度范围[1-10],灵敏度值越高越容易判断成入边"
                                 };
@@ -198,7 +198,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                            {
                                return new ParameterProperty
                                {
-                                   EffectTime = ParameterEffectTime.ActionInProgress,
+                                   EffectTime = ParameterEffectTime.Now,
                                    Name = "板外切割时出边灵敏度",
                                    Desc = "敏度范围[1-10],灵敏度值越高越容易判断成出边"
                                };
@@ -206,14 +206,14 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                            );
             nnt.CreateParamterNode(
             "CuttingInEdgeAllowance",
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return CuttingInEdgeAllowance; },
                 (d) => { CuttingInEdgeAllowance = d; },
                 () =>
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "板外切割时入边容差",
                         Desc = "与跟随高度处的位置比较，当前位置在容差范围内时认为入边了"
                     };
@@ -221,14 +221,14 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             nnt.CreateParamterNode(
             "CuttingOutEdgeAllowance",
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return CuttingOutEdgeAllowance; },
                 (d) => { CuttingOutEdgeAllowance = d; },
                 () =>
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "板外切割时出边容差",
                         Desc = "与跟随高度处的位置比较，当前位置在容差范围外时认为出边了"
                     };

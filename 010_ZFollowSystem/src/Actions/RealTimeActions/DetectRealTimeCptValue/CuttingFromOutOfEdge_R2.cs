@@ -384,7 +384,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress, //参数立即生效
+                        EffectTime = ParameterEffectTime.Now, //参数立即生效
                         Name = "启用板外跟随",
                         Desc = "从板外切入板内，当前电容值小于入边参照高度对应的电容值，自动打开随动；从板内切出板外，当前电容值在出边感应延时内持续大于出边参照高度对应的电容值，关闭随动上抬至参照高度。"
                     };
@@ -392,7 +392,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 );
             nnt.CreateParamterNode(                                
                 "InEdgeReferHeight",
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return InEdgeReferHeight; },
                 d => { this.InEdgeReferHeight = d; },
                 d => { _inEdgeReferHeight = d; },
@@ -400,7 +400,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = Resources.Parameter_InEdgeReferHeight_Name,
                         Desc = Resources.Parameter_InEdgeReferHeight_Desc
                     };
@@ -408,7 +408,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             nnt.CreateParamterNode(
                 "OutEdgeReferHeight",
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return OutEdgeReferHeight; },
                 d => { this.OutEdgeReferHeight = d; },
                 d => { _outEdgeReferHeight = d; },
@@ -416,7 +416,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = Resources.Parameter_OutEdgeReferHeight_Name,
                         Desc = Resources.Parameter_OutEdgeReferHeight_Desc
                     };
@@ -424,7 +424,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             nnt.CreateParamterNode(
                 "OutEdgeDetecDelay",
-                ParameterUnit.Ms,
+                ParameterUnit.Millisecond,
                 () => { return OutEdgeDetecDelay; },
                 d => { this.OutEdgeDetecDelay = d; },
                 d => { _outEdgeDetecDelay = d; },
@@ -432,7 +432,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = Resources.Parameter_OutEdgeDetecDelay_Name,
                         Desc = Resources.Parameter_OutEdgeDetecDelay_Desc
                     };
@@ -440,7 +440,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             nnt.CreateParamterNode(
                 "InEdgeDetecDelay",
-                ParameterUnit.Ms,
+                ParameterUnit.Millisecond,
                 () => { return InEdgeDetecDelay; },
                 d => { this.InEdgeDetecDelay = d; },
                  d => { _inEdgeDetecDelay = d; },                
@@ -448,7 +448,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = Resources.Parameter_InEdgeDetecDelay_Name,
                         Desc = Resources.Parameter_InEdgeDetecDelay_Desc
                     };
@@ -457,7 +457,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             nnt.CreateParamterNode(
                 "OutsideCutPos",//Paramter的name
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return OutsideCutPos; },
                 d => { this.OutsideCutPos = d; },
                 d => { _outsideCutPos = d; },
@@ -465,7 +465,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress, //参数立即生效
+                        EffectTime = ParameterEffectTime.Now, //参数立即生效
                         Name = "参照高度坐标",
                         Desc = "参照高度对应的Z轴机械坐标，范围[-10000, 10000]。"
                     };
@@ -481,21 +481,21 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = Resources.Parameter_OutsideMaxFollowSpeed_Name,
                         Desc = Resources.Parameter_OutsideMaxFollowSpeed_Desc
                     };
                 }
             );
             nnt.CreateParamterNode("MaxDropDownDis",//Paramter的name
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return MaxDropDownDis; },
                 d => { this.MaxDropDownDis = d; },
                 () =>
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress, //参数立即生效
+                        EffectTime = ParameterEffectTime.Now, //参数立即生效
                         Name = Resources.Parameter_MaxDropDownDis_Name,
                         Desc = Resources.Parameter_MaxDropDownDis_Desc
                     };
@@ -512,7 +512,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "当前电容值",
                         Desc = "当前电容值。"
                     };
@@ -527,7 +527,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "入边电容值",
                         Desc = "入边电容值。"
                     };
@@ -542,7 +542,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "出边电容值",
                         Desc = "出边电容值。"
                     };
@@ -557,7 +557,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "边沿状态",
                         Desc = "边沿状态。"
                     };
@@ -565,28 +565,28 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
             );
             state.CreateParamterNode(
                 "MaterialSurfaceCoor",
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return MaterialSurfaceCoor; },
                 null,
                 () =>
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress,
+                        EffectTime = ParameterEffectTime.Now,
                         Name = "工件表面机械坐标",
                         Desc = "工件表面机械坐标。"
                     };
                 }
             );
             state.CreateParamterNode("CreditLevel",//Paramter的name
-                ParameterUnit.Um,
+                ParameterUnit.Length,
                 () => { return CreditLevel; },
                 d => { this.CreditLevel = d; },
                 () =>
                 {
                     return new ParameterProperty
                     {
-                        EffectTime = ParameterEffectTime.ActionInProgress, //参数立即生效
+                        EffectTime = ParameterEffectTime.Now, //参数立即生效
                         Name = "板面坐标可信度",
                         Desc = "板面坐标可信度。"
                     };
@@ -719,7 +719,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
         {
             // A channel in the Read state clears the counter, so an edge is never latched across a
             // read.
-            if (this.Owner.Channel0.ChannelState == Bravevia.MotionControl.Core.ChannelState.Read)
+            if (this.Owner.Channel0.ChannelState == Bravevia.MotionControl.Core.ChannelState.Idle)
             {
                 _signalCount = 0;
                 return;

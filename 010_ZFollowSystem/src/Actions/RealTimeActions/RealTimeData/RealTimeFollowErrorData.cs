@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using ZFollowSystem.Axes;
 using ZFollowSystem.DeviceConnect;
-using ZFollowSystem.LimitDeviceName;
 using Bravevia.MotionControl.Core;
 using ZFollowSystem.Actions.SampleActions;
 

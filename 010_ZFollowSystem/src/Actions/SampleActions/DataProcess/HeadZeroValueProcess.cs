@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZFollowSystem.Errors;
 
 namespace ZFollowSystem.Actions.SampleActions.DataProcess
 {

@@ -3,7 +3,6 @@ using ZFollowSystem.DeviceConnect;
 using ZFollowSystem.Actions.SampleActions;
 using Bravevia.Utility;
 using ZFollowSystem.Actions.ZAxeActions;
-using ZFollowSystem.Actions.ModifyDoc;
 using Bravevia.MotionControl.Core;
 using ZFollowSystem.Axes;
 using ZFollowSystem.Motions;
@@ -43,7 +42,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.CollideLimit
             // the config turns it off.
             IsZLwLimitPosValid = true;
             nnt.CreateParamterNode<bool>("IsZLwLimitPosValid", ParameterUnit.None, () => IsZLwLimitPosValid,
-                d => IsZLwLimitPosValid = d, () => new ParameterProperty() { EffectTime = ParameterEffectTime.Immediately, Desc = "Z轴负向限位是否有效", Name = "Z轴负向限位是否有效" });
+                d => IsZLwLimitPosValid = d, () => new ParameterProperty() { EffectTime = ParameterEffectTime.Now, Desc = "Z轴负向限位是否有效", Name = "Z轴负向限位是否有效" });
             base.InitializeParameter(nnt, state);
         }
 
@@ -86,7 +85,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.CollideLimit
                 // finishing the move would go below the follow height.
                 if (tmpCpctValue <= CpctValueGoingTo)
                 {
-                    ZfsLog.ShowEvent("o.Jog", LogLevel.Info, Resources.Log_Warning_ReachTheFollowHeight);
+                    ZfsLog.ShowEvent("o.Jog", LogLevel.Information, Resources.Log_Warning_ReachTheFollowHeight);
                     zInterp.Reset();
                 }
             }

@@ -59,7 +59,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
 
                 // The speed must lie between 0 and the Z axis maximum velocity; a value out of
                 // range is dropped and the old speed kept.
-                double maxSpeed = Owner.AxisFeedbackZ.Axis.MaxVelocity;
+                double maxSpeed = ((PhysicalAxis)Owner.AxisFeedbackZ.Axis).MaxVelocity;
 
                 if( !ParameterScope.CheckScope<double>( value, 0, maxSpeed, "" ) )
                 {
@@ -72,7 +72,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
 
         public override void InitializeParameter( ParameterCategoryNode nnt, ParameterCategoryNode state )
         {
-            state.CreateParamterNode<double>( "GradualSpeed", ParameterUnit.度
+            state.CreateParamterNode<double>( "GradualSpeed", ParameterUnit.Degree
                 , () => { return GradualSpeed; }
 
                 , ( double d ) => { GradualSpeed = d; }
@@ -80,7 +80,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
                {
                    return new ParameterProperty()
                    {
-                       EffectTime = ParameterEffectTime.实时效,
+                       EffectTime = ParameterEffectTime.Now,
                        Name = "渐进速度",
                        Desc = "渐进速度",
                    };
@@ -88,7 +88,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
                }
                );
 
-            state.CreateParamterNode<double>( "GradualMaxDis", ParameterUnit.度
+            state.CreateParamterNode<double>( "GradualMaxDis", ParameterUnit.Degree
                , () => { return MaxDownDis; }
 
                , ( double d ) => { MaxDownDis = d; }
@@ -96,7 +96,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
               {
                   return new ParameterProperty()
                   {
-                      EffectTime = ParameterEffectTime.实时效,
+                      EffectTime = ParameterEffectTime.Now,
                       Name = "最大渐进距离",
                       Desc = "最大渐进距离",
                   };
@@ -105,7 +105,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
               );
 
             // This setter writes the field directly, so it takes effect on the next timer tick.
-            state.CreateParamterNode<double>( "MaxOrMinPunchHeight", ParameterUnit.毫米
+            state.CreateParamterNode<double>( "MaxOrMinPunchHeight", ParameterUnit.Length
               , () => { return _maxOrMinPunchHeight; }
 
               , ( double d ) => { _maxOrMinPunchHeight = d; }
@@ -113,7 +113,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
              {
                  return new ParameterProperty()
                  {
-                     EffectTime = ParameterEffectTime.实时效,
+                     EffectTime = ParameterEffectTime.Now,
                      Name = "最大或最小渐近高茺",
                      Desc = "最大或最小渐近高茺",
                  };
@@ -316,12 +316,12 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
         {
             // Only the entry edge into reset, pause or stop clears the input, not repeats of the
             // same state.
-            if( ( e.OldState != ChannelState.复位中
-                && e.NewState == ChannelState.复位中 )
-                || ( e.OldState != ChannelState.暂停中
-                && e.NewState == ChannelState.暂停中 )
-                || ( e.OldState != ChannelState.停止中
-                && e.NewState == ChannelState.停止中 ) )
+            if( ( e.OldState != ChannelState.Lock
+                && e.NewState == ChannelState.Lock )
+                || ( e.OldState != ChannelState.Pausing
+                && e.NewState == ChannelState.Pausing )
+                || ( e.OldState != ChannelState.Braking
+                && e.NewState == ChannelState.Braking ) )
             {
                 if( GradualPiece != null )
                 {

@@ -1,8 +1,6 @@
 using System;
 using ZFollowSystem.Axes;
 using ZFollowSystem.DeviceConnect;
-using ZFollowSystem.Errors;
-using ZFollowSystem.Hook;
 using ZFollowSystem.Override.ZfsLog;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
@@ -36,29 +34,29 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
             GradualPunchDist = 5;
             state.CreateParamterNode(
                 "GradualPunchTime",
-                ParameterUnit.Second,
+                ParameterUnit.Time,
                 () => GradualPunchTime,
                 d => GradualPunchTime = d,
                 () => new ParameterProperty()
                 {
                     Desc = "渐进穿孔的时间",
-                    EffectTime = ParameterEffectTime.Immediately,
+                    EffectTime = ParameterEffectTime.Now,
                     Name = "渐进穿孔的时间,单位s"
                 });
             state.CreateParamterNode(
                 "GradualPunchDist",
-                ParameterUnit.Second,
+                ParameterUnit.Time,
                 () => GradualPunchDist,
                 d => GradualPunchDist = d,
                 () => new ParameterProperty()
                 {
                     Desc = "渐进穿孔的距离",
-                    EffectTime = ParameterEffectTime.Immediately,
+                    EffectTime = ParameterEffectTime.Now,
                     Name = "渐进穿孔的距离,单位mm"
                 });
             state.CreateParamterNode(
                 "GradualPunchVelocity",
-                ParameterUnit.MilimeterPerSecond,
+                ParameterUnit.VelocitySecond,
                 () => GradualPunchVelocity,
                 d => GradualPunchVelocity = d);
         }

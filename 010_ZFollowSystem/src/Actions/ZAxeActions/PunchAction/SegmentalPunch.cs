@@ -2,7 +2,6 @@ using System;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using ZFollowSystem.DeviceConnect;
-using ZFollowSystem.DeviceConnect.Device;
 
 namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
 {
@@ -41,32 +40,32 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
             SegmentalPunchTime = 5;
             SegmentalPunchDist = 5;
 
-            state.CreateParamterNode("SegmentalPunchTime", ParameterUnit.Millimeter, () => SegmentalPunchTime, d => SegmentalPunchTime = d,
+            state.CreateParamterNode("SegmentalPunchTime", ParameterUnit.Length, () => SegmentalPunchTime, d => SegmentalPunchTime = d,
                                      () => new ParameterProperty()
                                          {
                                              Desc = "单段的时间",
-                                             EffectTime = ParameterEffectTime.IsRealTimeEffect,
+                                             EffectTime = ParameterEffectTime.Now,
                                              Name = "分段穿孔单段的时间,单位ms"
                                          });
 
-            state.CreateParamterNode("SegmentalPunchDist", ParameterUnit.Millimeter, () => SegmentalPunchDist, d => SegmentalPunchDist = d,
+            state.CreateParamterNode("SegmentalPunchDist", ParameterUnit.Length, () => SegmentalPunchDist, d => SegmentalPunchDist = d,
                                      () => new ParameterProperty()
                                          {
                                              Desc = "单段的距离",
-                                             EffectTime = ParameterEffectTime.IsRealTimeEffect,
+                                             EffectTime = ParameterEffectTime.Now,
                                              Name = "分段穿孔单段的距离,单位mm"
                                          });
 
-            state.CreateParamterNode("SegmentalPunchSegCount", ParameterUnit.Millimeter, () => SegmentalPunchSegCount, d => SegmentalPunchSegCount = d,
+            state.CreateParamterNode("SegmentalPunchSegCount", ParameterUnit.Length, () => SegmentalPunchSegCount, d => SegmentalPunchSegCount = d,
                           () => new ParameterProperty()
                           {
                               Desc = "分段穿孔的段数",
-                              EffectTime = ParameterEffectTime.IsRealTimeEffect,  
+                              EffectTime = ParameterEffectTime.Now,  
                               Name = "分段穿孔的段数"
                           });
 
 
-            state.CreateParamterNode("SegmentalPunchVelocity", ParameterUnit.MillimeterPerMinute, () => SegmentalPunchVelocity,
+            state.CreateParamterNode("SegmentalPunchVelocity", ParameterUnit.VelocityMinute, () => SegmentalPunchVelocity,
                                      d => SegmentalPunchVelocity = d);
 
             state.CreateParamterNode("PunchAbnormalLeaving", () => PunchAbnormalLeaving, d =>PunchAbnormalLeaving = d);
