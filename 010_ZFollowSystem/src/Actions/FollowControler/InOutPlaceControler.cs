@@ -120,7 +120,7 @@ namespace ZFollowSystem.Actions.FollowControler
 
         public override void InitializeParameter(ParameterCategoryNode nnt, ParameterCategoryNode state)
         {
-            // 加载参数时（Configure之前）设置值也要上传
+            // 参数在 Configure 之前加载，加载时的设置也要上传
             _preParameters = Owner.GetSubComponent<DeviceControl>().PrePrmtMgr;
             nnt.CreateParamterNode("LowKp", () => LowKp, v => LowKp = v, () => new ParameterProperty { Name = "低位跟随时的KP", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度小于10mm时跟随使用的KP", Level = ParameterLevel.Manufacturer });
             // The extra delegate writes the field directly and skips the range check. It is
