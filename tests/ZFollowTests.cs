@@ -75,6 +75,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ShippedConfigurationMakesChannel1sJogAndStep010s()
+        {
+            // ExtendManualMotion writes the Z accelerations to JogMotion1/JogAcc and IncreaseMotion1/IncAcc,
+            // nodes of 010's motions: ZFollow.addin puts them in place of Runtime.addin's.
+            AddInTree tree = new AddInTree();
+            tree.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
+            List<string> channel1 = tree.GetAddInTypes("/NcStudio/Runtime/Kernel/Channel", false)
+                .Where(d => d.Element.GetAttribute("OwnerName") == "Channel1")
+                .Select(d => d.Element.GetAttribute("ComponentName") + " " + d.ClassType.Name).ToList();
+
+            Assert.Equal("JogMotion1 ZfsZJogMotion", Assert.Single(channel1, d => d.StartsWith("JogMotion1 ")));
+            Assert.Equal("IncreaseMotion1 ZfsZIncMotion", Assert.Single(channel1, d => d.StartsWith("IncreaseMotion1 ")));
+            Assert.Contains("AutoReleaseLimit1 AutoReleaseLimit", channel1);
+        }
+
+        [Fact]
         public void SampleIsProcessedIntoAMonotonicCapacitanceTable()
         {
             string directory = RuntimeFixture.NewDirectory();
