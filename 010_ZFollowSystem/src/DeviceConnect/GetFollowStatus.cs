@@ -211,7 +211,7 @@ namespace ZFollowSystem.DeviceConnect
         /// 按位解出状态字（位0已初始化、1已启动、2已到位、3碰板、4电容值过小、5跳变、6动态误差过大、7速度过大），
         /// 然后发出全部状态和随动启动状态的反馈。
         /// </summary>
-        public void UpdateStatus(uint state)
+        private void UpdateStatus(uint state)
         {
             IsInitialized = (state & 0x01) != 0;
             IsStarted = (state & 0x02) != 0;
