@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Bravevia.Motion.PLC;
@@ -12,7 +13,7 @@ namespace Tests
 {
     /// <summary>
     /// The soft PLC (002) of the shipped configuration (config/Plc.addin, program config/Machine.plc) on the
-    /// PLC runtime stand-in in stubs/plc: X9 door, Y6 lamp (output 262), M0 start request (SBP.Start).
+    /// PLC runtime stand-in in stubs/plc: X9 door, Y6 lamp (output 262), M11 step instead of jog, D0 channel state.
     /// </summary>
     public class PlcTests
     {
@@ -71,6 +72,10 @@ namespace Tests
                     Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(Lamp)));
                     IParameterNode doorOpen = rt.Runtime.DataManager.GetParaemterNode("GlobalState/DoorOpen");
                     Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 1));
+                    // The changed relay runs the IDE's command by name with the parameter its value picks.
+                    AbstractMotion jog = rt.Get<AbstractMotion>("/Kernel0/Channel0/JogMotion0");
+                    AbstractMotion step = rt.Get<AbstractMotion>("/Kernel0/Channel0/IncreaseMotion0");
+                    Assert.True(RuntimeFixture.WaitFor(() => step.IsEntered));
                     WaitForTicks(rt);
                     rt.Application.Flush();
                     lock (shown)
@@ -83,6 +88,7 @@ namespace Tests
                     ports.GetBitPort("IBP.Door").Value = false;
                     Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(Lamp)));
                     Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 0));
+                    Assert.True(RuntimeFixture.WaitFor(() => jog.IsEntered && !step.IsEntered));
                     // The PLC owns its output: a write from elsewhere does not outlast the next scan.
                     lamp.Value = true;
                     WaitForTicks(rt);
@@ -92,6 +98,58 @@ namespace Tests
                 {
                     Log.AddNewLogEvent -= collect;
                 }
+            }
+        }
+    
+
+        /// <summary>A command of the tests bound to a request bit, as the IDE's commands are bound (under Mono
+        /// their own binding fails for want of WPF's weak events): it counts its runs.</summary>
+        public class RequestCommand : IMCCommand, IMCBitPortBindCommand
+        {
+            public int Runs;
+            public string CommandName { get { return "PlcRequest"; } }
+            public IMCBitPort BitPort { get; set; }
+            public bool CanExecute(object parameter) { return true; }
+            public void Execute(object parameter) { Runs++; }
+        }
+
+        [Fact]
+        public void MessageTwoRunsTheCommandsOfItsIndexAndClearsTheirRequestBits()
+        {
+            string directory = RuntimeFixture.NewDirectory();
+            Directory.CreateDirectory(Path.Combine(directory, "config"));
+            File.WriteAllText(Path.Combine(directory, "config", "PlcRequest.addin"),
+                "<AddIn><Path Name=\"/NcStudio/Runtime/IDE/Command\"><Command Class=\"Tests.PlcTests+RequestCommand, Tests\" /></Path>"
+                + "<Path Name=\"/NcStudio/Runtime/Kernel/PlcManager\"><MapMsgCommandManager Class=\"GuttaPlcManager.MapMsgCommandManager, GuttaPlcManager\""
+                + " ComponentName=\"MapMsgCommandManager1\"><Commands><Command Name=\"PlcRequest\" BitPort=\"SBP.Start\" Index=\"1\" /></Commands>"
+                + "</MapMsgCommandManager></Path></AddIn>");
+            using (RuntimeFixture rt = new RuntimeFixture(directory))
+            {
+                WaitForTicks(rt);
+                rt.Application.Run();
+                AbstractTask task = rt.Get<AbstractTask>("/Kernel0/Channel0/Task0");
+                TaskReal real = rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0");
+                string file = Path.Combine(directory, "door.nc");
+                File.WriteAllLines(file, new[] { "G01 X20 F600" });
+                Assert.True(task.LoadFile(file));
+                Assert.True(real.Enter());
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.Axes[0].Position > 1));
+                rt.Channel0.Pause();
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing));
+                IMCBitPort request = rt.Kernel.BitPortManager.GetBitPort("SBP.Start");
+                request.Value = true;
+                WaitForTicks(rt);
+                rt.Application.Flush();
+                Assert.True(rt.Channel0.ChannelState == ChannelState.Pausing && request.Value);
+
+                // The door opens while the program is paused: message 2 runs SystemStop, which ends the program,
+                // and the request bound to the other command of index 1 is cleared after it has run.
+                rt.Kernel.BitPortManager.GetBitPort("IBP.Door").Value = true;
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && task.IsIdle));
+                Assert.True(rt.Channel0.Axes[0].Position < 20);
+                rt.Application.Flush();
+                Assert.Equal(1, ((RequestCommand)rt.Runtime.DataManager.Commands.GetCommand("PlcRequest")).Runs);
+                Assert.False(request.Value);
             }
         }
     }
