@@ -66,8 +66,8 @@ namespace NcEditor
         {
             base.Initialize();
             ParameterCategoryNode parameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            parameter.CreateParamterNode<int>("G00CollideTime", ParameterUnit.ptInt, GetG00CollideTime, SetG00CollideTime, GetG00CollideTimeProperty, GetG00CollideTimeVerify);
-            parameter.CreateParamterNode<int>("GXXCollideTime", ParameterUnit.ptInt, GetGXXCollideTime, SetGXXCollideTime, GetGXXCollideTimeProperty, GetGXXCollideTimeVerify);
+            parameter.CreateParamterNode<int>("G00CollideTime", ParameterUnit.None, GetG00CollideTime, SetG00CollideTime, GetG00CollideTimeProperty, GetG00CollideTimeVerify);
+            parameter.CreateParamterNode<int>("GXXCollideTime", ParameterUnit.None, GetGXXCollideTime, SetGXXCollideTime, GetGXXCollideTimeProperty, GetGXXCollideTimeVerify);
         }
 
         //CollideTime参数读写相关
@@ -188,8 +188,8 @@ namespace NcEditor
         }
         public void channel_StateChanged(object sender_, Bravevia.MotionControl.Core.ChannelStateChangeEventArgs e_)
         {
-            if (e_.NewState == Bravevia.MotionControl.Core.ChannelState.csReady &&
-                e_.OldState != Bravevia.MotionControl.Core.ChannelState.csReady)
+            if (e_.NewState == Bravevia.MotionControl.Core.ChannelState.Idle &&
+                e_.OldState != Bravevia.MotionControl.Core.ChannelState.Idle)
             {
                 _SetG00CollideTime();
             }

@@ -12,7 +12,7 @@ using System.Runtime.ExceptionServices;
 /// Focus control: actual and target focus position, moving to the target either while idle or
 /// during a running job, and readiness queries.
 /// </summary>
-public interface CFCImp
+public interface IFocusControl
 {
    
     double GetActualFocusPosition();

@@ -3,9 +3,7 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Bravevia.Utility.Collections;
 using ZFollowSystem;
-using Bravevia.Instruction;
 using System.Xml;
 
 namespace NcEditor
@@ -67,11 +65,11 @@ namespace NcEditor
 
             // Follow memory is reset only on the edge into a stopped state (Idle or Error) from a
             // running one. Idle to Error or Error to Idle does not reset it again.
-            if (nNewState == ChannelState.Idle || nNewState == ChannelState.Error)
+            if (nNewState == ChannelState.Idle || nNewState == ChannelState.Estop)
             {
                 ChannelState nOldState = e_.OldState;
 
-                if (nOldState != ChannelState.Idle && nOldState != ChannelState.Error)
+                if (nOldState != ChannelState.Idle && nOldState != ChannelState.Estop)
                 {
                     BranchDll.ResetFollowMomery(m_pDoer);
                 }

@@ -122,13 +122,13 @@ namespace NcEditor
             // tick without checking for null.
             m_pMainPort = RefBitPortManager.GetBitPort("MainPort");
 
-            DynamicDataManager dataMgr = MCRuntime.Instance.DataManager.Dynamic;
+            ParameterManager dataMgr = MCRuntime.Instance.DataManager.Dynamic;
             ParameterCategoryNode cgDynamic = dataMgr.Create(this.Name);
             // The online counter is registered as dynamic data and the offline counter as a
             // parameter, so the two are stored by different managers.
             cgDynamic.CreateParamterNode<Int64>("MainPortTime", ParameterUnit.None, this.GetMainPortTime, this.SetMainPortTime);
 
-            ParameterDataManager paraMgr = MCRuntime.Instance.DataManager.Parameter;
+            ParameterManager paraMgr = MCRuntime.Instance.DataManager.Parameter;
             ParameterCategoryNode cgOption = paraMgr.Create(this.Name);
             cgOption.CreateParamterNode<Int64>("MainPortTime2", ParameterUnit.None, this.GetMainPortTime2, this.SetMainPortTime2);
         }

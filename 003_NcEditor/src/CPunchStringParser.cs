@@ -101,7 +101,7 @@ namespace NcEditor
 			// ignored.
 			if (m_bIsParsing == true)
 			{
-				if (e.NewState == ChannelState.Executing)//继续运行
+				if (e.NewState == ChannelState.Running)//继续运行
 				{
 					m_bIsStopping = false;
 					// Resuming from a pause restarts the whole routine from the first step rather
@@ -112,13 +112,13 @@ namespace NcEditor
 					}
 					m_bIsPausing = false;
 				}
-				else if (e.NewState == ChannelState.Syn)//从运行中进入跳步状态
+				else if (e.NewState == ChannelState.Lock)//从运行中进入跳步状态
 				{//G04 Rx 跳步才触发 m_bIsParsing == true
 					m_bIsPausing = true;
 					m_bIsStopping = false;
 					m_pContinuingResetEvent.Set();
 				}
-				else if (e.NewState == ChannelState.Reset)
+				else if (e.NewState == ChannelState.Idle)
 				{
 					m_bIsStopping = true;
 					m_bIsPausing = false;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Security.Permissions;
-using NcInterpWarp;
 using System.Windows.Forms;
 
 namespace NcEditor
@@ -82,59 +81,59 @@ namespace NcEditor
             ParameterCategoryNode paramCateNode = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             // Tube type is limited to 0 through 3 by GetTubeTypeVerify.
             paramCateNode.CreateParamterNode<int>("TubeType",
-               ParameterUnit.Number,
+               ParameterUnit.None,
                this.GetTubeType,this.SetTubeType,this.InitializeTubeType,
                GetTubeTypeProperty,
                GetTubeTypeVerify);
             paramCateNode.CreateParamterNode<double>("ConfigWidth",
-               ParameterUnit.Meter,
+               ParameterUnit.Length,
                this.GetConfigWidth, this.SetConfigWidth, this.InitializeConfigWidth,
                GetConfigWidthProperty,
                GetConfigWidthVerify);
             paramCateNode.CreateParamterNode<double>("ConfigHeight",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetConfigHeight, this.SetConfigHeight, this.InitializeConfigHeight,
                 GetConfigHeightProperty,
                 GetConfigHeightVerify);
             paramCateNode.CreateParamterNode<double>("ConfigRadius",
-            ParameterUnit.Meter,
+            ParameterUnit.Length,
             this.GetConfigRadius, this.SetConfigRadius, this.InitializeConfigRadius,
             GetConfigRadiusProperty,
             GetConfigRadiusVerify);
             paramCateNode.CreateParamterNode<double>("ConfigThickness",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetConfigThickness, this.SetConfigThickness, this.InitializeConfigThickness,
                 GetConfigThicknessProperty,
                 GetConfigThicknessVerify);
             paramCateNode.CreateParamterNode<double>("TubeLength",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetTubeLength, this.SetTubeLength, this.InitializeTubeLength,
                 GetTubeLengthProperty,
                 GetTubeLengthVerify);
             paramCateNode.CreateParamterNode<double>("CircleTubeRadius",
-               ParameterUnit.Meter,
+               ParameterUnit.Length,
                this.GetCircleTubeRadius,this.SetCircleTubeRadius,this.InitializeCircleTubeRadius,
                GetCircleTubeRadiusProperty,
                GetCircleTubeRadiusVerify);
             
             paramCateNode.CreateParamterNode<double>("WaistTubeWidth",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetWaistTubeWidth, this.SetWaistTubeWidth, this.InitializeWaistTubeWidth,
                 GetWaistTubeWidthProperty,
                 GetWaistTubeWidthVerify);
             paramCateNode.CreateParamterNode<double>("WaistTubeHeight",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetWaistTubeHeight, this.SetWaistTubeHeight, this.InitializeWaistTubeHeight,
                 GetWaistTubeHeightProperty,
                 GetWaistTubeHeightVerify);
             
             paramCateNode.CreateParamterNode<double>("OvalTubeLongRadius",
-               ParameterUnit.Meter,
+               ParameterUnit.Length,
                this.GetOvalTubeLongRadius,  this.SetOvalTubeLongRadius, this.InitializeOvalTubeLongRadius,
                GetOvalTubeLongRadiusProperty,
                GetOvalTubeLongRadiusVerify);
             paramCateNode.CreateParamterNode<double>("OvalTubeShortRadius",
-                ParameterUnit.Meter,
+                ParameterUnit.Length,
                 this.GetOvalTubeShortRadius, this.SetOvalTubeShortRadius, this.InitializeOvalTubeShortRadius,
                 GetOvalTubeShortRadiusProperty,
                 GetOvalTubeShortRadiusVerify);
@@ -162,55 +161,55 @@ namespace NcEditor
               this.GetDegreeTaskStart
               );
             stateCateNode.CreateParamterNode<double>("StartupVelocity",
-                ParameterUnit.Velocity,
+                ParameterUnit.VelocitySecond,
                 this.GetStartupVelocity, this.SetStartupVelocity, this.InitializeStartupVelocity,
                 GetStartupVelocityProperty, null);
             stateCateNode.CreateParamterNode<double>("SpeedG00Rev",
-              ParameterUnit.Velocity,
+              ParameterUnit.VelocitySecond,
               this.GetSpeedG00Rev, this.SetSpeedG00Rev, this.InitializeSpeedG00Rev,
               GetSpeedG00RevProperty, null);
             stateCateNode.CreateParamterNode<double>("MaxVelocity",
-                ParameterUnit.Velocity,
+                ParameterUnit.VelocitySecond,
                 this.GetMaxVelocity, this.SetMaxVelocity, this.InitializeMaxVelocity,
                 GetMaxVelocityProperty, null);
             stateCateNode.CreateParamterNode<double>("MaxAcceleration",
-                ParameterUnit.Acceleration,
+                ParameterUnit.Accelerator,
                 this.GetMaxAcceleration, this.SetMaxAcceleration, this.InitializeMaxAcceleration,
                 GetMaxAccelerationProperty,
                 GetMaxAccelerationVerify);
             stateCateNode.CreateParamterNode<double>("MaxAccAcc",
-                ParameterUnit.AccAcc,
+                ParameterUnit.AccAccelerator,
                 this.GetMaxAccAcc, this.SetMaxAccAcc, this.InitializeMaxAccAcc,
                 GetMaxAccAccProperty, GetMaxAccAccVerify);
             stateCateNode.CreateParamterNode<double>("JogVelocityQuick",
-                ParameterUnit.Velocity,
+                ParameterUnit.VelocitySecond,
                 this.GetJogVelocityQuick, this.SetJogVelocityQuick, this.InitializeJogVelocityQuick,
                 GetJogVelocityQuickProperty, null);
             stateCateNode.CreateParamterNode<double>("JogVelocity",
-                ParameterUnit.Velocity,
+                ParameterUnit.VelocitySecond,
                 this.GetJogVelocity, this.SetJogVelocity, this.InitializeJogVelocity,
                 GetJogVelocityProperty, null);
             stateCateNode.CreateParamterNode<double>("IncVelocity",
-                ParameterUnit.Velocity,
+                ParameterUnit.VelocitySecond,
                 this.GetIncVelocity, this.SetIncVelocity, this.InitializeIncVelocity,
                 GetIncVelocityProperty, null);
             
             // The MiddleOffset nodes have no property or verify callbacks, so any value is
             // accepted.
             stateCateNode.CreateParamterNode<double>("MiddleOffset2",
-                  ParameterUnit.Number,
+                  ParameterUnit.None,
                   this.GetMiddleOffset2, this.SetMiddleOffset2, this.InitializeMiddleOffset2,
                   null, null);
             stateCateNode.CreateParamterNode<double>("MiddleOffset3",
-                  ParameterUnit.Number,
+                  ParameterUnit.None,
                   this.GetMiddleOffset3, this.SetMiddleOffset3, this.InitializeMiddleOffset3,
                   null, null);
             stateCateNode.CreateParamterNode<double>("MiddleOffset4",
-                  ParameterUnit.Number,
+                  ParameterUnit.None,
                   this.GetMiddleOffset4, this.SetMiddleOffset4, this.InitializeMiddleOffset4,
                   null, null);
             stateCateNode.CreateParamterNode<int>("DiameterError",
-               ParameterUnit.Number,
+               ParameterUnit.None,
                this.GetDiameterError, this.SetDiameterError);
         }
         /// <summary>

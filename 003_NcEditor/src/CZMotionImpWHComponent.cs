@@ -12,7 +12,6 @@ using ZFollowSystem;
 using ZFollowSystem.Actions;
 using ZFollowSystem.Actions.ZAxeActions;
 using ZFollowSystem.Motions;
-using ZFollowSystem.Events;
 
 namespace NcEditor
 {
@@ -189,11 +188,11 @@ namespace NcEditor
 
 			ParameterCategoryNode parameterNode = MCRuntime.Instance.DataManager.Parameter.Create(Name);
 			ParameterCategoryNode StateNode = MCRuntime.Instance.DataManager.State.Create(Name);
-			parameterNode.CreateParamterNode<double>("FBTolerance", ParameterUnit.MCUnit, GetFBTolerance, SetFBTolerance, GetFBToleranceProperty);
-			parameterNode.CreateParamterNode<double>("Velocity", ParameterUnit.KMCUnit, GetVelocity, SetVelocity, InitializeVelocity, GetVelocityProperty);
+			parameterNode.CreateParamterNode<double>("FBTolerance", ParameterUnit.Length, GetFBTolerance, SetFBTolerance, GetFBToleranceProperty);
+			parameterNode.CreateParamterNode<double>("Velocity", ParameterUnit.VelocitySecond, GetVelocity, SetVelocity, InitializeVelocity, GetVelocityProperty);
 
 			ParameterCategoryNode dynamicNode = MCRuntime.Instance.DataManager.Dynamic.Create(Name);
-			dynamicNode.CreateParamterNode<double>("Position", ParameterUnit.MCUnit, GetPosition);
+			dynamicNode.CreateParamterNode<double>("Position", ParameterUnit.Length, GetPosition);
 
 			StateNode.CreateParamterNode<bool>("IsInPunch", GetIsInPunch, SetIsInPunch);
 

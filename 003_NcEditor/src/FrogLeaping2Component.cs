@@ -146,9 +146,9 @@ namespace NcEditor
 
             ParameterCategoryNode cate = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             cate.CreateParamterNode<bool>("Enable", ParameterUnit.None, new Func<bool>(GetEnable), new Action<bool>(SetEnable), new Func<ParameterProperty>(GetEnableProperty));
-            cate.CreateParamterNode<int>("MaxLeapingTime", ParameterUnit.MiliSecond, new Func<int>(GetMaxLeapingTime), new Action<int>(SetMaxLeapingTime), new Func<ParameterProperty>(GetMaxLeapingTimeProperty), new Func<IParameterVerify>(GetMaxLeapingTimeVerify));
+            cate.CreateParamterNode<int>("MaxLeapingTime", ParameterUnit.Millisecond, new Func<int>(GetMaxLeapingTime), new Action<int>(SetMaxLeapingTime), new Func<ParameterProperty>(GetMaxLeapingTimeProperty), new Func<IParameterVerify>(GetMaxLeapingTimeVerify));
             cate.CreateParamterNode<double>("SafetyFactor", ParameterUnit.None, new Func<double>(GetSafetyFactor), new Action<double>(SetSafetyFactor), new Func<ParameterProperty>(GetSafetyFactorProperty), new Func<IParameterVerify>(GetSafetyFactorVerify));
-            cate.CreateParamterNode<double>("MinLeapingLength", ParameterUnit.MM, new Func<double>(GetMinLeapingLength), new Action<double>(SetMinLeapingLength), new Func<ParameterProperty>(GetMinLeapingLengthProperty), new Func<IParameterVerify>(GetMinLeapingLengthVerify));
+            cate.CreateParamterNode<double>("MinLeapingLength", ParameterUnit.Length, new Func<double>(GetMinLeapingLength), new Action<double>(SetMinLeapingLength), new Func<ParameterProperty>(GetMinLeapingLengthProperty), new Func<IParameterVerify>(GetMinLeapingLengthVerify));
 
             #region 名称
             m_Task = RefComponentManager.GetComponent<AbstractTask>("Task");
