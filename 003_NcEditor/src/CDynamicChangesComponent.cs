@@ -288,6 +288,30 @@ namespace NcEditor
             m_bDryRun = false;
         }
 
+        /// <summary>
+        /// 加工中（空运行除外）主端口打开即为穿孔，碰撞时间切换为 GXX 的
+        /// </summary>
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (m_bRunning && !m_bDryRun && m_MainPort != null && pHeader->CommandType == CommandType.Port
+                && ((CommandPort*)pHeader)->PlcAddress == m_MainPort.Index && ((CommandPort*)pHeader)->Value != 0)
+            {
+                BeginPerforate();
+            }
+            return true;
+        }
+
+        public ParameterProperty GetG00CollideTimeProperty()
+        {
+            return new ParameterProperty { Name = "G00碰撞检测时间", Desc = "空移时的碰撞检测时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetGXXCollideTimeProperty()
+        {
+            return new ParameterProperty { Name = "GXX碰撞检测时间", Desc = "切割时的碰撞检测时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
         public void OnMmTimerElapsed(object sender_, EventArgs e_)
         {
 

@@ -32,6 +32,39 @@ namespace NcEditor
         protected CTubeComponent m_pTubeComponent;
         protected MockRotaryAxis m_pRotaryAxis;
 
+        public CFFOverArrisComponent()
+        {
+            m_pDoer = Module1.ConstructDoer((CFFOverArrisDoer*)Module1.@new((uint)sizeof(CFFOverArrisDoer)));
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        protected void OnDisposing()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+        }
+
+        protected void OnFinalizing()
+        {
+            OnDisposing();
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool Build(IAddInType addInType_, ref string buildError_)
         {

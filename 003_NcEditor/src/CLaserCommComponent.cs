@@ -132,6 +132,39 @@ namespace NcEditor
             return ms_bLogLevelInformation;
         }
 
+        /// <summary>
+        /// 打开激光器通讯
+        /// </summary>
+        public override unsafe void Configure()
+        {
+            ms_pLaserComm = Module1.CreateRS232(m_bCommTypeEthernet ? "Ethernet" : "COM1", m_nLaserType.ToString());
+        }
+
+        protected unsafe bool IsEnable()
+        {
+            return ms_pLaserComm != null;
+        }
+
+        protected unsafe bool GetEmission()
+        {
+            return Module1.GetLaserValue(ms_pLaserComm, "Emission") != 0;
+        }
+
+        protected unsafe void SetEmission(bool bEmission_)
+        {
+            Module1.SetLaserValue(ms_pLaserComm, "Emission", bEmission_ ? 1 : 0);
+        }
+
+        protected unsafe bool GetAimingBeam()
+        {
+            return Module1.GetLaserValue(ms_pLaserComm, "AimingBeam") != 0;
+        }
+
+        protected unsafe void SetAimingBeam(bool bAimingBeam_)
+        {
+            Module1.SetLaserValue(ms_pLaserComm, "AimingBeam", bAimingBeam_ ? 1 : 0);
+        }
+
         protected bool IsEthernet()
         {
             return m_bCommTypeEthernet;

@@ -107,6 +107,22 @@ namespace NcEditor
         }
 
 
+        /// <summary>
+        /// 占用串口登记表的第一个空位，串口号为位置加 1（1～15）。设备没有交出 UART 的 FIFO，
+        /// 控制器端的两个缓冲为空，定时转发不启动。
+        /// </summary>
+        public override void Configure()
+        {
+            for (int i = 0; i < CRS232Component.ms_arrayCRS232Components.Length && this.m_nID == 0u; i++)
+            {
+                if (CRS232Component.ms_arrayCRS232Components[i] == null)
+                {
+                    CRS232Component.ms_arrayCRS232Components[i] = this;
+                    this.m_nID = (uint)i + 1u;
+                }
+            }
+        }
+
         public override void UnInitialize()
         {
             base.Owner.MultimediaTimer.Elapsed -= new EventHandler(OnMmTimerElapsed);

@@ -47,6 +47,7 @@ namespace NcEditor
         public static RS232.CRS232* m_pRS232;
         protected RS232.CRS232Port* m_pRS232Port;
         protected int m_nLaserType;
+        protected int m_nNewLaserType;
         protected int m_nCommunicationType;
         protected bool m_bEthernetEnabled;
         private bool m_bLogLevelInformation;
@@ -112,6 +113,141 @@ namespace NcEditor
         protected IParameterVerify GetCommunicationTypeVerify()
         {
             return ParameterVerifyFactory.Create("[0,10]");
+        }
+
+        /// <summary>
+        /// 按设定的激光器类型和通讯方式（0 串口，1 以太网）打开激光器
+        /// </summary>
+        public override void Configure()
+        {
+            m_nLaserType = m_nNewLaserType;
+            m_bEthernetEnabled = m_nCommunicationType == 1;
+            m_pRS232 = Module1.CreateRS232(m_bEthernetEnabled ? "Ethernet" : "COM1", m_nLaserType.ToString());
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected bool IsEnable()
+        {
+            return m_pRS232 != null;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected bool GetEmission()
+        {
+            return Module1.GetLaserValue(m_pRS232, "Emission") != 0;
+        }
+
+        protected void SetEmission([MarshalAs(UnmanagedType.U1)] bool bEmission_)
+        {
+            Module1.SetLaserValue(m_pRS232, "Emission", bEmission_ ? 1 : 0);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected bool GetAimingBeam()
+        {
+            return Module1.GetLaserValue(m_pRS232, "AimingBeam") != 0;
+        }
+
+        protected void SetAimingBeam([MarshalAs(UnmanagedType.U1)] bool bAimingBeam_)
+        {
+            Module1.SetLaserValue(m_pRS232, "AimingBeam", bAimingBeam_ ? 1 : 0);
+        }
+
+        protected int GetCurrentSetpoint()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "CurrentSetpoint");
+        }
+
+        protected void SetCurrentSetpoint(int nCurrentSetpoint_)
+        {
+            Module1.SetLaserValue(m_pRS232, "CurrentSetpoint", nCurrentSetpoint_);
+        }
+
+        protected double GetPulseWidth()
+        {
+            return Module1.GetLaserValue(m_pRS232, "PulseWidth");
+        }
+
+        protected void SetPulseWidth(double nPulseWidth_)
+        {
+            Module1.SetLaserValue(m_pRS232, "PulseWidth", nPulseWidth_);
+        }
+
+        protected int GetPulseRepetitionRate()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "PulseRepetitionRate");
+        }
+
+        protected void SetPulseRepetitionRate(int nPulseRepetitionRate_)
+        {
+            Module1.SetLaserValue(m_pRS232, "PulseRepetitionRate", nPulseRepetitionRate_);
+        }
+
+        protected int GetDutyCycle()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "DutyCycle");
+        }
+
+        protected void SetDutyCycle(int nDutyCycle_)
+        {
+            Module1.SetLaserValue(m_pRS232, "DutyCycle", nDutyCycle_);
+        }
+
+        protected int GetOutputPowerPer()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "OutputPowerPer");
+        }
+
+        protected void SetOutputPowerPer(int nOutputPowerPer_)
+        {
+            Module1.SetLaserValue(m_pRS232, "OutputPowerPer", nOutputPowerPer_);
+        }
+
+        protected int GetErrorCode()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "ErrorCode");
+        }
+
+        protected int GetDeviceStatus()
+        {
+            return (int)Module1.GetLaserValue(m_pRS232, "DeviceStatus");
+        }
+
+        protected int GetNewLaserType()
+        {
+            return m_nNewLaserType;
+        }
+
+        /// <summary>
+        /// 新的激光器类型在下次启动（Configure）时生效
+        /// </summary>
+        protected void SetNewLaserType(int nNewLaserType_)
+        {
+            m_nNewLaserType = nNewLaserType_;
+        }
+
+        protected ParameterProperty GetLaserTypeProperty()
+        {
+            return new ParameterProperty { Name = "激光器类型", Desc = "激光器类型，重启后生效", EffectTime = ParameterEffectTime.Restart, Level = ParameterLevel.Manufacturer };
+        }
+
+        protected ParameterProperty GetCommunicationTypeProperty()
+        {
+            return new ParameterProperty { Name = "激光器通讯方式", Desc = "0 串口，1 以太网，重启后生效", EffectTime = ParameterEffectTime.Restart, Level = ParameterLevel.Manufacturer };
+        }
+
+        protected void ReleaseResources()
+        {
+            ReleaseNativeResources();
+        }
+
+        protected void ReleaseNativeResources()
+        {
+            if (m_pRS232 != null)
+            {
+                Module1.DestroyLaserCommObject(m_pRS232);
+                m_pRS232 = null;
+            }
         }
 
         protected IParameterVerify GetLaserTypeVerify()

@@ -29,8 +29,12 @@ namespace NcEditor
                 // SetSynPortByVersion copies values from the caches.
                 this.m_nPortAddr = 624u;
                 this.m_nPortMask = 1u;
-                this.m_pnPortAddrCache = null;
-                this.m_pnPortMaskCache = null;
+                // 两组同步端口（版本 1 用第 0 组，其它版本用第 1 组），未配置时为默认值
+                this.m_pnPortAddrCache = (uint*)Module1.@new(8u);
+                this.m_pnPortMaskCache = (uint*)Module1.@new(8u);
+                this.m_pnPortAddrCache[0] = this.m_pnPortAddrCache[1] = this.m_nPortAddr;
+                this.m_pnPortMaskCache[0] = this.m_pnPortMaskCache[1] = this.m_nPortMask;
+                this.m_pDoer = Module1.ConstructDoer((CScanCuttingDoer*)Module1.@new((uint)sizeof(CScanCuttingDoer)));
                 this.m_pTaskWithSelect = null;
                 CScanCuttingComponent.ms_instance = this;
                 bConstructed = true;
@@ -389,7 +393,102 @@ namespace NcEditor
         }
         #endregion
 
+        #region IPostprocessing成员
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(this.m_pDoer, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(this.m_pDoer, pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            Module1.ClearDoer(this.m_pDoer);
+        }
+        #endregion
+
+        /// <summary>
+        /// 扩展指令 ${ext:OpenScanCutting=1/0} 打开或关闭扫描切割
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (this._IsExtM801(strText))
+                {
+                    this._TrySCMode(strText);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 把扫描模式交给执行器
+        /// </summary>
+        public unsafe void UpdateScanMode()
+        {
+            this.m_pDoer->m_bScanMode = (byte)(this.m_bEnableScanMode ? 1 : 0);
+        }
+
+        public ParameterProperty GetBufferCountProperty()
+        {
+            return new ParameterProperty { Name = "扫描缓冲条数", Desc = "扫描切割缓冲的指令条数", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetPreOpenPortTimeProperty()
+        {
+            return new ParameterProperty { Name = "提前开光时间", Desc = "扫描切割提前打开出光口的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetPostClosePortTimeProperty()
+        {
+            return new ParameterProperty { Name = "延后关光时间", Desc = "扫描切割延后关闭出光口的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetVersionProperty()
+        {
+            return new ParameterProperty { Name = "扫描切割版本", Desc = "扫描切割版本", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetPolarityProperty()
+        {
+            return new ParameterProperty { Name = "出光口极性", Desc = "扫描切割出光口的有效电平", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
         #region ====保护方法====
+        /// <summary>
+        /// 按版本选择同步端口并配置执行器（执行器运行中不接受）
+        /// </summary>
+        protected unsafe void _UpdateConfigureByVersion()
+        {
+            IMCBitPort gxxPort = RefBitPortManager.GetBitPort("GXXPort");
+            this.SetSynPortByVersion();
+            Module1.InitScanCuttingDoer(this.m_pDoer, this.m_nPortAddr, this.m_nPortMask, gxxPort != null ? gxxPort.Index : -1, this.m_nVersion);
+        }
+
+        protected unsafe void ReleaseResources()
+        {
+            this.ReleaseNativeResources();
+        }
+
+        protected unsafe void ReleaseNativeResources()
+        {
+            Module1.DestructDoer(this.m_pDoer);
+            this.m_pDoer = null;
+            Module1.delete(this.m_pnPortAddrCache);
+            this.m_pnPortAddrCache = null;
+            Module1.delete(this.m_pnPortMaskCache);
+            this.m_pnPortMaskCache = null;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool _IsExtM801(string strText_)
         {

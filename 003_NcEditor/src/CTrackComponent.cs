@@ -255,6 +255,104 @@ namespace NcEditor
             }
         }
 
+        /// <summary>
+        /// 订阅仿真的进入与指令解析（按时间齿轮控制仿真速度并加入轨迹），以及工件坐标偏移的变化
+        /// </summary>
+        public override void Configure()
+        {
+            m_GWorkcoor = RefComponentManager.GetComponent<GWorkcoor>("Workcoor");
+            if (m_GWorkcoor != null)
+            {
+                m_GWorkcoor.WorkcoorOffsetChanged += _WorkcoorOffsetChanged;
+            }
+            AbstractTaskMotion pSimulation = RefComponentManager.GetComponent<AbstractTaskMotion>("SimulationMotion");
+            if (pSimulation != null)
+            {
+                pSimulation.Entering += _EnterSimulation;
+                pSimulation.ParserCommand += _ParserSimulateCommand;
+            }
+        }
+
+        /// <summary>
+        /// 实际加工时设备上发的指令加入轨迹
+        /// </summary>
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public bool Process(IntPtr commandPtr_)
+        {
+            _AddendToTrack(commandPtr_);
+            return true;
+        }
+
+        /// <summary>
+        /// 运动帧的终点加入轨迹：解释器的帧带各轴位移，累加到上一个下发坐标；设备上发的帧只有帧头，取通道各轴的位置
+        /// </summary>
+        private bool _AddendToTrack(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (_IsExtM801(strText))
+                {
+                    _TrySCMode(strText);
+                }
+                return true;
+            }
+            if (pHeader->CommandType != CommandType.Down)
+            {
+                return true;
+            }
+            if (pHeader->Size > sizeof(CommandMotion))
+            {
+                double* pDisplacement = (double*)((byte*)pHeader + sizeof(CommandMotion));
+                m_nLastPosX += pDisplacement[0];
+                m_nLastPosY += pDisplacement[1];
+            }
+            else
+            {
+                m_nLastPosX = Owner.Axes[0].Position;
+                m_nLastPosY = Owner.Axes[1].Position;
+            }
+            Machining.TrackNode node = new Machining.TrackNode { m_nType = (int)((CommandMotion*)pHeader)->MotionType, m_nX = m_nLastPosX, m_nY = m_nLastPosY };
+            return Module1.EnqueueTrackNode(null, &node);
+        }
+
+        /// <summary>
+        /// 指令的执行时间（毫秒）：运动帧的帧时间和延时
+        /// </summary>
+        internal static double _GetTime(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Down)
+            {
+                return ((CommandMotion*)pHeader)->Time / 1000.0;
+            }
+            if (pHeader->CommandType == CommandType.Delay)
+            {
+                return ((CommandDelay*)pHeader)->Time;
+            }
+            return 0;
+        }
+
+        private void _Destroy()
+        {
+            if (m_GWorkcoor != null)
+            {
+                m_GWorkcoor.WorkcoorOffsetChanged -= _WorkcoorOffsetChanged;
+            }
+            _Finalize();
+        }
+
+        private void _Finalize()
+        {
+            if (ms_instance == this)
+            {
+                ms_instance = null;
+            }
+            Module1.delete(m_pTimeGear);
+            m_pTimeGear = null;
+        }
+
         unsafe protected static void _WorkcoorOffsetChanged(object sender, EventArgs e_)
         {
             // When no communication target exists, the offset change is ignored.

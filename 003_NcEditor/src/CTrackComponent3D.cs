@@ -204,6 +204,84 @@ namespace NcEditor
             return true;
         }
 
+        /// <summary>
+        /// 订阅仿真的进入与指令解析，取管材构件和旋转轴
+        /// </summary>
+        public override void Configure()
+        {
+            m_GWorkcoor = RefComponentManager.GetComponent<GWorkcoor>("Workcoor");
+            m_pTubeInstance = RefComponentManager.GetComponent<CTubeComponent>("TubeComponent");
+            m_pRotaryAxis = RefComponentManager.GetComponent<MockRotaryAxis>("RotaryAxis");
+            m_arrayNominals = new double[Owner.Axes.Length];
+            AbstractTaskMotion pSimulation = RefComponentManager.GetComponent<AbstractTaskMotion>("SimulationMotion");
+            if (pSimulation != null)
+            {
+                pSimulation.Entering += _EnterSimulation;
+                pSimulation.ParserCommand += _ParserSimulateCommand;
+            }
+        }
+
+        /// <summary>
+        /// 运动帧的终点（名义坐标）加入轨迹：解释器的帧带各轴位移，设备上发的帧取通道各轴的位置。
+        /// 管材坐标变换库不可得，坐标不做变换。
+        /// </summary>
+        private unsafe bool _AddendToTrack(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType != CommandType.Down)
+            {
+                return true;
+            }
+            double* pDisplacement = (double*)((byte*)pHeader + sizeof(CommandMotion));
+            for (int i = 0; i < m_arrayNominals.Length; i++)
+            {
+                m_arrayNominals[i] = pHeader->Size > sizeof(CommandMotion) ? m_arrayNominals[i] + pDisplacement[i] : Owner.Axes[i].Position;
+            }
+            Machining.TrackNode node = new Machining.TrackNode { m_nType = (int)((CommandMotion*)pHeader)->MotionType };
+            node.m_nX = m_arrayNominals.Length > 0 ? m_arrayNominals[0] : 0;
+            node.m_nY = m_arrayNominals.Length > 1 ? m_arrayNominals[1] : 0;
+            node.m_nZ = m_arrayNominals.Length > 2 ? m_arrayNominals[2] : 0;
+            return Module1.EnqueueTrackNode(null, &node);
+        }
+
+        protected static double _GetTime(IntPtr commandPtr_)
+        {
+            return CTrackComponent._GetTime(commandPtr_);
+        }
+
+        /// <summary>
+        /// 下发的运动帧交给脉冲记录管理器（它只在记录打开时保存）
+        /// </summary>
+        protected unsafe void _AddToPulseRecord(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Down)
+            {
+                Machining.SendNode node = new Machining.SendNode { m_nType = (int)pHeader->CommandType, m_nTime = ((CommandMotion*)pHeader)->Time };
+                node.m_nX = Owner.Axes.Length > 0 ? Owner.Axes[0].Position : 0;
+                node.m_nY = Owner.Axes.Length > 1 ? Owner.Axes[1].Position : 0;
+                node.m_nZ = Owner.Axes.Length > 2 ? Owner.Axes[2].Position : 0;
+                Module1.TryAddSendNode(Module1.GetPulseRecordManager(), &node);
+            }
+        }
+
+        private unsafe void _DestructMinaged()
+        {
+            _DestructUnminaged();
+        }
+
+        private unsafe void _DestructUnminaged()
+        {
+            if (ms_instance == this)
+            {
+                ms_instance = null;
+            }
+            Module1.delete(m_pTimeGear);
+            m_pTimeGear = null;
+            Module1.delete(m_pTranslator);
+            m_pTranslator = null;
+        }
+
         protected static unsafe void _EnterSimulation(object sender_, EventArgs e_)
         {
             if (ms_instance != null)

@@ -302,6 +302,13 @@ namespace NcEditor
         {
             return m_nConfigWidth;
         }
+        public void SetConfigWidth(double nWidth_)
+        {
+            if (Math.Abs(nWidth_ - m_nConfigWidth) >= 0.000000001)
+            {
+                m_nConfigWidth = nWidth_;
+            }
+        }
         public void InitializeConfigWidth(double nWidth_)
         {
             m_nConfigWidth = nWidth_;
@@ -316,6 +323,13 @@ namespace NcEditor
         public double GetConfigHeight()
         {
             return m_nConfigHeight;
+        }
+        public void SetConfigHeight(double nHeight_)
+        {
+            if (Math.Abs(nHeight_ - m_nConfigHeight) >= 0.000000001)
+            {
+                m_nConfigHeight = nHeight_;
+            }
         }
         public void InitializeConfigHeight(double nHeight_)
         {
@@ -409,6 +423,10 @@ namespace NcEditor
         {
             return m_nWaistTubeWidth;
         }
+        public void SetWaistTubeWidth(double nWidth_)
+        {
+            m_nWaistTubeWidth = nWidth_;
+        }
         public void InitializeWaistTubeWidth(double nWidth_)
         {
             m_nWaistTubeWidth = nWidth_;
@@ -423,6 +441,10 @@ namespace NcEditor
         public double GetWaistTubeHeight()
         {
             return m_nWaistTubeHeight;
+        }
+        public void SetWaistTubeHeight(double nHeight_)
+        {
+            m_nWaistTubeHeight = nHeight_;
         }
         public void InitializeWaistTubeHeight(double nHeight_)
         {
@@ -442,6 +464,10 @@ namespace NcEditor
         public double GetOvalTubeLongRadius()
         {
             return m_nOvalTubeLongRadius;
+        }
+        public void SetOvalTubeLongRadius(double nLongRadius_)
+        {
+            m_nOvalTubeLongRadius = nLongRadius_;
         }
        
         public void InitializeOvalTubeLongRadius(double nLongRadius_)
@@ -481,6 +507,10 @@ namespace NcEditor
         public double GetCircleTubeRadius()
         {
             return m_nCircleTubeRadiu;
+        }
+        public void SetCircleTubeRadius(double nRadius_)
+        {
+            m_nCircleTubeRadiu = nRadius_;
         }
         public void InitializeCircleTubeRadius(double nRadius_)
         {
@@ -570,6 +600,10 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nStartupVelocity_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
         }
+        public void InitializeStartupVelocity(double nStartupVelocity_)
+        {
+            SetStartupVelocity(nStartupVelocity_);
+        }
         public double GetSpeedG00Rev()
         {
 
@@ -588,6 +622,10 @@ namespace NcEditor
             {
                 throw new ParameterRangeOutOfArgumentException(nSpeedG00Rev_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
+        }
+        public void InitializeSpeedG00Rev(double nSpeedG00Rev_)
+        {
+            SetSpeedG00Rev(nSpeedG00Rev_);
         }
         public double GetMaxVelocity()
         {
@@ -624,6 +662,10 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nMaxVelocity_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
         }
+        public void InitializeMaxVelocity(double nMaxVelocity_)
+        {
+            SetMaxVelocity(nMaxVelocity_);
+        }
      
         public double GetMaxAcceleration()
         {
@@ -651,6 +693,10 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nMaxAcceleration_, 0, 100000);
             }
             
+        }
+        public void InitializeMaxAcceleration(double nMaxAcceleration_)
+        {
+            SetMaxAcceleration(nMaxAcceleration_);
         }
         public IParameterVerify GetMaxAccelerationVerify()
         {
@@ -680,6 +726,10 @@ namespace NcEditor
             }
            
         }
+        public void InitializeMaxAccAcc(double nMaxAccAcc_)
+        {
+            SetMaxAccAcc(nMaxAccAcc_);
+        }
         public IParameterVerify GetMaxAccAccVerify()
         {
             return ParameterVerifyFactory.Create("[0,100000]");
@@ -706,6 +756,10 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nVelocityQuick_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
         }
+        public void InitializeJogVelocityQuick(double nVelocityQuick_)
+        {
+            SetJogVelocityQuick(nVelocityQuick_);
+        }
         public double GetJogVelocity()
         {
             return m_pRefMockRotaryAxis.ArcToAngle(m_pRefJogMotion.Velocity * 60) / 360;
@@ -721,6 +775,10 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nVelocity_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
         }
+        public void InitializeJogVelocity(double nVelocity_)
+        {
+            SetJogVelocity(nVelocity_);
+        }
         public double GetIncVelocity()
         {
             return m_pRefMockRotaryAxis.ArcToAngle(m_pRefIncMotion.Velocity * 60) / 360;
@@ -735,6 +793,10 @@ namespace NcEditor
             {
                 throw new ParameterRangeOutOfArgumentException(nVelocity_, m_pRefMockRotaryAxis.ArcToAngle(e.Min * 60) / 360, m_pRefMockRotaryAxis.ArcToAngle(e.Max * 60) / 360);
             }
+        }
+        public void InitializeIncVelocity(double nVelocity_)
+        {
+            SetIncVelocity(nVelocity_);
         }
         #endregion
 
@@ -845,6 +907,10 @@ namespace NcEditor
         {
             return m_nDiameterError;
         }
+        public void SetDiameterError(int nDiameterError_)
+        {
+            m_nDiameterError = nDiameterError_;
+        }
         #endregion
 
         #endregion
@@ -865,6 +931,85 @@ namespace NcEditor
                 base.Dispose(false);
             }
         }
+
+        #region 参数属性
+        public ParameterProperty GetTubeTypeProperty()
+        {
+            return new ParameterProperty { Name = "管体类型", Desc = "管体类型", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetConfigWidthProperty()
+        {
+            return new ParameterProperty { Name = "矩形管宽度", Desc = "矩形管宽度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetConfigHeightProperty()
+        {
+            return new ParameterProperty { Name = "矩形管高度", Desc = "矩形管高度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetConfigRadiusProperty()
+        {
+            return new ParameterProperty { Name = "矩形管拐角半径", Desc = "矩形管拐角半径", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetConfigThicknessProperty()
+        {
+            return new ParameterProperty { Name = "矩形管壁厚", Desc = "矩形管壁厚", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetTubeLengthProperty()
+        {
+            return new ParameterProperty { Name = "管长", Desc = "管长", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetCircleTubeRadiusProperty()
+        {
+            return new ParameterProperty { Name = "圆管半径", Desc = "圆管半径", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetWaistTubeWidthProperty()
+        {
+            return new ParameterProperty { Name = "腰型管宽度", Desc = "腰型管宽度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetWaistTubeHeightProperty()
+        {
+            return new ParameterProperty { Name = "腰型管高度", Desc = "腰型管高度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetOvalTubeLongRadiusProperty()
+        {
+            return new ParameterProperty { Name = "椭圆管长半径", Desc = "椭圆管长半径", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetOvalTubeShortRadiusProperty()
+        {
+            return new ParameterProperty { Name = "椭圆管短半径", Desc = "椭圆管短半径", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetStartupVelocityProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴起跳速度", Desc = "旋转轴起跳速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+        public ParameterProperty GetSpeedG00RevProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴空程速度", Desc = "旋转轴空程速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetMaxVelocityProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴最大速度", Desc = "旋转轴最大速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+        public ParameterProperty GetMaxAccelerationProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴最大加速度", Desc = "旋转轴最大加速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+        public ParameterProperty GetMaxAccAccProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴最大加加速度", Desc = "旋转轴最大加加速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+        public ParameterProperty GetJogVelocityQuickProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴手动高速", Desc = "旋转轴手动高速", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetJogVelocityProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴手动低速", Desc = "旋转轴手动低速", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        public ParameterProperty GetIncVelocityProperty()
+        {
+            return new ParameterProperty { Name = "旋转轴步进速度", Desc = "旋转轴步进速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+        #endregion
 
         #region 字段声明
         

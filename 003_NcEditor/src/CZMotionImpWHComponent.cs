@@ -255,7 +255,29 @@ namespace NcEditor
 			m_pCurrentType = ZMotionType.ZUpSafeHeight;
 			m_pZMotion.MoveDistValue(nDistance_, nVelocity_, m_pCurrentType);
 		}
+
+		// 渐进穿孔：用指定的时间（毫秒）移动指定的高度
+		public virtual void DoConPerAction(double nHeight_, int nTime_)
+		{
+			m_pPunchAction.DoZConPer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "MoveGivenDis({0},{1})", nHeight_, nTime_));
+		}
+
+		// 分段穿孔：高度和时间平分为若干段
+		public virtual void DoSegPerAction(double nHeight_, int nTime_, int nSegments_)
+		{
+			m_pPunchAction.DoZSegPer(string.Format(System.Globalization.CultureInfo.InvariantCulture, "G65{{MoveGivenDis({0},{1})}}H={2}", nHeight_ / nSegments_, nTime_ / nSegments_, nSegments_));
+		}
 		#endregion
+
+		public ParameterProperty GetFBToleranceProperty()
+		{
+			return new ParameterProperty { Name = "Z轴反馈误差", Desc = "Z轴到位时允许的反馈误差", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+		}
+
+		public ParameterProperty GetVelocityProperty()
+		{
+			return new ParameterProperty { Name = "Z轴速度", Desc = "Z轴定位速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+		}
 
 		#region Z轴事件处理
 		private void _NextReady(object sender_, ZMotionFinish e_)

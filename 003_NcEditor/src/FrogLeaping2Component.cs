@@ -21,6 +21,82 @@ namespace NcEditor
 
         public static CFrogLeapingComponent2 ms_instance;
 
+        public unsafe CFrogLeapingComponent2()
+        {
+            m_pDoer = Module1.ConstructDoer((CFrogLeapingDoer2*)Module1.@new((uint)sizeof(CFrogLeapingDoer2)));
+            // 执行器的参数从各自校验范围的下限起步
+            m_pDoer->m_nMathTolerance = 1.0;
+            m_pDoer->m_nMinCmdTime = 10;
+            m_pDoer->m_nMinLeapingLength = 0.01;
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        //是否蛙跳
+        public bool GetEnable()
+        {
+            return m_bFrogLeaping;
+        }
+
+        public void SetEnable(bool bEnable_)
+        {
+            m_bFrogLeaping = bEnable_;
+        }
+
+        /// <summary>
+        /// 蛙跳时由执行器接管等待端口（Syn）指令
+        /// </summary>
+        public unsafe bool HandleSyn(void* pCmdHeader_)
+        {
+            return m_bFrogLeaping && ((CommandHeader*)pCmdHeader_)->CommandType == CommandType.SynNo;
+        }
+
+        public ParameterProperty GetEnableProperty()
+        {
+            return new ParameterProperty { Name = "蛙跳", Desc = "空移时Z轴不落下，直接跳到下一段", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetMaxLeapingTimeProperty()
+        {
+            return new ParameterProperty { Name = "蛙跳超时时间", Desc = "逾时未完成时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetSafetyFactorProperty()
+        {
+            return new ParameterProperty { Name = "蛙跳安全系数", Desc = "蛙跳安全系数", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetMinLeapingLengthProperty()
+        {
+            return new ParameterProperty { Name = "最小蛙跳长度", Desc = "空移短于此长度时不蛙跳", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        protected unsafe void OnDestroy()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+        }
+
+        protected void OnFinalize()
+        {
+            OnDestroy();
+        }
+
         //逾时未完成时间（ms）
         public unsafe int GetMaxLeapingTime()
         {
