@@ -110,3 +110,18 @@ void *LoadLibrary(const char *name) { return dlopen(name, RTLD_NOW); }
 void *GetProcAddress(void *module, const char *name) { return module ? dlsym(module, name) : NULL; }
 int FreeLibrary(void *module) { return module && dlclose(module) == 0; }
 int GetLastError(void) { return errno; }
+
+/* ---- kernel32: clock and sleep ---- */
+
+uint32_t GetTickCount(void)
+{
+    struct timespec ts;
+    clock_gettime(CLOCK_MONOTONIC, &ts);
+    return (uint32_t)(ts.tv_sec * 1000u + ts.tv_nsec / 1000000);
+}
+
+void Sleep(uint32_t ms)
+{
+    struct timespec ts = { ms / 1000, (long)(ms % 1000) * 1000000L };
+    nanosleep(&ts, NULL);
+}
