@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Bravevia.MotionControl.Core;
@@ -79,17 +80,26 @@ namespace Tests
         {
         }
 
-        public RuntimeFixture(string directory)
+        /// <summary>A runtime whose configuration gets the given add-in files (name, text) added or replaced.</summary>
+        public RuntimeFixture(IDictionary<string, string> addIns) : this(NewDirectory(), addIns)
+        {
+        }
+
+        public RuntimeFixture(string directory, IDictionary<string, string> addIns = null)
         {
             Directory = directory;
             string config = Path.Combine(directory, "config");
             System.IO.Directory.CreateDirectory(config);
-            foreach (string file in System.IO.Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config")))
+            foreach (string file in System.IO.Directory.GetFiles(ShippedConfig))
                 File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
+            foreach (KeyValuePair<string, string> addIn in addIns ?? new Dictionary<string, string>())
+                File.WriteAllText(Path.Combine(config, addIn.Key), addIn.Value);
             Application = new TestApplication();
             Runtime = new MCRuntime(directory) { Application = Application };
             Runtime.Start();
         }
+
+        public static string ShippedConfig { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"); } }
 
         public string Directory { get; private set; }
         public MCRuntime Runtime { get; private set; }

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Bravevia.MotionControl.Core;
+using NcEditor;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The laser-cutting add-ins (003) of the shipped configuration (config/NcEditor.addin): the NC task with
+    /// its post-processing stages, the laser links on the simulated laser (stubs/nceditor), the main-port
+    /// time, the track, and the tube set-up on a rotary axis A added by a test add-in.
+    /// </summary>
+    public unsafe class NcEditorTests
+    {
+        private static string Sample { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.nc"); } }
+
+        private static void WaitKernelReady(RuntimeFixture rt)
+        {
+            bool ready = false;
+            rt.Kernel.MultimediaTimer.Post(o => ready = true, null);
+            Assert.True(RuntimeFixture.WaitFor(() => ready));
+        }
+
+        private static CommandType TypeOf(byte[] command)
+        {
+            fixed (byte* header = command) return ((CommandHeader*)header)->CommandType;
+        }
+
+        /// <summary>Runs sample.nc as TaskReal0 and returns every command the task hands to the channel.</summary>
+        private static List<byte[]> RunSample(RuntimeFixture rt)
+        {
+            WaitKernelReady(rt);
+            Bravevia.Motion.Task.Task task = rt.Get<Bravevia.Motion.Task.Task>("/Kernel0/Channel0/Task0");
+            TaskReal real = rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0");
+            List<byte[]> commands = new List<byte[]>();
+            real.ParserCommand += (s, e) =>
+            {
+                byte[] command = new byte[((CommandHeader*)e.Command)->Size];
+                Marshal.Copy(e.Command, command, 0, command.Length);
+                commands.Add(command);
+                e.IsProcessed = true;
+            };
+            Assert.True(task.LoadFile(Sample));
+            Assert.True(real.Enter());
+            Assert.True(RuntimeFixture.WaitFor(() => !real.IsEntered && !real.IsLeaving && task.IsIdle
+                && rt.Channel0.ChannelState == ChannelState.Idle));
+            Assert.Equal(2, rt.Channel0.Axes[0].Position, 3);
+            Assert.Equal(1, rt.Channel0.Axes[1].Position, 3);
+            return commands;
+        }
+
+        [Fact]
+        public void SampleThroughThePostprocessingStagesGivesThePlainTasksFramesAndPorts()
+        {
+            string plainTask = Regex.Replace(File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Task.addin")),
+                "<Task Class=\"NcEditor.CTaskWithPostprocessings, NcEditor\"(.*?)</Task>",
+                "<Task Class=\"Bravevia.Motion.Task.Task, Bravevia.Motion.Task\" ComponentName=\"Task0\" OwnerName=\"Channel0\" />",
+                RegexOptions.Singleline);
+            List<byte[]> plain, off, on;
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "Task.addin", plainTask } }))
+            {
+                Assert.IsType<Bravevia.Motion.Task.Task>(rt.Get<object>("/Kernel0/Channel0/Task0"));
+                plain = RunSample(rt);
+            }
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.IsType<CTaskWithPostprocessings>(rt.Get<object>("/Kernel0/Channel0/Task0"));
+                off = RunSample(rt);
+            }
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                rt.Runtime.DataManager.SetParameterValue("ScanCutting0_Enable", true);
+                rt.Runtime.DataManager.SetParameterValue("FrogLeaping20_Enable", true);
+                on = RunSample(rt);
+            }
+
+            Assert.Contains(plain, c => TypeOf(c) == CommandType.Port);
+            Assert.Equal(plain, off);
+            Assert.Equal(plain, on);
+        }
+
+        [Fact]
+        public void LaserValuesRoundTripAndTheCommunicationTypeTakesEffectAtTheNextStart()
+        {
+            string directory = RuntimeFixture.NewDirectory();
+            using (RuntimeFixture rt = new RuntimeFixture(directory))
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_Enable"));
+                Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
+                data.SetParameterValue("RS232LaserComponent1_Emission", true);
+                data.SetParameterValue("RS232LaserComponent1_CurrentSetpoint", 55);
+                data.SetParameterValue("RS232LaserComponent1_PulseWidth", 0.25);
+                data.SetParameterValue("LaserComm0_AimingBeam", true);
+
+                Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_Emission"));
+                Assert.Equal(55, data.GetParameterValue("RS232LaserComponent1_CurrentSetpoint"));
+                Assert.Equal(0.25, data.GetParameterValue("RS232LaserComponent1_PulseWidth"));
+                Assert.Equal(0, data.GetParameterValue("RS232LaserComponent1_ErrorCode"));
+                Assert.Equal(true, data.GetParameterValue("LaserComm0_AimingBeam"));
+                // The two links are two lasers: the aiming beam of one leaves the other's as it was.
+                Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_AimingBeam"));
+                Assert.False(Module1.IsEthernetLaserEnabled());
+
+                data.SetParameterValue("RS232LaserComponent1_CommunicationType", 1);
+                data.SetParameterValue("RS232LaserComponent1_NewLaserType", 3);
+                Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
+                Assert.Equal(0, data.GetParameterValue("RS232LaserComponent1_LaserType"));
+            }
+            using (RuntimeFixture rt = new RuntimeFixture(directory))
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
+                Assert.Equal(3, data.GetParameterValue("RS232LaserComponent1_LaserType"));
+                Assert.True(Module1.IsEthernetLaserEnabled());
+                Assert.Equal(3, Module1.GetEthernetLaserType());
+                Assert.False(Module1.SetEthernetLaserCurrent(1, 30));
+                Assert.True(Module1.SetEthernetLaserCurrent(3, 30));
+                Assert.Equal(30, data.GetParameterValue("RS232LaserComponent1_CurrentSetpoint"));
+            }
+            Assert.False(Module1.IsEthernetLaserEnabled());
+        }
+
+        [Fact]
+        public void MainPortTimeGrowsOnlyWhileTheLaserIsOn()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                MCDataManager data = rt.Runtime.DataManager;
+                BitPortManager ports = rt.Get<BitPortManager>("/Kernel0/BitPortManager0");
+                Thread.Sleep(50);
+                Assert.Equal(0L, data.GetParameterValue("MainPortTime0_MainPortTime"));
+
+                ports.SetBitValue(257, true);
+                Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(257)));
+                Thread.Sleep(300);
+                ports.SetBitValue(257, false);
+                Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(257)));
+                Thread.Sleep(50);
+
+                long time = (long)data.GetParameterValue("MainPortTime0_MainPortTime");
+                Assert.InRange(time, 250, 1000);
+                Assert.Equal(time, (long)data.GetParameterValue("MainPortTime0_MainPortTime2"));
+                Thread.Sleep(100);
+                Assert.Equal(time, (long)data.GetParameterValue("MainPortTime0_MainPortTime"));
+                Assert.Equal(time, CMPComponent.GetTime());
+            }
+        }
+
+        [Fact]
+        public void TrackNodesFollowTheFramesOfARun()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Machining.TrackNode node;
+                while (Module1.TrackNodes.TryDequeue(out node)) { }
+                List<byte[]> commands = RunSample(rt);
+
+                List<Machining.TrackNode> nodes = new List<Machining.TrackNode>(Module1.TrackNodes);
+                Assert.Equal(commands.FindAll(c => TypeOf(c) == CommandType.Down).Count, nodes.Count);
+                Assert.Contains(nodes, n => Math.Abs(n.m_nX - 10) < 1e-6 && Math.Abs(n.m_nY - 5) < 1e-6);
+                Assert.Equal(2, nodes[nodes.Count - 1].m_nX, 6);
+                Assert.Equal(1, nodes[nodes.Count - 1].m_nY, 6);
+            }
+        }
+
+        /// <summary>Channel0 with X, Y and a rotary axis A (008 MockRotaryAxis, kernel axis 3) and the tube component on it.</summary>
+        private static Dictionary<string, string> TubeAddIns()
+        {
+            string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
+                .Replace("<Channel Class=", "<Axis Class=\"Bravevia.MotionControl.Core.MockRotaryAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisA\" OwnerName=\"Kernel0\" Index=\"3\" Description=\"A\" />\n    <Channel Class=")
+                .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
+                    "<Frame ChannelName=\"Channel0\" NumOfAxis=\"3\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /></Frame>");
+            const string tube = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
+  <Tube Class=""NcEditor.CTubeComponent, NcEditor"" ComponentName=""TubeComponent0"" OwnerName=""Kernel0"">
+    <RefComponents>
+      <RefComponent Name=""Axis"" Path=""/Kernel0/AxisA"" />
+      <RefComponent Name=""Task"" Path=""/Kernel0/Channel0/Task0"" />
+      <RefComponent Name=""Workcoor"" Path=""/Kernel0/Channel0/GWorkcoor0"" />
+      <RefComponent Name=""JogMotion"" Path=""/Kernel0/Channel0/JogMotion0"" />
+      <RefComponent Name=""IncMotion"" Path=""/Kernel0/Channel0/IncreaseMotion0"" />
+    </RefComponents>
+  </Tube>
+</Path></AddIn>";
+            return new Dictionary<string, string> { { "Runtime.addin", runtime }, { "Tube.addin", tube } };
+        }
+
+        [Fact]
+        public void TubeSetUpConvertsRotarySpeedsAndFoldsTheCutWorkcoor()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                CTubeComponent tube = rt.Get<CTubeComponent>("/Kernel0/TubeComponent0");
+                MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
+                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
+                GWorkcoor workcoor = rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
+                Assert.Same(a, rt.Channel0.Axes[2]);
+
+                data.SetParameterValue("TubeComponent0_TubeType", 0);
+                data.SetParameterValue("TubeComponent0_ConfigWidth", 80.0);
+                Assert.Equal(80.0, data.GetParameterValue("TubeComponent0_ConfigWidth"));
+
+                // Rotary speeds are shown in rev/min: one turn a minute is 360 degrees in 60 s.
+                data.SetParameterValue("TubeComponent0_JogVelocity", 2.0);
+                Assert.Equal(a.AngleToArc(720) / 60, jog.Velocity, 9);
+                Assert.Equal(2.0, (double)data.GetParameterValue("TubeComponent0_JogVelocity"), 9);
+
+                // The cut work coordinate of A is folded into [-30, 330] degrees.
+                workcoor.SetWorkcoor(2, a.AngleToArc(700));
+                Assert.Equal(700, (double)data.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
+                tube.CutWorkcoor();
+                Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
+                Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeTaskStart"), 6);
+            }
+        }
+    }
+}
