@@ -164,9 +164,10 @@ namespace Tests
 
                 List<Machining.TrackNode> nodes = new List<Machining.TrackNode>(Module1.TrackNodes);
                 Assert.Equal(commands.FindAll(c => TypeOf(c) == CommandType.Down).Count, nodes.Count);
-                Assert.Contains(nodes, n => Math.Abs(n.m_nX - 10) < 1e-6 && Math.Abs(n.m_nY - 5) < 1e-6);
-                Assert.Equal(2, nodes[nodes.Count - 1].m_nX, 6);
-                Assert.Equal(1, nodes[nodes.Count - 1].m_nY, 6);
+                // The positions the board reports are whole pulses.
+                Assert.Contains(nodes, n => Math.Abs(n.m_nX - 10) < 1e-3 && Math.Abs(n.m_nY - 5) < 1e-3);
+                Assert.Equal(2, nodes[nodes.Count - 1].m_nX, 3);
+                Assert.Equal(1, nodes[nodes.Count - 1].m_nY, 3);
             }
         }
 
@@ -174,7 +175,7 @@ namespace Tests
         private static Dictionary<string, string> TubeAddIns()
         {
             string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
-                .Replace("<Channel Class=", "<Axis Class=\"Bravevia.MotionControl.Core.MockRotaryAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisA\" OwnerName=\"Kernel0\" Index=\"3\" Description=\"A\" />\n    <Channel Class=")
+                .Replace("ComponentName=\"AxisZ\" OwnerName=\"Kernel0\" Index=\"2\" Description=\"Z\" />", "ComponentName=\"AxisZ\" OwnerName=\"Kernel0\" Index=\"2\" Description=\"Z\" />\n    <Axis Class=\"Bravevia.MotionControl.Core.MockRotaryAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisA\" OwnerName=\"Kernel0\" Index=\"3\" Description=\"A\" />")
                 .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
                     "<Frame ChannelName=\"Channel0\" NumOfAxis=\"3\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /></Frame>");
             const string tube = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
