@@ -3,7 +3,7 @@
  * Win32 calls that managed code makes, its message target, the post-processing doers and the laser
  * library. Built with gcc as libnceditor.so and mapped by the dllmap of NcEditor.dll.config. It serves
  * only what managed code calls:
- *  - new/delete/FreeMemory, _time64, GetLocalTime, GetTickCount, Sleep;
+ *  - new/delete/FreeMemory, _time64, GetLocalTime, and GetTickCount, Sleep through libwinapi.so;
  *  - SendTargetMessage records the message and returns 0 (the editor's answer, e.g. the look-ahead time);
  *  - the doers pass commands through: PutCommand copies CommandHeader.Size bytes, GetCommand returns them
  *    in order, ClearDoer empties the queue; the cutting algorithms are not rebuilt;
@@ -40,18 +40,7 @@ void GetLocalTime(SYSTEMTIME *st)
     st->wHour = tm.tm_hour; st->wMinute = tm.tm_min; st->wSecond = tm.tm_sec; st->wMilliseconds = ts.tv_nsec / 1000000;
 }
 
-uint32_t GetTickCount(void)
-{
-    struct timespec ts;
-    clock_gettime(CLOCK_MONOTONIC, &ts);
-    return (uint32_t)(ts.tv_sec * 1000u + ts.tv_nsec / 1000000);
-}
-
-void Sleep(uint32_t ms)
-{
-    struct timespec ts = { ms / 1000, (long)(ms % 1000) * 1000000L };
-    nanosleep(&ts, NULL);
-}
+/* GetTickCount and Sleep come from the Windows-API stand-in libwinapi.so, which this library links. */
 
 /* ---- the editor's message target: the last message sent ---- */
 
