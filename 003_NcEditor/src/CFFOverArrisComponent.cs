@@ -56,13 +56,17 @@ namespace NcEditor
 
         protected void OnDisposing()
         {
-            Module1.DestructDoer(m_pDoer);
-            m_pDoer = null;
+            if (Owner != null)
+            {
+                Owner.StateChanged -= new EventHandler<ChannelStateChangeEventArgs>(channel_StateChanged);
+            }
+            OnFinalizing();
         }
 
         protected void OnFinalizing()
         {
-            OnDisposing();
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
