@@ -51,6 +51,7 @@ namespace Bravevia.Utility
         public uint Interval
         {
             get { return interval; }
+            set { interval = value; }
         }
 
         public void Start()
