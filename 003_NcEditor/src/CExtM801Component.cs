@@ -1,9 +1,6 @@
 using Bravevia.Utility;
 using Bravevia.MotionControl.Core;
-using Bravevia.Instruction;
 using System.Runtime.InteropServices;
-using Bravevia.Utility.Collections;
-using NcInterp;
 
 namespace NcEditor
 {

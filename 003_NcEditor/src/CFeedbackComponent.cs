@@ -3,7 +3,6 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Bravevia.Utility.Collections;
 
 namespace NcEditor
 {

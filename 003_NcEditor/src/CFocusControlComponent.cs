@@ -3,7 +3,6 @@ using Bravevia.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System;
-using Bravevia.Utility.Collections;
 
 namespace NcEditor
 {

@@ -3,8 +3,6 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Bravevia.Instruction;
-using Bravevia.Utility.Collections;
 
 namespace NcEditor
 {
