@@ -66,8 +66,8 @@ namespace NcEditor
         {
             base.Initialize();
             ParameterCategoryNode parameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            parameter.CreateParamterNode<int>("G00CollideTime", ParameterUnit.ptInt, GetG00CollideTime, SetG00CollideTime, GetG00CollideTimeProperty, GetG00CollideTimeVerify);
-            parameter.CreateParamterNode<int>("GXXCollideTime", ParameterUnit.ptInt, GetGXXCollideTime, SetGXXCollideTime, GetGXXCollideTimeProperty, GetGXXCollideTimeVerify);
+            parameter.CreateParamterNode<int>("G00CollideTime", ParameterUnit.None, GetG00CollideTime, SetG00CollideTime, GetG00CollideTimeProperty, GetG00CollideTimeVerify);
+            parameter.CreateParamterNode<int>("GXXCollideTime", ParameterUnit.None, GetGXXCollideTime, SetGXXCollideTime, GetGXXCollideTimeProperty, GetGXXCollideTimeVerify);
         }
 
         //CollideTime参数读写相关
@@ -188,8 +188,8 @@ namespace NcEditor
         }
         public void channel_StateChanged(object sender_, Bravevia.MotionControl.Core.ChannelStateChangeEventArgs e_)
         {
-            if (e_.NewState == Bravevia.MotionControl.Core.ChannelState.csReady &&
-                e_.OldState != Bravevia.MotionControl.Core.ChannelState.csReady)
+            if (e_.NewState == Bravevia.MotionControl.Core.ChannelState.Idle &&
+                e_.OldState != Bravevia.MotionControl.Core.ChannelState.Idle)
             {
                 _SetG00CollideTime();
             }
@@ -286,6 +286,30 @@ namespace NcEditor
         public void LeftDryRun()
         {
             m_bDryRun = false;
+        }
+
+        /// <summary>
+        /// 加工中（空运行除外）主端口打开即为穿孔，碰撞时间切换为 GXX 的
+        /// </summary>
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (m_bRunning && !m_bDryRun && m_MainPort != null && pHeader->CommandType == CommandType.Port
+                && ((CommandPort*)pHeader)->PlcAddress == m_MainPort.Index && ((CommandPort*)pHeader)->Value != 0)
+            {
+                BeginPerforate();
+            }
+            return true;
+        }
+
+        public ParameterProperty GetG00CollideTimeProperty()
+        {
+            return new ParameterProperty { Name = "G00碰撞检测时间", Desc = "空移时的碰撞检测时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetGXXCollideTimeProperty()
+        {
+            return new ParameterProperty { Name = "GXX碰撞检测时间", Desc = "切割时的碰撞检测时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
         }
 
         public void OnMmTimerElapsed(object sender_, EventArgs e_)

@@ -3,9 +3,7 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Bravevia.Utility.Collections;
 using ZFollowSystem;
-using Bravevia.Instruction;
 using System.Xml;
 
 namespace NcEditor
@@ -33,6 +31,43 @@ namespace NcEditor
 
         protected CTubeComponent m_pTubeComponent;
         protected MockRotaryAxis m_pRotaryAxis;
+
+        public CFFOverArrisComponent()
+        {
+            m_pDoer = Module1.ConstructDoer((CFFOverArrisDoer*)Module1.@new((uint)sizeof(CFFOverArrisDoer)));
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        protected void OnDisposing()
+        {
+            if (Owner != null)
+            {
+                Owner.StateChanged -= new EventHandler<ChannelStateChangeEventArgs>(channel_StateChanged);
+            }
+            OnFinalizing();
+        }
+
+        protected void OnFinalizing()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+        }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool Build(IAddInType addInType_, ref string buildError_)
@@ -67,11 +102,11 @@ namespace NcEditor
 
             // Follow memory is reset only on the edge into a stopped state (Idle or Error) from a
             // running one. Idle to Error or Error to Idle does not reset it again.
-            if (nNewState == ChannelState.Idle || nNewState == ChannelState.Error)
+            if (nNewState == ChannelState.Idle || nNewState == ChannelState.Estop)
             {
                 ChannelState nOldState = e_.OldState;
 
-                if (nOldState != ChannelState.Idle && nOldState != ChannelState.Error)
+                if (nOldState != ChannelState.Idle && nOldState != ChannelState.Estop)
                 {
                     BranchDll.ResetFollowMomery(m_pDoer);
                 }
