@@ -90,6 +90,12 @@ namespace Bravevia.MotionControl.Core
 
         protected override void OnLeft(object sender, MotionLeaveEventAgrs e)
         {
+            // 设备在清除缓冲前已上发的帧仍会移动轴：等读取线程读完（它每毫秒读一次）再恢复
+            while (Owner.GetUpChannelFifo().GetCount() > 0)
+            {
+                Thread.Sleep(1);
+            }
+            Thread.Sleep(2);
             //离开时恢复保存的位置
             RestoreImportantInfo();
 
