@@ -6,7 +6,7 @@ using ZFollowSystem;
 using System.Windows;
 using Bravevia.Motion.IDE;
 using Bravevia.Utility;
-using ZFollowSystemUI.Commands.ZfsCommands;
+using static ZFollowSystemUI.Commands.ZfsCommands;
 
 namespace ZFollowSystemUI
 {
@@ -16,7 +16,7 @@ namespace ZFollowSystemUI
     /// </summary>
     public class TaskChain
     {
-        public TaskChain(string taskName, string commandName, object parameter, int channelIndex, Action preAction, Action afterAction)
+        public TaskChain(string taskName, string commandName, object parameter, int channelIndex = 0, Action preAction = null, Action afterAction = null)
         {
             TaskName = taskName;
             CommandName = commandName;
@@ -64,7 +64,7 @@ namespace ZFollowSystemUI
             // system stop is issued.
             if (channel.ChannelState != ChannelState.Idle)
             {
-                Log.ShowEvent("o.s.w", LogLevel.Process, CommandName +
+                Log.ShowEvent("o.s.w", LogLevel.Information, CommandName +
                     ZFollowSystemUI.Properties.Resources.Log_Warning_IsNotIdle);
                 Break();
                 return;
@@ -93,7 +93,7 @@ namespace ZFollowSystemUI
                 if (!e.Normal)
                 {
                     IsEnterd = false;
-                    Log.LogEvent("o.s.w", LogLevel.Process, "非正常离开， 本次运动链结束！");
+                    Log.LogEvent("o.s.w", LogLevel.Information, "非正常离开， 本次运动链结束！");
                     Break();
                 }
                 else
@@ -113,7 +113,7 @@ namespace ZFollowSystemUI
                     {
                         if (Next != null)
                         {
-                            Log.LogEvent("o.s.w", LogLevel.Process, "非正常离开， 本次运动链结束！");
+                            Log.LogEvent("o.s.w", LogLevel.Information, "非正常离开， 本次运动链结束！");
                             Break();
                         }
                         SystemStopCmd.Execute(null);
@@ -144,7 +144,7 @@ namespace ZFollowSystemUI
             }
             catch (Exception ex)
             {
-                Bravevia.Motion.IDE.MessageBox.Show("CurrentMotionLeft:" + ex.Message);
+                MCMessageBox.Show("CurrentMotionLeft:" + ex.Message);
             }
         }
 
@@ -161,7 +161,7 @@ namespace ZFollowSystemUI
             var channel = MCRuntime.Instance.CurrentKernel.Channels[ChannelIndex];
             if (channel.ChannelState != ChannelState.Idle)
             {
-                Log.ShowEvent("o.s.w", LogLevel.Process, CommandName +
+                Log.ShowEvent("o.s.w", LogLevel.Information, CommandName +
                     ZFollowSystemUI.Properties.Resources.Log_Warning_IsNotIdle);
                 SystemStopCmd.Execute(null);
                 return;
@@ -180,7 +180,7 @@ namespace ZFollowSystemUI
 
         public void Break()
         {
-            Log.LogEvent("o.s.w", LogLevel.Process, CommandName + "此处运动链被断开！ ");
+            Log.LogEvent("o.s.w", LogLevel.Information, CommandName + "此处运动链被断开！ ");
             // A break always stops the whole system, not just this channel.
             SystemStopCmd.Execute(null);
             if (CurrentTaskMotion != null)

@@ -1,6 +1,6 @@
 using ZFollowSystem;
 using ZFollowSystemUI.Properties;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 using Bravevia.Motion.IDE;
 
 namespace ZFollowSystemUI.Commands

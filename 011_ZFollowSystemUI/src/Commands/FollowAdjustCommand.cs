@@ -2,13 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
-using Bravevia.IDE.DataGridExtension;
 using Bravevia.Motion.IDE;
-using Bravevia.Motion.IDE.WorkbenchExtension;
-using Bravevia.Motion.IDE.IdeTool;
 using Bravevia.Utility;
 using ZFollowSystem.DeviceConnect;
-using ZFollowSystem.Utility;
 using System.Timers;
 using ZFollowSystemUI.Properties;
 

@@ -1,7 +1,7 @@
 using System;
 using Bravevia.Motion.IDE;
 using ZFollowSystem;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 using System.ComponentModel;
 
 namespace ZFollowSystemUI.Commands
@@ -84,7 +84,7 @@ namespace ZFollowSystemUI.Commands
             IsInSampleState = false;
 
             // Starting a sample needs every channel idle, not just channel 1.
-            return ZFollowComponent.IsAllChannelIdle;
+            return ZfsComponents.ZFollowComponent.IsAllChannelIdle;
         }
 
         public override void Execute(object parameter)

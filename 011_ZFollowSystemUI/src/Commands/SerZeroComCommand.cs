@@ -82,11 +82,11 @@ namespace ZFollowSystemUI.Commands
                                                                         if (tempResult == 0xFF) { }
                                                                         else if (tempResult == 0x00)
                                                                         {
-                                                                            Bravevia.Utility.Log.ShowEvent("o.zfs.szc", LogLevel.情报, Properties.Resources.Log_Information_SZCSucceed); //“零速比较成功”
+                                                                            Bravevia.Utility.Log.ShowEvent("o.zfs.szc", LogLevel.Information, Properties.Resources.Log_Information_SZCSucceed); //“零速比较成功”
                                                                         }
                                                                         else
                                                                         {
-                                                                            Bravevia.Utility.Log.ShowEvent("o.zfs.szc", LogLevel.情报, Properties.Resources.Log_Information_SZCFailed);// “零速比较失败”
+                                                                            Bravevia.Utility.Log.ShowEvent("o.zfs.szc", LogLevel.Information, Properties.Resources.Log_Information_SZCFailed);// “零速比较失败”
                                                                         }
                                                                     });
 
@@ -127,13 +127,13 @@ namespace ZFollowSystemUI.Commands
                 // Set right after sending, without waiting for the device; the timer handler later
                 // aligns it with runningPort.
                 this._IsRunning = true;
-                Log.ShowEvent("o.zfs.szc", LogLevel.情报, Properties.Resources.Log_Information_SZCStart); // “零速比较开始”
+                Log.ShowEvent("o.zfs.szc", LogLevel.Information, Properties.Resources.Log_Information_SZCStart); // “零速比较开始”
             }
             else
             {
                 this.packetFifo.SendStop();
                 this._IsRunning = false;
-                Log.ShowEvent("o.zfs.szc", LogLevel.情报, Properties.Resources.Log_Information_SZCBreak); // “零速比较终止”
+                Log.ShowEvent("o.zfs.szc", LogLevel.Information, Properties.Resources.Log_Information_SZCBreak); // “零速比较终止”
             }
 
         }

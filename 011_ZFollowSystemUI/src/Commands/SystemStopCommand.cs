@@ -1,5 +1,5 @@
 using Bravevia.Motion.IDE;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 
 namespace ZFollowSystemUI.Commands
 {

@@ -1,5 +1,5 @@
 using Bravevia.Motion.IDE;
-using ZFollowSystemUI.Commands.ZfsCommands;
+using static ZFollowSystemUI.Commands.ZfsCommands;
 using ZFollowSystem;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;

@@ -1,8 +1,7 @@
 using ZFollowSystem;
-using ZfsConst;
 using Bravevia.Motion.IDE;
 using Bravevia.MotionControl.Core;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 using System.ComponentModel;
 
 namespace ZFollowSystemUI.Commands
@@ -71,7 +70,7 @@ namespace ZFollowSystemUI.Commands
             }
             IsInZBackRefState = false;
 
-            if (!ZFollowComponent.IsChannel1Idle)
+            if (!ZfsComponents.ZFollowComponent.IsChannel1Idle)
             {
                 return false;
             }

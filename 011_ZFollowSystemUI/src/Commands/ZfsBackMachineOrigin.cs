@@ -4,7 +4,7 @@ using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using ZFollowSystem.Override.ZfsLog;
 using ZFollowSystemUI.Properties;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 
 namespace ZFollowSystemUI.Commands
 {

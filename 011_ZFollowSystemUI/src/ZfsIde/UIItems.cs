@@ -19,7 +19,7 @@ namespace ZFollowSystemUI.ZfsIde
         public static List<UIElement> Items = new List<UIElement>();
         public static List<ParaItem> paraitems = new List<ParaItem>();
 
-        private static ParameterLevel _showLevel = ParameterLevel.Normal;
+        private static ParameterLevel _showLevel = ParameterLevel.Manager;
 
         /// <summary>
         /// Starts true so the first GetItems call always builds the panels.

@@ -46,7 +46,7 @@ namespace ZFollowSystemUI.ZfsIde
                 }
                 else
                 {
-                    bIsZFBusy = CurChannel.ChannelState == ChannelState.IDLE;
+                    bIsZFBusy = CurChannel.ChannelState == ChannelState.Idle;
                 }
 
                 // Not idle means busy, so the base check is skipped; the base result is used only

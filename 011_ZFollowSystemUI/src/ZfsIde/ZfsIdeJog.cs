@@ -50,7 +50,7 @@ namespace ZFollowSystemUI.ZfsIde
             {
                 var ch = CurChannel;
 
-                bool isSvcOn = ch.ChannelState == ChannelState.Offline;
+                bool isSvcOn = ch.ChannelState == ChannelState.Idle;
 
                 var releaseLimitJogMotion = ManualJogMotion as IReleaseLimitJogMotion;
                 // An axis sitting on a limit overrides the normal channel check: only the
@@ -61,10 +61,10 @@ namespace ZFollowSystemUI.ZfsIde
                     return !releaseLimitJogMotion.CanReleaseLimit(this.Direction, this.AxisIndex);
                 }
 
-                // Free when the channel is Offline, or when it is in User state and this jog
+                // Free when the channel is Idle, or when it is Running and this jog
                 // motion is the one running it; busy in every other case.
                 if (isSvcOn ||
-                    (ch.ChannelState == ChannelState.User && ch.CurrentMotion == ManualJogMotion))
+                    (ch.ChannelState == ChannelState.Running && ch.CurrentMotion == ManualJogMotion))
                 {
                     return false;
                 }
@@ -93,7 +93,7 @@ namespace ZFollowSystemUI.ZfsIde
             {
                 return;
             }
-            ManualJogMotion.RunAxis(Direction.Stop, AxisIndex);
+            ManualJogMotion.RunAxis(Direction.Undefined, AxisIndex);
         }
 
         protected override void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e)
@@ -103,7 +103,7 @@ namespace ZFollowSystemUI.ZfsIde
             AssociatedObject.LostMouseCapture += (o1, e1) =>
             {
                 Mouse.Capture(null);
-                ManualJogMotion.RunAxis(Direction.Stop, AxisIndex);
+                ManualJogMotion.RunAxis(Direction.Undefined, AxisIndex);
             };
             base.OnAssociatedObjectLoaded(sender, e);
         }
@@ -125,7 +125,7 @@ namespace ZFollowSystemUI.ZfsIde
         {
             Mouse.Capture(null);
             // Stop is sent unconditionally, even if this press never started a run.
-            ManualJogMotion.RunAxis(Direction.Stop, AxisIndex);
+            ManualJogMotion.RunAxis(Direction.Undefined, AxisIndex);
         }
 
         protected override void OnPreviewKeyUp(object sender, KeyEventArgs e)
@@ -134,7 +134,7 @@ namespace ZFollowSystemUI.ZfsIde
             // reports not busy.
             if (e.Key == this.Key && AssociatedObject.IsVisible && isRun && !base.IsBusy)
             {
-                ManualJogMotion.RunAxis(Direction.Stop, AxisIndex);
+                ManualJogMotion.RunAxis(Direction.Undefined, AxisIndex);
             }
         }
 

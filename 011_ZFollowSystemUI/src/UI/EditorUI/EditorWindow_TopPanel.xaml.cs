@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Interop;
+using Bravevia.Motion.IDE;
 namespace ZFollowSystemUI.UI.EditorUI
 {
     /// <summary>
@@ -54,8 +55,7 @@ namespace ZFollowSystemUI.UI.EditorUI
         }
         private void ShowAboutWindowExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            AboutWindow about = new AboutWindow();
-            about.ShowDialog();
+            AboutHelp.Show(_mainWindow, textBlock1.Text);
         }
     }
 }

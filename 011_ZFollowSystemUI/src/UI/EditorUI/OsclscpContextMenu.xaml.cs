@@ -7,7 +7,7 @@ namespace ZFollowSystemUI.UI.EditorUI
     /// <summary>
     /// OsclscpContextMenu.xaml 的交互逻辑
     /// </summary>
-    public partial class OsclscpContextMenu : UserControl
+    public partial class OsclscpContextMenu : ContextMenu
     {
         public OsclscpContextMenu()
         {
@@ -24,9 +24,8 @@ namespace ZFollowSystemUI.UI.EditorUI
             DependencyProperty.Register("OsclscpPrmtrObject", typeof(ZfsIde.IdeControls.OscilloscopeCtrl.OsclscpParameters), typeof(OsclscpContextMenu));
 
         /// <summary>
-        /// Needs OsclscpPrmtrObject set before the menu unloads, since the property has no default
-        /// value and would be null here. Closing the menu pushes the edited oscilloscope settings
-        /// back into their UI.
+        /// The oscilloscope that owns the menu sets OsclscpPrmtrObject to its parameters. Closing
+        /// the menu pushes the edited oscilloscope settings back into their UI.
         /// </summary>
         private void CntMenu_Unloaded(object sender, RoutedEventArgs e)
         {

@@ -19,6 +19,7 @@ namespace ZFollowSystemUI.UI.EditorUI
             // The parameters object is created by the XAML DataContext, so it exists only after
             // InitializeComponent has run.
             var oscParameters = (OsclscpParameters)dockPanel.DataContext;
+            contextMenu.OsclscpPrmtrObject = oscParameters;
             oscParameters.VrtclScaleUnitName = "Hz";
             // The horizontal axis spans 0 to 110 in 20 ms units, which is wider than the 100
             // plotted samples.

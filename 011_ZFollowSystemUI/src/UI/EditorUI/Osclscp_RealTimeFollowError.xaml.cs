@@ -17,6 +17,7 @@ namespace ZFollowSystemUI.UI.EditorUI
             // The XAML sets an OsclscpParameters instance as the dock panel's DataContext, so this
             // cast holds only while that declaration stays in place.
             OsclscpParameters parm = (OsclscpParameters)dockPanel.DataContext;
+            contextMenu.OsclscpPrmtrObject = parm;
             parm.VrtclScaleUnitName = "mm";
             parm.VrtclMinValue = -2.5F;
             parm.VrtclScaleUnitValue = 0.1;

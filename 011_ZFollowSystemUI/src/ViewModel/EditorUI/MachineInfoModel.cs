@@ -108,15 +108,15 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
             // Any other level leaves the previous colours in place.
             switch (item.Level)
             {
-                case LogLevel.情报:
+                case LogLevel.Information:
                     Background = null;
                     Foreground = Brushes.Black;
                     break;
-                case LogLevel.警告:
+                case LogLevel.Warning:
                     Background = Brushes.Yellow;
                     Foreground = Brushes.Black;
                     break;
-                case LogLevel.错误:
+                case LogLevel.Error:
                     Background = Brushes.Red;
                     Foreground = Brushes.White;
                     break;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZfsComponents;
+using static ZFollowSystemUI.ZfsComponents;
 using Bravevia.MotionControl.Core;
 using System.Windows.Media;
 using ZFollowSystem;
@@ -45,7 +45,7 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
                 //通道状态
                 State =
                     {
-                        Ch = ZFollowComponent.Channel0,
+                        Ch = ZfsComponents.ZFollowComponent.Channel0,
                     }
             };
 
@@ -58,7 +58,7 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
                 State =
                     {
                         //通道状态
-                        Ch = ZFollowComponent.Channel1,
+                        Ch = ZfsComponents.ZFollowComponent.Channel1,
                     }
             };
             //通道状态改变时，显示工作信息
@@ -71,9 +71,11 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
             // ignored by the handler, so the panel stays blank until the first state change.
             Channel0StateChange(TaskInfomation.Channel0ChangeArgs);
 
-            // Channel 1 shows its channel state only when it is in EstopAlm. Otherwise it shows
-            // the current non-channel motion, because both write to the same TaskInfoModel1 line.
-            if (ZFollowComponent.Channel1.ChannelState == ChannelState.EstopAlm)
+            // Channel 1 shows its channel state only when it is in an Estop with the alarm prompt.
+            // Otherwise it shows the current non-channel motion, because both write to the same
+            // TaskInfoModel1 line.
+            if (ZfsComponents.ZFollowComponent.Channel1.ChannelState == ChannelState.Estop &&
+                ZfsComponents.ZFollowComponent.Channel1.PromptType == PromptType.EstopAlm)
                 Channel1StateChange(TaskInfomation.Channel1ChangeArgs);
 
             //启动自动执行时，如果任务信息是Before状态，非通道运动改变时，不会显示信息
@@ -207,33 +209,30 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
         /// </summary>
         readonly Dictionary<ChannelState, string> _stateAndDescriptions = new Dictionary<ChannelState, string>
         {
-            {ChannelState.Unknown, Resources.ChannelState_Unknown},
+            {ChannelState.Invalid, Resources.ChannelState_Unknown},
             {ChannelState.Idle, Resources.ChannelState_Idle},
-            {ChannelState.Pause, Resources.ChannelState_Pause},
+            {ChannelState.Pausing, Resources.ChannelState_Pause},
             {ChannelState.Lock, Resources.ChannelState_Lock},
             {ChannelState.Estop, Resources.ChannelState_Estop},
-            {ChannelState.EstopAlm, Resources.ChannelState_Estop},
-            {ChannelState.SlowDownBeforePause, Resources.ChannelState_SlowDownBeforePause},
-            {ChannelState.Up, Resources.ChannelState_Up},
-            {ChannelState.Down, Resources.ChannelState_Down},
-            {ChannelState.StartAfterPause, Resources.ChannelState_StartAfterPause},
+            {ChannelState.Braking, Resources.ChannelState_SlowDownBeforePause},
+            {ChannelState.Rising, Resources.ChannelState_Up},
+            {ChannelState.Falling, Resources.ChannelState_Down},
+            {ChannelState.Cranking, Resources.ChannelState_StartAfterPause},
         };
         /// <summary>
-        /// EstopAlm uses the same text as Estop but a different color pair, so color is the only
-        /// thing that tells them apart on screen.
+        /// 通道状态对应的颜色
         /// </summary>
         readonly Dictionary<ChannelState, ColorPairs> _backgroundAndDescriptions = new Dictionary<ChannelState, ColorPairs>
         {
-            {ChannelState.Unknown, new ColorPairs(Brushes.White,Brushes.White)},
+            {ChannelState.Invalid, new ColorPairs(Brushes.White,Brushes.White)},
             {ChannelState.Idle, new ColorPairs(Brushes.White,Brushes.White)},
-            {ChannelState.Pause, new ColorPairs(Brushes.Yellow,Brushes.Black)},
+            {ChannelState.Pausing, new ColorPairs(Brushes.Yellow,Brushes.Black)},
             {ChannelState.Lock, new ColorPairs(Brushes.Gray,Brushes.White)},
             {ChannelState.Estop, new ColorPairs(Brushes.Red,Brushes.White)},
-            {ChannelState.EstopAlm, new ColorPairs(Brushes.Green,Brushes.White)},
-            {ChannelState.SlowDownBeforePause, new ColorPairs(Brushes.Yellow,Brushes.Black)},
-            {ChannelState.Up, new ColorPairs(Brushes.Yellow,Brushes.Black)},
-            {ChannelState.Down, new ColorPairs(Brushes.Yellow,Brushes.Black)},
-            {ChannelState.StartAfterPause, new ColorPairs(Brushes.Yellow,Brushes.Black)},
+            {ChannelState.Braking, new ColorPairs(Brushes.Yellow,Brushes.Black)},
+            {ChannelState.Rising, new ColorPairs(Brushes.Yellow,Brushes.Black)},
+            {ChannelState.Falling, new ColorPairs(Brushes.Yellow,Brushes.Black)},
+            {ChannelState.Cranking, new ColorPairs(Brushes.Yellow,Brushes.Black)},
         };
 
 
@@ -249,29 +248,28 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
             {PromptType.RunNormal, Resources.Prompt_RunNormal},
             {PromptType.RunContinue,Resources.Prompt_RunContinue},
             {PromptType.RunSimulation, Resources.Prompt_RunSimulation},
-            {PromptType.OnFeedHold, Resources.Prompt_OnFeedHold},
-            {PromptType.OnZeroFrp, Resources.Prompt_OnZeroFrp},
+            {PromptType.PauseOnFeedHold, Resources.Prompt_OnFeedHold},
+            {PromptType.PauseOnZeroFrp, Resources.Prompt_OnZeroFrp},
             {PromptType.LockOutOfLimit, Resources.Prompt_LockOutOfLimit},
             {PromptType.StopNormal, Resources.Prompt_StopNormal},
             {PromptType.StopFeedStop, Resources.Prompt_StopFeedStop},
             {PromptType.StopAbort, Resources.Prompt_StopAbort},
             {PromptType.StopAbortAndReport, Resources.Prompt_StopAbortAndReport},
             {PromptType.BeforePause, Resources.Prompt_BeforePause},
-            {PromptType.StopM00, "M00"},
-            {PromptType.StopM01, "M01"},
-            {PromptType.SingleBlock, Resources.Prompt_SingleBlock},
+            {PromptType.PauseOnM00, "M00"},
+            {PromptType.PauseOnM01, "M01"},
+            {PromptType.PauseOnSbl, Resources.Prompt_SingleBlock},
             {PromptType.LockTrack, Resources.Prompt_LockTrack},
-            {PromptType.EstopAccTouchKnife, Resources.Prompt_AccTouchKnife},
             {PromptType.EstopMachineAlm,Resources.Prompt_MachineAlm},
-            {PromptType.EstopHandwheelPulseOverflow,Resources.Prompt_HandwheelPulseOverflow },
-            {PromptType.EstopEstopPulseOverflow,Resources.Prompt_EstopPulseOverflow},
-            {PromptType.EstopEstopCycleTimeTooLarge,Resources.Prompt_EstopCycleTimeTooLarge },
-            {PromptType.EstopEstopCycleTimeTooSmall,Resources.Prompt_EstopCycleTimeTooSmall},
-            {PromptType.EstopEstopEncodeError,Resources.Prompt_EstopEncodeError},
-            {PromptType.EstopEstopDoubleDriverErr,Resources.Prompt_EstopDoubleDriverErr},
-            {PromptType.EstopEstopBufferEmpty,Resources.Prompt_EstopBufferEmpty},
-            {PromptType.EstopEstopCountTimeOut,Resources.Prompt_EstopCountTimeOut},
-            {PromptType.EstopG09TimeOut,Resources.Prompt_G09TimeOut },
+            {PromptType.HandwheelPulseOverflow,Resources.Prompt_HandwheelPulseOverflow },
+            {PromptType.EstopPulseOverflow,Resources.Prompt_EstopPulseOverflow},
+            {PromptType.EstopCycleTimeTooLarge,Resources.Prompt_EstopCycleTimeTooLarge },
+            {PromptType.EstopCycleTimeTooSmall,Resources.Prompt_EstopCycleTimeTooSmall},
+            {PromptType.EstopEncodeError,Resources.Prompt_EstopEncodeError},
+            {PromptType.EstopDoubleDriverErrorOutLimit,Resources.Prompt_EstopDoubleDriverErr},
+            {PromptType.EstopBufferEmpty,Resources.Prompt_EstopBufferEmpty},
+            {PromptType.EstopWPTimeOut,Resources.Prompt_EstopCountTimeOut},
+            {PromptType.EstopG9TimeOut,Resources.Prompt_G09TimeOut },
             {PromptType.AssertFailed,Resources.Prompt_AssertFailed },
         };
 
@@ -326,7 +324,7 @@ namespace ZFollowSystemUI.ViewModel.EditorUI
                 CurMotionDescription = "XY";
                 // Reference comparison with the shared component instance, so Ch must hold that
                 // same object for "Z" to appear.
-                if (Ch == ZFollowComponent.Channel1)
+                if (Ch == ZfsComponents.ZFollowComponent.Channel1)
                     CurMotionDescription = "Z";
             }
             else if (Ch.CurrentMotion != null)

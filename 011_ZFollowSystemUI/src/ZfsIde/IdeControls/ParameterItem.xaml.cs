@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ZfsConst;
-using ZfsParameter;
 using System.ComponentModel;
 
 namespace ZFollowSystemUI.ZfsIde.IdeControls

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Bravevia.Motion.IDE.DataGridExtension;
 
 namespace ZFollowSystemUI.UI.EditorUI.TestUI
 {

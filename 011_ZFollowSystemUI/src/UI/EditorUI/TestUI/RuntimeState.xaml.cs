@@ -163,7 +163,7 @@ namespace ZFollowSystemUI.UI.EditorUI.TestUI
             }
             Console.Write(value + "  :");
             // Shows on the console how the scale rounding maps the entered value.
-            value = OscilloscopeCtrl.AutoFixScale.ScaleUnitProcess(value);
+            value = ZfsIde.IdeControls.OscilloscopeCtrl.AutoFixScale.ScaleUnitProcess(value);
             Console.WriteLine(value);
         }
         /// <summary>

@@ -234,32 +234,32 @@ namespace ZFollowSystemUI.ZfsIde.IdeControls.OscilloscopeCtrl
             #region 关联软件参数
            
 	          //是否自动设置示波器的水平轴和竖直轴
-          nnt.CreateParamterNode(Name + "IsAutoSetParameter", () => IsAutoSetParameter, d => IsAutoSetParameter = d, () => new ParameterProperty { EffectTime = ParameterEffectTime.WhenRestart });
+          nnt.CreateParamterNode(Name + "IsAutoSetParameter", () => IsAutoSetParameter, d => IsAutoSetParameter = d, () => new ParameterProperty { EffectTime = ParameterEffectTime.Restart });
      
           //水平轴最大值
-          nnt.CreateParamterNode(Name + "HrzntlMaxValue", ParameterUnit.None, () => HrzntlMaxValue, d => HrzntlMaxValue = d, () => new ParameterProperty { Name = "水平标尺最大值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "水平标尺最大值", Level = ParameterLevel.User });
+          nnt.CreateParamterNode(Name + "HrzntlMaxValue", ParameterUnit.None, () => HrzntlMaxValue, d => HrzntlMaxValue = d, () => new ParameterProperty { Name = "水平标尺最大值", EffectTime = ParameterEffectTime.Restart, Desc = "水平标尺最大值", Level = ParameterLevel.Manager });
         
           //水平轴最小值
-          nnt.CreateParamterNode(Name + "HrzntlMinValue", ParameterUnit.None, () => HrzntlMinValue, d => HrzntlMinValue = d, () => new ParameterProperty { Name = "水平标尺最小值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "水平标尺最小值", Level = ParameterLevel.User });
+          nnt.CreateParamterNode(Name + "HrzntlMinValue", ParameterUnit.None, () => HrzntlMinValue, d => HrzntlMinValue = d, () => new ParameterProperty { Name = "水平标尺最小值", EffectTime = ParameterEffectTime.Restart, Desc = "水平标尺最小值", Level = ParameterLevel.Manager });
          
           //水平轴刻度单位值
-          nnt.CreateParamterNode(Name + "HrzntlScaleUnitValue", ParameterUnit.None, () => HrzntlScaleUnitValue, d => HrzntlScaleUnitValue = d, () => new ParameterProperty { Name = "水平标尺刻度单位值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "水平标尺刻度单位值", Level = ParameterLevel.User });
+          nnt.CreateParamterNode(Name + "HrzntlScaleUnitValue", ParameterUnit.None, () => HrzntlScaleUnitValue, d => HrzntlScaleUnitValue = d, () => new ParameterProperty { Name = "水平标尺刻度单位值", EffectTime = ParameterEffectTime.Restart, Desc = "水平标尺刻度单位值", Level = ParameterLevel.Manager });
           
           //水平轴的刻度单位名称
-          nnt.CreateRefParamterNode(Name + "HrzntlScaleUnitName", () => HrzntlScaleUnitName, d => HrzntlScaleUnitName = d, () => new ParameterProperty { Name = "水平标尺单位", EffectTime = ParameterEffectTime.WhenRestart, Desc = "水平标尺单位", Level = ParameterLevel.User });
+          nnt.CreateRefParamterNode(Name + "HrzntlScaleUnitName", () => HrzntlScaleUnitName, d => HrzntlScaleUnitName = d, () => new ParameterProperty { Name = "水平标尺单位", EffectTime = ParameterEffectTime.Restart, Desc = "水平标尺单位", Level = ParameterLevel.Manager });
          
 
           //竖直轴最大值
-        nnt.CreateParamterNode(Name + "VrtclMaxValue", ParameterUnit.None, () => VrtclMaxValue, d => VrtclMaxValue = d, () => new ParameterProperty { Name = "竖直标尺最大值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "竖直标尺最大值", Level = ParameterLevel.User });
+        nnt.CreateParamterNode(Name + "VrtclMaxValue", ParameterUnit.None, () => VrtclMaxValue, d => VrtclMaxValue = d, () => new ParameterProperty { Name = "竖直标尺最大值", EffectTime = ParameterEffectTime.Restart, Desc = "竖直标尺最大值", Level = ParameterLevel.Manager });
         
           //竖直轴的最小值
-          nnt.CreateParamterNode(Name + "VrtclMinValue", ParameterUnit.None, () => VrtclMinValue, d => VrtclMinValue = d, () => new ParameterProperty { Name = "竖直标尺最小值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "竖直标尺最小值", Level = ParameterLevel.User });
+          nnt.CreateParamterNode(Name + "VrtclMinValue", ParameterUnit.None, () => VrtclMinValue, d => VrtclMinValue = d, () => new ParameterProperty { Name = "竖直标尺最小值", EffectTime = ParameterEffectTime.Restart, Desc = "竖直标尺最小值", Level = ParameterLevel.Manager });
 
           //竖直轴的刻度单位数
-          nnt.CreateParamterNode(Name + "VrtclScaleUnitValue", ParameterUnit.None, () => VrtclScaleUnitValue, d => VrtclScaleUnitValue = d, () => new ParameterProperty { Name = "竖直标尺刻度单位值", EffectTime = ParameterEffectTime.WhenRestart, Desc = "竖直标尺刻度单位值", Level = ParameterLevel.User });
+          nnt.CreateParamterNode(Name + "VrtclScaleUnitValue", ParameterUnit.None, () => VrtclScaleUnitValue, d => VrtclScaleUnitValue = d, () => new ParameterProperty { Name = "竖直标尺刻度单位值", EffectTime = ParameterEffectTime.Restart, Desc = "竖直标尺刻度单位值", Level = ParameterLevel.Manager });
           
           //竖直轴的刻度单位名称
-          nnt.CreateRefParamterNode(Name + "VrtclScaleUnitName", () => VrtclScaleUnitName, d => VrtclScaleUnitName = d, () => new ParameterProperty { Name = "竖直标尺的刻度单位名", EffectTime = ParameterEffectTime.WhenRestart, Desc = "竖直标尺的刻度单位名", Level = ParameterLevel.User });
+          nnt.CreateRefParamterNode(Name + "VrtclScaleUnitName", () => VrtclScaleUnitName, d => VrtclScaleUnitName = d, () => new ParameterProperty { Name = "竖直标尺的刻度单位名", EffectTime = ParameterEffectTime.Restart, Desc = "竖直标尺的刻度单位名", Level = ParameterLevel.Manager });
          
           
             #endregion
