@@ -98,8 +98,10 @@ namespace Tests
             System.IO.Directory.CreateDirectory(config);
             // ZFollow.addin stays out: its ZFollow0 and 010's Channel1 jog and step name WPF types in their Build,
             // Initialize and parameter setters, which throw under Mono (so Channel1 keeps Runtime.addin's motions).
+            // So do the files that rest on it: ZFollow.dat, ZFollowUI.addin (011's commands need ZFollow0's
+            // components and Task1) and ZFollowSystem.Parameter.AddIn.addin (ZFollow0's parameters).
             foreach (string file in System.IO.Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config")))
-                if (Path.GetFileName(file) != "ZFollow.addin")
+                if (!Path.GetFileName(file).StartsWith("ZFollow"))
                     File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
             Application = new TestApplication();
             Runtime = new MCRuntime(directory) { Application = Application };

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
+using Xunit;
+using ZFollowSystemUI.ZfsIde;
+using ZFollowSystemUI.ZfsIde.IdeControls.OscilloscopeCtrl;
+
+namespace Tests
+{
+    /// <summary>
+    /// The rules of 011 (the Z-follow UI) in methods that name no WPF type and need no ZFollow0 (which cannot
+    /// be built under Mono); its windows and the commands that rest on ZFollow0 are followed through the code.
+    /// </summary>
+    public class ZFollowUITests
+    {
+        [Fact]
+        public void OscilloscopeScaleUnitRoundsUpToOneTwoOrFiveTimesAPowerOfTen()
+        {
+            Assert.Equal(2, AutoFixScale.ScaleUnitProcess(1.5), 9);
+            Assert.Equal(50, AutoFixScale.ScaleUnitProcess(23), 9);
+            Assert.Equal(10, AutoFixScale.ScaleUnitProcess(7), 9);
+            Assert.Equal(0.05, AutoFixScale.ScaleUnitProcess(0.037), 9);
+            Assert.Equal(0.2, AutoFixScale.ScaleUnitProcess(0.11), 9);
+            // Powers of ten stay, zero gives zero.
+            Assert.Equal(100, AutoFixScale.ScaleUnitProcess(100), 9);
+            Assert.Equal(0.01, AutoFixScale.ScaleUnitProcess(0.01), 9);
+            Assert.Equal(0, AutoFixScale.ScaleUnitProcess(0));
+        }
+
+        [Fact]
+        public void ParameterPanelRowsComeFromTheZFollowParameterTable()
+        {
+            // The panel takes the PMDataSource entry of the file named ZFollowSystem.Parameter.AddIn, not the
+            // IDE's table; a Row without text is a header titled by its first attribute.
+            string directory = RuntimeFixture.NewDirectory();
+            Directory.CreateDirectory(Path.Combine(directory, "config"));
+            File.WriteAllText(Path.Combine(directory, "config", "ZFollowSystem.Parameter.AddIn.addin"),
+                "<AddIn><Path Name=\"/NcStudio/Runtime/IDE/PMDataSource\">"
+                + "<ZfsParameters Class=\"Bravevia.Motion.IDE.ParameterTableCollection, Bravevia.Motion.IDE\" ComponentName=\"ZfsParameters\"><Table>"
+                + "<Row Header=\"主轴\" IsCategory=\"True\" /><Row><Item>Spindle0_MaxRpm</Item></Row><Row><Item>Spindle0_MaxSrp</Item></Row>"
+                + "<Row Header=\"延时\" IsCategory=\"True\" /><Row><Item>Spindle0_StartAndStopDelay</Item></Row>"
+                + "</Table></ZfsParameters></Path></AddIn>");
+            using (RuntimeFixture rt = new RuntimeFixture(directory))
+            {
+                List<ParaItem> items = ParameterList.GetPataItems();
+
+                Assert.Equal(new[] { "主轴", null, null, "延时", null }, items.Select(d => d.HeaderText));
+                Assert.Equal(new[] { null, "Spindle0_MaxRpm", "Spindle0_MaxSrp", null, "Spindle0_StartAndStopDelay" },
+                    items.Select(d => d.ParameterPath));
+                // UIItems groups the rows under the headers it sees as Label.
+                Assert.Equal(new[] { true, false, false, true, false }, items.Select(d => d.ItemType == ItemType.Label));
+                Assert.Equal(ParameterLevel.Manager, items[1].ParaLevel);
+                Assert.Equal(ParameterLevel.Manufacturer, items[2].ParaLevel);
+            }
+        }
+
+        [Fact]
+        public void ShippedConfigurationHasEveryCommandTheZFollowUIAsksFor()
+        {
+            AddInTree tree = new AddInTree();
+            tree.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
+            List<IAddInType> commands = tree.GetAddInTypes("/NcStudio/Runtime/IDE/Command", false);
+            List<string> names = commands.Select(d => d.Element.GetAttribute("CommandName")).ToList();
+            HashSet<string> components = new HashSet<string>(tree.GetAddInTypes("/NcStudio/Runtime/Kernel/Channel", false)
+                .Select(d => "/Kernel0/" + d.Element.GetAttribute("OwnerName") + "/" + d.Element.GetAttribute("ComponentName"))
+                .Concat(tree.GetAddInTypes("/NcStudio/Runtime/Kernel", false).Select(d => "/Kernel0/" + d.Element.GetAttribute("ComponentName"))));
+
+            // A name registered twice makes the command table fail as a whole.
+            Assert.Equal(names.Count, names.Distinct().Count());
+            // ZfsCommands, the dock button, the TaskChains and the IDE's MCCommands.BackMachineOrgin.
+            string[] asked = { "FollowStartCmd", "SystemStopCmd", "BackMachineOrgin1", "RunCode0", "GrdPunchCmd", "SegPunchCmd",
+                "AdjustParameterCmd", "FollowSettingCmd", "LogListCmd", "SampleCmd", "DectEdgeCmd", "BackMachineOrgin0", "UpdateCmd",
+                "DirectSetReferenceCmd", "EstopCmd", "StartZUpMotionCmd", "StopZUpMotionCmd", "FollowCtrl", "SerZeroComCmd",
+                "FollowAdjustCmd", "BackToMarkPoint", "BackMachineOrgin" };
+            foreach (string name in asked)
+            {
+                IAddInType command = Assert.Single(commands, d => d.Element.GetAttribute("CommandName") == name);
+                Assert.True(typeof(System.Windows.Input.ICommand).IsAssignableFrom(command.ClassType), name);
+                foreach (System.Xml.XmlElement reference in command.Element.SelectNodes("RefComponents/RefComponent"))
+                    Assert.Contains(reference.GetAttribute("Path"), components);
+            }
+        }
+    }
+}
