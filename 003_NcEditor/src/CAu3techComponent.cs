@@ -78,6 +78,34 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 构建时创建设备（配置文件由 ConfigFile 属性给出），参数的包装在 Initialize 中取用它
+        /// </summary>
+        public override bool Build(IAddInType addInType_, ref string buildError_)
+        {
+            m_pszConfigfileName = (sbyte*)Marshal.StringToHGlobalAnsi(addInType_.Element.GetAttribute("ConfigFile"));
+            m_pAu3tech = CAu3tech.CreateObject(m_pszConfigfileName);
+            return base.Build(addInType_, ref buildError_);
+        }
+
+        /// <summary>
+        /// 界面按本构件的参数属性换算调高器的数值
+        /// </summary>
+        public override void Configure()
+        {
+            Bravevia.Motion.IDE.Ui.Conversion = new CAu3techParamterConversion();
+        }
+
+        public bool IsConnected()
+        {
+            return m_pAu3tech != null && CAu3tech.IsConnected(m_pAu3tech);
+        }
+
+        public ParameterProperty GetConnectProperty()
+        {
+            return new ParameterProperty { Name = "调高器已连接", Desc = "调高器是否已连接", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        /// <summary>
         /// The state lives in bits 8 to 15 of the CaliMob value. Example: 0xAA66 gives 0xAA, which
         /// maps to 1. A value that is not an Int32, or an unknown code, gives -1.
         /// </summary>
@@ -200,7 +228,7 @@ namespace NcEditor
             ParameterCategoryNode pcnConfig = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             pcn = MCRuntime.Instance.DataManager.State.Create(Name);
 
-            pcn.CreateParamterNode<bool>("IsConnected", ParameterUnit.NoUnit, IsConnected, SetConnected, GetConnectProperty);
+            pcn.CreateParamterNode<bool>("IsConnected", ParameterUnit.None, IsConnected, SetConnected, GetConnectProperty);
 
 
             // Each number is the device parameter ID that its wrapper reads and writes.
@@ -260,11 +288,11 @@ namespace NcEditor
 
             // Derived read-only nodes that decode the CaliMob and CaliServo values registered
             // above.
-            pcn.CreateParamterNode<int>("CaliMobState", ParameterUnit.NoUnit, GetCaliMobState);
-            pcn.CreateParamterNode<int>("CaliMobResult", ParameterUnit.NoUnit, GetCailMobResult);
+            pcn.CreateParamterNode<int>("CaliMobState", ParameterUnit.None, GetCaliMobState);
+            pcn.CreateParamterNode<int>("CaliMobResult", ParameterUnit.None, GetCailMobResult);
 
-            pcn.CreateParamterNode<int>("CaliServoState", ParameterUnit.NoUnit, GetServoMobState);
-            pcn.CreateParamterNode<int>("CaliServoResult", ParameterUnit.NoUnit, GetCailServoResult);
+            pcn.CreateParamterNode<int>("CaliServoState", ParameterUnit.None, GetServoMobState);
+            pcn.CreateParamterNode<int>("CaliServoResult", ParameterUnit.None, GetCailServoResult);
 
         }
     }
@@ -285,9 +313,44 @@ namespace NcEditor
         {
             m_pAu3tech = CAu3techComponent.m_pAu3tech;
             m_nID = nID_;
-            m_nUnit = ParameterUnit.NoUnit;
+            m_nUnit = ParameterUnit.None;
             m_Property = null;
             m_Verify = null;
+        }
+
+        public ParameterUnit GetUnit()
+        {
+            return m_nUnit;
+        }
+
+        /// <summary>
+        /// 设备中按 ID 保存的数值，设备不在时为 0
+        /// </summary>
+        public int GetValue()
+        {
+            return m_pAu3tech == null ? 0 : (int)CAu3tech.GetValue(m_pAu3tech, m_nID);
+        }
+
+        public void SetValue(int nValue_)
+        {
+            if (m_pAu3tech != null)
+            {
+                CAu3tech.SetValue(m_pAu3tech, m_nID, nValue_);
+            }
+        }
+
+        public ParameterProperty GetProperty()
+        {
+            if (m_Property == null)
+            {
+                m_Property = new CAu3techParamterProperty { Name = "调高器参数" + m_nID, Desc = "调高器参数" + m_nID, EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager, UnitConversion = true };
+            }
+            return m_Property;
+        }
+
+        public IParameterVerify GetVerify()
+        {
+            return m_Verify;
         }
     }
 
@@ -303,9 +366,44 @@ namespace NcEditor
         {
             m_pAu3tech = CAu3techComponent.m_pAu3tech;
             m_nID = nID_;
-            m_nUnit = ParameterUnit.NoUnit;
+            m_nUnit = ParameterUnit.None;
             m_Property = null;
             m_Verify = null;
+        }
+
+        public ParameterUnit GetUnit()
+        {
+            return m_nUnit;
+        }
+
+        /// <summary>
+        /// 设备中按 ID 保存的数值，设备不在时为 0
+        /// </summary>
+        public double GetValue()
+        {
+            return m_pAu3tech == null ? 0 : (double)CAu3tech.GetValue(m_pAu3tech, m_nID);
+        }
+
+        public void SetValue(double nValue_)
+        {
+            if (m_pAu3tech != null)
+            {
+                CAu3tech.SetValue(m_pAu3tech, m_nID, nValue_);
+            }
+        }
+
+        public ParameterProperty GetProperty()
+        {
+            if (m_Property == null)
+            {
+                m_Property = new CAu3techParamterProperty { Name = "调高器参数" + m_nID, Desc = "调高器参数" + m_nID, EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager, UnitConversion = true };
+            }
+            return m_Property;
+        }
+
+        public IParameterVerify GetVerify()
+        {
+            return m_Verify;
         }
     }
 

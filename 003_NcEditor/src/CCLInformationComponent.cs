@@ -31,6 +31,27 @@ namespace NcEditor
         {
         }
 
+        // 当前加工图层的信息，取自图层构件；没有图层构件时为 -1 和 0
+        public int GetIndex()
+        {
+            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamIndex() : -1;
+        }
+
+        public uint GetColor()
+        {
+            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(0) : 0;
+        }
+
+        public uint GetSpeed()
+        {
+            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(1) : 0;
+        }
+
+        public uint GetPower()
+        {
+            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(2) : 0;
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
         {

@@ -51,6 +51,14 @@ namespace NcEditor
         {
         }
 
+        protected static void _LeftTask(object sender_, MotionLeaveEventAgrs e_)
+        {
+        }
+
+        protected static void _LeftDryRun(object sender_, MotionLeaveEventAgrs e_)
+        {
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
         {

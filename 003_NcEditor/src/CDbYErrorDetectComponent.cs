@@ -101,8 +101,8 @@ namespace NcEditor
             ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(this.Name);
             nodeParameter.CreateParamterNode<bool>("Enable", ParameterUnit.None, GetEnable, SetEnable, GetEnableProperty);
             nodeParameter.CreateParamterNode<bool>("SameDirection", ParameterUnit.None, GetSameDirection, SetSameDirection, GetSameDirectionProperty);
-            nodeParameter.CreateParamterNode<double>("Y1Y2IdleSpace", ParameterUnit.Millimeter, GetY1Y2IdleSpace, SetY1Y2IdleSpace, GetY1Y2IdleSpaceProperty, GetY1Y2IdleSpaceVerify);
-            nodeParameter.CreateParamterNode<double>("Y1Y2RunningSpace", ParameterUnit.Millimeter, GetY1Y2RunningSpace, SetY1Y2RunningSpace, GetY1Y2RunningSpaceProperty, GetY1Y2RunningSpaceVerify);
+            nodeParameter.CreateParamterNode<double>("Y1Y2IdleSpace", ParameterUnit.Length, GetY1Y2IdleSpace, SetY1Y2IdleSpace, GetY1Y2IdleSpaceProperty, GetY1Y2IdleSpaceVerify);
+            nodeParameter.CreateParamterNode<double>("Y1Y2RunningSpace", ParameterUnit.Length, GetY1Y2RunningSpace, SetY1Y2RunningSpace, GetY1Y2RunningSpaceProperty, GetY1Y2RunningSpaceVerify);
             nodeParameter.CreateParamterNode<int>("Y1BaseCount", GetY1BaseCount, SetY1BaseCount);
             nodeParameter.CreateParamterNode<int>("Y2BaseCount", GetY2BaseCount, SetY2BaseCount);
 
@@ -216,8 +216,8 @@ namespace NcEditor
             {
                 Name = "Y1编码器反馈",
                 Desc = "Y1编码器反馈",
-                EffectTime = ParameterEffectTime.System,
-                Level = ParameterLevel.Readonly
+                EffectTime = ParameterEffectTime.Load,
+                Level = ParameterLevel.Manager
             };
         }
 
@@ -251,8 +251,8 @@ namespace NcEditor
             {
                 Name = "Y2编码器反馈",
                 Desc = "Y2编码器反馈",
-                EffectTime = ParameterEffectTime.System,
-                Level = ParameterLevel.Readonly
+                EffectTime = ParameterEffectTime.Load,
+                Level = ParameterLevel.Manager
             };
         }
 
@@ -277,6 +277,66 @@ namespace NcEditor
         }
 
         #endregion
+
+        public ParameterProperty GetEnableProperty()
+        {
+            return new ParameterProperty { Name = "双Y误差检测", Desc = "是否检测Y1、Y2的反馈误差（仅双Y配置时可打开）", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetSameDirectionProperty()
+        {
+            return new ParameterProperty { Name = "Y1Y2方向相同", Desc = "Y2编码器的计数方向是否与Y1相同", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetY1Y2IdleSpaceProperty()
+        {
+            return new ParameterProperty { Name = "Y1Y2空闲最大误差", Desc = "空闲时Y1、Y2反馈位置允许的最大差", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetY1Y2RunningSpaceProperty()
+        {
+            return new ParameterProperty { Name = "Y1Y2运行最大误差", Desc = "运行时Y1、Y2反馈位置允许的最大差", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        /// <summary>
+        /// 内核有龙门主动轴（Y1PhysicalAxis）时为双Y配置
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDoubleYConfig()
+        {
+            return Owner != null && Owner.Axes != null && System.Array.Exists(Owner.Axes, a => a is Y1PhysicalAxis);
+        }
+
+        public override void Configure()
+        {
+            m_pFeedbackComponent = RefComponentManager.GetComponent<CFeedbackComponent>("Feedback");
+            IReferencePoint pReferenceY = Owner.Axes[1] as IReferencePoint;
+            if (pReferenceY != null)
+            {
+                pReferenceY.ReferencePointChanged += ReferencePointChangedY;
+            }
+            Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
+        }
+
+        /// <summary>
+        /// 空闲时每 2 秒、运行时每 4 秒比较一次 Y1、Y2 的反馈位置，差超过允许值时记下警告
+        /// </summary>
+        public void OnMmTimerElapsed(object sender_, System.EventArgs e_)
+        {
+            bool bRunning = ChannelStateHelper.IsRunning(MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState);
+            m_nDetectTicks += (int)Owner.MultimediaTimer.Interval;
+            if (!m_nEnbale || m_pFeedbackComponent == null || m_nDetectTicks < (bRunning ? m_nRunningDetectInterval : m_nIdleDetectInterval))
+            {
+                return;
+            }
+            m_nDetectTicks = 0;
+            if (System.Math.Abs(GetY1FeedbackPos() - GetY2FeedbackPos()) > (bRunning ? m_nY1Y2RunningSpace : m_nY1Y2IdleSpace))
+            {
+                m_nTypeWarning = bRunning ? 2 : 1;
+            }
+        }
+
+        private int m_nDetectTicks;
 
         #region IMCDisposable 成员
 

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Bravevia.Motion.IDE;
 using Bravevia.Utility;
 using Bravevia.MotionControl.Core;
@@ -36,6 +37,42 @@ namespace NcEditor
         public override void Configure()
         {
 
+        }
+
+        /// <summary>
+        /// 控制器列表：内核的各个设备（板卡）的描述
+        /// </summary>
+        protected unsafe void InitControllerInfos()
+        {
+            Instance = this;
+            m_Controllers = (ControllerItem*)Module1.@new((uint)sizeof(ControllerItem));
+            foreach (IMCName item in Owner.Owner.Components)
+            {
+                AbstractDevice pDevice = item as AbstractDevice;
+                if (pDevice != null && m_Controllers->m_nItemCount < 8)
+                {
+                    ((char**)m_Controllers)[m_Controllers->m_nItemCount++] = (char*)Marshal.StringToHGlobalUni(pDevice.BoardDescription ?? pDevice.Name);
+                }
+            }
+        }
+
+        protected unsafe void ReleaseManaged()
+        {
+            Instance = null;
+            ReleaseUnmanaged();
+        }
+
+        protected unsafe void ReleaseUnmanaged()
+        {
+            if (m_Controllers != null)
+            {
+                for (int i = 0; i < m_Controllers->m_nItemCount; i++)
+                {
+                    Marshal.FreeHGlobal((IntPtr)((char**)m_Controllers)[i]);
+                }
+                Module1.delete(m_Controllers);
+                m_Controllers = null;
+            }
         }
 
         public virtual bool Process(IntPtr commandPtr_)

@@ -46,6 +46,26 @@ namespace NcEditor
         /// <summary>
         /// Always reports success, whatever the append does.
         /// </summary>
+        /// <summary>
+        /// 寻边端口打开时，当前的工件坐标作为寻边点存入寻边容器
+        /// </summary>
+        private unsafe void _AppendToEdging(IntPtr commandPtr_)
+        {
+            CommandPort* pCommand = (CommandPort*)commandPtr_.ToPointer();
+            if (m_EdgingPort == null || pCommand->Header.CommandType != CommandType.Port || pCommand->PlcAddress != m_EdgingPort.Index || pCommand->Value == 0)
+            {
+                return;
+            }
+            double[] arrayMachCoor = new double[Owner.Axes.Length];
+            for (int i = 0; i < arrayMachCoor.Length; i++)
+            {
+                arrayMachCoor[i] = Owner.Axes[i].Position;
+            }
+            double[] arrayWorkCoor = m_GWorkcoor != null ? m_GWorkcoor.MachCoorToWorkCoor(arrayMachCoor) : arrayMachCoor;
+            Machining.ESPoint point = new Machining.ESPoint { m_nX = arrayWorkCoor[0], m_nY = arrayWorkCoor[1] };
+            Module1.EnqueueEspPoint(&point);
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Process(IntPtr commandPtr_)
         {

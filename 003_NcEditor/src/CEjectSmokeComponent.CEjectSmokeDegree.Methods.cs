@@ -208,7 +208,7 @@ namespace NcEditor
         /// </summary>
         public static void WhetherStateEstop(object sender_,Bravevia.MotionControl.Core.ChannelStateChangeEventArgs event_)
         {
-            if (event_.NewState == Bravevia.MotionControl.Core.ChannelState.EmergencyStop)
+            if (event_.NewState == Bravevia.MotionControl.Core.ChannelState.Estop)
             {
                 ms_bEnableEstop = true;
             }
@@ -290,6 +290,84 @@ namespace NcEditor
         {
             ms_bEnterRealTask = false;
         }
+        /// <summary>
+        /// 参考轴（Axis）和按引用名 Port0、Port1… 找到的排烟端口（最多 10 个，遇到第一个缺少的为止），每个端口一段区间
+        /// </summary>
+        public override void Initialize()
+        {
+            base.Initialize();
+            m_pRefAxis = RefComponentManager.GetComponent<PhysicalAxis>("Axis");
+            IMCBitPort pPort;
+            while (m_arrayRefBitPort.Length < m_arrayIntervals.Length && (pPort = RefBitPortManager.GetBitPort("Port" + m_arrayRefBitPort.Length)) != null)
+            {
+                Array.Resize(ref m_arrayRefBitPort, m_arrayRefBitPort.Length + 1);
+                m_arrayRefBitPort[m_arrayRefBitPort.Length - 1] = pPort;
+            }
+            m_pInLastTimes = (int*)Module1.AllocMemory(4 * m_arrayIntervals.Length);
+            m_pOutLastTimes = (int*)Module1.AllocMemory(4 * m_arrayIntervals.Length);
+
+            ParameterCategoryNode node = MCRuntime.Instance.DataManager.Parameter.Create(Name);
+            node.CreateParamterNode<bool>("Enable", IsEnable, Enable);
+            Func<double>[] arrayGets = { GetInterval0, GetInterval1, GetInterval2, GetInterval3, GetInterval4, GetInterval5, GetInterval6, GetInterval7, GetInterval8, GetInterval9 };
+            Action<double>[] arraySets = { SetInterval0, SetInterval1, SetInterval2, SetInterval3, SetInterval4, SetInterval5, SetInterval6, SetInterval7, SetInterval8, SetInterval9 };
+            for (int i = 0; i < m_arrayRefBitPort.Length; i++)
+            {
+                node.CreateParamterNode<double>("Interval" + i, ParameterUnit.Length, arrayGets[i], arraySets[i], null, GetIntervalVerify);
+            }
+            node.CreateParamterNode<double>("StartPos", ParameterUnit.Length, GetStartPos, SetStartPos, InitilizeStartPos);
+            node.CreateParamterNode<int>("OutSampling", ParameterUnit.Millisecond, GetOutSampling, SetOutSampling, null, GetOutSamplingVerify);
+            node.CreateParamterNode<int>("OutMachining", ParameterUnit.Time, GetOutMachining, SetOutMachining, null, GetOutMachiningVerify);
+        }
+
+        /// <summary>
+        /// 参考轴在某段区间内（含容差）持续 InSampling 毫秒后打开该段的端口，离开持续 OutSampling 后关闭；
+        /// 加工结束（或急停）后延时 OutMachining 秒关闭全部端口
+        /// </summary>
+        public void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            if (!m_bEnable || m_pRefAxis == null)
+            {
+                return;
+            }
+            int nNow = (int)Module1.GetTickCount();
+            if (WhethereEnterDelay())
+            {
+                if (nNow - m_nStartDelayTime >= m_nCutOverDelayTime * 1000)
+                {
+                    m_bEnableTimer = false;
+                    m_bEnableLockFlag = true;
+                    foreach (IMCBitPort pPort in m_arrayRefBitPort)
+                    {
+                        pPort.Value = false;
+                    }
+                }
+                return;
+            }
+            double nPos = m_pRefAxis.Position - m_nStartPos;
+            double nStart = 0;
+            for (int i = 0; i < m_arrayRefBitPort.Length; i++)
+            {
+                bool bInside = nPos >= nStart - m_nTolerance && nPos < nStart + m_arrayIntervals[i] + m_nTolerance;
+                if (bInside)
+                {
+                    m_pOutLastTimes[i] = nNow;
+                    if (nNow - m_pInLastTimes[i] >= m_nInSampling)
+                    {
+                        m_arrayRefBitPort[i].Value = true;
+                    }
+                }
+                else
+                {
+                    m_pInLastTimes[i] = nNow;
+                    if (nNow - m_pOutLastTimes[i] >= m_nOutSampling)
+                    {
+                        m_arrayRefBitPort[i].Value = false;
+                    }
+                }
+                nStart += m_arrayIntervals[i];
+            }
+        }
+
         [return: MarshalAs(UnmanagedType.U1)] 
         public virtual bool Process(IntPtr commandPtr)
         {

@@ -20,6 +20,24 @@ namespace NcEditor
 
         #endregion
 
+        /// <summary>
+        /// 扩展指令 ${ext:…}：交给串口处理
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(System.IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (_IsExtM801(strText))
+                {
+                    _TryRS232(strText);
+                }
+            }
+            return true;
+        }
+
         #region 内部函数
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool _IsExtM801(string strText_)

@@ -64,6 +64,11 @@ namespace NcEditor
             m_nOffset = nOffset_;
         }
 
+        public ParameterProperty GetOffsetProperty()
+        {
+            return new ParameterProperty { Name = "焦点偏移", Desc = "焦点位置相对调焦轴位置的偏移", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
         public IParameterVerify GetOffsetVerify()
         {
             return ParameterVerifyFactory.Create("[-100.0,100.0]");

@@ -40,6 +40,47 @@ namespace NcEditor
 
         protected static int c_nMaxCommandSize = 65536;
 
+        public unsafe CFPMappingComponent()
+        {
+            m_pCmd = new IntPtr(Module1.AllocMemory(c_nMaxCommandSize));
+            // 功率随速度变化的映射表（101 项，百分比）无从得知，各项都取 100%
+            m_nFPMap = new IntPtr(Module1.AllocMemory(101 * 4));
+            for (int i = 0; i <= 100; i++)
+            {
+                Marshal.WriteInt32(m_nFPMap, i * 4, 100);
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutToSlot(m_pCmd.ToPointer(), pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetFromSlot(m_pCmd.ToPointer(), pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            ((CommandHeader*)m_pCmd.ToPointer())->Size = 0;
+        }
+
+        protected unsafe void OnDisposing()
+        {
+            Module1.FreeMemory(m_pCmd.ToPointer());
+            m_pCmd = IntPtr.Zero;
+            Module1.FreeMemory(m_nFPMap.ToPointer());
+            m_nFPMap = IntPtr.Zero;
+        }
+
+        protected void OnFinalizing()
+        {
+            OnDisposing();
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool Build(IAddInType addInType_, ref string buildError_)
         {

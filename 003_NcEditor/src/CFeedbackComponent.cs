@@ -191,6 +191,57 @@ namespace NcEditor
             return m_nFrequencyDividingRatioY;
         }
 
+        public void SetFDRX(double nValue_)
+        {
+            m_nFrequencyDividingRatioX = nValue_;
+        }
+
+        public void SetFDRY(double nValue_)
+        {
+            m_nFrequencyDividingRatioY = nValue_;
+        }
+
+        public ParameterProperty GetFDRXProperty()
+        {
+            return new ParameterProperty { Name = "X反馈分频比率", Desc = "X轴编码器反馈的分频比率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetFDRYProperty()
+        {
+            return new ParameterProperty { Name = "Y反馈分频比率", Desc = "Y轴编码器反馈的分频比率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        /// <summary>
+        /// 取最多轴的通道的X、Y轴，回参考点时记下计数基准；计数每个定时周期从内核的编码器反馈（AxisFeedback）读入
+        /// </summary>
+        public override void Configure()
+        {
+            ConfigAxisPtr();
+            IReferencePoint pReferenceX = m_pAxisX as IReferencePoint;
+            if (pReferenceX != null)
+            {
+                pReferenceX.ReferencePointChanged += ReferencePointChangedX;
+            }
+            IReferencePoint pReferenceY = m_pAxisY as IReferencePoint;
+            if (pReferenceY != null)
+            {
+                pReferenceY.ReferencePointChanged += ReferencePointChangedY;
+            }
+            Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
+        }
+
+        public void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            foreach (IMCName item in Owner.Components)
+            {
+                AxisFeedback pFeedback = item as AxisFeedback;
+                if (pFeedback != null && pFeedback.Index >= 0 && pFeedback.Index < m_arrayCountInSWAxis.Length)
+                {
+                    m_arrayCountInSWAxis[pFeedback.Index] = pFeedback.CountInSW;
+                }
+            }
+        }
+
         public IParameterVerify GetFDRXVerify()
         {
             return ParameterVerifyFactory.Create("[-10000,10000]");

@@ -79,6 +79,31 @@ namespace NcEditor
         #endregion
 
 
+        /// <summary>
+        /// 扩展指令 ${ext:OpenFocusControl=1/0} 打开或关闭加工中的焦点控制
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (strText.StartsWith("${ext:") && strText.EndsWith("}"))
+                {
+                    if (strText.IndexOf("OpenFocusControl=1") >= 0)
+                    {
+                        m_bEnableFocusCtrl = true;
+                    }
+                    else if (strText.IndexOf("OpenFocusControl=0") >= 0)
+                    {
+                        m_bEnableFocusCtrl = false;
+                    }
+                }
+            }
+            return true;
+        }
+
         #region 事件处理
 
         protected double GetActualFocusPosition()
@@ -105,7 +130,7 @@ namespace NcEditor
             // enabled, the component is not entering, focus is not ready, and no move is already
             // in progress. The last condition keeps a single move from being retriggered on every
             // tick.
-            if ((Owner.ChannelState != ChannelState.Idle && Owner.ChannelState != ChannelState.Error) &&
+            if ((Owner.ChannelState != ChannelState.Idle && Owner.ChannelState != ChannelState.Estop) &&
                 m_bEnableFocusCtrl && !m_bEntering && !m_pReadyPort.Value && !m_FcImp.IsPositioning())
             {
                 m_FcImp.MoveToTargetPositionRunning();

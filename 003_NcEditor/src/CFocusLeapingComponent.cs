@@ -21,6 +21,44 @@ namespace NcEditor
         protected ITaskMotion m_motionTask;
 
         protected static CFocusLeapingComponent Instance = null;
+
+        public unsafe CFocusLeapingComponent()
+        {
+            m_pDoer = Module1.ConstructDoer((CFocusLeapingDoer*)Module1.@new((uint)sizeof(CFocusLeapingDoer)));
+            m_pCmd = Module1.AllocMemory(c_nMaxCommandSize);
+            Instance = this;
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        protected unsafe void OnDestroy()
+        {
+            Instance = null;
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+            Module1.FreeMemory(m_pCmd);
+            m_pCmd = null;
+        }
+
+        protected void OnFinalize()
+        {
+            OnDestroy();
+        }
            
         /// <summary>
         /// KeepCount is optional; when the attribute is absent or empty the previous value of

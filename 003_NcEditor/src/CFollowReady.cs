@@ -66,6 +66,16 @@ namespace NcEditor
                 throw new ParameterRangeOutOfArgumentException(nValue_, 0, 100);
         }
 
+        public ParameterProperty GetToleranceProperty()
+        {
+            return new ParameterProperty { Name = "跟随到位容差", Desc = "跟随误差在此范围内时跟随到位", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetMaxAVIProperty()
+        {
+            return new ParameterProperty { Name = "模拟量满量程", Desc = "模拟量输入255对应的跟随误差", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
         public override void Initialize()
         {
             m_pAIN1 = RefComponentManager.GetComponent<AnalogPort>("AIN1");
@@ -73,8 +83,8 @@ namespace NcEditor
             m_pFollowReady = RefBitPortManager.GetBitPort("FollowReady");
             m_pFollow = RefBitPortManager.GetBitPort("Follow");
             ParameterCategoryNode cate = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            cate.CreateParamterNode<double>("FollowReadyTolerance", ParameterUnit.UM, GetTolerance, SetTolerance, GetToleranceProperty);
-            cate.CreateParamterNode<double>("MaxAVI", ParameterUnit.UM, GetMaxAVI, SetMaxAVI, GetMaxAVIProperty);
+            cate.CreateParamterNode<double>("FollowReadyTolerance", ParameterUnit.Micrometer, GetTolerance, SetTolerance, GetToleranceProperty);
+            cate.CreateParamterNode<double>("MaxAVI", ParameterUnit.Micrometer, GetMaxAVI, SetMaxAVI, GetMaxAVIProperty);
             // Ports and parameter nodes are set up before base.Initialize, so the timer handler
             // must not run until Configure has subscribed it.
             base.Initialize();

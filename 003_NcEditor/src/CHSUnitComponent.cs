@@ -171,6 +171,21 @@ namespace NcEditor
         /// 检查任务进程组件是否存在。
         /// </remarks>
         /// <returns>任务组件对象</returns>
+        /// <summary>
+        /// 加工中高速单元的就绪信号打开时，Z轴当前位置设为工件零点
+        /// </summary>
+        protected void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            bool bReady = m_pZClearZeroPort != null && m_pZClearZeroPort.Value;
+            if (bReady && !m_bLastReady && m_pGWorkcoor != null && m_pTask != null && m_pTask.IsEntered && m_nAxisIndex < Owner.Axes.Length)
+            {
+                m_pGWorkcoor.SetWorkcoor(m_nAxisIndex, 0);
+            }
+            m_bLastReady = bReady;
+        }
+
+        private bool m_bLastReady;
+
         protected ITaskMotion _GetTaskMotion()
         {
             // Returns null when no runtime exists. Callers then hold a null task.

@@ -53,6 +53,18 @@ namespace NcEditor
         }
         #endregion
 
+        public unsafe CLockInputPortComponent()
+        {
+            m_LockPorts = (LockPort*)Module1.AllocMemory(8 * sizeof(LockPort));
+        }
+
+        /// <summary>
+        /// 锁定表已由 Build 读入；008 没有锁定输入端口的板卡指令，锁定不能下发
+        /// </summary>
+        public override void Configure()
+        {
+        }
+
         public override bool Build(IAddInType addInType_, ref string buildError_)
         {
             int i;

@@ -33,5 +33,28 @@ namespace NcEditor
         public override void Configure()
         {
         }
+
+        /// <summary>
+        /// 008 的指令中没有图层指令，图层的序号和参数保持初值
+        /// </summary>
+        public bool Process(IntPtr commandPtr_)
+        {
+            return true;
+        }
+
+        public int GetCurParamIndex()
+        {
+            return m_nCurParamIndex;
+        }
+
+        /// <summary>
+        /// 图层参数串（颜色,速度,功率）的第 nField_ 项，没有时为 0
+        /// </summary>
+        public uint GetCurParamValue(int nField_)
+        {
+            string[] arrayFields = (m_strCurParamString ?? "").Split(',');
+            uint nValue;
+            return nField_ < arrayFields.Length && uint.TryParse(arrayFields[nField_], out nValue) ? nValue : 0;
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Bravevia.MotionControl.Core;
 using Bravevia.Motion.IDE;
+using Bravevia.Utility;
 
 namespace NcEditor
 {
@@ -85,7 +86,7 @@ namespace NcEditor
             }while(i < 3);
 
             // Exposes the enable mode as a parameter node backed by the getter and setter above.
-            MCRuntime.Instance.DataManager.Parameter.Create(Name).CreateParamterNode<Int32>("EnableMode", ParameterUnit.ptString, GetEnableMode, SetEnableMode);
+            MCRuntime.Instance.DataManager.Parameter.Create(Name).CreateParamterNode<Int32>("EnableMode", ParameterUnit.None, GetEnableMode, SetEnableMode);
         }
 
         /// <summary>
@@ -257,8 +258,8 @@ namespace NcEditor
         /// </summary>
         public void channel_StateChanged(object sender_, ChannelStateChangeEventArgs e_)
         {
-            if (e_.NewState == ChannelState.csReady && e_.OldState != ChannelState.csReady ||
-                e_.NewState == ChannelState.csStop && e_.OldState != ChannelState.csStop)
+            if (e_.NewState == ChannelState.Idle && e_.OldState != ChannelState.Idle ||
+                e_.NewState == ChannelState.Estop && e_.OldState != ChannelState.Estop)
             {
                 m_nEnableMode = 1;
             }

@@ -55,6 +55,39 @@ namespace NcEditor
             return m_JogMotion.IsTurboOn;
         }
 
+        public void SetIsTurboOn(bool bValue_)
+        {
+            m_JogMotion.IsTurboOn = bValue_;
+        }
+
+        /// <summary>
+        /// 当前的点动速度：超快开关打开时为快速点动速度
+        /// </summary>
+        public double GetManuJogSpeed()
+        {
+            return m_JogMotion.IsTurboOn ? m_JogMotion.VelocityQuick : m_JogMotion.Velocity;
+        }
+
+        public double GetManuIncSpeed()
+        {
+            return m_IncMotion.Velocity;
+        }
+
+        public ParameterProperty GetManuSpeedMaxProperty()
+        {
+            return new ParameterProperty { Name = "手动最高速度", Desc = "手动速度的上限", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetManuSpeedLowProperty()
+        {
+            return new ParameterProperty { Name = "手动低速", Desc = "手动低速档的速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetManuSpeedHighProperty()
+        {
+            return new ParameterProperty { Name = "手动高速", Desc = "手动高速档的速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
         public void SetManuSpeedMax(double nValue_)
         {
             // The range 1/60 to 5000/60 equals 1 to 5000 per minute, given that the node's unit is
@@ -148,15 +181,15 @@ namespace NcEditor
 
             // Passing null verifiers leaves range checking to the setters, which throw
             // ParameterRangeOutOfArgumentException.
-            cate.CreateParamterNode<double>("ManuSpeedMax", ParameterUnit.MMPerSecond, GetManuSpeedMax, SetManuSpeedMax, InitializeManuSpeedMax, GetManuSpeedMaxProperty, (Func<IParameterVerify>)null);
-            cate.CreateParamterNode<double>("ManuSpeedLow", ParameterUnit.MMPerSecond, GetManuSpeedLow, SetManuSpeedLow, InitializelManuSpeedLow, GetManuSpeedLowProperty, (Func<IParameterVerify>)null);
-            cate.CreateParamterNode<double>("ManuSpeedHigh", ParameterUnit.MMPerSecond, GetManuSpeedHigh, SetManuSpeedHigh, InitializeManuSpeedHigh, GetManuSpeedHighProperty, (Func<IParameterVerify>)null);
+            cate.CreateParamterNode<double>("ManuSpeedMax", ParameterUnit.VelocitySecond, GetManuSpeedMax, SetManuSpeedMax, InitializeManuSpeedMax, GetManuSpeedMaxProperty, (Func<IParameterVerify>)null);
+            cate.CreateParamterNode<double>("ManuSpeedLow", ParameterUnit.VelocitySecond, GetManuSpeedLow, SetManuSpeedLow, InitializelManuSpeedLow, GetManuSpeedLowProperty, (Func<IParameterVerify>)null);
+            cate.CreateParamterNode<double>("ManuSpeedHigh", ParameterUnit.VelocitySecond, GetManuSpeedHigh, SetManuSpeedHigh, InitializeManuSpeedHigh, GetManuSpeedHighProperty, (Func<IParameterVerify>)null);
 
             cate = MCRuntime.Instance.DataManager.Dynamic.Create(Name);
             cate.CreateParamterNode<bool>("IsTurboOn", ParameterUnit.None, GetIsTurboOn, SetIsTurboOn);
 
-            cate.CreateParamterNode<double>("ManuJogSpeed", ParameterUnit.MMPerSecond, GetManuJogSpeed);
-            cate.CreateParamterNode<double>("ManuIncSpeed", ParameterUnit.MMPerSecond, GetManuIncSpeed);
+            cate.CreateParamterNode<double>("ManuJogSpeed", ParameterUnit.VelocitySecond, GetManuJogSpeed);
+            cate.CreateParamterNode<double>("ManuIncSpeed", ParameterUnit.VelocitySecond, GetManuIncSpeed);
         }
 
         public override void Configure()

@@ -169,6 +169,18 @@ namespace NcEditor
 
         //////////////////////////////////////////////
 
+        public override void Initialize()
+        {
+            base.Initialize();
+            m_Spindle = RefComponentManager.GetComponent<Spindle>("Spindle");
+
+            Bravevia.Utility.ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
+            nodeParameter.CreateParamterNode<double>("LaserPower", Bravevia.Utility.ParameterUnit.None, GetLaserPower, SetLaserPower, null, GetLaserPowerVerify);
+            nodeParameter.CreateParamterNode<double>("MinDistanceAcePosition", Bravevia.Utility.ParameterUnit.Length, GetMinDistanceAcePosition, SetMinDistanceAcePosition, null, GetMinDistanceAcePositionVerify);
+            nodeParameter.CreateParamterNode<double>("XMovDistanceOfLoadShaft", Bravevia.Utility.ParameterUnit.Length, GetXMovDistanceOfLoadShaft, SetXMovDistanceOfLoadShaft, null, GetXMovDistanceOfLoadShaftVerify);
+            nodeParameter.CreateParamterNode<double>("YMovDistanceOfLoadShaft", Bravevia.Utility.ParameterUnit.Length, GetYMovDistanceOfLoadShaft, SetYMovDistanceOfLoadShaft, null, GetYMovDistanceOfLoadShaftVerify);
+        }
+
         public override void Configure()
         {
         }

@@ -17,7 +17,25 @@ namespace NcEditor
 	    /// </summary>
 	    public COACComponent()
 	    {
+            m_pCmd = CrtCalloc((UIntPtr)1, (UIntPtr)c_nMaxCommandSize);
 	    }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutToSlot(m_pCmd, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetFromSlot(m_pCmd, pCommandHeader_);
+        }
+
+        public void Clear()
+        {
+            ((CommandHeader*)m_pCmd)->Size = 0;
+        }
 
         /// <summary>
         /// The finalizer path also frees the native command buffer, so the memory is returned even
@@ -92,6 +110,9 @@ namespace NcEditor
         /// </summary>
         [DllImport("msvcr100.dll", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl)]
         private static extern void CrtFree(void* pMemory_);
+
+        [DllImport("msvcr100.dll", EntryPoint = "calloc", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void* CrtCalloc(UIntPtr nCount_, UIntPtr nSize_);
 
         /// <summary>
         /// 生成组件实例

@@ -59,6 +59,71 @@ namespace NcEditor
 
         protected int m_nMaxPower;
 
+        public unsafe CPWMComponent()
+        {
+            // 频率映射表：每 500Hz 对应端口值 1，8 段首尾相接
+            m_pValueToFreMap = new IntPtr(Module1.AllocMemory(c_nFreMapEntryCount * c_nFreMapEntrySize));
+            for (int i = 0; i < c_nFreMapEntryCount; i++)
+            {
+                Marshal.WriteInt32(m_pValueToFreMap, i * c_nFreMapEntrySize, i * 12500);
+                Marshal.WriteInt32(m_pValueToFreMap, i * c_nFreMapEntrySize + 4, i * 25);
+                Marshal.WriteInt32(m_pValueToFreMap, i * c_nFreMapEntrySize + 8, 500);
+            }
+        }
+
+        /// <summary>
+        /// 程序的功率（主轴指令，Reserved 为 0）按调功方式改变占空比（0）或频率（1），以最大功率为 100%
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandSpindle* pCommand = (CommandSpindle*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.DownAndUp && pCommand->Reserved == 0 && m_nMaxPower > 0)
+            {
+                int nPower = Math.Min(pCommand->ProgSpindlerev, m_nMaxPower);
+                if (m_nControlMode == 0)
+                {
+                    m_nCurDutyCycles = m_nDutyCycles * nPower / m_nMaxPower;
+                }
+                else
+                {
+                    m_nCurFrequency = m_nDefaultFrequency * nPower / m_nMaxPower;
+                }
+                Updata();
+            }
+            return true;
+        }
+
+        public ParameterProperty GetMinPulseWidthProperty()
+        {
+            return new ParameterProperty { Name = "最小脉宽", Desc = "PWM输出的最小脉冲宽度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetDefaultFrequencyProperty()
+        {
+            return new ParameterProperty { Name = "默认频率", Desc = "开始加工时的PWM频率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetDefaultDutyCycleProperty()
+        {
+            return new ParameterProperty { Name = "默认占空比", Desc = "开始加工时的PWM占空比", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetMaxFrequencyProperty()
+        {
+            return new ParameterProperty { Name = "最大频率", Desc = "PWM频率的上限", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetMaxDutyCycleProperty()
+        {
+            return new ParameterProperty { Name = "最大占空比", Desc = "PWM占空比的上限", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetAdjustPowerModeProperty()
+        {
+            return new ParameterProperty { Name = "调功方式", Desc = "0：调占空比，1：调频率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
         /// <summary>
         /// Frees the native map once and zeroes the pointer, so a repeated dispose does not delete
         /// it twice.
@@ -151,9 +216,9 @@ namespace NcEditor
             // call Updata, so a read also clamps the value and writes the ports.
             node.CreateParamterNode<int>("Frequency", ParameterUnit.None, new Func<int>(GetCurrentFrequency), new Action<int>(SetCurrentFrequency));
             node.CreateParamterNode<int>("DutyCycle", ParameterUnit.None, new Func<int>(GetCurrentDutyCycles), new Action<int>(SetCurrentDutyCycles));
-            node.CreateParamterNode<int>("DefaultFrequency", ParameterUnit.Hz, new Func<int>(GetDefaultFrequency), new Action<int>(SetDefaultFrequency), new Action<int>(InitializeDefaultFrequency), new Func<ParameterProperty>(GetDefaultFrequencyProperty), null);
+            node.CreateParamterNode<int>("DefaultFrequency", ParameterUnit.Freq, new Func<int>(GetDefaultFrequency), new Action<int>(SetDefaultFrequency), new Action<int>(InitializeDefaultFrequency), new Func<ParameterProperty>(GetDefaultFrequencyProperty), null);
             node.CreateParamterNode<int>("DefaultDutyCycle", ParameterUnit.Percent, new Func<int>(GetDefaultDutyCycles), new Action<int>(SetDefaultDutyCycles), new Action<int>(InitializeDefaultDutyCycles), new Func<ParameterProperty>(GetDefaultDutyCycleProperty), null);
-            node.CreateParamterNode<int>("MaxFrequency", ParameterUnit.Hz, new Func<int>(GetMaxFrequency), new Action<int>(SetMaxFrequency), new Action<int>(InitializeMaxFrequency), new Func<ParameterProperty>(GetMaxFrequencyProperty), null);
+            node.CreateParamterNode<int>("MaxFrequency", ParameterUnit.Freq, new Func<int>(GetMaxFrequency), new Action<int>(SetMaxFrequency), new Action<int>(InitializeMaxFrequency), new Func<ParameterProperty>(GetMaxFrequencyProperty), null);
             node.CreateParamterNode<int>("MaxDutyCycle", ParameterUnit.Percent, new Func<int>(GetMaxDutyCycle), new Action<int>(SetMaxDutyCycle), new Action<int>(InitializeMaxDutyCycle), new Func<ParameterProperty>(GetMaxDutyCycleProperty), null);
             node.CreateParamterNode<int>("AdjustPowerMode", ParameterUnit.None, new Func<int>(GetAdjustPowerMode), new Action<int>(SetAdjustPowerMode), new Func<ParameterProperty>(GetAdjustPowerModeProperty), new Func<IParameterVerify>(GetAdjustPowerModeVerify));
         }

@@ -69,6 +69,26 @@ namespace NcEditor
         /// Scales the pressure to an 8-bit port value and truncates. Example: 100 percent, pressure
         /// 5, maximum 10 gives 5 * 255 / 10 = 127.5, written as 127. The result is capped at 255.
         /// </summary>
+        /// <summary>
+        /// 程序的气压（主轴指令，Reserved 为 1，千分之一巴），超过 10 时取 10
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandSpindle* pCommand = (CommandSpindle*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.DownAndUp && pCommand->Reserved == 1)
+            {
+                m_nProgramPressure = Math.Max(0, Math.Min(pCommand->ProgSpindlerev / 1000, 10));
+                Updata();
+            }
+            return true;
+        }
+
+        public ParameterProperty GetPressureProperty()
+        {
+            return new ParameterProperty { Name = "气压", Desc = "程序设定的气压（巴）", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
         protected void Updata()
         {
             // m_AnalogPort is dereferenced without a null check, so it must already be set by

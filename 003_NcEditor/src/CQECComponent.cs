@@ -51,34 +51,34 @@ namespace NcEditor
             ParameterCategoryNode paramterNode = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             // Enable has no range check; every numeric entry below pairs with a verify method, and
             // each touch rate uses the narrower Get0to1Verify range.
-            paramterNode.CreateParamterNode<bool>("Enable", ParameterUnit.No, GetEnable, SetEnable, GetEnableProperty);
+            paramterNode.CreateParamterNode<bool>("Enable", ParameterUnit.None, GetEnable, SetEnable, GetEnableProperty);
             // X, Y and Z each have a positive (P) and a negative (N) direction, and each direction
             // has its own compensation, delay, compensating time and touch rate, giving 24 numeric
             // entries.
-            paramterNode.CreateParamterNode<double>("XPCompensation", ParameterUnit.Mm, GetXPCompensation, SetXPCompensation, GetXPCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XPDelay", ParameterUnit.SecMilli, GetXPDelay, SetXPDelay, GetXPDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XPCompensatingTime", ParameterUnit.SecMilli, GetXPCompensationTime, SetXPCompensationTime, GetXPCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XPTouchRate", ParameterUnit.No, GetXPTouchRate, SetXPTouchRate, GetXPTouchRateProperty, Get0to1Verify);
-            paramterNode.CreateParamterNode<double>("XNCompensation", ParameterUnit.Mm, GetXNCompensation, SetXNCompensation, GetXNCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XNDelay", ParameterUnit.SecMilli, GetXNDelay, SetXNDelay, GetXNDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XNCompensatingTime", ParameterUnit.SecMilli, GetXNCompensationTime, SetXNCompensationTime, GetXNCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("XNTouchRate", ParameterUnit.No, GetXNTouchRate, SetXNTouchRate, GetXNTouchRateProperty, Get0to1Verify);
-            paramterNode.CreateParamterNode<double>("YPCompensation", ParameterUnit.Mm, GetYPCompensation, SetYPCompensation, GetYPCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YPDelay", ParameterUnit.SecMilli, GetYPDelay, SetYPDelay, GetYPDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YPCompensatingTime", ParameterUnit.SecMilli, GetYPCompensationTime, SetYPCompensationTime, GetYPCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YPTouchRate", ParameterUnit.No, GetYPTouchRate, SetYPTouchRate, GetYPTouchRateProperty, Get0to1Verify);
-            paramterNode.CreateParamterNode<double>("YNCompensation", ParameterUnit.Mm, GetYNCompensation, SetYNCompensation, GetYNCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YNDelay", ParameterUnit.SecMilli, GetYNDelay, SetYNDelay, GetYNDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YNCompensatingTime", ParameterUnit.SecMilli, GetYNCompensationTime, SetYNCompensationTime, GetYNCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("YNTouchRate", ParameterUnit.No, GetYNTouchRate, SetYNTouchRate, GetYNTouchRateProperty, Get0to1Verify);
-            paramterNode.CreateParamterNode<double>("ZPCompensation", ParameterUnit.Mm, GetZPCompensation, SetZPCompensation, GetZPCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZPDelay", ParameterUnit.SecMilli, GetZPDelay, SetZPDelay, GetZPDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZPCompensatingTime", ParameterUnit.SecMilli, GetZPCompensationTime, SetZPCompensationTime, GetZPCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZPTouchRate", ParameterUnit.No, GetZPTouchRate, SetZPTouchRate, GetZPTouchRateProperty, Get0to1Verify);
-            paramterNode.CreateParamterNode<double>("ZNCompensation", ParameterUnit.Mm, GetZNCompensation, SetZNCompensation, GetZNCompensationProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZNDelay", ParameterUnit.SecMilli, GetZNDelay, SetZNDelay, GetZNDelayProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZNCompensatingTime", ParameterUnit.SecMilli, GetZNCompensationTime, SetZNCompensationTime, GetZNCompensationTimeProperty, Get1to10Verify);
-            paramterNode.CreateParamterNode<double>("ZNTouchRate", ParameterUnit.No, GetZNTouchRate, SetZNTouchRate, GetZNTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("XPCompensation", ParameterUnit.Length, GetXPCompensation, SetXPCompensation, GetXPCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XPDelay", ParameterUnit.Millisecond, GetXPDelay, SetXPDelay, GetXPDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XPCompensatingTime", ParameterUnit.Millisecond, GetXPCompensationTime, SetXPCompensationTime, GetXPCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XPTouchRate", ParameterUnit.None, GetXPTouchRate, SetXPTouchRate, GetXPTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("XNCompensation", ParameterUnit.Length, GetXNCompensation, SetXNCompensation, GetXNCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XNDelay", ParameterUnit.Millisecond, GetXNDelay, SetXNDelay, GetXNDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XNCompensatingTime", ParameterUnit.Millisecond, GetXNCompensationTime, SetXNCompensationTime, GetXNCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("XNTouchRate", ParameterUnit.None, GetXNTouchRate, SetXNTouchRate, GetXNTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("YPCompensation", ParameterUnit.Length, GetYPCompensation, SetYPCompensation, GetYPCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YPDelay", ParameterUnit.Millisecond, GetYPDelay, SetYPDelay, GetYPDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YPCompensatingTime", ParameterUnit.Millisecond, GetYPCompensationTime, SetYPCompensationTime, GetYPCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YPTouchRate", ParameterUnit.None, GetYPTouchRate, SetYPTouchRate, GetYPTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("YNCompensation", ParameterUnit.Length, GetYNCompensation, SetYNCompensation, GetYNCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YNDelay", ParameterUnit.Millisecond, GetYNDelay, SetYNDelay, GetYNDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YNCompensatingTime", ParameterUnit.Millisecond, GetYNCompensationTime, SetYNCompensationTime, GetYNCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("YNTouchRate", ParameterUnit.None, GetYNTouchRate, SetYNTouchRate, GetYNTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("ZPCompensation", ParameterUnit.Length, GetZPCompensation, SetZPCompensation, GetZPCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZPDelay", ParameterUnit.Millisecond, GetZPDelay, SetZPDelay, GetZPDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZPCompensatingTime", ParameterUnit.Millisecond, GetZPCompensationTime, SetZPCompensationTime, GetZPCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZPTouchRate", ParameterUnit.None, GetZPTouchRate, SetZPTouchRate, GetZPTouchRateProperty, Get0to1Verify);
+            paramterNode.CreateParamterNode<double>("ZNCompensation", ParameterUnit.Length, GetZNCompensation, SetZNCompensation, GetZNCompensationProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZNDelay", ParameterUnit.Millisecond, GetZNDelay, SetZNDelay, GetZNDelayProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZNCompensatingTime", ParameterUnit.Millisecond, GetZNCompensationTime, SetZNCompensationTime, GetZNCompensationTimeProperty, Get1to10Verify);
+            paramterNode.CreateParamterNode<double>("ZNTouchRate", ParameterUnit.None, GetZNTouchRate, SetZNTouchRate, GetZNTouchRateProperty, Get0to1Verify);
 
         }
         /// <summary>
@@ -317,6 +317,168 @@ namespace NcEditor
         }
 
         protected static int c_nMaxCommandSize = 65536;
+
+        unsafe public CQECComponent()
+        {
+            // 补偿器（替身补偿量为零）兼作指令队列
+            m_pQECompensator = Module1.ConstructDoer((CQECompensator*)Module1.@new((uint)sizeof(CQECompensator)));
+            m_pCmd = Module1.AllocMemory(c_nMaxCommandSize);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        unsafe public bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pQECompensator, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        unsafe public bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pQECompensator, pCommandHeader_);
+        }
+
+        unsafe public void Clear()
+        {
+            Module1.ClearDoer(m_pQECompensator);
+        }
+
+        unsafe protected void ReleaseResources()
+        {
+            Module1.DestructDoer(m_pQECompensator);
+            m_pQECompensator = null;
+            Module1.FreeMemory(m_pCmd);
+            m_pCmd = null;
+        }
+
+        protected void FinalizeResources()
+        {
+            ReleaseResources();
+        }
+
+        public ParameterProperty GetEnableProperty()
+        {
+            return new ParameterProperty { Name = "象限误差补偿", Desc = "是否打开象限误差补偿", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetXPCompensationProperty()
+        {
+            return new ParameterProperty { Name = "X轴正向补偿量", Desc = "过象限时X轴正向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXPDelayProperty()
+        {
+            return new ParameterProperty { Name = "X轴正向补偿延时", Desc = "X轴正向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXPCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "X轴正向补偿时间", Desc = "X轴正向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXPTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "X轴正向补偿接触率", Desc = "X轴正向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXNCompensationProperty()
+        {
+            return new ParameterProperty { Name = "X轴负向补偿量", Desc = "过象限时X轴负向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXNDelayProperty()
+        {
+            return new ParameterProperty { Name = "X轴负向补偿延时", Desc = "X轴负向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXNCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "X轴负向补偿时间", Desc = "X轴负向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetXNTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "X轴负向补偿接触率", Desc = "X轴负向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYPCompensationProperty()
+        {
+            return new ParameterProperty { Name = "Y轴正向补偿量", Desc = "过象限时Y轴正向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYPDelayProperty()
+        {
+            return new ParameterProperty { Name = "Y轴正向补偿延时", Desc = "Y轴正向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYPCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "Y轴正向补偿时间", Desc = "Y轴正向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYPTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "Y轴正向补偿接触率", Desc = "Y轴正向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYNCompensationProperty()
+        {
+            return new ParameterProperty { Name = "Y轴负向补偿量", Desc = "过象限时Y轴负向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYNDelayProperty()
+        {
+            return new ParameterProperty { Name = "Y轴负向补偿延时", Desc = "Y轴负向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYNCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "Y轴负向补偿时间", Desc = "Y轴负向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetYNTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "Y轴负向补偿接触率", Desc = "Y轴负向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZPCompensationProperty()
+        {
+            return new ParameterProperty { Name = "Z轴正向补偿量", Desc = "过象限时Z轴正向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZPDelayProperty()
+        {
+            return new ParameterProperty { Name = "Z轴正向补偿延时", Desc = "Z轴正向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZPCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "Z轴正向补偿时间", Desc = "Z轴正向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZPTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "Z轴正向补偿接触率", Desc = "Z轴正向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZNCompensationProperty()
+        {
+            return new ParameterProperty { Name = "Z轴负向补偿量", Desc = "过象限时Z轴负向的补偿量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZNDelayProperty()
+        {
+            return new ParameterProperty { Name = "Z轴负向补偿延时", Desc = "Z轴负向过象限后开始补偿的延时", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZNCompensationTimeProperty()
+        {
+            return new ParameterProperty { Name = "Z轴负向补偿时间", Desc = "Z轴负向补偿持续的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetZNTouchRateProperty()
+        {
+            return new ParameterProperty { Name = "Z轴负向补偿接触率", Desc = "Z轴负向补偿的接触率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
         /// <summary>
         /// Lets this method see corrupted-state exceptions raised while native resources are
         /// released.

@@ -11,7 +11,7 @@ namespace NcEditor
     /// Drives one analog output from three values: a program value, a default value and a
     /// percentage. It refreshes the output on every multimedia-timer tick.
     /// </summary>
-    public class CReservedSVCComponent : MCAbstractComponent<MCKernel>, IMCReadInstruction
+    public unsafe class CReservedSVCComponent : MCAbstractComponent<MCKernel>, IMCReadInstruction
     {
         protected string m_strName;
         protected int m_nIndex;
@@ -23,6 +23,44 @@ namespace NcEditor
         protected IMCBitPort m_pRefBitPort;
         protected ChannelState m_LastChannelState;
         protected int m_nEnterCount;
+
+        /// <summary>
+        /// 编号（Index）的保留模拟量按 Reserved 等于该编号的主轴指令设定（千分之一单位），超过最大值时取最大值
+        /// </summary>
+        public override bool Build(IAddInType addInType_, ref string buildError_)
+        {
+            string strIndex = addInType_.Element.GetAttribute("Index");
+            if (strIndex.Length > 0)
+            {
+                m_nIndex = int.Parse(strIndex);
+            }
+            return base.Build(addInType_, ref buildError_);
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            m_AnalogPort1 = RefComponentManager.GetComponent<AnalogPort>("AnalogPort");
+            m_pRefBitPort = RefBitPortManager.GetBitPort("RefBitPort");
+
+            ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
+            nodeParameter.CreateParamterNode<double>("Value", ParameterUnit.None, GetReservedSVC, SetReservedSVC, InitializeReservedSVC, null, null);
+            nodeParameter.CreateParamterNode<double>("MaxValue", ParameterUnit.None, GetMaxReserved, SetMaxReserved, InitializeMaxReserved, null, null);
+            nodeParameter.CreateParamterNode<double>("DefaultValue", ParameterUnit.None, GetDefaultReserved, SetDefaultReserved, InitializeDefaultReserved, null, null);
+            MCRuntime.Instance.DataManager.State.Create(Name).CreateParamterNode<double>("Percent", ParameterUnit.Percent, GetPercentReserved, SetPercentReserved, InitializePercentReserved, null, null);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public bool Process(IntPtr commandPtr_)
+        {
+            CommandSpindle* pCommand = (CommandSpindle*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.DownAndUp && pCommand->Reserved == m_nIndex)
+            {
+                m_nProgramReserved = Math.Max(0.0, Math.Min(pCommand->ProgSpindlerev / 1000.0, m_nMaxReserved));
+                UpdataReserved();
+            }
+            return true;
+        }
 
         private void OnCallbackRegistered()
         {
@@ -219,17 +257,17 @@ namespace NcEditor
             if (analogPort != null && analogPort.IsConfigured)
             {
                 int nTemp;
-                if (m_AnalogPort1.PortLength == AnalogPortLength.iBitLen8)
+                if (m_AnalogPort1.PortLength == AnalogPortLength.Byte)
                 {
                     nTemp = 255;
                 }
-                else if (m_AnalogPort1.PortLength == AnalogPortLength.iBitLen16)
+                else if (m_AnalogPort1.PortLength == AnalogPortLength.Word)
                 {
                     nTemp = 65535;
                 }
                 else
                 {
-                    if (m_AnalogPort1.PortLength != AnalogPortLength.iBitLen32)
+                    if (m_AnalogPort1.PortLength != AnalogPortLength.Dword)
                     {
                         return;
                     }

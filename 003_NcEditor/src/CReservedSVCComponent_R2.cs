@@ -66,6 +66,46 @@ namespace NcEditor
 		    }
 	    }
 
+        /// <summary>
+        /// 编号（Index）的保留模拟量按 Reserved 等于该编号的主轴指令设定（千分之一单位），超过最大值时取最大值
+        /// </summary>
+        public override bool Build(IAddInType addInType_, ref string buildError_)
+        {
+            string strIndex = addInType_.Element.GetAttribute("Index");
+            if (strIndex.Length > 0)
+            {
+                m_nIndex = int.Parse(strIndex);
+            }
+            return base.Build(addInType_, ref buildError_);
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            m_AnalogPort1 = RefComponentManager.GetComponent<AnalogPort>("AnalogPort");
+            m_pRefBitPort = RefBitPortManager.GetBitPort("RefBitPort");
+            // 三个比例阀（空气、氮气、氧气）的编号 1..3 依次对应构建的前三个实例
+            Array.Resize(ref m_arrayInstances, (m_arrayInstances == null ? 0 : m_arrayInstances.Length) + 1);
+            m_arrayInstances[m_arrayInstances.Length - 1] = this;
+            ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
+            nodeParameter.CreateParamterNode<double>("Value", ParameterUnit.None, GetReservedSVC, SetReservedSVC, InitializeReservedSVC, null, null);
+            nodeParameter.CreateParamterNode<double>("MaxValue", ParameterUnit.None, GetMaxReserved, SetMaxReserved, InitializeMaxReserved, null, null);
+            nodeParameter.CreateParamterNode<double>("DefaultValue", ParameterUnit.None, GetDefaultReserved, SetDefaultReserved, InitializeDefaultReserved, null, null);
+            MCRuntime.Instance.DataManager.State.Create(Name).CreateParamterNode<double>("Percent", ParameterUnit.Percent, GetPercentReserved, SetPercentReserved, InitializePercentReserved, null, null);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public bool Process(IntPtr commandPtr_)
+        {
+            CommandSpindle* pCommand = (CommandSpindle*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.DownAndUp && pCommand->Reserved == m_nIndex)
+            {
+                m_nProgramReserved = Math.Max(0.0, Math.Min(pCommand->ProgSpindlerev / 1000.0, m_nMaxReserved));
+                UpdataReserved();
+            }
+            return true;
+        }
+
 	    #region IReservedImplement
 
         /// <summary>

@@ -66,6 +66,33 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 通道的运动开始时，跟随助手取管材的宽高和当前角度
+        /// </summary>
+        protected unsafe void OnCurrentMotionEnter(object sender_, EventArgs e_)
+        {
+            CAxisFollowHelper.RTFParam param;
+            param.m_nWidth = m_pTubeComponent != null ? m_pTubeComponent.GetConfigWidth() : 0;
+            param.m_nHeight = m_pTubeComponent != null ? m_pTubeComponent.GetConfigHeight() : 0;
+            Module1.SetAxisFollowPosition(m_pFollowHelper, ArcToAngle(Position));
+            Module1.SetAxisFollowParameters(m_pFollowHelper, &param);
+        }
+
+        protected void ReleaseManaged()
+        {
+            if (Owner != null && Owner.Channels != null)
+            {
+                Owner.Channels[0].CurrentMotionEnter -= OnCurrentMotionEnter;
+            }
+            ReleaseUnmanaged();
+        }
+
+        protected unsafe void ReleaseUnmanaged()
+        {
+            Module1.delete(m_pFollowHelper);
+            m_pFollowHelper = null;
+        }
+
+        /// <summary>
         /// The rotary axis writes its own displacement first, then feeds the converted angle to the
         /// follow helper and sends a scaled step to the synchronous axis.
         /// </summary>

@@ -49,14 +49,40 @@ namespace NcEditor
         public override void Initialize()
         {
             base.Initialize();
-            MCRuntime.Instance.DataManager.Parameter.Create(this.Name).CreateParamterNode<uint>("RunningState", ParameterUnit.Undefined, this.GetRunningState);
+            MCRuntime.Instance.DataManager.Parameter.Create(this.Name).CreateParamterNode<uint>("RunningState", ParameterUnit.None, this.GetRunningState);
 
             ParameterCategoryNode paramState = MCRuntime.Instance.DataManager.State.Create(this.Name);
-            paramState.CreateParamterNode<bool>("IsBPResuming", ParameterUnit.Toggle, this.IsBPResuming);
-            paramState.CreateParamterNode<bool>("IsNearStart", ParameterUnit.Toggle, this.IsNearStart);
-            paramState.CreateParamterNode<int>("PerforateState", ParameterUnit.Toggle, this.GetPerforateState, this.SetPerforateState);
-            paramState.CreateParamterNode<bool>("IsEnterAddtionalBehaviorState", ParameterUnit.Toggle, this.GetEnterAddtionalBehaviorState, this.SetEnterAddtionalBehaviorState);
+            paramState.CreateParamterNode<bool>("IsBPResuming", ParameterUnit.None, this.IsBPResuming);
+            paramState.CreateParamterNode<bool>("IsNearStart", ParameterUnit.None, this.IsNearStart);
+            paramState.CreateParamterNode<int>("PerforateState", ParameterUnit.None, this.GetPerforateState, this.SetPerforateState);
+            paramState.CreateParamterNode<bool>("IsEnterAddtionalBehaviorState", ParameterUnit.None, this.GetEnterAddtionalBehaviorState, this.SetEnterAddtionalBehaviorState);
         }
+        /// <summary>
+        /// 运行状态字（状态管理器 +28）
+        /// </summary>
+        public uint GetRunningState()
+        {
+            return *(uint*)((byte*)Module1.GetStateManager() + 28);
+        }
+
+        /// <summary>
+        /// 断点恢复：正向空移到断点（位 0x80）
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsBPResuming()
+        {
+            return (GetRunningState() & 0x00000080u) != 0;
+        }
+
+        /// <summary>
+        /// 移到起点附近：反向空移（位 0x100）
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsNearStart()
+        {
+            return (GetRunningState() & 0x00000100u) != 0;
+        }
+
         /// <summary>
         /// Compares two packed positions field by field and returns true unless the start is
         /// strictly past the end. Equal positions count as forward.
@@ -97,8 +123,7 @@ namespace NcEditor
         }
         /// <summary>
         /// Each lookup may return null. A missing motion just leaves its bits in the state word
-        /// untouched. Task motion hooks entry only in effect, since no _LeftTask is shown clearing
-        /// bit 0x1.
+        /// untouched.
         /// </summary>
         public override void Configure()
         {
@@ -290,6 +315,13 @@ namespace NcEditor
             CStateManager_CSharp* sm = Module1.GetStateManager();
             uint* pState = (uint*)((byte*)sm + 28);
             *pState = (uint)(((uint)(*pState) | 0x00000001));
+            return;
+        }
+        protected unsafe static void _LeftTask(object sender_, MotionLeaveEventAgrs e_)
+        {
+            CStateManager_CSharp* sm = Module1.GetStateManager();
+            uint* pState = (uint*)((byte*)sm + 28);
+            *pState = *pState & ~0x00000001u;
             return;
         }
         protected unsafe static void _EnterSimu(object sender_, System.EventArgs e_)

@@ -67,7 +67,7 @@ namespace NcEditor
             else
             { 
                 m_nProgramSVC2 = nValue_;
-                if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Repeat)
+                if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Idle)
                 {
                     // In Repeat state the override percent follows default over programmed value,
                     // capped at 100. Example: default 5, programmed 10 gives 50.
@@ -217,7 +217,7 @@ namespace NcEditor
             else
             {
                 m_nDefaultSVC2 = nValue_;
-                if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Repeat)
+                if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Idle)
                 {
                     double nTemp = (m_nDefaultSVC2 / m_nProgramSVC2) * 100;
                     m_nPrecent = (int)(nTemp < 100 ? nTemp : 100);
@@ -247,7 +247,7 @@ namespace NcEditor
 
             m_AnalogPort = RefComponentManager.GetComponent<AnalogPort>("AnalogPort");
             ParameterCategoryNode _ParameterNode_t = MCRuntime.Instance.DataManager.Parameter.Create(Name);
-            _ParameterNode_t.CreateParamterNode("Value", ParameterUnit.RadPs, GetSVC2, SetSVC2, InitializeSVC2, GetSVC2Property, null);
+            _ParameterNode_t.CreateParamterNode("Value", ParameterUnit.RadianPerSecond, GetSVC2, SetSVC2, InitializeSVC2, GetSVC2Property, null);
             _ParameterNode_t.CreateParamterNode("MaxSVC2", ParameterUnit.None, GetMaxSVC2, SetMaxSVC2, InitializeMaxSVC2, GetMaxSVC2Property, null);
 
 
@@ -257,7 +257,7 @@ namespace NcEditor
             _StateNode_t.CreateParamterNode("Percent2", ParameterUnit.Percent, GetPercent2, SetPercent2, InitializePercent2, null, null);
             _StateNode_t.CreateParamterNode("Percent3", ParameterUnit.Percent, GetPercent3, SetPercent3, InitializePercent3, null, null);
 
-            _ParameterNode_t.CreateParamterNode("DefaultValue", ParameterUnit.RadPs, GetDefaultSVC2, SetDefaultSVC2, InitializeDefaultSVC2, GetDefaultSVC2Property, null);
+            _ParameterNode_t.CreateParamterNode("DefaultValue", ParameterUnit.RadianPerSecond, GetDefaultSVC2, SetDefaultSVC2, InitializeDefaultSVC2, GetDefaultSVC2Property, null);
         }
 
         public void OnMmTimerElapsed(Object sender_, EventArgs e_)
@@ -265,7 +265,7 @@ namespace NcEditor
             ChannelState currentState_t = MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState;
             // Recomputes the percent on entering Repeat and on the very first tick. The counter
             // wraps to 1, never to 0, so the zero case fires only once.
-            if (Module1.s_LastChannelState != ChannelState.Repeat && currentState_t == ChannelState.Repeat || Module1.s_nTimerTickCount == 0)
+            if (Module1.s_LastChannelState != ChannelState.Idle && currentState_t == ChannelState.Idle || Module1.s_nTimerTickCount == 0)
             {
                 double tempValue_t = (m_nDefaultSVC2 / m_nProgramSVC2) * 100;
                 m_nPrecent = (int)(tempValue_t < 100 ? tempValue_t : 100);
@@ -297,6 +297,41 @@ namespace NcEditor
             // The port is updated once before the timer is attached, so the output is valid before
             // the first tick. UnInitialize detaches the same handler.
             base.Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
+        }
+
+        /// <summary>
+        /// 程序的第二模拟量（主轴指令，Reserved 为 2，千分之一单位），超过最大值时取最大值
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandSpindle* pCommand = (CommandSpindle*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.DownAndUp && pCommand->Reserved == 2)
+            {
+                m_nProgramSVC2 = Math.Max(0.0, Math.Min(pCommand->ProgSpindlerev / 1000.0, m_nMaxSVC2));
+                Updata();
+            }
+            return true;
+        }
+
+        public ParameterProperty GetSVC2Property()
+        {
+            return new ParameterProperty { Name = "模拟量2", Desc = "程序设定的第二模拟量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetMaxSVC2Property()
+        {
+            return new ParameterProperty { Name = "模拟量2最大值", Desc = "第二模拟量满量程对应的值", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetPercentProperty()
+        {
+            return new ParameterProperty { Name = "模拟量2倍率", Desc = "第二模拟量的输出倍率", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetDefaultSVC2Property()
+        {
+            return new ParameterProperty { Name = "模拟量2默认值", Desc = "开始加工时的第二模拟量", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
         }
 
         protected void Updata()

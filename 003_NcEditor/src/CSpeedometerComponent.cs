@@ -50,6 +50,46 @@ namespace NcEditor
             return true;
         }
 
+        /// <summary>
+        /// 仿真的指令经 _ParserSimulationCommand 加入速度计
+        /// </summary>
+        public override void Configure()
+        {
+            AbstractTaskMotion pSimulation = RefComponentManager.GetComponent<AbstractTaskMotion>("SimulationMotion");
+            if (pSimulation != null)
+            {
+                pSimulation.Entering += _EnterSimulation;
+                pSimulation.ParserCommand += _ParserSimulationCommand;
+                pSimulation.Left += _LeftSimulation;
+            }
+        }
+
+        /// <summary>
+        /// 运动帧的合成速度加入速度计：解释器的帧带各轴位移，设备上发的帧只有帧头，取通道各轴位置的变化
+        /// </summary>
+        protected void _AddendToSpeedometer(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType != CommandType.Down || ((CommandMotion*)pHeader)->Time == 0)
+            {
+                return;
+            }
+            double nX = Owner.Axes[0].Position, nY = Owner.Axes[1].Position;
+            if (pHeader->Size > sizeof(CommandMotion))
+            {
+                double* pDisplacement = (double*)((byte*)pHeader + sizeof(CommandMotion));
+                nX = m_nLastX + pDisplacement[0];
+                nY = m_nLastY + pDisplacement[1];
+            }
+            Machining.SpeedometerNode node = new Machining.SpeedometerNode { m_nTime = ((CommandMotion*)pHeader)->Time };
+            node.m_nSpeed = Math.Sqrt((nX - m_nLastX) * (nX - m_nLastX) + (nY - m_nLastY) * (nY - m_nLastY)) * 1e6 / node.m_nTime;
+            m_nLastX = nX;
+            m_nLastY = nY;
+            Module1.EnqueueSpeedometerNode(null, &node);
+        }
+
+        private double m_nLastX, m_nLastY;
+
         #region MCAbstractComponent成员
         /// <summary>
         /// This is cleared on both dispose paths, so _ParserSimulationCommand stops forwarding once

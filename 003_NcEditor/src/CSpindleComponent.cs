@@ -67,9 +67,9 @@ namespace NcEditor
 
             // 参数
             ParameterCategoryNode paraCategory = MCRuntime.Instance.DataManager.Parameter.Create(this.Name);
-            paraCategory.CreateParamterNode<int>("SrpIncreasingSpeed", ParameterUnit.MilliSecond, GetSrpIncreasingSpeed, SetSrpIncreasingSpeed, GetSrpIncreasingSpeedProperty, Get1to1000Verify);
-            paraCategory.CreateParamterNode<int>("MaxPower", ParameterUnit.PERCENT, GetMaxPower, SetMaxPower);
-            paraCategory.CreateParamterNode<int>("DefaultMaxPower", ParameterUnit.PERCENT, GetDefaultMaxPower, SetDefaultMaxPower, GetDefaultMaxPowerProperty, GetDefaultMaxPowerVerify);
+            paraCategory.CreateParamterNode<int>("SrpIncreasingSpeed", ParameterUnit.Millisecond, GetSrpIncreasingSpeed, SetSrpIncreasingSpeed, GetSrpIncreasingSpeedProperty, Get1to1000Verify);
+            paraCategory.CreateParamterNode<int>("MaxPower", ParameterUnit.Percent, GetMaxPower, SetMaxPower);
+            paraCategory.CreateParamterNode<int>("DefaultMaxPower", ParameterUnit.Percent, GetDefaultMaxPower, SetDefaultMaxPower, GetDefaultMaxPowerProperty, GetDefaultMaxPowerVerify);
         }
 
         public override void Configure()
@@ -82,6 +82,16 @@ namespace NcEditor
         {
             base.Owner.MultimediaTimer.Elapsed -= new EventHandler(OnMmTimerElapsed);
             base.UnInitialize();
+        }
+
+        public ParameterProperty GetSrpIncreasingSpeedProperty()
+        {
+            return new ParameterProperty { Name = "功率倍率上升时间", Desc = "功率倍率从0升到100%所用的时间", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetDefaultMaxPowerProperty()
+        {
+            return new ParameterProperty { Name = "默认最大功率", Desc = "回到空闲时的最大功率百分比", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
         }
 
         public int GetSrpIncreasingSpeed()
@@ -131,7 +141,7 @@ namespace NcEditor
             this.m_nDefaultMaxPower = (uint)nValue_;
             // When the channel is idle, the new default takes effect at once as the current
             // maximum and as the ramp target.
-            if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.IDLE)
+            if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Idle)
             {
                 uint num;
                 this.m_nCurMaxPower = (num = this.m_nDefaultMaxPower);
@@ -204,7 +214,7 @@ namespace NcEditor
             }
             ChannelState channelState = MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState;
             // The power reset fires when the channel turns IDLE and also once on the first tick.
-            if ((Module1.s_lastChannelState != ChannelState.IDLE && channelState == ChannelState.IDLE) || Module1.s_nTimerTickCount == 1)
+            if ((Module1.s_lastChannelState != ChannelState.Idle && channelState == ChannelState.Idle) || Module1.s_nTimerTickCount == 1)
             {
                 uint num;
                 this.m_nCurMaxPower = (num = this.m_nDefaultMaxPower);

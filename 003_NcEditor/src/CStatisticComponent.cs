@@ -386,6 +386,202 @@ namespace NcEditor
             Reset();
         }
 
+        /// <summary>
+        /// 加工与仿真的进入、离开开始和结束一次统计；仿真的指令经 _ParserSimulationCommand 统计
+        /// </summary>
+        public override void Configure()
+        {
+            m_RefRunningStateComponent = RefComponentManager.GetComponent<CRunningStateComponent>("RunningState");
+            m_motionTask = RefComponentManager.GetComponent<ITaskMotion>("TaskMotion");
+            if (m_motionTask != null)
+            {
+                m_motionTask.Entering += _EnterTask;
+                m_motionTask.Left += _LeftTask;
+            }
+            m_motionSimu = RefComponentManager.GetComponent<ITaskMotion>("SimulationMotion");
+            if (m_motionSimu != null)
+            {
+                m_motionSimu.Entering += _EnterSimulation;
+                m_motionSimu.Left += _LeftSimulation;
+                AbstractTaskMotion pSimulation = m_motionSimu as AbstractTaskMotion;
+                if (pSimulation != null)
+                {
+                    pSimulation.ParserCommand += _ParserSimulationCommand;
+                }
+            }
+        }
+
+        protected unsafe static void _LeftTask(object sender_, MotionLeaveEventAgrs e_)
+        {
+            if (Instance != null && Instance.m_pStatisticItem->m_bOpen != 0)
+            {
+                Instance._EndStatistic(e_.Normal);
+            }
+        }
+
+        /// <summary>
+        /// 清空统计项和不足一毫秒的余下时间
+        /// </summary>
+        protected unsafe void Reset()
+        {
+            *m_pStatisticItem = default(StatisticItem);
+            m_nRemainingG00TimeCost = 0;
+            m_nRemainingGxxTimeCost = 0;
+            m_nRemainingTotalTimeCost = 0;
+            m_nMainPortOnRemainingTimeCost = 0;
+            m_nMainPortOffRemainingimeCost = 0;
+            m_bMainPortOpen = false;
+            m_nEntityID = 0;
+        }
+
+        /// <summary>
+        /// 开始一次统计：记下开始时刻、是否仿真（标志位 0）和是否选段（位 1），首次运行时记下首次运行时间
+        /// </summary>
+        protected unsafe void _BeginStatistic([MarshalAs(UnmanagedType.U1)] bool bSimulation_, [MarshalAs(UnmanagedType.U1)] bool bSelect_)
+        {
+            Reset();
+            Module1.GetLocalTime(&m_pStatisticItem->m_BeginTime);
+            m_pStatisticItem->m_nFlags = (byte)((bSimulation_ ? 1 : 0) | (bSelect_ ? 2 : 0));
+            for (int i = 0; i < m_arrayLastPosition.Length && i < Owner.Axes.Length; i++)
+            {
+                m_arrayLastPosition[i] = Owner.Axes[i].Position;
+            }
+            if (m_nFirstRunTime == 0 && !bSimulation_)
+            {
+                m_nFirstRunTime = Module1._time64(null);
+            }
+            m_pStatisticItem->m_bOpen = 1;
+        }
+
+        /// <summary>
+        /// 设备上发的指令：当前的图元号
+        /// </summary>
+        protected unsafe void _StatisticInformation(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.FilePositionNce)
+            {
+                m_nEntityID = ((CommandFilePositionNce*)pHeader)->EntityID;
+                m_pStatisticItem->m_nEntityID = m_nEntityID;
+            }
+        }
+
+        /// <summary>
+        /// 运动帧的长度：解释器的帧带各轴位移，设备上发的帧只有帧头，取通道各轴位置的变化
+        /// </summary>
+        protected unsafe void _StatisticMotionLength(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType != CommandType.Down)
+            {
+                return;
+            }
+            double[] arrayDistance = new double[m_arrayLastPosition.Length];
+            for (int i = 0; i < arrayDistance.Length && i < Owner.Axes.Length; i++)
+            {
+                double nPosition = pHeader->Size > sizeof(CommandMotion)
+                    ? m_arrayLastPosition[i] + ((double*)((byte*)pHeader + sizeof(CommandMotion)))[i]
+                    : Owner.Axes[i].Position;
+                arrayDistance[i] = nPosition - m_arrayLastPosition[i];
+                m_arrayLastPosition[i] = nPosition;
+            }
+            double nLength = Math.Sqrt(arrayDistance[0] * arrayDistance[0] + arrayDistance[1] * arrayDistance[1] + arrayDistance[2] * arrayDistance[2]);
+            if ((((CommandMotion*)pHeader)->MotionType & MotionType.Gxx) == 0)
+            {
+                m_nTotalG00Length += nLength;
+                m_pStatisticItem->m_nG00Length += nLength;
+            }
+            else
+            {
+                m_nTotalGxxLength += nLength;
+                m_pStatisticItem->m_nGxxLength += nLength;
+            }
+            m_nTotalRunLength += nLength;
+            m_nXRunLength += Math.Abs(arrayDistance[0]);
+            m_nYRunLength += Math.Abs(arrayDistance[1]);
+            m_nZRunLength += Math.Abs(arrayDistance[2]);
+        }
+
+        /// <summary>
+        /// 运动帧的时间（微秒）累计为毫秒，不足一毫秒的部分留到下一帧
+        /// </summary>
+        protected unsafe void _StatisticMotionTime(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType != CommandType.Down)
+            {
+                return;
+            }
+            int nTime = ((CommandMotion*)pHeader)->Time;
+            m_pStatisticItem->m_iBufferTime += _AddTimeCost(ref m_nRemainingTotalTimeCost, nTime);
+            if ((((CommandMotion*)pHeader)->MotionType & MotionType.Gxx) == 0)
+            {
+                m_pStatisticItem->m_iG00Time += _AddTimeCost(ref m_nRemainingG00TimeCost, nTime);
+            }
+            else
+            {
+                m_pStatisticItem->m_iGxxTime += _AddTimeCost(ref m_nRemainingGxxTimeCost, nTime);
+            }
+        }
+
+        protected unsafe void _StatisticDelayTime(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Delay)
+            {
+                m_pStatisticItem->m_iDelayTime += ((CommandDelay*)pHeader)->Time;
+                m_pStatisticItem->m_iBufferTime += ((CommandDelay*)pHeader)->Time;
+            }
+        }
+
+        /// <summary>
+        /// 主端口每打开一次计一次出光
+        /// </summary>
+        protected unsafe void _StatisticCamCounts(IntPtr commandPtr_)
+        {
+            CommandPort* pCommand = (CommandPort*)commandPtr_.ToPointer();
+            if (pCommand->Header.CommandType == CommandType.Port && pCommand->PlcAddress == m_nMainPortIndex && pCommand->Value != 0 && !m_bMainPortOpen)
+            {
+                m_pStatisticItem->m_nCamCount++;
+            }
+        }
+
+        /// <summary>
+        /// 主端口打开期间运动帧的时间
+        /// </summary>
+        protected unsafe void _StatisticMainPortTime(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Port && ((CommandPort*)pHeader)->PlcAddress == m_nMainPortIndex)
+            {
+                m_bMainPortOpen = ((CommandPort*)pHeader)->Value != 0;
+            }
+            else if (pHeader->CommandType == CommandType.Down)
+            {
+                if (m_bMainPortOpen)
+                {
+                    m_pStatisticItem->m_iMainPortTime += _AddTimeCost(ref m_nMainPortOnRemainingTimeCost, ((CommandMotion*)pHeader)->Time);
+                }
+                else
+                {
+                    _AddTimeCost(ref m_nMainPortOffRemainingimeCost, ((CommandMotion*)pHeader)->Time);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 微秒加到余下的时间上，返回其中的整毫秒
+        /// </summary>
+        private static int _AddTimeCost(ref int nRemaining_, int nMicroseconds_)
+        {
+            nRemaining_ += nMicroseconds_;
+            int nMilliseconds = nRemaining_ / 1000;
+            nRemaining_ %= 1000;
+            return nMilliseconds;
+        }
+
+        private double[] m_arrayLastPosition = new double[3];
+
         protected unsafe void _Statistic(IntPtr commandPtr_)
         { 
             // Nothing is counted while no statistic item exists or while it is not open, so

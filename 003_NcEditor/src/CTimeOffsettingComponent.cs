@@ -24,6 +24,42 @@ namespace NcEditor
         protected string m_strTimeOffset = null;                                                            //!< 延时节点的配置值
         unsafe protected void* m_pCmd = null;                                                               //!< 指令数据
         protected bool m_bIsSimu = false;//是否是仿真状态                                                   //!仿真状态时，为Ture；实际加工状态时，为false。
+        public unsafe CTimeOffsettingComponent()
+        {
+            m_pDoer = Module1.ConstructDoer((CTimeOffsettingDoer*)Module1.@new((uint)sizeof(CTimeOffsettingDoer)));
+            m_pCmd = Module1.AllocMemory(c_nMaxCommandSize);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        unsafe private void _Destroy()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+            Module1.FreeMemory(m_pCmd);
+            m_pCmd = null;
+        }
+
+        private void _Finalize()
+        {
+            _Destroy();
+        }
+
         //构件数据的初始化
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         override public bool Build(IAddInType addInType_, ref string buildError_)
@@ -39,6 +75,7 @@ namespace NcEditor
         //在构件初始化时，配置构件Configure()函数在较早的时间段执行
         public override void Configure()
         {
+            Update();
         }
 
         /// <summary>

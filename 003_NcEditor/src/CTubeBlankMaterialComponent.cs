@@ -73,6 +73,28 @@ namespace NcEditor
             }
         }
 
+        public ParameterProperty GetDelayTimeProperty()
+        {
+            return new ParameterProperty { Name = "切断延时", Desc = "切断结束后延时关闭主控端口的时间（秒）", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        /// <summary>
+        /// 扩展指令 ${ext:CutOffStart/CutOffEnd/InitCutOff} 控制主控端口
+        /// </summary>
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (_IsExtM801(strText))
+                {
+                    _TryCutOffMode(strText);
+                }
+            }
+            return true;
+        }
+
         public IParameterVerify GetDelayTimeVerify()
         {
             // Edits through the parameter tree are limited to 1 to 50 seconds. SetDelayTime itself

@@ -14,6 +14,44 @@ namespace NcEditor
         protected unsafe CTubeCutOffDoer* m_pDoer;
         protected static int c_nMaxCommandSize = 65536;
 
+        public unsafe CTubeCutOffComponent()
+        {
+            m_pDoer = Module1.ConstructDoer((CTubeCutOffDoer*)Module1.@new((uint)sizeof(CTubeCutOffDoer)));
+            m_pCmd = Module1.AllocMemory(c_nMaxCommandSize);
+            Instance = this;
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetCommand(m_pDoer, pCommandHeader_);
+        }
+
+        public unsafe void Clear()
+        {
+            Module1.ClearDoer(m_pDoer);
+        }
+
+        protected unsafe void ReleaseManaged()
+        {
+            Instance = null;
+            ReleaseUnmanaged();
+        }
+
+        protected unsafe void ReleaseUnmanaged()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+            Module1.FreeMemory(m_pCmd);
+            m_pCmd = null;
+        }
+
         public override bool Build(IAddInType addInType_, ref string buildError_)
         {
             return base.Build(addInType_, ref buildError_);

@@ -101,12 +101,12 @@ namespace NcEditor
                  , () => IsEnable()
                  , (value_) => Enable(value_)
                  , () => GetEnableProperty());              
-            nodeEgdDischarge_.CreateParamterNode<double>("TubeDischargeOne", ParameterUnit.Dod
+            nodeEgdDischarge_.CreateParamterNode<double>("TubeDischargeOne", ParameterUnit.Length
                 , () => m_nTubeDischargeOne
                 , (value_) => m_nTubeDischargeOne = value_
                 , () => GetTubeDischargeOneProperty()
                 , () => ParameterVerifyFactory.Create("[1,10000]"));
-            nodeEgdDischarge_.CreateParamterNode<double>("TubeDischargeTwo", ParameterUnit.Dod
+            nodeEgdDischarge_.CreateParamterNode<double>("TubeDischargeTwo", ParameterUnit.Length
                , () => m_nTubeDischargeTwo
                , (value_) => m_nTubeDischargeTwo = value_
                , () => GetTubeDischargeTwoProperty()
@@ -119,6 +119,100 @@ namespace NcEditor
             // calling into this component.
             Owner.Owner.MultimediaTimer.Elapsed -= OnMmTimerElapsed;
             base.UnInitialize();
+        }
+
+        public ParameterProperty GetEnableProperty()
+        {
+            return new ParameterProperty { Name = "管体卸载", Desc = "切断后按管长打开卸载端口", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetTubeDischargeOneProperty()
+        {
+            return new ParameterProperty { Name = "卸载位置1", Desc = "切下的管长达到此值时打开1号卸载端口", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public ParameterProperty GetTubeDischargeTwoProperty()
+        {
+            return new ParameterProperty { Name = "卸载位置2", Desc = "切下的管长达到此值时打开2号卸载端口", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
+        public override void Configure()
+        {
+            m_GWorkcoor = RefComponentManager.GetComponent<GWorkcoor>("Workcoor");
+            m_pTubeDisPortOne = RefBitPortManager.GetBitPort("TubeDisPortOne");
+            m_pTubeDisPortTwo = RefBitPortManager.GetBitPort("TubeDisPortTwo");
+            m_motionTaskSimu = RefComponentManager.GetComponent<ITaskMotion>("SimulationMotion");
+            if (m_motionTaskSimu != null)
+            {
+                m_motionTaskSimu.Entering += _EnterTaskSimu;
+                m_motionTaskSimu.Left += _LeftTaskSimu;
+            }
+            m_motionTaskReal = RefComponentManager.GetComponent<ITaskMotion>("TaskMotion");
+            if (m_motionTaskReal != null)
+            {
+                m_motionTaskReal.Entering += (sender_, e_) => ms_bEnterRealTask = true;
+                m_motionTaskReal.Left += _LeftTaskReal;
+            }
+            if (m_GWorkcoor != null)
+            {
+                ms_nWorkcoorYRec = m_GWorkcoor.GetOrign(1);
+            }
+            Owner.Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
+        }
+
+        /// <summary>
+        /// 扩展指令 ${ext:CutOffEnd} 表示一段管切断
+        /// </summary>
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
+            if (pHeader->CommandType == CommandType.Message)
+            {
+                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
+                if (_IsExtM801(strText))
+                {
+                    _TryCutOffMode(strText);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 加工中切断时，切下的管长（Y工件原点自上次切断移过的距离）达到卸载位置的端口打开 1 秒
+        /// </summary>
+        public void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            if (m_nOpenDelayTimeOne > 0 && --m_nOpenDelayTimeOne == 0 && m_pTubeDisPortOne != null)
+            {
+                m_pTubeDisPortOne.Value = false;
+            }
+            if (m_nOpenDelayTimeTwo > 0 && --m_nOpenDelayTimeTwo == 0 && m_pTubeDisPortTwo != null)
+            {
+                m_pTubeDisPortTwo.Value = false;
+            }
+            if (!m_bTubeCutEnd)
+            {
+                return;
+            }
+            m_bTubeCutEnd = false;
+            if (!m_bEnable || !ms_bEnterRealTask || m_GWorkcoor == null)
+            {
+                return;
+            }
+            double nOrign = m_GWorkcoor.GetOrign(1);
+            double nLength = Math.Abs(nOrign - ms_nWorkcoorYRec);
+            ms_nWorkcoorYRec = nOrign;
+            if (nLength >= m_nTubeDischargeOne && m_pTubeDisPortOne != null)
+            {
+                m_pTubeDisPortOne.Value = true;
+                m_nOpenDelayTimeOne = 1000;
+            }
+            if (nLength >= m_nTubeDischargeTwo && m_pTubeDisPortTwo != null)
+            {
+                m_pTubeDisPortTwo.Value = true;
+                m_nOpenDelayTimeTwo = 1000;
+            }
         }
 
         public IParameterVerify GetTubeDischargeOneVerify()

@@ -88,10 +88,10 @@ namespace NcEditor
             ParameterCategoryNode stateNode = MCRuntime.Instance.DataManager.State.Create(Name);
             stateNode.CreateParamterNode<int>("BackOrgDir", ParameterUnit.None, GetBackOrgDir, SetBackOrgDir);
             stateNode.CreateParamterNode<int>("IsRefering", ParameterUnit.None, GetIsRefering, SetIsRefering); 
-            stateNode.CreateParamterNode<double>("IniJogVelocity", ParameterUnit.Unit5, GetIniJogVelocity, SetIniJogVelocity);
-            stateNode.CreateParamterNode<double>("IniJogVelocityQ", ParameterUnit.Unit5, GetIniJogVelocityQ, SetIniJogVelocityQ);
-            stateNode.CreateParamterNode<double>("IniIncVelocity", ParameterUnit.Unit5, GetIniIncVelocity, SetIniIncVelocity);
-            stateNode.CreateParamterNode<double>("IniIncDistance", ParameterUnit.Unit5, GetIniIncDistance, SetIniIncDistance);
+            stateNode.CreateParamterNode<double>("IniJogVelocity", ParameterUnit.None, GetIniJogVelocity, SetIniJogVelocity);
+            stateNode.CreateParamterNode<double>("IniJogVelocityQ", ParameterUnit.None, GetIniJogVelocityQ, SetIniJogVelocityQ);
+            stateNode.CreateParamterNode<double>("IniIncVelocity", ParameterUnit.None, GetIniIncVelocity, SetIniIncVelocity);
+            stateNode.CreateParamterNode<double>("IniIncDistance", ParameterUnit.None, GetIniIncDistance, SetIniIncDistance);
              
 
             // The base call runs only after the state nodes exist.
@@ -115,6 +115,36 @@ namespace NcEditor
             Owner.Owner.MultimediaTimer.Elapsed += elapsedHandler;
         }
 
+
+        /// <summary>
+        /// 回零信号打开时记下点动与步进的速度，Z轴按回零方向点动并打开退刀位；信号关闭时停止点动、关闭退刀位
+        /// </summary>
+        protected void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            bool bBackOrg = m_pZBackOrg != null && m_pZBackOrg.Value;
+            if (bBackOrg && m_nIsRefering == 0 && Owner.ChannelState == ChannelState.Idle && m_pJogMotion.Enter())
+            {
+                m_nIsRefering = 1;
+                m_nIniJogVelocity = m_pJogMotion.Velocity;
+                m_nIniJogVelocityQ = m_pJogMotion.VelocityQuick;
+                m_nIniIncVelocity = m_pIncreaseMotion.Velocity;
+                m_nIniIncDistance = m_pIncreaseMotion.Distance;
+                if (m_pReceding != null)
+                {
+                    m_pReceding.Value = true;
+                }
+                m_pJogMotion.RunAxis(m_nBackOrgDir < 0 ? Direction.Negative : Direction.Positive, m_nAxisIndex);
+            }
+            else if (!bBackOrg && m_nIsRefering != 0)
+            {
+                m_nIsRefering = 0;
+                m_pJogMotion.RunAxis(Direction.Undefined, m_nAxisIndex);
+                if (m_pReceding != null)
+                {
+                    m_pReceding.Value = false;
+                }
+            }
+        }
 
         protected int GetBackOrgDir()
         {

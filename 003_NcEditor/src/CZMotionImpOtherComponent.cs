@@ -183,7 +183,7 @@ namespace NcEditor
                 value_ =>this.SetFBTolerance(value_),
                 ()=> this.GetFBToleranceProperty());
             parameterNodes.CreateParamterNode<double>(
-                "Velocity", ParameterUnit.Speed,
+                "Velocity", ParameterUnit.VelocitySecond,
                 () => this.GetVelocity(),
                 value_ => this.SetVelocity(value_),
                 value_ => this.InitializeVelocity(value_),
@@ -195,7 +195,7 @@ namespace NcEditor
             dynamicNodes.CreateParamterNode<double>("ConPerHeight", ParameterUnit.Length, () => this.GetConPerHeight());
             dynamicNodes.CreateParamterNode<int>("ConPerTime", ParameterUnit.Time, () => this.GetConPerTime());
             dynamicNodes.CreateParamterNode<double>("SegPerHeight", ParameterUnit.Length, () => this.GetSegPerHeight());
-            dynamicNodes.CreateParamterNode<int>("SegPerSegments", ParameterUnit.Natural, () => this.GetSegPerSegments());
+            dynamicNodes.CreateParamterNode<int>("SegPerSegments", ParameterUnit.None, () => this.GetSegPerSegments());
             dynamicNodes.CreateParamterNode<int>("SegPerTime", ParameterUnit.Time, () => this.GetSegPerTime());
             base.Initialize();
         }
@@ -222,6 +222,80 @@ namespace NcEditor
 
              HomeFileObject = ((AbstractTask)MCRuntime.Instance.CurrentKernel.Channels[1].GetComponent("Task1")).CodeFileInformation;
         }
+        public virtual void MoveToFixPosW(double nWorkcoor_, double nVelocity_)
+        {
+            MoveToFixPosM(_WorkCoorToMachCoor(nWorkcoor_), nVelocity_);
+        }
+
+        public virtual void MoveToFixPosM(double nMachcoor_, double nVelocity_)
+        {
+            if (INVALID_VALUE == nMachcoor_)
+            {
+                return;
+            }
+            MoveGivenDis(nMachcoor_ - GetPosition(), nVelocity_);
+        }
+
+        /// <summary>
+        /// Z轴以步进运动移动指定距离；速度为 INVALID_VALUE 或负数时用Z轴速度参数
+        /// </summary>
+        public virtual void MoveGivenDis(double nDistance_, double nVelocity_)
+        {
+            if (nVelocity_ == INVALID_VALUE || nVelocity_ < 0)
+            {
+                nVelocity_ = GetVelocity();
+            }
+            if (System.Math.Abs(nDistance_) < 1e-9 || (!m_pIncreaseMotion.IsEntered && !m_pIncreaseMotion.Enter()))
+            {
+                return;
+            }
+            m_pIncreaseMotion.Distance = System.Math.Abs(nDistance_);
+            m_pIncreaseMotion.Velocity = nVelocity_;
+            m_pIncreaseMotion.RunAxis(nDistance_ > 0 ? Direction.Positive : Direction.Negative, m_nAxisIndex);
+        }
+
+        // 渐进穿孔：用指定的时间（毫秒）移动指定的高度
+        public virtual void DoConPerAction(double nHeight_, int nTime_)
+        {
+            m_nConPerHeight = nHeight_;
+            m_nConPerTime = nTime_;
+            MoveGivenDis(nHeight_, nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE);
+        }
+
+        // 分段穿孔：高度和时间平分为若干段，各段速度相同，连续走完
+        public virtual void DoSegPerAction(double nHeight_, int nTime_, int nSegments_)
+        {
+            m_nSegPerHeight = nHeight_;
+            m_nSegPerTime = nTime_;
+            m_nSegperSegments = nSegments_;
+            MoveGivenDis(nHeight_, nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE);
+        }
+
+        /// <summary>
+        /// Z轴到位信号跟随步进运动的完成；空闲时按反馈校正轴位置
+        /// </summary>
+        protected void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            if (m_pZPosReady != null)
+            {
+                m_pZPosReady.Value = m_bNextReady;
+            }
+            if (m_bNextReady && m_pFeedback != null && Owner.ChannelState == ChannelState.Idle)
+            {
+                _AdjustPosition();
+            }
+        }
+
+        public ParameterProperty GetFBToleranceProperty()
+        {
+            return new ParameterProperty { Name = "Z轴反馈误差", Desc = "Z轴到位时允许的反馈误差", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manufacturer };
+        }
+
+        public ParameterProperty GetVelocityProperty()
+        {
+            return new ParameterProperty { Name = "Z轴速度", Desc = "Z轴定位速度", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
+        }
+
         protected void _UpdateAxis()
         {
             m_pAxis.UpateAxis();

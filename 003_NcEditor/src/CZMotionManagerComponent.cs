@@ -68,6 +68,14 @@ namespace NcEditor
             // stays null if the runtime is not up or nothing is found at the path.
             m_pZMotion = _GetZMotionComponent(); 
         }
+        /// <summary>
+        /// 没有指令由Z轴管理处理，指令照常传给后面的构件
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Process(System.IntPtr commandPtr_)
+        {
+            return true;
+        }
         protected IZMotion _GetZMotionComponent()
         {
             if (MCRuntime.Instance == null)

@@ -69,6 +69,11 @@ namespace NcEditor
             Module1.SetReadyPort(m_pDoer, val);
         }
         [return: MarshalAs(UnmanagedType.U1)]
+        public virtual unsafe bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutCommand(m_pDoer, pCommandHeader_);
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool Get(void* pCommandHeader_)
         {
             return Module1.GetCommand(m_pDoer, pCommandHeader_);
@@ -92,6 +97,15 @@ namespace NcEditor
             }
             return (Int32)(((Bravevia.Motion.Task.Task)m_pTaskMotion.OwnerTask).CodeFileInformation.TaskEndPostion >> 38) & 4194303;
         }  
+        protected unsafe void _OnDestroy()
+        {
+            Module1.DestructDoer(m_pDoer);
+            m_pDoer = null;
+        }
+        protected void _OnFinalize()
+        {
+            _OnDestroy();
+        }
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool explicitDisposing)
         {

@@ -47,6 +47,11 @@ namespace NcEditor
         public bool m_bProcessKP = false;
         public double m_nSetKp;
         public long m_nOldTime;
+        /// <summary>
+        /// 当前的XY进给速度（mm/s），由运动帧算出
+        /// </summary>
+        public double m_pFPGetSpeedXY;
+        private double m_nLastX, m_nLastY;
 
         [DllImport("kernel32.dll")]
         private static extern uint GetTickCount();
@@ -260,6 +265,59 @@ namespace NcEditor
 
             return base.Build(addInType_, ref buildError_);
         }
+        public void InitState()
+        {
+            SpeedKpPDelay = 0;
+            m_bRunning = true;
+            m_bStartKp = false;
+            m_bPerforate = false;
+            m_nKPCount = 0;
+            m_pFPGetSpeedXY = 0;
+            m_nLastX = Owner.Axes[0].Position;
+            m_nLastY = Owner.Axes[1].Position;
+        }
+
+        /// <summary>
+        /// 运动帧的合成速度作为当前进给速度
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Process(IntPtr commandPtr_)
+        {
+            CommandMotion* pMotion = (CommandMotion*)commandPtr_.ToPointer();
+            if (pMotion->Header.CommandType == CommandType.Down && pMotion->Time != 0)
+            {
+                double nX = Owner.Axes[0].Position, nY = Owner.Axes[1].Position;
+                m_pFPGetSpeedXY = Math.Sqrt((nX - m_nLastX) * (nX - m_nLastX) + (nY - m_nLastY) * (nY - m_nLastY)) * 1e6 / pMotion->Time;
+                m_nLastX = nX;
+                m_nLastY = nY;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 穿孔结束延时 KPDelayTime 后恢复原来的 Kp；运行中按当前进给速度选 Kp
+        /// </summary>
+        public void OnMmTimerElapsed(object sender_, EventArgs e_)
+        {
+            if (m_bStartKp && GetTickCount() - m_nOldTime >= m_nKPDelayTime)
+            {
+                m_bStartKp = false;
+                if (m_CnfgKpWrapNode != null)
+                {
+                    m_CnfgKpWrapNode.Value = m_nOldKp;
+                }
+            }
+            if (m_bRunning && m_bSpeedEnble && !m_bPerforate && !m_bStartKp)
+            {
+                SetFollowKP(GetKpFromSpeed(m_pFPGetSpeedXY));
+            }
+            if (m_bProcessKP && m_CnfgKpWrapNode != null)
+            {
+                m_CnfgKpWrapNode.Value = m_nSetKp;
+                m_bProcessKP = false;
+            }
+        }
+
         public void EndState()
         {
             SpeedKpPDelay = 0;

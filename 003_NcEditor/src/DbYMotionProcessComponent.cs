@@ -23,6 +23,12 @@ namespace NcEditor
 
         public string m_strMode;
 
+        public DbYMotionProcessComponent()
+        {
+            m_pCmd = Module1.AllocMemory(c_nMaxCommandSize);
+            m_pNewCmd = Module1.AllocMemory(c_nMaxCommandSize);
+        }
+
         #region 外部接口
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -58,6 +64,24 @@ namespace NcEditor
 
         public override void Configure()
         {
+        }
+
+        // 双Y的处理方式（Mode）无从得知，指令原样通过
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Put(void* pCommandHeader_)
+        {
+            return Module1.PutToSlot(m_pCmd, pCommandHeader_);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Get(void* pCommandHeader_)
+        {
+            return Module1.GetFromSlot(m_pCmd, pCommandHeader_);
+        }
+
+        public void Clear()
+        {
+            ((CommandHeader*)m_pCmd)->Size = 0;
         }
 
         #endregion

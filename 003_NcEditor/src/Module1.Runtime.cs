@@ -97,6 +97,36 @@ internal partial class Module1
     /// <summary>轨迹管理器的队列：轨迹构件加入的节点，按加入的顺序取出</summary>
     internal static readonly ConcurrentQueue<Machining.TrackNode> TrackNodes = new ConcurrentQueue<Machining.TrackNode>();
 
+    /// <summary>寻边容器：寻边构件记下的点</summary>
+    internal static readonly ConcurrentQueue<Machining.ESPoint> EspPoints = new ConcurrentQueue<Machining.ESPoint>();
+
+    /// <summary>速度计管理器的队列</summary>
+    internal static readonly ConcurrentQueue<Machining.SpeedometerNode> SpeedometerNodes = new ConcurrentQueue<Machining.SpeedometerNode>();
+
+    internal unsafe static void EnqueueEspPoint(Machining.ESPoint* pESPoint_)
+    {
+        EspPoints.Enqueue(*pESPoint_);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool FetchEspPoint(EspPointQueue* e, Machining.ESPoint* pESPoint_)
+    {
+        return EspPoints.TryDequeue(out *pESPoint_);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool EnqueueSpeedometerNode(SpeedometerNodeQueue* e, Machining.SpeedometerNode* pNode_)
+    {
+        SpeedometerNodes.Enqueue(*pNode_);
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool DequeueSpeedometerNode(SpeedometerNodeQueue* e, Machining.SpeedometerNode* pNode_)
+    {
+        return SpeedometerNodes.TryDequeue(out *pNode_);
+    }
+
     /// <summary>统计管理器保存的加工统计</summary>
     internal static readonly List<Machining.StatisticItem> StatisticItems = new List<Machining.StatisticItem>();
 
@@ -178,6 +208,31 @@ internal partial class Module1
             DestructDoerQueue(e);
             delete(e);
         }
+    }
+
+    /// <summary>只缓冲一条指令的后处理：槽已占用时不收，取出后清空（指令头的 Size 为 0 表示空）</summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool PutToSlot(void* pSlot_, void* pCommandHeader_)
+    {
+        if (((Bravevia.MotionControl.Core.CommandHeader*)pSlot_)->Size != 0)
+        {
+            return false;
+        }
+        Buffer.MemoryCopy(pCommandHeader_, pSlot_, 65536, ((Bravevia.MotionControl.Core.CommandHeader*)pCommandHeader_)->Size);
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool GetFromSlot(void* pSlot_, void* pCommandHeader_)
+    {
+        ushort nSize = ((Bravevia.MotionControl.Core.CommandHeader*)pSlot_)->Size;
+        if (nSize == 0)
+        {
+            return false;
+        }
+        Buffer.MemoryCopy(pSlot_, pCommandHeader_, 65536, nSize);
+        ((Bravevia.MotionControl.Core.CommandHeader*)pSlot_)->Size = 0;
+        return true;
     }
 
     /// <summary>蛙跳执行器一条指令的最大长度</summary>
@@ -373,10 +428,7 @@ internal partial class Module1
     internal unsafe static void ClearSendNodes(std.SendNodeVector* e) => throw NotNative();
     internal unsafe static void ClearFeedbackNodes(std.FeedbackNodeVector* e) => throw NotNative();
     internal unsafe static bool EnqueueLogItem(LogItemQueue* e, Machining.LogItem* pLogItem_) => throw NotNative();
-    internal unsafe static bool FetchEspPoint(EspPointQueue* e, Machining.ESPoint* pESPoint_) => throw NotNative();
     internal unsafe static bool FetchEspPointAlt(EspPointQueue* e, Machining.ESPoint* pESPoint_) => throw NotNative();
-    internal unsafe static bool EnqueueSpeedometerNode(SpeedometerNodeQueue* e, Machining.SpeedometerNode* pNode_) => throw NotNative();
-    internal unsafe static bool DequeueSpeedometerNode(SpeedometerNodeQueue* e, Machining.SpeedometerNode* pNode_) => throw NotNative();
     internal unsafe static NativeBuffer* CopyStrings(NativeBuffer* _First, NativeBuffer* _Last, NativeBuffer* _Ptr, NativeCopyHelper* _Al, int _Cat, std._Nonscalar_ptr_iterator_tag _Tag) => throw NotNative();
     internal unsafe static Machining.StatisticItem* CopyStatisticItems(Machining.StatisticItem* _First, Machining.StatisticItem* _Last, Machining.StatisticItem* _Ptr, NativeBlock* _Al, int _Cat, std._Nonscalar_ptr_iterator_tag _Tag) => throw NotNative();
     internal unsafe static Machining.SendNode* CopySendNodes(Machining.SendNode* _First, Machining.SendNode* _Last, Machining.SendNode* _Ptr, NativeAssignHelper* _Al, int _Cat, std._Nonscalar_ptr_iterator_tag _Tag) => throw NotNative();

@@ -10,7 +10,7 @@ namespace NcEditor
 	public class Y1PhysicalAxis : PhysicalAxis
 	{
         /// <summary>
-        /// Stays empty unless filled elsewhere. With no slaves, Write acts like the base Write.
+        /// Filled by Configure. With no slaves, Write acts like the base Write.
         /// </summary>
         private Y2PhysicalAxis[] m_arrayBranchAxis = new Y2PhysicalAxis[0];                       //从动轴数组
         private int m_nEnableY2 = 1;                                                               //是否使能从动轴
@@ -34,6 +34,21 @@ namespace NcEditor
         public override void Initialize()
         {
             base.Initialize();
+        }
+
+        /// <summary>
+        /// 从动轴按引用名 OwnerAxis0、OwnerAxis1… 查找，遇到第一个缺少的名称为止
+        /// </summary>
+        public override void Configure()
+        {
+            base.Configure();
+            Y2PhysicalAxis pBranchAxis;
+            while ((pBranchAxis = RefComponentManager.GetComponent<Y2PhysicalAxis>(string.Format("OwnerAxis{0}", m_arrayBranchAxis.Length))) != null)
+            {
+                System.Array.Resize(ref m_arrayBranchAxis, m_arrayBranchAxis.Length + 1);
+                m_arrayBranchAxis[m_arrayBranchAxis.Length - 1] = pBranchAxis;
+            }
+            MCRuntime.Instance.DataManager.Parameter.Create(Name).CreateParamterNode<int>("EnableY2", ParameterUnit.None, GetEnableY2, SetEnableY2);
         }
 
         public int GetEnableY2()

@@ -44,6 +44,14 @@ namespace Bravevia.MotionControl.Core
 		}
 
 		/// <summary>
+		/// 编码器的原始计数；配置前为0
+		/// </summary>
+		public unsafe int CountInSW
+		{
+			get { return this.m_pnCountInSW == null ? 0 : *(int*)this.m_pnCountInSW; }
+		}
+
+		/// <summary>
 		/// 索引
 		/// </summary>
 		public int Index { get; set; }

@@ -73,6 +73,14 @@ namespace Bravevia.MotionControl.Core
         }
 
         /// <summary>
+        /// 解除绑定，此后的值为0
+        /// </summary>
+        public void Unbind()
+        {
+            this.address = null;
+        }
+
+        /// <summary>
         /// 共享的值；未绑定时为0
         /// </summary>
         public int Value

@@ -974,8 +974,6 @@ namespace Bravevia.MotionControl.Core
         protected bool InternalProcessCommand(IntPtr commandPtr)
         {
             //处理自身
-            IMCReadInstruction component = Owner;
-            if (component != null) component.Process(commandPtr);
             Process(commandPtr);
             ComponentInstruction(commandPtr);
             return Owner.Process(commandPtr);

@@ -6,8 +6,12 @@
  *  - new/delete/FreeMemory, _time64, GetLocalTime, and GetTickCount, Sleep through libwinapi.so;
  *  - SendTargetMessage records the message and returns 0 (the editor's answer, e.g. the look-ahead time);
  *  - the doers pass commands through: PutCommand copies CommandHeader.Size bytes, GetCommand returns them
- *    in order, ClearDoer empties the queue; the cutting algorithms are not rebuilt;
- *  - a simulated laser holding its values by name (serial or Ethernet).
+ *    in order, ClearDoer empties the queue; the cutting algorithms are not rebuilt. Every doer (scan
+ *    cutting, frog leaping, over-arris, focus leaping, time offsetting, tube cut-off, Z planning) and the
+ *    quadrant-error compensator, which corrects nothing (zero correction), are such queues;
+ *  - a simulated laser holding its values by name (serial or Ethernet);
+ *  - a simulated Au3tech height controller holding its values by parameter ID, its connect state and the
+ *    last key code sent to it.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -213,3 +217,33 @@ void laserClose(int type, int emission)
 }
 
 void boardClose(int type, int board) { (void)type; (void)board; }
+
+/* ---- the Au3tech height controller: values by parameter ID ---- */
+
+#define AU3TECH_VALUES 64
+typedef struct { int connected, last_key, count; int ids[AU3TECH_VALUES]; double values[AU3TECH_VALUES]; } Au3tech;
+
+void *Au3techCreate(const char *config_file) { (void)config_file; return calloc(1, sizeof(Au3tech)); }
+void Au3techDestroy(Au3tech *a) { free(a); }
+int Au3techIsConnected(Au3tech *a) { return a->connected; }
+void Au3techConnect(Au3tech *a) { a->connected = 1; }
+void Au3techSendKey(Au3tech *a, int key) { a->last_key = key; }
+int Au3techGetLastKey(Au3tech *a) { return a->last_key; }
+
+/* A value never set reads 0. */
+double Au3techGetValue(Au3tech *a, int id)
+{
+    for (int i = 0; i < a->count; i++)
+        if (a->ids[i] == id) return a->values[i];
+    return 0;
+}
+
+int Au3techSetValue(Au3tech *a, int id, double value)
+{
+    int i;
+    for (i = 0; i < a->count && a->ids[i] != id; i++) ;
+    if (i == AU3TECH_VALUES) return 0;
+    if (i == a->count) { a->ids[i] = id; a->count++; }
+    a->values[i] = value;
+    return 1;
+}

@@ -120,6 +120,12 @@ namespace NcEditor
         [FieldOffset(72)] public double m_nPosition;
         [FieldOffset(80)] public double m_nOffset;
 
+        /// <summary>分配并清零一个跟随助手</summary>
+        public static unsafe CAxisFollowHelper* Init()
+        {
+            return (CAxisFollowHelper*)Module1.@new((uint)sizeof(CAxisFollowHelper));
+        }
+
         /// <summary>跟随参数：宽和高</summary>
         [StructLayout(LayoutKind.Sequential)]
         public struct RTFParam
@@ -192,4 +198,33 @@ namespace NcEditor
     public struct CActionParser { }
     public struct CPPLuaState { }
     public struct CRS232PortImp_EX30A { }
+
+    /// <summary>输入端口锁：在 From 到 To 之间锁定为 LockValue，持续 timeT（8 项）</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct LockPort
+    {
+        public bool m_bLockValue;
+        public sbyte m_nLockFrom;
+        public sbyte m_nLockTo;
+        public uint m_timeT;
+    }
+
+    /// <summary>控制器信息：+0 起最多 8 个控制器名称（char*），+64 个数</summary>
+    [StructLayout(LayoutKind.Explicit, Size = 72)]
+    public struct ControllerItem
+    {
+        [FieldOffset(64)] public int m_nItemCount;
+    }
+
+    /// <summary>板卡的编码器计数 FIFO，无替身：计数取自 008 的 AxisFeedback</summary>
+    public struct CFeedbackFifo { }
+
+    /// <summary>原生指令缓冲</summary>
+    internal static class NativeCommand
+    {
+        internal unsafe static void FreeCommand(void* pCommand_)
+        {
+            Module1.FreeMemory(pCommand_);
+        }
+    }
 }

@@ -5,8 +5,9 @@ using System.Runtime.InteropServices;
 namespace Machining
 {
     /// <summary>
-    /// 一次加工的统计（376 字节）：+0 是否开始统计，+4 运行时间，+8 缓冲时间，
-    /// +304 结束时刻（SYSTEMTIME），+320 标志字节（位 2：正常结束）。
+    /// 一次加工的统计（376 字节）：+0 是否开始统计，+4 运行时间，+8 缓冲时间（毫秒），+12.. 空移、切割、延时、
+    /// 主端口打开的时间（毫秒），+28 出光次数，+32/+40 空移、切割长度，+48 图元号，+288 开始时刻，
+    /// +304 结束时刻（SYSTEMTIME），+320 标志字节（位 0：仿真，位 1：选段，位 2：正常结束）。
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Size = 376)]
     public struct StatisticItem
@@ -14,6 +15,15 @@ namespace Machining
         [FieldOffset(0)] public byte m_bOpen;
         [FieldOffset(4)] public int m_iTotalRunTime;
         [FieldOffset(8)] public int m_iBufferTime;
+        [FieldOffset(12)] public int m_iG00Time;
+        [FieldOffset(16)] public int m_iGxxTime;
+        [FieldOffset(20)] public int m_iDelayTime;
+        [FieldOffset(24)] public int m_iMainPortTime;
+        [FieldOffset(28)] public int m_nCamCount;
+        [FieldOffset(32)] public double m_nG00Length;
+        [FieldOffset(40)] public double m_nGxxLength;
+        [FieldOffset(48)] public int m_nEntityID;
+        [FieldOffset(288)] public _SYSTEMTIME m_BeginTime;
         [FieldOffset(304)] public _SYSTEMTIME m_EndTime;
         [FieldOffset(320)] public byte m_nFlags;
     }
@@ -46,9 +56,22 @@ namespace Machining
         [FieldOffset(0)] public sbyte m_nType;
     }
 
-    public struct ESPoint { }
+    /// <summary>寻边点：寻边端口打开时的工件坐标</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct ESPoint
+    {
+        public double m_nX, m_nY;
+    }
+
     public struct LogItem { }
-    public struct SpeedometerNode { }
+
+    /// <summary>速度计节点：一帧的合成速度（mm/s）和帧时间（微秒）</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct SpeedometerNode
+    {
+        public double m_nSpeed;
+        public int m_nTime;
+    }
 
     public struct CStateManager
     {
@@ -108,7 +131,26 @@ namespace RS232
 /// <summary>Au3tech 调高器设备库</summary>
 namespace Au3tech
 {
-    public struct CAu3tech { }
+    /// <summary>调高器：按参数 ID 读写数值，替身（stubs/nceditor）模拟设备</summary>
+    public unsafe struct CAu3tech
+    {
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techCreate")]
+        public static extern CAu3tech* CreateObject(sbyte* pszConfigFile_);
+
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techDestroy")]
+        public static extern void DestroyObject(CAu3tech* pAu3tech_);
+
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techIsConnected")]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool IsConnected(CAu3tech* pAu3tech_);
+
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techGetValue")]
+        public static extern double GetValue(CAu3tech* pAu3tech_, int nID_);
+
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techSetValue")]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static extern bool SetValue(CAu3tech* pAu3tech_, int nID_, double nValue_);
+    }
 }
 
 /// <summary>手轮库</summary>
@@ -121,6 +163,8 @@ namespace XHC
 /// <summary>象限误差补偿库</summary>
 namespace QEC
 {
+    /// <summary>象限误差补偿器：+0 替身的指令队列（补偿量为零）</summary>
+    [StructLayout(LayoutKind.Sequential, Size = 16)]
     public struct CQECompensator { }
     public struct ParameterHeader { }
 }
