@@ -23,7 +23,7 @@ namespace Tests
         }
 
         /// <summary>A step (incremental) move of one axis of Channel0, as the IDE's step command runs it.</summary>
-        private static void Step(RuntimeFixture rt, int axis, double distance)
+        internal static void Step(RuntimeFixture rt, int axis, double distance)
         {
             IIncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
             AbstractAxis moved = rt.Channel0.Axes[axis];

@@ -76,6 +76,8 @@ namespace Tests
             {
                 rt.Runtime.DataManager.SetParameterValue("ScanCutting0_Enable", true);
                 rt.Runtime.DataManager.SetParameterValue("FrogLeaping20_Enable", true);
+                rt.Runtime.DataManager.SetParameterValue("FocusLeaping0_Enable", true);
+                rt.Runtime.DataManager.SetParameterValue("QEC0_Enable", true);
                 on = RunSample(rt);
             }
 
@@ -220,6 +222,175 @@ namespace Tests
                 Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
                 Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeTaskStart"), 6);
             }
+        }
+
+        [Fact]
+        public void RunningStateWordIsSetWhileSampleRunsAndClearedAfter()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                uint during = 0;
+                rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0").ParserCommand += (s, e) => during |= (uint)data.GetParameterValue("RunningStateComponent0_RunningState");
+                RunSample(rt);
+                Assert.Equal(1u, during & 1u);
+                Assert.Equal(0u, (uint)data.GetParameterValue("RunningStateComponent0_RunningState") & 1u);
+            }
+        }
+
+        [Fact]
+        public void StatisticTotalsGrowAndTheRunIsStored()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                Machining.StatisticItem item;
+                while (Module1.GetStatisticItems(&item)) { }
+                double gxx = (double)data.GetParameterValue("Statistic0_TotalGxxLength");
+                RunSample(rt);
+
+                // The rectangle is cut (30 mm), the move to X2 Y1 is rapid.
+                Assert.Equal(gxx + 30, (double)data.GetParameterValue("Statistic0_TotalGxxLength"), 2);
+                Assert.True(Module1.GetStatisticItems(&item));
+                Assert.False(Module1.GetStatisticItems(&item));
+                Assert.Equal(30, item.m_nGxxLength, 2);
+                Assert.Equal(Math.Sqrt(5), item.m_nG00Length, 2);
+                Assert.Equal(1, item.m_nCamCount);
+                Assert.Equal(100, item.m_iDelayTime);
+                Assert.Equal(4, item.m_nFlags & 4);
+            }
+        }
+
+        private static void SendAnalog(RuntimeFixture rt, int value, int reserved)
+        {
+            CommandSpindle command = new CommandSpindle();
+            command.Header.CommandType = CommandType.DownAndUp;
+            command.Header.Size = (ushort)sizeof(CommandSpindle);
+            command.ProgSpindlerev = value;
+            command.Reserved = reserved;
+            Assert.True(rt.Channel0.DownFifo.WriteStruct(&command.Header));
+        }
+
+        private const string LaserSpindle = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
+  <Spindle Class=""NcEditor.CSpindleComponent, NcEditor"" ComponentName=""Spindle0"" OwnerName=""Kernel0"">
+    <RefBitPorts><RefBitPort Name=""StartPort"" BitPort=""OBP.Spindle"" /><RefBitPort Name=""AlarmingPort"" BitPort=""IBP.SpindleAlarm"" /></RefBitPorts>
+  </Spindle>
+</Path></AddIn>";
+
+        [Fact]
+        public void AnalogValuesFollowTheSpindleCommands()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "Spindle.addin", LaserSpindle } }))
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                CSpindleComponent spindle = rt.Get<CSpindleComponent>("/Kernel0/Spindle0");
+                Func<string, uint> port = name => rt.Get<AnalogPort>("/Kernel0/" + name).Value;
+                data.SetParameterValue("PWM0_MaxFrequency", 10000);
+                data.SetParameterValue("PWM0_DefaultFrequency", 5000);
+                data.SetParameterValue("PWM0_AdjustPowerMode", 1);
+                data.SetParameterValue("SVC20_Percent", 100);
+
+                // The power (half of 12000) sets the spindle and, by frequency, the PWM: 2500 Hz, 500 Hz a step.
+                SendAnalog(rt, 6000, 0);
+                Assert.True(RuntimeFixture.WaitFor(() => spindle.ProgramRpm == 6000 && port("AnalogPwmFreq") == 5));
+                // 5 of 10 bar on the 8-bit pressure output; 2.5 of 10 on the second analog output.
+                SendAnalog(rt, 5000, 1);
+                SendAnalog(rt, 2500, 2);
+                Assert.True(RuntimeFixture.WaitFor(() => port("AnalogPressure") == 127 && port("AnalogSVC2") == 63));
+                Assert.Equal(6000u, spindle.ProgramRpm);
+            }
+        }
+
+        [Fact]
+        public void HeightControllerValuesRoundTripThroughTheInterfacesConversion()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.IsType<CAu3techParamterConversion>(Bravevia.Motion.IDE.Ui.Conversion);
+                Bravevia.Utility.IParameterNode maxSpeed = Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_MaxSpeed");
+                Bravevia.Motion.IDE.Ui.SetValue(maxSpeed, 300);
+                rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_FollowHeight", 1.25);
+                rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_CaliMob", 0xAA66);
+
+                Assert.Equal(300, Bravevia.Motion.IDE.Ui.GetValue(maxSpeed));
+                Assert.Equal(1.25, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_FollowHeight"));
+                // 005's calibration window reads the state from the value's high byte.
+                Assert.Equal(1, Bravevia.Motion.IDE.Ui.GetValue(Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_CaliMobState")));
+                Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
+            }
+        }
+
+        [Fact]
+        public void ZMotionOnTheZAxisMovesZ()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                IZMotion z = rt.Get<IZMotion>("/Kernel0/Channel1/ZMotionImpOther1");
+                AbstractAxis axis = rt.Kernel.Channels[1].Axes[0];
+                WaitKernelReady(rt);
+                z.MoveGivenDis(2, 10);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(axis.Position - 2) < 1e-3));
+                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel1/IncreaseMotion1");
+                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered && !step.IsLeaving));
+                z.MoveToFixPosM(0.5, -1);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(axis.Position - 0.5) < 1e-3));
+            }
+        }
+
+        /// <summary>
+        /// Channel0 with X, a gantry (AxisY drives Y1, its slave Y2 is kernel axis 3) and a rotary axis A (kernel axis 4)
+        /// whose branch B (kernel axis 5) turns with it; a slave or branch writes only what its master hands it.
+        /// Y2, A and B have encoders of their own.
+        /// </summary>
+        private static Dictionary<string, string> GantryAndRotaryAddIns()
+        {
+            const string axis = "<Axis Class=\"NcEditor.{0}, NcEditor\" ComponentName=\"{1}\" OwnerName=\"Kernel0\" Index=\"{2}\" Description=\"{1}\">{3}</Axis>\n    ";
+            const string feedback = "<AxisFeedback Class=\"Bravevia.MotionControl.Core.AxisFeedback, Bravevia.MotionControl.Core\" ComponentName=\"AxisFeedback{0}\" OwnerName=\"Kernel0\" Index=\"{1}\" />\n    ";
+            string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
+                .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
+                    "<Frame ChannelName=\"Channel0\" NumOfAxis=\"5\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /><Index value=\"4\" /><Index value=\"5\" /></Frame>")
+                .Replace("<Axis Class=\"Bravevia.MotionControl.Core.PhysicalAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisY\" OwnerName=\"Kernel0\" Index=\"1\" Description=\"Y\" />",
+                    string.Format(axis, "Y1PhysicalAxis", "AxisY", 1, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisY2\" /></RefComponents>")
+                    + string.Format(axis, "Y2PhysicalAxis", "AxisY2", 3, "")
+                    + string.Format(axis, "CMainRevAxisComponent", "AxisA", 4, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisB\" /><RefComponent Name=\"SynAxis\" Path=\"/Kernel0/Channel0/SynAxis0\" /></RefComponents>")
+                    + string.Format(axis, "CBranchRevAxisComponent", "AxisB", 5, "")
+                    + string.Format(feedback, "Y2", 3) + string.Format(feedback, "A", 4) + string.Format(feedback, "B", 5));
+            return new Dictionary<string, string> { { "Runtime.addin", runtime } };
+        }
+
+        [Fact]
+        public void FeedbackCountsFollowTheAxesTheGantrySlaveAndTheRotaryBranch()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(GantryAndRotaryAddIns()))
+            {
+                CFeedbackComponent feedback = rt.Get<CFeedbackComponent>("/Kernel0/Feedback0");
+                AxisFeedback branch = rt.Get<AxisFeedback>("/Kernel0/AxisFeedbackB");
+                Assert.IsType<Y1PhysicalAxis>(rt.Channel0.Axes[1]);
+                Assert.IsType<CMainRevAxisComponent>(rt.Channel0.Axes[3]);
+                WaitKernelReady(rt);
+                int x = feedback.GetCountInSWAxis0(), y1 = feedback.GetCountInSWAxis1(), y2 = feedback.GetCountInSWAxis3(), a = feedback.GetCountInSWAxis4(), b = branch.CountInSW;
+
+                CoordsTests.Step(rt, 0, 10);
+                CoordsTests.Step(rt, 1, 5);
+                CoordsTests.Step(rt, 3, 2);
+                Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis0() == x + 10000 && feedback.GetCountInSWAxis1() == y1 + 5000));
+                Assert.Equal(y2 + 5000, feedback.GetCountInSWAxis3());
+                Assert.NotEqual(a, feedback.GetCountInSWAxis4());
+                Assert.Equal(feedback.GetCountInSWAxis4() - a, branch.CountInSW - b);
+                // With the gantry the double-Y error check may be switched on.
+                rt.Runtime.DataManager.SetParameterValue("DbYErrorDetect0_Enable", true);
+                Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
+            }
+        }
+
+        [Fact]
+        public void IntConfigParameterRoundTripsThroughAnIniFile()
+        {
+            string file = Path.Combine(RuntimeFixture.NewDirectory(), "NcEditor.ini");
+            IntConfigParameter parameter = new IntConfigParameter("Count", "Laser", "Count", file, Bravevia.Utility.ParameterUnit.None, null, null);
+            parameter.SetValue(42);
+            Assert.Equal(42, parameter.GetValue());
+            Assert.Contains("Count=42", File.ReadAllText(file).Replace(" ", ""));
         }
     }
 }

@@ -166,9 +166,16 @@ namespace Bravevia.MotionControl.Core
                 axis.Initialize();
             }
             this.ChannelManager.Initialize();
+            // The channels build their components in Initialize, which the other components of the
+            // kernel may reference in their own Initialize.
+            foreach ( Channel channel in this.Channels )
+            {
+                channel.Initialize();
+            }
             foreach ( MCAbstractComponent<MCKernel> item in this.InternalComponents )
             {
                 if ( item is AbstractAxis ||
+                    item is Channel ||
                     item is MCChannelManager ||
                     item is AbstractBitPortManager ||
                     item is AbstractDevice )
