@@ -227,20 +227,22 @@ namespace NcEditor
             {
                 pReferenceY.ReferencePointChanged += ReferencePointChangedY;
             }
+            m_arrayFeedbacks = System.Array.FindAll(Owner.Components, d => d is AxisFeedback && ((AxisFeedback)d).Index >= 0 && ((AxisFeedback)d).Index < m_arrayCountInSWAxis.Length);
             Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
         }
 
         public void OnMmTimerElapsed(object sender_, EventArgs e_)
         {
-            foreach (IMCName item in Owner.Components)
+            foreach (AxisFeedback pFeedback in m_arrayFeedbacks)
             {
-                AxisFeedback pFeedback = item as AxisFeedback;
-                if (pFeedback != null && pFeedback.Index >= 0 && pFeedback.Index < m_arrayCountInSWAxis.Length)
-                {
-                    m_arrayCountInSWAxis[pFeedback.Index] = pFeedback.CountInSW;
-                }
+                m_arrayCountInSWAxis[pFeedback.Index] = pFeedback.CountInSW;
             }
         }
+
+        /// <summary>
+        /// 内核中轴序号小于 5 的编码器反馈
+        /// </summary>
+        private IMCName[] m_arrayFeedbacks = new IMCName[0];
 
         public IParameterVerify GetFDRXVerify()
         {
