@@ -381,7 +381,7 @@ namespace NcEditor
         /// </summary>
         public double GetValue()
         {
-            return m_pAu3tech == null ? 0 : (double)CAu3tech.GetValue(m_pAu3tech, m_nID);
+            return m_pAu3tech == null ? 0 : CAu3tech.GetValue(m_pAu3tech, m_nID);
         }
 
         public void SetValue(double nValue_)

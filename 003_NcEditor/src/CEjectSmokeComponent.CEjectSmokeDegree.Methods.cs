@@ -305,6 +305,10 @@ namespace NcEditor
             }
             m_pInLastTimes = (int*)Module1.AllocMemory(4 * m_arrayIntervals.Length);
             m_pOutLastTimes = (int*)Module1.AllocMemory(4 * m_arrayIntervals.Length);
+            for (int i = 0; i < m_arrayIntervals.Length; i++)
+            {
+                m_pInLastTimes[i] = m_pOutLastTimes[i] = (int)Module1.GetTickCount();
+            }
 
             ParameterCategoryNode node = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             node.CreateParamterNode<bool>("Enable", IsEnable, Enable);

@@ -67,7 +67,7 @@ namespace NcEditor
 	    }
 
         /// <summary>
-        /// 编号（Index）的保留模拟量按 Reserved 等于该编号的主轴指令设定（千分之一单位），超过最大值时取最大值
+        /// Index 属性给出本保留模拟量的编号
         /// </summary>
         public override bool Build(IAddInType addInType_, ref string buildError_)
         {
@@ -94,6 +94,9 @@ namespace NcEditor
             MCRuntime.Instance.DataManager.State.Create(Name).CreateParamterNode<double>("Percent", ParameterUnit.Percent, GetPercentReserved, SetPercentReserved, InitializePercentReserved, null, null);
         }
 
+        /// <summary>
+        /// Reserved 等于编号的主轴指令设定程序值（千分之一单位），超过最大值时取最大值
+        /// </summary>
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         public bool Process(IntPtr commandPtr_)
         {
