@@ -373,10 +373,10 @@ namespace Tests
                 CoordsTests.Step(rt, 0, 10);
                 CoordsTests.Step(rt, 1, 5);
                 CoordsTests.Step(rt, 3, 2);
-                Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis0() == x + 10000 && feedback.GetCountInSWAxis1() == y1 + 5000));
-                Assert.Equal(y2 + 5000, feedback.GetCountInSWAxis3());
-                Assert.NotEqual(a, feedback.GetCountInSWAxis4());
-                Assert.Equal(feedback.GetCountInSWAxis4() - a, branch.CountInSW - b);
+                Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis0() == x + 10000 && feedback.GetCountInSWAxis1() == y1 + 5000
+                    && feedback.GetCountInSWAxis3() == y2 + 5000));
+                // Feedback0 reads the counts each tick, the branch's encoder is read here.
+                Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis4() != a && feedback.GetCountInSWAxis4() - a == branch.CountInSW - b));
                 // With the gantry the double-Y error check may be switched on.
                 rt.Runtime.DataManager.SetParameterValue("DbYErrorDetect0_Enable", true);
                 Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
