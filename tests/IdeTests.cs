@@ -50,11 +50,12 @@ namespace Tests
                 Assert.IsType<DefaultCommand>(MCCommands.GetCommand("NoSuchCommand"));
                 Assert.IsType<DefaultCommand>(MCCommands.GetCommand(" "));
 
-                // Names without a class in the IDE, and the theme command, whose theme manager is WPF.
+                // Names without a class in the IDE (WorkcoorClearZero is 003's, in NcEditor.addin), and the theme
+                // command, whose theme manager is WPF.
                 string[] unresolved = typeof(MCCommands).GetProperties(BindingFlags.Public | BindingFlags.Static)
                     .Where(p => p.GetValue(null) is DefaultCommand).Select(p => p.Name).OrderBy(d => d).ToArray();
                 Assert.Equal(new[] { "BackMachineOrgin", "BackToFixedPoint", "BackToWorkcoor", "Calibration", "SelectTheme",
-                    "SetPublicOffsetZNegative", "SetPublicOffsetZPositive", "WorkcoorClearZero" }, unresolved);
+                    "SetPublicOffsetZNegative", "SetPublicOffsetZPositive" }, unresolved);
             }
         }
 

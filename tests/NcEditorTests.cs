@@ -392,5 +392,222 @@ namespace Tests
             Assert.Equal(42, parameter.GetValue());
             Assert.Contains("Count=42", File.ReadAllText(file).Replace(" ", ""));
         }
+
+        /// <summary>A command of config/NcEditor.addin, taken by name as the IDE and the PLC take it.</summary>
+        private static IMCCommand Command(RuntimeFixture rt, string name)
+        {
+            IMCCommand command = rt.Runtime.DataManager.Commands[name];
+            Assert.NotNull(command);
+            return command;
+        }
+
+        /// <summary>Runs a program on Channel0 (the start code switches the gas on) until X has passed 1.</summary>
+        private static void StartProgram(RuntimeFixture rt, string code)
+        {
+            WaitKernelReady(rt);
+            string file = Path.Combine(rt.Directory, "program.nc");
+            File.WriteAllText(file, code);
+            Assert.True(rt.Get<Bravevia.Motion.Task.Task>("/Kernel0/Channel0/Task0").LoadFile(file));
+            Assert.True(rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0").Enter());
+            Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.Axes[0].Position > 1));
+        }
+
+        [Fact]
+        public void JogCommandsJogXAtTheSpeedParameterAndTheStepCommandStepsIt()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                AbstractAxis x = rt.Kernel.Axes[0];
+                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
+                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
+                rt.Runtime.DataManager.SetParameterValue("ManuSpeedComponent1_ManuSpeedLow", 10.0);
+
+                Assert.True(Command(rt, "JogXP").CanExecute(null));
+                Command(rt, "JogXP").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => x.Position > 1));
+                Assert.Equal(10.0, jog.Velocity);
+                Assert.True(Command(rt, "JogXS").CanExecute(null));
+                Command(rt, "JogXS").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => !jog.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle));
+
+                double start = x.Position;
+                Assert.True(Command(rt, "IncXP").CanExecute("1.5"));
+                Command(rt, "IncXP").Execute("1.5");
+                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered && Math.Abs(x.Position - start - 1.5) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void CommandActionOpensTheGasForItsDelay()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                IMCBitPort gas = rt.Kernel.BitPortManager.GetBitPort("OBP.Gas");
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                Command(rt, "BlowGas").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => gas.Value));
+                Assert.True(RuntimeFixture.WaitFor(() => !gas.Value));
+                Assert.InRange(watch.ElapsedMilliseconds, 490, 3000);
+            }
+        }
+
+        [Fact]
+        public void PauseCommandClosesTheGasOnceTheChannelIsPausing()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                StartProgram(rt, "G01 X10 F1200");
+                IMCBitPort gas = rt.Kernel.BitPortManager.GetBitPort("OBP.Gas");
+                ChannelState closedIn = ChannelState.Invalid;
+                rt.Kernel.BitPortManager.BitPortValueChanged += (s, e) => { if (e.Index == gas.Index && !e.NewValue) closedIn = rt.Channel0.ChannelState; };
+                Assert.True(gas.Value);
+
+                Assert.True(Command(rt, "TaskPausePostAction").CanExecute(null));
+                Command(rt, "TaskPausePostAction").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => closedIn != ChannelState.Invalid));
+                Assert.Equal(ChannelState.Pausing, closedIn);
+            }
+        }
+
+        [Fact]
+        public void ContinueByTheExternalStartOpensTheGasBeforeTheChannelRunsAgain()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                StartProgram(rt, "G01 X10 F1200");
+                IMCBitPort gas = rt.Kernel.BitPortManager.GetBitPort("OBP.Gas");
+                rt.Channel0.Pause();
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing));
+                gas.Value = false;
+                Assert.True(RuntimeFixture.WaitFor(() => !gas.Value));
+                bool? gasWhenRunning = null;
+                rt.Channel0.StateChanged += (s, e) => { if (e.NewState == ChannelState.Running && gasWhenRunning == null) gasWhenRunning = gas.Value; };
+
+                rt.Kernel.BitPortManager.GetBitPort("SBP.MotionGxx").Value = true;
+                Assert.True(Command(rt, "TaskContinuePreAction").CanExecute(null));
+                Command(rt, "TaskContinuePreAction").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => gasWhenRunning != null));
+                Assert.True(gasWhenRunning.Value);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[0].Position - 10) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void SetJogTurboSetsAndSwitchesTheTurbo()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
+                IMCCommand turbo = Command(rt, "SetJogTurbo");
+                Assert.False(turbo.CanExecute("On"));
+                turbo.Execute("True");
+                Assert.True(jog.IsTurboOn);
+                turbo.Execute("Switch");
+                Assert.False(jog.IsTurboOn);
+                turbo.Execute("");
+                Assert.True(jog.IsTurboOn);
+                turbo.Execute("False");
+                Assert.False(jog.IsTurboOn);
+            }
+        }
+
+        /// <summary>The host editor's message target of the stand-in: the last message and a named command's strings.</summary>
+        [DllImport("libnceditor.so")]
+        private static extern int LastTargetMessage(out uint message, out UIntPtr wparam, out IntPtr name, out IntPtr code);
+
+        [Fact]
+        public void HostCommandsPostTheirIdAndTheirNamedCommandToTheEditor()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                uint message;
+                UIntPtr wparam;
+                IntPtr name, code;
+                Command(rt, "NceCommand").Execute(null);
+                LastTargetMessage(out message, out wparam, out name, out code);
+                Assert.Equal(0x0111u, message);
+                Assert.Equal(32771u, (uint)wparam.ToUInt64());
+
+                int count = LastTargetMessage(out message, out wparam, out name, out code);
+                Command(rt, "NceNamedCommand").Execute(null);
+                Assert.Equal(count + 1, LastTargetMessage(out message, out wparam, out name, out code));
+                Assert.Equal(0x8411u, message);
+                Assert.Equal("Editor", Marshal.PtrToStringAnsi(name));
+                Assert.Equal("Save", Marshal.PtrToStringAnsi(code));
+            }
+        }
+
+        [DllImport("libnceditor.so")]
+        private static extern int Au3techGetLastKey(IntPtr au3tech);
+
+        [Fact]
+        public void Au3techKeyCodeReachesTheHeightController()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                IMCCommand key = Command(rt, "Au3techCommunicatBtnCommand");
+                key.Execute(13);
+                Assert.Equal(13, Au3techGetLastKey((IntPtr)CAu3techComponent.m_pAu3tech));
+                key.Execute(27);
+                Assert.Equal(27, Au3techGetLastKey((IntPtr)CAu3techComponent.m_pAu3tech));
+            }
+        }
+
+        [Fact]
+        public void WorkcoorClearZeroZeroesEveryAxisButTheExcludedRotary()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            {
+                GWorkcoor workcoor = rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
+                for (int i = 0; i < 3; i++) workcoor.SetWorkcoorOffset(i, 5 + i);
+                IMCCommand clear = Command(rt, "WorkcoorClearZero");
+                Assert.True(clear.CanExecute(null));
+                clear.Execute(null);
+                Assert.Equal(0, workcoor.GetWorkcoor(0), 9);
+                Assert.Equal(0, workcoor.GetWorkcoor(1), 9);
+                Assert.Equal(-7, workcoor.GetWorkcoor(2), 9);
+            }
+        }
+
+        [Fact]
+        public void CutTubeWorkcoorFoldsTheTubesWorkcoor()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            {
+                MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
+                rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0").SetWorkcoor(2, a.AngleToArc(700));
+                IMCCommand cut = Command(rt, "CutTubeWorkcoor");
+                Assert.True(cut.CanExecute(null));
+                cut.Execute(null);
+                Assert.Equal(-20, (double)rt.Runtime.DataManager.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
+            }
+        }
+
+        [Fact]
+        public void ZUpCommandRaisesZ()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
+                Assert.True(Command(rt, "ZUp").CanExecute(null));
+                Command(rt, "ZUp").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position - 5) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void TubeSupportJogIsRefusedWhileATubeMessageIsShown()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                IMCCommand jog = Command(rt, "TubeSupportJogYP");
+                Assert.True(jog.CanExecute(null));
+                rt.Kernel.BitPortManager.GetBitPort("SBP.TubeMsgShowThree").Value = true;
+                Assert.False(jog.CanExecute(null));
+            }
+        }
     }
 }

@@ -12,5 +12,13 @@ namespace NcEditor
         {
             return true;
         }
+
+        /// <summary>
+        /// 命令参数作为命令 ID 发给调高器
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            CAu3tech.SendCommand(CAu3techComponent.m_pAu3tech, System.Convert.ToInt32(parameter));
+        }
     }
 }

@@ -12,5 +12,13 @@ namespace NcEditor
         {
             return true;
         }
+
+        /// <summary>
+        /// 连接调高器
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            CAu3tech.Connect(CAu3techComponent.m_pAu3tech);
+        }
     }
 }

@@ -16,6 +16,14 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 把 CmdID 发给调高器
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            CAu3tech.SendCommand(CAu3techComponent.m_pAu3tech, m_nCmdID);
+        }
+
+        /// <summary>
         /// Reads CmdID from the add-in element. If it is missing or not numeric, m_nCmdID keeps its
         /// previous value, initially 0.
         /// </summary>

@@ -37,6 +37,27 @@ namespace NcEditor
             }
             return base.Build(addInType_, ref buildError_);
         }
+
+        /// <summary>
+        /// 工件坐标系所在通道空闲时可以清零
+        /// </summary>
+        public override bool CanExecute(Object parameter_)
+        {
+            return base.CanExecute(parameter_) && Coor.Owner.ChannelState == ChannelState.Idle;
+        }
+
+        /// <summary>
+        /// 除 ExcludeAxes 外，各轴当前位置的工件坐标清零（当前工件坐标系）
+        /// </summary>
+        public override void Execute(Object parameter_)
+        {
+            double[] nWorkcoors = new double[Coor.Owner.Axes.Length];
+            for (int i = 0; i < nWorkcoors.Length; i++)
+            {
+                nWorkcoors[i] = (m_nExcludeAxes != null && Array.IndexOf(m_nExcludeAxes, i) >= 0) ? double.NaN : 0;
+            }
+            Coor.SetWorkcoor(nWorkcoors, Coor.WorkcoorType);
+        }
         #endregion
     }
 }

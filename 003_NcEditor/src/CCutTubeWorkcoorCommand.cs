@@ -25,7 +25,7 @@ namespace NcEditor
         public override bool CanExecute(Object parameter_)
         {
             int nIsFinish;
-            if (MCRuntime.Instance.CurrentKernel.Channels[0].ChannelState == ChannelState.WHMC_COMMAND5_IDLE)
+            if (MCRuntime.Instance.CurrentKernel.Channels[0].ChannelState == ChannelState.Idle)
             {
                 nIsFinish = 1;
             }

@@ -7,7 +7,7 @@ namespace NcEditor
     /// Step (incremental) counterpart of the jog command, blocking the same axis and direction on
     /// the same four tube message bits.
     /// </summary>
-    public class CIncCommand_TubeSupport : Bravevia.Motion.IDE.CIncCommand
+    public class CIncCommand_TubeSupport : NcEditor.CIncCommand
     {
         public override bool CanExecute(object parameter_)
         {

@@ -7,7 +7,7 @@ namespace NcEditor
     /// Jog command that refuses the positive direction of axis 1 while any of the four tube message
     /// bits is set; every other axis and direction defers to the base command.
     /// </summary>
-    public class CJogCommand_TubeSupport : Bravevia.Motion.IDE.CJogCommand
+    public class CJogCommand_TubeSupport : NcEditor.CJogCommand
     {
         public override bool CanExecute(object parameter_)
         {

@@ -62,7 +62,7 @@ namespace NcEditor
             return;
         }
 
-        public sealed override void Dispose() 
+        public void Dispose() 
         {
             Dispose(true);
             // The node is already released, so the finalizer is skipped.
@@ -85,6 +85,23 @@ namespace NcEditor
             
                     
             return base.Build(addInType_, ref buildError_);
+        }
+
+        /// <summary>
+        /// 激光器通讯启用（RS232LaserComponent1_Enable）时可以执行
+        /// </summary>
+        public override bool CanExecute(object parameter_)
+        {
+            return m_pParamNodeEnable != null && (bool)m_pParamNodeEnable.Value;
+        }
+
+        /// <summary>
+        /// 命令参数写入 Parameter 所指的激光器数值（RS232LaserComponent1_ 之下），按数值的类型转换
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IParameterNode node = MCRuntime.Instance.DataManager.GetParaemterNode("RS232LaserComponent1_" + m_strParamName);
+            node.Value = System.Convert.ChangeType(parameter_, node.Value.GetType(), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         protected string m_strCommand;

@@ -27,5 +27,13 @@ namespace NcEditor
         {
             return true;
         }
+
+        /// <summary>
+        /// 向宿主的消息目标发 WM_COMMAND（0x0111），wParam 为命令 ID
+        /// </summary>
+        public override void Execute(Object parameter_)
+        {
+            Module1.SendTargetMessage(0, 0x0111, m_nID, 0);
+        }
     }
 }

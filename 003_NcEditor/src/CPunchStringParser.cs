@@ -56,6 +56,29 @@ namespace NcEditor
 			//OCI 会在执行G代码的线程触发以下事件
 			MCRuntime.Instance.CurrentKernel.Channels[0].StateChanged += Channel0Changed;
 		}
+		/// <summary>
+		/// 命令的动作（CommandAction、暂停后动作、继续前动作）用的解析器：不起线程，也不随通道停止或暂停
+		/// </summary>
+		private PunchStringParser()
+		{
+		}
+
+		/// <summary>
+		/// 执行命令的一个动作：Delay、OpenPort、ClosePort、WaitPort、#变量=算式、G65 循环
+		/// </summary>
+		public static void DoAction(string strAction_)
+		{
+			new PunchStringParser().ExecuteOneCode(strAction_);
+		}
+
+		/// <summary>
+		/// 数值，或 #名称 所指参数的值（命令的属性用）
+		/// </summary>
+		internal static double GetValue(string strValue_)
+		{
+			return Double.Parse(GetNamedParameterValueString(strValue_) ?? strValue_);
+		}
+
 		public void SetCodes(string[] strCodes_)
 		{
 			m_strCodes = strCodes_;
@@ -457,7 +480,7 @@ namespace NcEditor
 		}
 
 		//为无刀补G代码中的变量、命名参数的值作替换（如果值不是完全匹配数字，则单行改造代码就会无法正常执行运行了）
-		private string GetNamedParameterValueString(string strParamName_)
+		private static string GetNamedParameterValueString(string strParamName_)
 		{
 			// Only names starting with '#' are looked up; null means "use the text as a literal".
 			if (strParamName_.StartsWith("#") == false)

@@ -12,7 +12,7 @@ namespace NcEditor
         {
             if (base.CanExecute(parameter)
                  && this.AbstrackTask.IsIdle
-                 && this.AbstrackTask.Owner != null && this.AbstrackTask.Owner.ChannelState == ChannelState.WHMC_COMMAND5_IDLE
+                 && this.AbstrackTask.Owner != null && this.AbstrackTask.Owner.ChannelState == ChannelState.Idle
                  && this.AbstrackTask.CodeFileInformation.IsLoad)
             {
                 // A referenced command runs only when its owner channel is referenced too.

@@ -13,7 +13,7 @@ namespace NcEditor
             int nChannelCout = MCRuntime.Instance.CurrentKernel.Channels.Length;
             for (int i = 0; i <  nChannelCout; i++)
             {
-                if (MCRuntime.Instance.CurrentKernel.Channels[i].ChannelState == ChannelState.WHMC_COMMAND5_BUSY)
+                if (MCRuntime.Instance.CurrentKernel.Channels[i].ChannelState == ChannelState.Running)
                 {
                     return false;
                 }

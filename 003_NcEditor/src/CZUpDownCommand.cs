@@ -42,6 +42,22 @@ namespace NcEditor
             }
             return base.Build(addInType_, ref buildError_);
         }
+
+        /// <summary>
+        /// 有 Z 轴运动和 Distance 时可以执行
+        /// </summary>
+        public override bool CanExecute(object parameter_)
+        {
+            return m_pZMotion != null && m_strDistance != null;
+        }
+
+        /// <summary>
+        /// Z 轴移动 Distance 距离；数值可以是 #名称 参数，没给速度时用 Z 轴运动自己的速度
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            m_pZMotion.MoveGivenDis(PunchStringParser.GetValue(m_strDistance), m_strSpeed != null ? PunchStringParser.GetValue(m_strSpeed) : -1);
+        }
         #endregion
     }
 }

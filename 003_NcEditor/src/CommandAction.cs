@@ -81,7 +81,7 @@ namespace NcEditor
                         // 中止执行。
                         break;
                     }
-                    this.DoAction(strCmd);
+                    PunchStringParser.DoAction(strCmd);
                 }
             }
             catch (Exception e)

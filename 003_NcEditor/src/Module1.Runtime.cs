@@ -339,6 +339,12 @@ internal partial class Module1
     #endregion
 
     #region 其它
+    /// <summary>
+    /// 带字符串的宿主消息（命名命令 0x8411：wParam 名称，lParam 控制码），入口同 Module1.cs 的 SendTargetMessage，指针为 64 位
+    /// </summary>
+    [DllImport("NcEditor.Native.dll", EntryPoint = "SendTargetMessage")]
+    internal unsafe static extern int SendTargetMessage(uint p0, uint p1, sbyte* p2, sbyte* p3);
+
     internal static void EndPerforate()
     {
         if (NcEditor.CDynamicChangesComponent.Instance != null)

@@ -103,6 +103,31 @@ namespace NcEditor
             // Called after Dispose(true), so the finalizer no longer runs for this object.
             System.GC.SuppressFinalize(this);
         }
+
+        /// <summary>
+        /// 运行应用程序：消息循环开始后引发 Loaded（组件在 Configure 中订阅）
+        /// </summary>
+        void IMCApplication.Run()
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => raise_Loaded(this, EventArgs.Empty)), DispatcherPriority.Loaded);
+            base.Run();
+        }
+
+        /// <summary>
+        /// 释放托管资源：不再引发 Loaded
+        /// </summary>
+        protected virtual void DisposeManaged()
+        {
+            Loaded = null;
+        }
+
+        /// <summary>
+        /// 释放非托管资源：原生宿主的应用程序不归本对象所有，只放下指针
+        /// </summary>
+        protected unsafe virtual void DisposeUnmanaged()
+        {
+            m_pApp = null;
+        }
     }
 
     /// <summary>
@@ -124,6 +149,33 @@ namespace NcEditor
             // name is empty in that case.
             this.m_strParameterName = pElement.GetAttribute("Parameter");
             return base.Build(addInType_, ref buildError_);
+        }
+
+        /// <summary>
+        /// 参数节点存在时可以执行
+        /// </summary>
+        public override bool CanExecute(object parameter_)
+        {
+            return GetParameterNode() != null;
+        }
+
+        /// <summary>
+        /// 命令参数转换为节点的数据类型后写入节点
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IParameterNode pParamNode = GetParameterNode();
+            pParamNode.Value = Convert.ChangeType(parameter_, pParamNode.Value.GetType(), CultureInfo.InvariantCulture);
+        }
+
+        protected IParameterNode GetParameterNode()
+        {
+            if (MCRuntime.Instance == null || MCRuntime.Instance.DataManager == null)
+            {
+                return null;
+            }
+
+            return MCRuntime.Instance.DataManager.GetParaemterNode(this.m_strParameterName);
         }
 
         protected string m_strParameterName;
@@ -168,6 +220,16 @@ namespace NcEditor
 
         public CSetJogTurboCommand()
         {
+        }
+
+        /// <summary>
+        /// "True"、"False" 打开或关闭超快点动，"Switch" 和 "" 切换
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IParameterNode pParamNode = MCRuntime.Instance.DataManager.GetParaemterNode("ManuSpeedComponent1_IsTurboOn");
+            string strValue = parameter_.ToString();
+            pParamNode.Value = (strValue == "Switch" || strValue == "") ? !(bool)pParamNode.Value : strValue == "True";
         }
     }
 
@@ -270,9 +332,9 @@ namespace NcEditor
                 return false;
             }
 
-            Direction emDir = Direction.None;
+            Direction emDir = Direction.Undefined;
 
-            // "S" (0) keeps Direction.None and is still passed to CanReleaseLimit.
+            // "S" (0) keeps Direction.Undefined and is still passed to CanReleaseLimit.
             switch (this.m_nDir)
             {
                 case -1:
@@ -289,11 +351,11 @@ namespace NcEditor
 
             // Each nested test is reached only when the previous allowed state fails, so any one
             // matching state makes the command executable.
-            if (pChannel.ChannelState != ChannelState.Ready)
+            if (pChannel.ChannelState != ChannelState.Idle)
             {
-                if (pChannel.ChannelState != ChannelState.Busy || pChannel.CurrentMotion != pJogMotion)
+                if (pChannel.ChannelState != ChannelState.Running || pChannel.CurrentMotion != pJogMotion)
                 {
-                    if (pChannel.ChannelState != ChannelState.Stop || pReleaseLimit == null || !pReleaseLimit.CanReleaseLimit(emDir, this.m_nAxis))
+                    if (pChannel.ChannelState != ChannelState.Estop || pReleaseLimit == null || !pReleaseLimit.CanReleaseLimit(emDir, this.m_nAxis))
                     {
                         return false;
                     }
@@ -301,6 +363,37 @@ namespace NcEditor
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// "S" 松开：点动减速停下后退出；否则进入点动，给了 Speed 参数时取它作点动速度，再按方向运动该轴
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IJogMotion pJogMotion = GetJogMotion();
+
+            if (pJogMotion == null)
+            {
+                return;
+            }
+
+            if (this.m_nDir == 0)
+            {
+                pJogMotion.RunAxis(Direction.Undefined, this.m_nAxis);
+                return;
+            }
+
+            if (!pJogMotion.IsEntered && !pJogMotion.Enter())
+            {
+                return;
+            }
+
+            if (this.m_strSpeedParam.Length > 0)
+            {
+                pJogMotion.Velocity = Convert.ToDouble(MCRuntime.Instance.DataManager.GetParameterValue(this.m_strSpeedParam));
+            }
+
+            pJogMotion.RunAxis((Direction)this.m_nDir, this.m_nAxis);
         }
 
         protected IJogMotion GetJogMotion()
@@ -331,7 +424,7 @@ namespace NcEditor
             m_strEnableParam = "";
         }
 
-        public override void Initialize()
+        protected override void Initialize()
         {
             base.Initialize();
             // Subscribes to channel 0 of the current kernel, whatever motion path was configured.
@@ -366,8 +459,8 @@ namespace NcEditor
         {
             // Only a transition into Ready or into Stop counts. Repeated events that stay in the
             // same state do not clear the flag.
-            if (e_.OldState != ChannelState.Ready && e_.NewState == ChannelState.Ready
-                    || e_.OldState != ChannelState.Stop && e_.NewState == ChannelState.Stop)
+            if (e_.OldState != ChannelState.Idle && e_.NewState == ChannelState.Idle
+                    || e_.OldState != ChannelState.Estop && e_.NewState == ChannelState.Estop)
             {
                 m_bExchange = false;
             }
@@ -423,6 +516,16 @@ namespace NcEditor
         public override bool CanExecute(object parameter_)
         {
             return true;
+        }
+
+        /// <summary>
+        /// 通过引用 "FCImp" 的调焦接口把焦点移到命令参数给的位置
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IFocusControl pFocusControl = MCRefComponentManager.GetComponent<IFocusControl>("FCImp");
+            pFocusControl.SetTargetFocusPosition(Convert.ToDouble(parameter_, CultureInfo.InvariantCulture));
+            pFocusControl.MoveToTargetPositionIdele();
         }
     }
 
@@ -499,6 +602,27 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 通道空闲，或步进已进入且不在运动时可以执行
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool CanExecute(object parameter_)
+        {
+            return CanStep(GetIncreaseMotion());
+        }
+
+        internal static bool CanStep(IIncreaseMotion pIncreaseMotion_)
+        {
+            AbstractMotion pMotion = pIncreaseMotion_ as AbstractMotion;
+
+            if (pMotion == null || pMotion.Owner == null)
+            {
+                return false;
+            }
+
+            return pMotion.Owner.ChannelState == ChannelState.Idle || (pIncreaseMotion_.IsEntered && !pIncreaseMotion_.IsBusy);
+        }
+
+        /// <summary>
         /// Does nothing when the motion is missing or the axis or direction is out of range. For
         /// direction "P" or "N", the argument must be a string that parses, with invariant culture,
         /// to a value from 0.001 to 1e10.
@@ -534,7 +658,7 @@ namespace NcEditor
             }
 
             // Direction "S" (0) goes on even without a valid distance. In that case it only acts
-            // when the motion is already entered, and it runs with Direction.None and the given
+            // when the motion is already entered, and it runs with Direction.Undefined and the given
             // distance, 0 if absent.
             if (!bValidDistance && this.m_nDir != 0)
             {
@@ -548,7 +672,7 @@ namespace NcEditor
                 {
                     // The distance is set before RunAxis, so the run uses this command's value.
                     pIncreaseMotion.Distance = nDistance;
-                    Direction emDir = Direction.None;
+                    Direction emDir = Direction.Undefined;
                     int nDir = this.m_nDir;
 
                     if (nDir == -1)
@@ -663,6 +787,15 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 同 CIncCommand：通道空闲，或步进已进入且不在运动时可以执行
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool CanExecute(object parameter_)
+        {
+            return CIncCommand.CanStep(GetIncreaseMotion());
+        }
+
+        /// <summary>
         /// Validation matches CIncCommand, so the 0.001 to 1e10 range applies to the angle value
         /// before it is converted.
         /// </summary>
@@ -708,7 +841,7 @@ namespace NcEditor
                     MockRotaryAxis pAngleAxis = (MockRotaryAxis)(GetAbstractMotion().Owner.Axes[this.m_nAxis]);
                     // The converted arc length, not the angle, becomes the motion distance.
                     pIncreaseMotion.Distance = pAngleAxis.AngleToArc(nDistance);
-                    Direction emDir = Direction.None;
+                    Direction emDir = Direction.Undefined;
                     int nDir = this.m_nDir;
 
                     if (nDir == -1)
@@ -879,7 +1012,28 @@ namespace NcEditor
                 return false;
             }
 
-            return pChannel.ChannelState != ChannelState.Stop;
+            return pChannel.ChannelState != ChannelState.Estop;
+        }
+
+        /// <summary>
+        /// 步长和速度取自 ParameterInc、ParameterVelocity 指定的参数，按方向运动该轴；"S" 只对已进入的步进起作用
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IIncreaseMotion pIncreaseMotion = GetIncreaseMotion();
+
+            if (pIncreaseMotion == null || (this.m_nDir == 0 && !pIncreaseMotion.IsEntered))
+            {
+                return;
+            }
+
+            if (pIncreaseMotion.IsEntered || pIncreaseMotion.Enter())
+            {
+                MCDataManager pDataManager = MCRuntime.Instance.DataManager;
+                pIncreaseMotion.Distance = Convert.ToDouble(pDataManager.GetParameterValue(this.m_strIncParam));
+                pIncreaseMotion.Velocity = Convert.ToDouble(pDataManager.GetParameterValue(this.m_strIncVelocity));
+                pIncreaseMotion.RunAxis((Direction)this.m_nDir, this.m_nAxis);
+            }
         }
 
         protected IIncreaseMotion GetIncreaseMotion()
@@ -977,6 +1131,43 @@ namespace NcEditor
             return base.Build(addInType_, ref buildError_);
         }
 
+        /// <summary>
+        /// 第一个通道空闲、有存储代码运动（引用 "TaskMotion"）时可以执行
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool CanExecute(object parameter_)
+        {
+            return MCRefComponentManager.GetComponent<TaskMemoryCode>("TaskMotion") != null
+                && MCRuntime.Instance.CurrentKernel.Channels[0].ChannelState == ChannelState.Idle;
+        }
+
+        /// <summary>
+        /// 命令参数是步长（0.001 到 1e10）：一段增量代码 "G91 MotionType 轴±步长 F速度" 经存储代码运动插补；
+        /// 速度取自 Speed 指定的参数（毫米/秒，F 为毫米/分），没给 Speed 时不写 F
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            double nDistance = 0;
+
+            if (this.m_nDir == 0 || parameter_ == null
+                || !double.TryParse(parameter_.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out nDistance)
+                || nDistance < 0.001 || nDistance > 10000000000.0)
+            {
+                return;
+            }
+
+            string strCode = string.Format(CultureInfo.InvariantCulture, "G91 {0} {1}{2}", this.m_strMotionType, "XYZ"[this.m_nAxis], this.m_nDir * nDistance);
+
+            if (this.m_strSpeedParam.Length > 0)
+            {
+                strCode += string.Format(CultureInfo.InvariantCulture, " F{0}", Convert.ToDouble(MCRuntime.Instance.DataManager.GetParameterValue(this.m_strSpeedParam)) * 60);
+            }
+
+            TaskMemoryCode pCodeMotion = MCRefComponentManager.GetComponent<TaskMemoryCode>("TaskMotion");
+            pCodeMotion.MemoryCode = strCode;
+            pCodeMotion.Enter();
+        }
+
         protected int m_nAxis;
         protected int m_nDir;
         protected string m_strSpeedParam;
@@ -1004,7 +1195,7 @@ namespace NcEditor
         {
             // GetAbstractBitPortManager returns null without a runtime, and GetBitPort's result is
             // used without a check, so both must exist here.
-            if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pause && GetAbstractBitPortManager().GetBitPort("SBP.MotionGxx").Value)
+            if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pausing && GetAbstractBitPortManager().GetBitPort("SBP.MotionGxx").Value)
             {
                 m_action.BeginInvoke(parameter, null, null);
             }
@@ -1036,7 +1227,7 @@ namespace NcEditor
                     }
 
                     string strAction = prestrArray[i];
-                    DoAction(strAction);
+                    PunchStringParser.DoAction(strAction);
                 }
             }
             catch (Exception ex)

@@ -44,8 +44,8 @@ namespace NcEditor
                 if (m_arrayChannels[nIndex] != null)
                 {
                     channelState = m_arrayChannels[nIndex].ChannelState;
-                    if (channelState == ChannelState.WHMC_COMMAND5_PAUSE
-                        || channelState == ChannelState.WHMC_COMMAND5_RUNNING)
+                    if (channelState == ChannelState.Pausing
+                        || channelState == ChannelState.Running)
                     {
                         bCanExecute = true;
                     }

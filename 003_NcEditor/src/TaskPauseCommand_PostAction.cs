@@ -65,7 +65,7 @@ namespace NcEditor
                 string[] strArray = m_strPostAction.Split(strSplit);
                 foreach (string strCmd in strArray)
                 {
-                    this.DoAction(strCmd);
+                    PunchStringParser.DoAction(strCmd);
                 }
             }
             catch (Exception e)
@@ -163,16 +163,16 @@ namespace NcEditor
         {
             // These states mean motion resumed or restarted, so a pending post action is
             // cancelled.
-            if (e_.NewState == ChannelState.WHMC_COMMAND5_RUNNING
-                || e_.NewState == ChannelState.WHMC_COMMAND5_INIT
-                || e_.NewState == ChannelState.WHMC_COMMAND5_BUSY)
+            if (e_.NewState == ChannelState.Running
+                || e_.NewState == ChannelState.Cranking
+                || e_.NewState == ChannelState.Running)
             {
                 m_bPause = false;
             }
 
             // m_bPause stays true after firing, so another PAUSE transition without an intervening
             // RUNNING, INIT or BUSY runs the post action again.
-            if (m_bPause && e_.NewState == ChannelState.WHMC_COMMAND5_PAUSE)
+            if (m_bPause && e_.NewState == ChannelState.Pausing)
             {
                 //在暂停动作执行完毕后执行
                 this.m_action.BeginInvoke(null, null);

@@ -99,19 +99,26 @@ namespace NcEditor
 
         protected void channel_StateChanged(object sender_, ChannelStateChangeEventArgs e_)
         {
-            if (e_.NewState == ChannelState.WHMC_COMMAND5_RUNNING
-                || e_.NewState == ChannelState.WHMC_COMMAND5_INIT
-                || e_.NewState == ChannelState.WHMC_COMMAND5_BUSY)
+            if (e_.NewState == ChannelState.Running
+                || e_.NewState == ChannelState.Cranking
+                || e_.NewState == ChannelState.Running)
             {
                 m_bPause = false;
             }
 
             // Fires the Pause action asynchronously once the channel actually reports PAUSE.
-            if (m_bPause && e_.NewState == ChannelState.WHMC_COMMAND5_PAUSE)
+            if (m_bPause && e_.NewState == ChannelState.Pausing)
             {
                 //在暂停动作执行完毕后执行
                 this.m_action.BeginInvoke(null, null);
             }
+        }
+
+        /// <summary>
+        /// 暂停后的动作原在 Lua 脚本中，没有哪里给出脚本，也没有动作列表：什么也不做
+        /// </summary>
+        protected void Pause()
+        {
         }
 
         protected AbstractBitPortManager GetAbstractBitPortManager()

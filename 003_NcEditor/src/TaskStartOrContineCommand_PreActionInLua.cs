@@ -37,7 +37,7 @@ namespace NcEditor
                 IMCBitPort pExternalButton = (GetAbstractBitPortManager() != null) ? GetAbstractBitPortManager().GetBitPort("SBP.MotionGxx") : null;
                 // Only when the owner channel is paused and the external bit port reads true does
                 // the command continue directly, skipping base.Execute.
-                if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.WHMC_COMMAND5_PAUSE
+                if (this.AbstractTaskMotion.Owner.ChannelState == ChannelState.Pausing
                     && pExternalButton != null && pExternalButton.Value == true)
                 {
                     // Continue runs on a thread-pool thread so Execute returns without waiting for
@@ -46,6 +46,17 @@ namespace NcEditor
                     return;
                 }
 
+                base.Execute(parameter);
+            }
+        }
+
+        /// <summary>
+        /// 继续前的动作原在 Lua 脚本中，没有哪里给出脚本：同 TaskStartOrContineCommand_PreAction 动作为空时，允许就继续
+        /// </summary>
+        protected void Continue(object parameter)
+        {
+            if (base.CanExecute(parameter))
+            {
                 base.Execute(parameter);
             }
         }

@@ -4,17 +4,19 @@
  * library. Built with gcc as libnceditor.so and mapped by the dllmap of NcEditor.dll.config. It serves
  * only what managed code calls:
  *  - new/delete/FreeMemory, _time64, GetLocalTime, and GetTickCount, Sleep through libwinapi.so;
- *  - SendTargetMessage records the message and returns 0 (the editor's answer, e.g. the look-ahead time);
+ *  - SendTargetMessage records the message and returns 0 (the editor's answer, e.g. the look-ahead time),
+ *    LastTargetMessage reads the record back for the tests;
  *  - the doers pass commands through: PutCommand copies CommandHeader.Size bytes, GetCommand returns them
  *    in order, ClearDoer empties the queue; the cutting algorithms are not rebuilt. Every doer (scan
  *    cutting, frog leaping, over-arris, focus leaping, time offsetting, tube cut-off, Z planning) and the
  *    quadrant-error compensator, which corrects nothing (zero correction), are such queues;
  *  - a simulated laser holding its values by name (serial or Ethernet);
  *  - a simulated Au3tech height controller holding its values by parameter ID, its connect state and the
- *    last key code sent to it.
+ *    last key code and command ID sent to it.
  */
 #include <pthread.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
@@ -52,12 +54,25 @@ static uint32_t last_target, last_message;
 static uintptr_t last_wparam;
 static intptr_t last_lparam;
 static int message_count;
+static char last_name[256], last_code[256];
 
 int SendTargetMessage(uint32_t target, uint32_t message, uintptr_t wparam, intptr_t lparam)
 {
     last_target = target; last_message = message; last_wparam = wparam; last_lparam = lparam;
     message_count++;
+    /* A named command (0x8411) names its target and control code by strings the caller frees after the call. */
+    if (message == 0x8411) {
+        snprintf(last_name, sizeof last_name, "%s", (const char *)wparam);
+        snprintf(last_code, sizeof last_code, "%s", (const char *)lparam);
+    }
     return 0;
+}
+
+/* For the tests: the last message, its wParam and a named command's strings; returns the count of messages. */
+int LastTargetMessage(uint32_t *message, uintptr_t *wparam, const char **name, const char **code)
+{
+    *message = last_message; *wparam = last_wparam; *name = last_name; *code = last_code;
+    return message_count;
 }
 
 /* ---- doers: a command queue in the doer's first slot (the C++ vtable's place) ---- */
@@ -221,7 +236,7 @@ void boardClose(int type, int board) { (void)type; (void)board; }
 /* ---- the Au3tech height controller: values by parameter ID ---- */
 
 #define AU3TECH_VALUES 64
-typedef struct { int connected, last_key, count; int ids[AU3TECH_VALUES]; double values[AU3TECH_VALUES]; } Au3tech;
+typedef struct { int connected, last_key, last_command, count; int ids[AU3TECH_VALUES]; double values[AU3TECH_VALUES]; } Au3tech;
 
 void *Au3techCreate(const char *config_file) { (void)config_file; return calloc(1, sizeof(Au3tech)); }
 void Au3techDestroy(Au3tech *a) { free(a); }
@@ -229,6 +244,8 @@ int Au3techIsConnected(Au3tech *a) { return a->connected; }
 void Au3techConnect(Au3tech *a) { a->connected = 1; }
 void Au3techSendKey(Au3tech *a, int key) { a->last_key = key; }
 int Au3techGetLastKey(Au3tech *a) { return a->last_key; }
+void Au3techSendCommand(Au3tech *a, int id) { a->last_command = id; }
+int Au3techGetLastCommand(Au3tech *a) { return a->last_command; }
 
 /* A value never set reads 0. */
 double Au3techGetValue(Au3tech *a, int id)

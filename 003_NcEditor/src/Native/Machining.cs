@@ -144,6 +144,16 @@ namespace Au3tech
         [return: MarshalAs(UnmanagedType.U1)]
         public static extern bool IsConnected(CAu3tech* pAu3tech_);
 
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techConnect")]
+        public static extern void Connect(CAu3tech* pAu3tech_);
+
+        /// <summary>按键码（如 13 确认、27 取消）</summary>
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techSendKey")]
+        public static extern void SendKey(CAu3tech* pAu3tech_, int nKey_);
+
+        [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techSendCommand")]
+        public static extern void SendCommand(CAu3tech* pAu3tech_, int nCmdID_);
+
         [DllImport("NcEditor.Native.dll", EntryPoint = "Au3techGetValue")]
         public static extern double GetValue(CAu3tech* pAu3tech_, int nID_);
 
