@@ -253,7 +253,7 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// Entering Ready or Stop from another state resets the mode to 1, so a restricted mode
+        /// Entering Idle or Estop from another state resets the mode to 1, so a restricted mode
         /// does not carry over to the next run.
         /// </summary>
         public void channel_StateChanged(object sender_, ChannelStateChangeEventArgs e_)

@@ -414,7 +414,7 @@ namespace NcEditor
 
     /// <summary>
     /// Jog variant that also reads optional RefBitPort and EnableParam attributes, and clears the
-    /// shared exchange flag whenever the channel enters Ready or Stop.
+    /// shared exchange flag whenever the channel enters Idle or Estop.
     /// </summary>
     public class CJogCommand_Laser : CJogCommand
     {
