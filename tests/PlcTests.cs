@@ -100,7 +100,6 @@ namespace Tests
                 }
             }
         }
-    
 
         /// <summary>A command of the tests bound to a request bit, as the IDE's commands are bound (under Mono
         /// their own binding fails for want of WPF's weak events): it counts its runs.</summary>
@@ -116,20 +115,18 @@ namespace Tests
         [Fact]
         public void MessageTwoRunsTheCommandsOfItsIndexAndClearsTheirRequestBits()
         {
-            string directory = RuntimeFixture.NewDirectory();
-            Directory.CreateDirectory(Path.Combine(directory, "config"));
-            File.WriteAllText(Path.Combine(directory, "config", "PlcRequest.addin"),
+            string addIn =
                 "<AddIn><Path Name=\"/NcStudio/Runtime/IDE/Command\"><Command Class=\"Tests.PlcTests+RequestCommand, Tests\" /></Path>"
                 + "<Path Name=\"/NcStudio/Runtime/Kernel/PlcManager\"><MapMsgCommandManager Class=\"GuttaPlcManager.MapMsgCommandManager, GuttaPlcManager\""
                 + " ComponentName=\"MapMsgCommandManager1\"><Commands><Command Name=\"PlcRequest\" BitPort=\"SBP.Start\" Index=\"1\" /></Commands>"
-                + "</MapMsgCommandManager></Path></AddIn>");
-            using (RuntimeFixture rt = new RuntimeFixture(directory))
+                + "</MapMsgCommandManager></Path></AddIn>";
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "PlcRequest.addin", addIn } }))
             {
                 WaitForTicks(rt);
                 rt.Application.Run();
                 AbstractTask task = rt.Get<AbstractTask>("/Kernel0/Channel0/Task0");
                 TaskReal real = rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0");
-                string file = Path.Combine(directory, "door.nc");
+                string file = Path.Combine(rt.Directory, "door.nc");
                 File.WriteAllLines(file, new[] { "G01 X20 F600" });
                 Assert.True(task.LoadFile(file));
                 Assert.True(real.Enter());
