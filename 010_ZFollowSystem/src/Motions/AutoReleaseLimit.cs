@@ -262,7 +262,7 @@ namespace ZFollowSystem.Motions
         }
 
         /// <summary>
-        /// Clears emergency-stop state by setting the affected channels Offline. For a channel
+        /// Clears emergency-stop state by setting the affected channels Idle. For a channel
         /// source, only this channel is changed, and the wait happens only if it was in estop.
         /// </summary>
         public void SetReady()

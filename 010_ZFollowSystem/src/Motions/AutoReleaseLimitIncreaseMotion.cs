@@ -155,7 +155,7 @@ namespace ZFollowSystem.Motions
 
             if (AutoReleaseLimit != null)
             {
-                // A move with no limit release active, or a zero direction, goes straight to the
+                // A move with no limit release active, or an Undefined direction, goes straight to the
                 // base motion.
                 if (!AutoReleaseLimit.IsAutoReleaseLimiting || direction == Direction.Undefined)
                 {

@@ -5,7 +5,7 @@ namespace ZFollowSystem.Motions
 {
     /// <summary>
     /// Manual jog profile for Z. Speed ramps up by Delta each tick to Max while a direction is
-    /// held, and ramps down by Delta after Direction becomes None.
+    /// held, and ramps down by Delta after Direction becomes Undefined.
     /// </summary>
     public class ZfsZJogInterpolator : IManualInterpolator
     {

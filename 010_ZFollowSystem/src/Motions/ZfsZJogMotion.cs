@@ -252,7 +252,7 @@ namespace ZFollowSystem.Motions
 
           
 
-            // A None direction means the jog key was released. The motion begins to leave and
+            // An Undefined direction means the jog key was released. The motion begins to leave and
             // marks the exit as normal for the PG-ratio check.
             if (_zInterp.Direction == Direction.Undefined)
             {

@@ -717,8 +717,7 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
         /// </summary>
         private void Detect(object o, EventArgs e)
         {
-            // A channel in the Read state clears the counter, so an edge is never latched across a
-            // read.
+            // An idle channel 0 clears the counter, so an edge is never latched while it is idle.
             if (this.Owner.Channel0.ChannelState == Bravevia.MotionControl.Core.ChannelState.Idle)
             {
                 _signalCount = 0;

@@ -314,7 +314,7 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
         /// <param name="e"></param>
         void OnChannelStateChange( object sender, ChannelStateChangeEventArgs e )
         {
-            // Only the entry edge into reset, pause or stop clears the input, not repeats of the
+            // Only the entry edge into lock, pausing or braking clears the input, not repeats of the
             // same state.
             if( ( e.OldState != ChannelState.Lock
                 && e.NewState == ChannelState.Lock )
