@@ -38,14 +38,11 @@ namespace Tests
         /// <summary>A runtime with the follower's input ports of ZFollow.addin (capacitance, status word).</summary>
         private static RuntimeFixture NewRuntimeWithFollowerPorts()
         {
-            string directory = RuntimeFixture.NewDirectory();
-            Directory.CreateDirectory(Path.Combine(directory, "config"));
-            File.WriteAllText(Path.Combine(directory, "config", "FollowerPorts.addin"),
+            return new RuntimeFixture(new Dictionary<string, string> { { "FollowerPorts.addin",
                 "<AddIn><Path Name=\"/NcStudio/Runtime/Kernel\">"
                 + "<AnalogPort Class=\"Bravevia.MotionControl.Core.AnalogPort, Bravevia.MotionControl.Core\" ComponentName=\"CptVluAnlgPrt\" OwnerName=\"Kernel0\" AnalogPortType=\"Input\" AnalogPortLength=\"Word\" Address1=\"0x40\" Address2=\"0x41\" />"
                 + "<AnalogPort Class=\"Bravevia.MotionControl.Core.AnalogPort, Bravevia.MotionControl.Core\" ComponentName=\"FollowState\" OwnerName=\"Kernel0\" AnalogPortType=\"Input\" AnalogPortLength=\"Byte\" Address1=\"0x42\" />"
-                + "</Path></AddIn>");
-            return new RuntimeFixture(directory);
+                + "</Path></AddIn>" } });
         }
 
         /// <summary>Records the Fnap packets sent to it.</summary>

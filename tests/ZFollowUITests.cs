@@ -35,15 +35,12 @@ namespace Tests
         {
             // The panel takes the PMDataSource entry of the file named ZFollowSystem.Parameter.AddIn, not the
             // IDE's table; a Row without text is a header titled by its first attribute.
-            string directory = RuntimeFixture.NewDirectory();
-            Directory.CreateDirectory(Path.Combine(directory, "config"));
-            File.WriteAllText(Path.Combine(directory, "config", "ZFollowSystem.Parameter.AddIn.addin"),
-                "<AddIn><Path Name=\"/NcStudio/Runtime/IDE/PMDataSource\">"
+            string addIn = "<AddIn><Path Name=\"/NcStudio/Runtime/IDE/PMDataSource\">"
                 + "<ZfsParameters Class=\"Bravevia.Motion.IDE.ParameterTableCollection, Bravevia.Motion.IDE\" ComponentName=\"ZfsParameters\"><Table>"
                 + "<Row Header=\"主轴\" IsCategory=\"True\" /><Row><Item>Spindle0_MaxRpm</Item></Row><Row><Item>Spindle0_MaxSrp</Item></Row>"
                 + "<Row Header=\"延时\" IsCategory=\"True\" /><Row><Item>Spindle0_StartAndStopDelay</Item></Row>"
-                + "</Table></ZfsParameters></Path></AddIn>");
-            using (RuntimeFixture rt = new RuntimeFixture(directory))
+                + "</Table></ZfsParameters></Path></AddIn>";
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "ZFollowSystem.Parameter.AddIn.addin", addIn } }))
             {
                 List<ParaItem> items = ParameterList.GetPataItems();
 
