@@ -44,9 +44,6 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// Always reports success, whatever the append does.
-        /// </summary>
-        /// <summary>
         /// 寻边端口打开时，当前的工件坐标作为寻边点存入寻边容器
         /// </summary>
         private unsafe void _AppendToEdging(IntPtr commandPtr_)
@@ -66,6 +63,9 @@ namespace NcEditor
             Module1.EnqueueEspPoint(&point);
         }
 
+        /// <summary>
+        /// Always reports success, whatever the append does.
+        /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Process(IntPtr commandPtr_)
         {

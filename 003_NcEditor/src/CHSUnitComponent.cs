@@ -165,13 +165,6 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// 初始化任务组件
-        /// </summary>
-        /// <remarks>
-        /// 检查任务进程组件是否存在。
-        /// </remarks>
-        /// <returns>任务组件对象</returns>
-        /// <summary>
         /// 加工中高速单元的就绪信号打开时，Z轴当前位置设为工件零点
         /// </summary>
         protected void OnMmTimerElapsed(object sender_, EventArgs e_)
@@ -186,6 +179,13 @@ namespace NcEditor
 
         private bool m_bLastReady;
 
+        /// <summary>
+        /// 初始化任务组件
+        /// </summary>
+        /// <remarks>
+        /// 检查任务进程组件是否存在。
+        /// </remarks>
+        /// <returns>任务组件对象</returns>
         protected ITaskMotion _GetTaskMotion()
         {
             // Returns null when no runtime exists. Callers then hold a null task.

@@ -66,10 +66,6 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// Scales the pressure to an 8-bit port value and truncates. Example: 100 percent, pressure
-        /// 5, maximum 10 gives 5 * 255 / 10 = 127.5, written as 127. The result is capped at 255.
-        /// </summary>
-        /// <summary>
         /// 程序的气压（主轴指令，Reserved 为 1，千分之一巴），超过 10 时取 10
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
@@ -89,6 +85,10 @@ namespace NcEditor
             return new ParameterProperty { Name = "气压", Desc = "程序设定的气压（巴）", EffectTime = ParameterEffectTime.Load, Level = ParameterLevel.Manager };
         }
 
+        /// <summary>
+        /// Scales the pressure to an 8-bit port value and truncates. Example: 100 percent, pressure
+        /// 5, maximum 10 gives 5 * 255 / 10 = 127.5, written as 127. The result is capped at 255.
+        /// </summary>
         protected void Updata()
         {
             // m_AnalogPort is dereferenced without a null check, so it must already be set by
