@@ -138,7 +138,7 @@ namespace NcEditor
             {
                 m_CollideTimeNode = MCRuntime.Instance != null && MCRuntime.Instance.DataManager != null ? MCRuntime.Instance.DataManager.GetParaemterNode("NceExtParam1_MinCollideTime") : null;
             }
-            // Rapid time is the resting value, applied at configure, on entering Ready, at task
+            // Rapid time is the resting value, applied at configure, on entering Idle, at task
             // end and on dry run.
             _SetG00CollideTime();
         }
@@ -269,7 +269,7 @@ namespace NcEditor
         }
         /// <summary>
         /// Switches to cutting time at perforation; it stays until a rapid-time reset such as task
-        /// end or Ready.
+        /// end or Idle.
         /// </summary>
         public void BeginPerforate()
         {

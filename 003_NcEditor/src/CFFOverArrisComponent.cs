@@ -100,8 +100,8 @@ namespace NcEditor
 
             ChannelState nNewState = e_.NewState;
 
-            // Follow memory is reset only on the edge into a stopped state (Idle or Error) from a
-            // running one. Idle to Error or Error to Idle does not reset it again.
+            // Follow memory is reset only on the edge into a stopped state (Idle or Estop) from a
+            // running one. Idle to Estop or Estop to Idle does not reset it again.
             if (nNewState == ChannelState.Idle || nNewState == ChannelState.Estop)
             {
                 ChannelState nOldState = e_.OldState;

@@ -11,9 +11,6 @@ namespace NcEditor
     public class CFindMidCommand : CommandBase
     {
         #region member variable
-        /// <summary>
-        /// Declared fields only; this class adds no behaviour of its own here.
-        /// </summary>
         private String m_strKeyOfTubeType;
         private String m_strCodes;
         #endregion

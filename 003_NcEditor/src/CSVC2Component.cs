@@ -69,7 +69,7 @@ namespace NcEditor
                 m_nProgramSVC2 = nValue_;
                 if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Idle)
                 {
-                    // In Repeat state the override percent follows default over programmed value,
+                    // In Idle state the override percent follows default over programmed value,
                     // capped at 100. Example: default 5, programmed 10 gives 50.
                     double nTemp = (m_nDefaultSVC2 / m_nProgramSVC2) * 100;
                     m_nPrecent = (int)(nTemp < 100 ? nTemp : 100);
@@ -263,7 +263,7 @@ namespace NcEditor
         public void OnMmTimerElapsed(Object sender_, EventArgs e_)
         {
             ChannelState currentState_t = MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState;
-            // Recomputes the percent on entering Repeat and on the very first tick. The counter
+            // Recomputes the percent on entering Idle and on the very first tick. The counter
             // wraps to 1, never to 0, so the zero case fires only once.
             if (Module1.s_LastChannelState != ChannelState.Idle && currentState_t == ChannelState.Idle || Module1.s_nTimerTickCount == 0)
             {
@@ -272,7 +272,7 @@ namespace NcEditor
                 Updata();
             }
             // The previous state must be stored after the comparison, or the transition into
-            // Repeat would never be seen.
+            // Idle would never be seen.
             Module1.s_LastChannelState = currentState_t;
 
             if (Module1.s_nTimerTickCount >= 100000)

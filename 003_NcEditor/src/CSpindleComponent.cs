@@ -213,7 +213,7 @@ namespace NcEditor
                 Module1.s_nTimerTickCount = Module1.s_nTimerTickCount + 1;
             }
             ChannelState channelState = MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState;
-            // The power reset fires when the channel turns IDLE and also once on the first tick.
+            // The power reset fires when the channel turns Idle and also once on the first tick.
             if ((Module1.s_lastChannelState != ChannelState.Idle && channelState == ChannelState.Idle) || Module1.s_nTimerTickCount == 1)
             {
                 uint num;

@@ -1467,7 +1467,7 @@ internal partial class Module1
 		NcEditor.CPulseRecordManager_CSharp* ptr = pulseRecordManager;
 		if (ptr != null)
 		{
-			// With the byte at offset 4 set, a new run (state On) empties both vectors before
+			// With the byte at offset 4 set, a new run (state Running) empties both vectors before
 			// recording starts again, so records from the last run are not mixed in.
 			if (*(byte*)((byte*)ptr + (nint)4) != 0)
 			{
@@ -1482,7 +1482,7 @@ internal partial class Module1
 					*(sbyte*)((byte*)ptr + (nint)40) = 0;
 				}
 			}
-			// With the byte at offset 5 set, both vectors are emptied when the channel goes Off,
+			// With the byte at offset 5 set, both vectors are emptied when the channel goes Idle,
 			// whether or not recording was active.
 			if (*(byte*)((byte*)ptr + (nint)5) != 0 && event_.NewState == Bravevia.MotionControl.Core.ChannelState.Idle)
 			{
@@ -1501,7 +1501,7 @@ internal partial class Module1
 	internal unsafe static bool TryAddPulseFeedbackNode(NcEditor.CPulseRecordManager_CSharp* e, Machining.FeedbackNode* feedbackNode_)
 	{
 		// Recording only takes place while the flag at offset 40 is set. OnChannelStateChanged
-		// sets it on ChannelState.On and clears it on Hpause or Off.
+		// sets it on ChannelState.Running and clears it on Pausing or Idle.
 		if (*(byte*)((byte*)e + (nint)40) == 0)
 		{
 			return false;
@@ -2499,8 +2499,7 @@ internal partial class Module1
 			return false;
 		}
 		Machining.CStateManager.State state;
-		// Maps runtime channel states onto native states. Reset maps to Stop and Rset maps to
-		// Reset. Any state not listed returns false and leaves *pnState_ unchanged.
+		// Maps runtime channel states onto native states. Any state not listed returns false and leaves *pnState_ unchanged.
 		if (channel.ChannelState == Bravevia.MotionControl.Core.ChannelState.Estop)
 		{
 			state = Machining.CStateManager.State.Abort;

@@ -131,8 +131,7 @@ namespace NcEditor
     }
 
     /// <summary>
-    /// Command base that only records which named parameter it acts on, taken from the "Parameter"
-    /// attribute.
+    /// Sets the named parameter taken from the "Parameter" attribute to the command argument.
     /// </summary>
     public class CSetParameterCommand : CommandBase
     {
@@ -457,7 +456,7 @@ namespace NcEditor
 
         public void channel_StateChanged(object sender_, ChannelStateChangeEventArgs e_)
         {
-            // Only a transition into Ready or into Stop counts. Repeated events that stay in the
+            // Only a transition into Idle or into Estop counts. Repeated events that stay in the
             // same state do not clear the flag.
             if (e_.OldState != ChannelState.Idle && e_.NewState == ChannelState.Idle
                     || e_.OldState != ChannelState.Estop && e_.NewState == ChannelState.Estop)

@@ -39,7 +39,7 @@ namespace NcEditor
             this.m_bPause = true;
 
             // base.Execute issues the pause; the post action waits for the StateChanged callback
-            // reporting PAUSE.
+            // reporting Pausing.
             base.Execute(parameter_);
 
         }
@@ -170,8 +170,8 @@ namespace NcEditor
                 m_bPause = false;
             }
 
-            // m_bPause stays true after firing, so another PAUSE transition without an intervening
-            // RUNNING, INIT or BUSY runs the post action again.
+            // m_bPause stays true after firing, so another Pausing transition without an intervening
+            // Running or Cranking runs the post action again.
             if (m_bPause && e_.NewState == ChannelState.Pausing)
             {
                 //在暂停动作执行完毕后执行

@@ -106,7 +106,7 @@ namespace NcEditor
                 m_bPause = false;
             }
 
-            // Fires the Pause action asynchronously once the channel actually reports PAUSE.
+            // Fires the Pause action asynchronously once the channel actually reports Pausing.
             if (m_bPause && e_.NewState == ChannelState.Pausing)
             {
                 //在暂停动作执行完毕后执行
