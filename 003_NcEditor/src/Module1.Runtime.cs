@@ -189,11 +189,6 @@ internal partial class Module1
     [DllImport("NcEditor.Native.dll")]
     internal unsafe static extern void ResetDoer(void* pDoer_);
 
-    internal unsafe static void ResetDoer(IntPtr pDoer_)
-    {
-        ResetDoer(pDoer_.ToPointer());
-    }
-
     /// <summary>在 new 分配的块上构造执行器，返回同一指针</summary>
     internal unsafe static T* ConstructDoer<T>(T* e) where T : unmanaged
     {

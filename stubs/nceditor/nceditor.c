@@ -245,7 +245,6 @@ void Au3techConnect(Au3tech *a) { a->connected = 1; }
 void Au3techSendKey(Au3tech *a, int key) { a->last_key = key; }
 int Au3techGetLastKey(Au3tech *a) { return a->last_key; }
 void Au3techSendCommand(Au3tech *a, int id) { a->last_command = id; }
-int Au3techGetLastCommand(Au3tech *a) { return a->last_command; }
 
 /* A value never set reads 0. */
 double Au3techGetValue(Au3tech *a, int id)
