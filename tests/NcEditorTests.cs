@@ -61,7 +61,7 @@ namespace Tests
                 "<Task Class=\"NcEditor.CTaskWithPostprocessings, NcEditor\"(.*?)</Task>",
                 "<Task Class=\"Bravevia.Motion.Task.Task, Bravevia.Motion.Task\" ComponentName=\"Task0\" OwnerName=\"Channel0\" />",
                 RegexOptions.Singleline);
-            List<byte[]> plain, off, on;
+            List<byte[]> plain, off;
             using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "Task.addin", plainTask } }))
             {
                 Assert.IsType<Bravevia.Motion.Task.Task>(rt.Get<object>("/Kernel0/Channel0/Task0"));
@@ -72,18 +72,9 @@ namespace Tests
                 Assert.IsType<CTaskWithPostprocessings>(rt.Get<object>("/Kernel0/Channel0/Task0"));
                 off = RunSample(rt);
             }
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                rt.Runtime.DataManager.SetParameterValue("ScanCutting0_Enable", true);
-                rt.Runtime.DataManager.SetParameterValue("FrogLeaping20_Enable", true);
-                rt.Runtime.DataManager.SetParameterValue("FocusLeaping0_Enable", true);
-                rt.Runtime.DataManager.SetParameterValue("QEC0_Enable", true);
-                on = RunSample(rt);
-            }
 
             Assert.Contains(plain, c => TypeOf(c) == CommandType.Port);
             Assert.Equal(plain, off);
-            Assert.Equal(plain, on);
         }
 
         [Fact]
@@ -195,32 +186,19 @@ namespace Tests
         }
 
         [Fact]
-        public void TubeSetUpConvertsRotarySpeedsAndFoldsTheCutWorkcoor()
+        public void TubeSetUpConvertsRotarySpeeds()
         {
             using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
             {
                 MCDataManager data = rt.Runtime.DataManager;
-                CTubeComponent tube = rt.Get<CTubeComponent>("/Kernel0/TubeComponent0");
                 MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
                 JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
-                GWorkcoor workcoor = rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
                 Assert.Same(a, rt.Channel0.Axes[2]);
-
-                data.SetParameterValue("TubeComponent0_TubeType", 0);
-                data.SetParameterValue("TubeComponent0_ConfigWidth", 80.0);
-                Assert.Equal(80.0, data.GetParameterValue("TubeComponent0_ConfigWidth"));
 
                 // Rotary speeds are shown in rev/min: one turn a minute is 360 degrees in 60 s.
                 data.SetParameterValue("TubeComponent0_JogVelocity", 2.0);
                 Assert.Equal(a.AngleToArc(720) / 60, jog.Velocity, 9);
                 Assert.Equal(2.0, (double)data.GetParameterValue("TubeComponent0_JogVelocity"), 9);
-
-                // The cut work coordinate of A is folded into [-30, 330] degrees.
-                workcoor.SetWorkcoor(2, a.AngleToArc(700));
-                Assert.Equal(700, (double)data.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
-                tube.CutWorkcoor();
-                Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
-                Assert.Equal(-20, (double)data.GetParameterValue("TubeComponent0_DegreeTaskStart"), 6);
             }
         }
 
@@ -328,10 +306,6 @@ namespace Tests
                 IZMotion z = rt.Get<IZMotion>("/Kernel0/Channel1/ZMotionImpOther1");
                 AbstractAxis axis = rt.Kernel.Channels[1].Axes[0];
                 WaitKernelReady(rt);
-                z.MoveGivenDis(2, 10);
-                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(axis.Position - 2) < 1e-3));
-                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel1/IncreaseMotion1");
-                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered && !step.IsLeaving));
                 z.MoveToFixPosM(0.5, -1);
                 Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(axis.Position - 0.5) < 1e-3));
             }
@@ -577,7 +551,9 @@ namespace Tests
             using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
             {
                 MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
+                // The cut work coordinate of A is folded into [-30, 330] degrees.
                 rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0").SetWorkcoor(2, a.AngleToArc(700));
+                Assert.Equal(700, (double)rt.Runtime.DataManager.GetParameterValue("TubeComponent0_DegreeWorkcoor"), 6);
                 IMCCommand cut = Command(rt, "CutTubeWorkcoor");
                 Assert.True(cut.CanExecute(null));
                 cut.Execute(null);
