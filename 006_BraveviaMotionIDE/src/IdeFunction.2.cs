@@ -317,7 +317,7 @@ namespace Bravevia.Motion.IDE
         /// <summary>
         /// The button stays usable when the channel is ready, when it is busy with this very
         /// motion, or when it is stopped while a limit can be auto-released. Because &amp;&amp;
-        /// binds tighter than ||, the Busy and CurrentMotion test pairs up as intended.
+        /// binds tighter than ||, the Running and CurrentMotion test pairs up as intended.
         /// </summary>
         protected override bool IsBusy
         {

@@ -60,7 +60,7 @@ namespace Bravevia.Motion.IDE
                     // current culture for the decimal separator.
                     int id = int.Parse(jog[0]);
                     int dir = int.Parse(jog[1]);
-                    // Any direction other than 1 or -1 stays None and is passed on as such.
+                    // Any direction other than 1 or -1 stays Undefined and is passed on as such.
                     Direction direction = Direction.Undefined;
                     if (dir == 1)
                     {

@@ -328,7 +328,7 @@ namespace Bravevia.Motion.IDE
         {
             InternalLogItem bf = currentInternalLogItem;
             int countItem = cacheLogs.Count;
-            // A Change entry drops every cached entry from the same source; the display is rebuilt
+            // A StatusOut entry drops every cached entry from the same source; the display is rebuilt
             // if the shown one was among them.
             if (logItem.State == LogState.StatusOut && countItem > 0)
             {

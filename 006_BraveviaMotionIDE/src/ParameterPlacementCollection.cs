@@ -294,7 +294,7 @@ namespace Bravevia.Motion.IDE
                 string[] strs = str.Split(new char[] { ','});
                 categoryNode = parameters.GetCategory(strs[0]);
                 col = new ParameterNodeViewCollection();
-                // The header level starts at F3 and drops to the lowest level among its
+                // The header level starts at Develop and drops to the lowest level among its
                 // parameters, so its visibility follows the most visible child.
                 col.Level = ParameterLevel.Develop;
                 col.Name = strs.Length > 1 ? strs[1]:strs[0];
