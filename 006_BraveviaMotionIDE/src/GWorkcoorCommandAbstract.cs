@@ -5,7 +5,7 @@ namespace Bravevia.Motion.IDE
     /// <summary>
     /// 工件坐标系命令的基类：工件坐标系取自引用组件 "Coor"（如 /Kernel0/Channel0/GWorkcoor0）
     /// </summary>
-    public class GWorkcoorCommandAbstract : CommandBase
+    public abstract class GWorkcoorCommandAbstract : CommandBase
     {
         /// <summary>
         /// 工件坐标系
@@ -23,10 +23,6 @@ namespace Bravevia.Motion.IDE
         public override bool CanExecute(object parameter)
         {
             return Coor != null;
-        }
-
-        public override void Execute(object parameter)
-        {
         }
     }
 }
