@@ -22,11 +22,6 @@ namespace Bravevia.Motion.IDE
         /// 加载的内容（第一次读取时创建）
         /// </summary>
         UIElement Content { get; }
-
-        /// <summary>
-        /// 新内容
-        /// </summary>
-        UIElement NewContent { get; }
     }
 
     /// <summary>
@@ -40,11 +35,6 @@ namespace Bravevia.Motion.IDE
         string ThemeName { get; }
 
         /// <summary>
-        /// 主题描述
-        /// </summary>
-        string Description { get; }
-
-        /// <summary>
         /// 获取主题的资源字典，失败时返回 null
         /// </summary>
         ResourceDictionary GetThemeResourceDictionary();
@@ -55,7 +45,6 @@ namespace Bravevia.Motion.IDE
     /// </summary>
     public interface IXamlTheme : ITheme
     {
-        string XamlPath { get; }
     }
 
     /// <summary>
@@ -63,9 +52,6 @@ namespace Bravevia.Motion.IDE
     /// </summary>
     public interface IAssemblyTheme : ITheme
     {
-        string AssemblyPath { get; }
-
-        string PackUri { get; }
     }
 
     /// <summary>

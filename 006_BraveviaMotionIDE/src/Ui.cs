@@ -9,10 +9,6 @@ namespace Bravevia.Motion.IDE
     /// </summary>
     public class UiParameterConversion
     {
-        public UiParameterConversion()
-        {
-        }
-
         public virtual ParameterUnit GetUnit(IParameterNode ipn)
         {
             return ipn.Unit;
@@ -42,7 +38,7 @@ namespace Bravevia.Motion.IDE
         public static UiParameterConversion Conversion
         {
             get { return conversion; }
-            set { conversion = value ?? new UiParameterConversion(); }
+            set { conversion = value; }
         }
 
         /// <summary>
