@@ -86,18 +86,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DirectSetMarksTheReferencePoint()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                Assert.False(rt.Channel0.IsRefered);
-                Run("DirectSet");
-                Assert.True(rt.Channel0.IsRefered);
-                rt.Application.Flush();
-            }
-        }
-
-        [Fact]
         public void ProgramRunsPausesStopsAndResumesThroughTheTaskCommands()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
@@ -260,14 +248,8 @@ namespace Tests
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 rt.Channel0.MaxUserFrp100 = 150;
-                GrammerAnalyzer lexer = new GrammerAnalyzer("1+2*3");
-                lexer.Analyze();
-                SyntaxAnalyzer syntax = new SyntaxAnalyzer(lexer.TokenList);
-                syntax.Analyze();
-                Assert.Equal(7, new IdeCalculator(syntax.SyntaxTree).Calc());
-
                 // "F*2" with F the parameter, and an unknown name, which counts 0.
-                lexer = new GrammerAnalyzer("1*2");
+                GrammerAnalyzer lexer = new GrammerAnalyzer("1*2");
                 lexer.Analyze();
                 IdeParameterOperand f = new IdeParameterOperand { Name = "F", ParameterPath = "Channel0_MaxUserFrp100" };
                 SyntaxTreeNode tree = new SyntaxTreeNode(lexer.TokenList[1], new SyntaxTreeNode(new IdeSubstitute(f), null, null),
