@@ -390,12 +390,12 @@ namespace Bravevia.Utility
         public string Name { get; protected set; }
 
         /// <summary>
-        /// 验证方法，如果返回为true则出现异常
+        /// 验证方法，如果返回为false则出现异常
         /// </summary>
         [NonSerialized]
         protected Func<bool> expressPara;
         /// <summary>
-        /// 验证方法，如果返回为true则出现异常
+        /// 验证方法，如果返回为false则出现异常
         /// </summary>
         public Func<bool> ExpressPara
         {
