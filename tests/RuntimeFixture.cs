@@ -88,6 +88,14 @@ namespace Tests
     /// </summary>
     public class RuntimeFixture : IDisposable
     {
+        static RuntimeFixture()
+        {
+            // Each runtime's exit disposes its timer, which wakes Mono's timer thread. Mono aborts that
+            // thread when the runner unloads the tests' domain; aborted in the middle of its work, it
+            // raises an error that hangs the unload. The unload waits until the thread is asleep again.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => Thread.Sleep(500);
+        }
+
         public RuntimeFixture() : this(NewDirectory())
         {
         }
