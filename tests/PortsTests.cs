@@ -238,6 +238,8 @@ namespace Tests
                 Assert.False(machine.IsRunning);
                 Assert.True(machine.CanModifyParameter);
                 Assert.True(machine.CanCloseSystem);
+                // The channel's state is set just before its event is raised on the reading thread.
+                Assert.True(RuntimeFixture.WaitFor(() => { lock (states) return states.Contains(ChannelState.Idle); }));
                 lock (states) Assert.Equal(new[] { ChannelState.Running, ChannelState.Idle }, states.Distinct().ToArray());
             }
         }
