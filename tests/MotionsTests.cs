@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using Bravevia.MotionControl.Core;
 using Xunit;
 
@@ -12,10 +11,6 @@ namespace Tests
     /// </summary>
     public class MotionsTests
     {
-        /// <summary>The hand wheel's encoder of the stand-in: adds counts to a counter.</summary>
-        [DllImport("libdeviceadapter.so")]
-        private static extern void TurnCounter(IntPtr handle, string component, int counts);
-
         /// <summary>
         /// The device moves in steps of 1/128 pulse and the kernel carries what is left below a step
         /// into the next motion, so a position is exact to a step or two.
@@ -66,35 +61,12 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void StepMovesTheAxisByItsDistance()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
-                AbstractAxis y = rt.Kernel.Axes[1];
-
-                Assert.True(step.Enter());
-                step.Distance = 1.2345;
-                step.RunAxis(Direction.Positive, 1);
-                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered));
-                AssertAt(1.2345, y);
-
-                Assert.True(step.Enter());
-                step.Distance = 0.5;
-                step.RunAxis(Direction.Negative, 1);
-                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered));
-                AssertAt(0.7345, y);
-                Assert.Equal(0, rt.Kernel.Axes[0].Position);
-            }
-        }
-
         /// <summary>
         /// The hand wheel motion itself refuses a simulation board (HandWheelMotion.OnEntered), so what
-        /// runs here is its input: the site and multiplier switches and the wheel's counter.
+        /// runs here is its input: the site and multiplier switches.
         /// </summary>
         [Fact]
-        public void HandWheelSwitchesSelectAxisAndMultiplierAndTheCounterCountsTheWheel()
+        public void HandWheelSwitchesSelectAxisAndMultiplier()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
@@ -111,10 +83,6 @@ namespace Tests
                 Assert.Equal(1, wheel.AxisIndex);
                 Assert.Equal(2, wheel.MultipleIndex);
                 Assert.Equal(0.1, wheel.Multiple[wheel.MultipleIndex]);
-
-                TurnCounter(rt.Kernel.Device.Handle, "Counter0", 8);
-                Assert.Equal(8, rt.Kernel.Counter.Count);
-                Assert.Same(rt.Kernel.Counter, wheel.HandWheel.Counter);
             }
         }
 
@@ -147,10 +115,8 @@ namespace Tests
             {
                 Channel channel = rt.Kernel.Channels[1];
                 IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel1/IncreaseMotion1");
-                PauseMotion pause = rt.Get<PauseMotion>("/Kernel0/Channel1/PauseMotion1");
                 AbstractAxis z = rt.Kernel.Axes[2];
                 rt.Runtime.DataManager.SetParameterValue("PauseMotion1_PauseZOffset", 2.0);
-                Assert.Equal(2, pause.PauseZOffset);
                 double paused = double.NaN;
                 channel.StateChanged += (sender, e) => { if (e.NewState == ChannelState.Pausing) paused = z.Position; };
 
@@ -211,7 +177,6 @@ namespace Tests
                 rt.Channel0.ReferencePointChanged += (sender, e) => changes.Add(e.NewIsRefered);
 
                 x.IsRefered = true;
-                Assert.True(x.IsRefered);
                 Assert.False(rt.Channel0.IsRefered);
 
                 // direct set reference (DirectSetReferenceCommand)

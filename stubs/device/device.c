@@ -5,7 +5,7 @@
  * commands by name, hands out the FIFOs and shared memory the kernel binds, and runs a cycle thread
  * that moves what the kernel writes into the down FIFOs to the up FIFOs, drives the channel states
  * and keeps the axis positions, ports and counters. Licence calls always refuse, no licence time is
- * left and the OEM limit is on. TurnCounter stands in for the hand wheel's encoder, for tests.
+ * left and the OEM limit is on.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -55,7 +55,7 @@ typedef struct {
     char name[24]; int index, configured;
     AxisRing *up, *down[FifoCount];
     int32_t pulseShare;
-    int32_t direction; uint8_t checkLimit, revolving; int64_t lower128, upper128, pos128; uint8_t refered;
+    uint8_t checkLimit; int64_t lower128, upper128, pos128;
 } Axis;
 
 typedef struct {
@@ -65,7 +65,7 @@ typedef struct {
     int naxes, axes[16];
     int32_t state, prompt, ext;
     int32_t userFrpTime, g00FrpTime; double frpCredit;
-    uint8_t singleBlock, optionalStop;
+    uint8_t singleBlock;
     int delayCycles;            /* remaining cycles of a Delay command */
     int synCycles, synAddress;  /* remaining cycles of a SynNo wait, or -1 */
     uint8_t pauseUpDown;        /* FnapSetPauseOption: a feed hold asks the kernel to lift an axis */
@@ -94,7 +94,6 @@ static void extras_frame(Device *d, Channel *c, Axis **axes, const AxisMotion *f
 static void extras_cycle(Device *d);
 
 typedef void (*LogMessageEvent)(int id, int level, const char *text, int type);
-static LogMessageEvent logHook;
 
 static void *alloc(size_t size) { return calloc(1, size); }  /* kept for the life of the process */
 
@@ -621,8 +620,8 @@ static int execute(Device *d, FnapHeader *h)
             for (int f = 0; f < FifoCount; f++) a->down[f] = axis_ring();
             a->configured = 1;
         }
-        a->direction = o->AssemblyDirection; a->checkLimit = o->CheckLimit;
-        a->lower128 = o->LimitLower128; a->upper128 = o->LimitUpper128; a->revolving = o->Revolving;
+        a->checkLimit = o->CheckLimit;
+        a->lower128 = o->LimitLower128; a->upper128 = o->LimitUpper128;
         o->up = a->up; o->down = a->down[FifoNormal]; o->pause = a->down[FifoPause]; o->jiggle = a->down[FifoJiggle];
         o->curSendPulse = &a->pulseShare;
         return 1;
@@ -630,14 +629,13 @@ static int execute(Device *d, FnapHeader *h)
     if (is(h, "FnapUpateAxis") && expect(h, sizeof(FnapUpdateAxis))) {
         FnapUpdateAxis *o = (FnapUpdateAxis *)h;
         Axis *a = axis_by_name(d, h->Component, 1);
-        a->direction = o->nAssembleDir; a->checkLimit = o->bCheckLimit; a->revolving = o->bRevolving;
+        a->checkLimit = o->bCheckLimit;
         a->lower128 = o->nLimitLower128; a->upper128 = o->nLimitUpper128;
         a->index = o->m_nIndex; a->pos128 = o->nPos128;
         return 1;
     }
     if (is(h, "FnapSetRefPoint") && expect(h, sizeof(FnapSetRefPoint))) {
         Axis *a = axis_by_name(d, h->Component, 1);
-        a->refered = ((FnapSetRefPoint *)h)->Enable;
         a->pos128 = ((FnapSetRefPoint *)h)->Pos128;
         return 1;
     }
@@ -673,7 +671,6 @@ static int execute(Device *d, FnapHeader *h)
         Channel *c = channel_by_name(d, h->Component, 0);
         if (!c) return 0;
         c->singleBlock = ((FnapSetSingleBlock *)h)->bSingleBlock;
-        c->optionalStop = ((FnapSetSingleBlock *)h)->bOptionalStop;
         return 1;
     }
     if (is(h, "FnapSetFrp") && expect(h, sizeof(FnapSetFrp))) {
@@ -832,17 +829,4 @@ int Reg_IsValidRegCode(const char *code) { (void)code; return 0; }
 
 int Reg_Register(void *handle, const char *code) { (void)handle; (void)code; return 0; }
 
-void HookLogMessage(LogMessageEvent callback) { logHook = callback; }
-
-/* The hand wheel's encoder, turned by a test: adds counts (four per detent) to the counter that
- * FnapConfigureCounter handed to the named component. */
-void TurnCounter(void *handle, const char *component, int counts)
-{
-    Device *d = handle;
-    char key[64];
-    snprintf(key, sizeof key, "%.12s%.11s", "ConfigureCounter", component);
-    pthread_mutex_lock(&d->lock);
-    int32_t *p = cell(d, key);
-    if (p) *p += counts;
-    pthread_mutex_unlock(&d->lock);
-}
+void HookLogMessage(LogMessageEvent callback) { (void)callback; }
