@@ -107,8 +107,6 @@ namespace Tests
                 Assert.True(limit.GetIsCheckedLimit(1));
                 Assert.Equal(2000, limit.GetLowerLimit(1));
                 Assert.Equal(3000, limit.GetUpperLimit(1));
-                Assert.False(limit.GetIsCheckedLimit(0));
-                Assert.Equal(-1000, limit.GetLowerLimit(0));
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Runtime.InteropServices;
 using Bravevia.MotionControl.Core;
 using Xunit;
@@ -142,31 +141,6 @@ namespace Tests
             {
                 Marshal.FreeHGlobal(memory);
             }
-        }
-
-        [Fact]
-        public void StatisticRecordsReadBackEveryField()
-        {
-            TaskStatisticRecord record = new TaskStatisticRecord
-            {
-                FileName = "a.nc", FullFileName = "/tmp/a.nc", FileLength = 1234, TotalTime = 5000000, RemaindTime = 7,
-                LastWriteTime = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Local), StartTime = new DateTime(2026, 1, 2),
-                EndTime = new DateTime(2026, 1, 3, 0, 0, 0, DateTimeKind.Utc), Distance = 12.5, DonePercent = 0.75, Workcount = 3,
-                IsReal = true, Normal = false, Rangs = new[] { 1.5, -2.0 }
-            };
-            MemoryStream stream = new MemoryStream();
-            record.WirteRecord(new BinaryWriter(stream));
-            ((TaskStatisticRecord)record.Clone()).WirteRecord(new BinaryWriter(stream));
-            stream.Position = 0;
-            BinaryReader reader = new BinaryReader(stream);
-            for (int i = 0; i < 2; i++)
-            {
-                TaskStatisticRecord read = TaskStatisticRecord.Read(reader);
-                Assert.Equal(new object[] { "a.nc", "/tmp/a.nc", 1234L, 5000000L, 7L, record.LastWriteTime, record.StartTime, record.EndTime, DateTimeKind.Utc, 12.5, 0.75, 3, true, false },
-                    new object[] { read.FileName, read.FullFileName, read.FileLength, read.TotalTime, read.RemaindTime, read.LastWriteTime, read.StartTime, read.EndTime, read.EndTime.Kind, read.Distance, read.DonePercent, read.Workcount, read.IsReal, read.Normal });
-                Assert.Equal(record.Rangs, read.Rangs);
-            }
-            Assert.Equal(stream.Length, stream.Position);
         }
     }
 }

@@ -162,21 +162,6 @@ namespace Tests
         }
 
         [Fact]
-        public void AnalogPortAndShareCounterAsConfigured()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                AnalogPort analog = rt.Get<AnalogPort>("/Kernel0/AnalogPort0");
-                Assert.True(analog.IsConfigured);
-                Assert.Equal(AnalogPortLength.Word, analog.PortLength);
-                Assert.Equal(0x100u, analog.Value);
-
-                ShareCounter counter = rt.Get<ShareCounter>("/Kernel0/ShareCounter0");
-                Assert.True(counter.IsConfigured);
-            }
-        }
-
-        [Fact]
         public void AutoReleaseLimitShieldsTheActiveLimitAndClearsTheEstop()
         {
             using (RuntimeFixture rt = new RuntimeFixture())

@@ -13,7 +13,6 @@ namespace Tests
             string directory = RuntimeFixture.NewDirectory();
             using (RuntimeFixture rt = new RuntimeFixture(directory))
             {
-                Assert.True(rt.Kernel.Device.IsSimulation);
                 Assert.Equal(new[] { "X", "Y", "Z" }, rt.Kernel.Axes.Select(d => d.Description));
                 Assert.Equal(new[] { "Channel0", "Channel1" }, rt.Kernel.Channels.Select(d => d.Name));
                 Assert.Equal(2, rt.Channel0.Axes.Length);

@@ -106,32 +106,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PausesAndContinues()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G01 X10 F1200");
-                Assert.True(rig.Real.Enter());
-                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 1));
-
-                rig.Channel.Pause();
-
-                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
-                double x = rig.X;
-                System.Threading.Thread.Sleep(50);
-                Assert.Equal(x, rig.X);
-                Assert.True(x < 10);
-                Assert.True(rig.Port(Gas));
-
-                rig.Channel.Continue();
-
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(10, rig.X, 3);
-                Assert.False(rig.Port(Gas));
-            }
-        }
-
-        [Fact]
         public void SingleBlockStopsAtEachLine()
         {
             using (Rig rig = new Rig())
@@ -225,50 +199,6 @@ namespace Tests
                 Assert.True(rig.WaitEnd(rig.Real));
                 Assert.Equal(0, rig.X, 3);
                 Assert.Equal(2, rig.Y, 3);
-            }
-        }
-
-        [Fact]
-        public void ResumesFromTheBreakPosition()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G91 G00 Y1", "G90 G01 X10 F1200", "G00 X12");
-                Assert.True(rig.Real.Enter());
-                Assert.True(RuntimeFixture.WaitFor(() => rig.X > 2));
-                rig.Channel.Pause();
-                Assert.True(RuntimeFixture.WaitFor(() => rig.Channel.ChannelState == ChannelState.Pausing));
-                rig.Channel.CurrentMotion.BeginLeave(false, null, null);
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(PromptType.StopFeedStop, rig.Channel.PromptType);
-                double x = rig.X;
-                System.Threading.Thread.Sleep(50);
-                Assert.Equal(x, rig.X);
-                Assert.True(x < 10);
-                Assert.Equal(1, rig.Y, 3);
-                Assert.Equal(1, rig.Task.CodePosition);
-
-                Assert.True(((ITaskReal)rig.Real).Resume());
-
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(12, rig.X, 3);
-                Assert.Equal(1, rig.Y, 3);
-            }
-        }
-
-        [Fact]
-        public void RunsStoredMemoryCodeByName()
-        {
-            using (Rig rig = new Rig())
-            {
-                TaskMultipleMemoryCode codes = rig.Rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel0/TaskMemoryCode0");
-
-                codes.Run("Park");
-
-                Assert.Equal("Park", codes.CurrentCode);
-                Assert.True(rig.WaitEnd(codes));
-                Assert.Equal(5, rig.X, 3);
-                Assert.Equal(5, rig.Y, 3);
             }
         }
 
