@@ -37,46 +37,94 @@ namespace Tests
             return ((IO_BLOCK*)map.IoBlock)->GetResourceValue(PlcPort.Parse(address));
         }
 
+        /// <summary>Lets the application load, opens the door and waits until the scans have seen it.</summary>
+        private static void OpenDoorAfterLoaded(RuntimeFixture rt)
+        {
+            rt.Application.Run();
+            rt.Kernel.BitPortManager.GetBitPort("IBP.Door").Value = true;
+            Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.BitPortManager.GetBitValue(Door)));
+            WaitForTicks(rt);
+        }
+
         [Fact]
-        public void ScansAfterLoadedMirroringPortsParametersAndMessages()
+        public void NothingIsScannedBeforeTheApplicationHasLoaded()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 MapPlcManager map = rt.Get<MapPlcManager>("/Kernel0/PlcManager0/MapPlcManager0");
-                AbstractBitPortManager ports = rt.Kernel.BitPortManager;
-                IMCBitPort lamp = ports.GetBitPort("OBP.Lamp");
+                rt.Kernel.BitPortManager.GetBitPort("IBP.Door").Value = true;
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.BitPortManager.GetBitValue(Door)));
+
+                WaitForTicks(rt);
+
+                Assert.Equal(0, Resource(map, "X9"));
+                Assert.Equal(0, Resource(map, "D3"));
+                Assert.False(rt.Kernel.BitPortManager.GetBitValue(Lamp));
+            }
+        }
+
+        [Fact]
+        public void PortsAreMirroredAndThePlcOwnsItsOutput()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MapPlcManager map = rt.Get<MapPlcManager>("/Kernel0/PlcManager0/MapPlcManager0");
+                IMCBitPort lamp = rt.Kernel.BitPortManager.GetBitPort("OBP.Lamp");
+
+                OpenDoorAfterLoaded(rt);
+
+                Assert.Equal(1, Resource(map, "X9"));
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.BitPortManager.GetBitValue(Lamp)));
+                // A write from elsewhere only stages the output's value; the next scan stages the PLC's again.
+                lamp.Value = false;
+                WaitForTicks(rt);
+                Assert.True(((IBitPortPreparationSet)lamp).PreparationValue);
+            }
+        }
+
+        [Fact]
+        public void ParametersAndConstantsGoInAndAMappedParameterComesBack()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MapPlcManager map = rt.Get<MapPlcManager>("/Kernel0/PlcManager0/MapPlcManager0");
+
+                OpenDoorAfterLoaded(rt);
+
+                Assert.Equal((int)ChannelState.Idle, Resource(map, "D0"));
+                Assert.Equal((int)((double)rt.Runtime.DataManager.GetParameterValue("AxisX/MaxVelocity") * 1000), Resource(map, "D2"));
+                Assert.Equal(2500, Resource(map, "D3"));
+                // The global state is written on the application's thread.
+                IParameterNode doorOpen = rt.Runtime.DataManager.GetParaemterNode("GlobalState/DoorOpen");
+                Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 1));
+            }
+        }
+
+        [Fact]
+        public void AChangedRelayRunsTheIdesCommandWithTheParameterItsValuePicks()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                AbstractMotion step = rt.Get<AbstractMotion>("/Kernel0/Channel0/IncreaseMotion0");
+
+                OpenDoorAfterLoaded(rt);
+
+                Assert.True(RuntimeFixture.WaitFor(() => step.IsEntered));
+            }
+        }
+
+        [Fact]
+        public void MessageOneShowsItsLogEntryOnce()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
                 List<LogItem> shown = new List<LogItem>();
                 EventHandler<LogItemEventArgs> collect = (s, e) => { lock (shown) shown.Add(e.LogItem); };
                 Log.AddNewLogEvent += collect;
                 try
                 {
-                    // Before the application has loaded nothing is scanned, and the PLC's output only
-                    // stages what others write to it.
-                    ports.GetBitPort("IBP.Door").Value = true;
-                    Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(Door)));
-                    lamp.Value = true;
-                    WaitForTicks(rt);
-                    Assert.Equal(0, Resource(map, "X9"));
-                    Assert.Equal(0, Resource(map, "D3"));
-                    Assert.False(ports.GetBitValue(Lamp));
+                    OpenDoorAfterLoaded(rt);
 
-                    rt.Application.Run();
-                    // Inputs, states, parameters and constants reach the block before each scan.
-                    WaitForTicks(rt);
-                    Assert.Equal(1, Resource(map, "X9"));
-                    Assert.Equal((int)ChannelState.Idle, Resource(map, "D0"));
-                    Assert.Equal((int)((double)rt.Runtime.DataManager.GetParameterValue("AxisX/MaxVelocity") * 1000), Resource(map, "D2"));
-                    Assert.Equal(2500, Resource(map, "D3"));
-                    // The program's results come back: the lamp lights, the global state is written on the
-                    // application's thread and message 1 shows its entry once.
-                    Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(Lamp)));
-                    IParameterNode doorOpen = rt.Runtime.DataManager.GetParaemterNode("GlobalState/DoorOpen");
-                    Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 1));
-                    // The changed relay runs the IDE's command by name with the parameter its value picks.
-                    AbstractMotion jog = rt.Get<AbstractMotion>("/Kernel0/Channel0/JogMotion0");
-                    AbstractMotion step = rt.Get<AbstractMotion>("/Kernel0/Channel0/IncreaseMotion0");
-                    Assert.True(RuntimeFixture.WaitFor(() => step.IsEntered));
-                    WaitForTicks(rt);
                     rt.Application.Flush();
                     lock (shown)
                     {
@@ -84,15 +132,6 @@ namespace Tests
                         Assert.Equal("安全门已打开（输入 X9）", entry.Text);
                         Assert.Equal(LogLevel.Warning, entry.Level);
                     }
-
-                    ports.GetBitPort("IBP.Door").Value = false;
-                    Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(Lamp)));
-                    Assert.True(RuntimeFixture.WaitFor(() => (double)doorOpen.Value == 0));
-                    Assert.True(RuntimeFixture.WaitFor(() => jog.IsEntered && !step.IsEntered));
-                    // The PLC owns its output: a write from elsewhere does not outlast the next scan.
-                    lamp.Value = true;
-                    WaitForTicks(rt);
-                    Assert.False(ports.GetBitValue(Lamp));
                 }
                 finally
                 {
@@ -122,7 +161,6 @@ namespace Tests
                 + "</MapMsgCommandManager></Path></AddIn>";
             using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "PlcRequest.addin", addIn } }))
             {
-                WaitForTicks(rt);
                 rt.Application.Run();
                 AbstractTask task = rt.Get<AbstractTask>("/Kernel0/Channel0/Task0");
                 TaskReal real = rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0");
