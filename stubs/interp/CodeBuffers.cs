@@ -41,13 +41,12 @@ namespace NcInterpAxes3
     /// </summary>
     internal class CodeText
     {
-        public string Name = string.Empty;
         public List<string> Lines = new List<string>();
         public List<long[]> Selections = new List<long[]>();
 
         public CodeText Copy()
         {
-            CodeText copy = new CodeText { Name = Name };
+            CodeText copy = new CodeText();
             copy.Lines.AddRange(Lines);
             foreach (long[] range in Selections) copy.Selections.Add(new[] { range[0], range[1] });
             return copy;
@@ -92,23 +91,14 @@ public unsafe struct CFileCodeBuffer
     {
         NcInterpAxes3.CodeText text = NcInterpAxes3.CCodeBuffer.Text(&buffer->Base);
         text.SetCode(null);
-        text.Name = string.Empty;
         if (!File.Exists(fileName)) return false;
         text.Lines.AddRange(File.ReadAllLines(fileName, Encoding.Default));
-        text.Name = fileName;
         return true;
     }
 
     public static void Unload(CFileCodeBuffer* buffer)
     {
-        NcInterpAxes3.CodeText text = NcInterpAxes3.CCodeBuffer.Text(&buffer->Base);
-        text.SetCode(null);
-        text.Name = string.Empty;
-    }
-
-    public static string GetFileName(CFileCodeBuffer* buffer)
-    {
-        return NcInterpAxes3.CCodeBuffer.Text(&buffer->Base).Name;
+        NcInterpAxes3.CCodeBuffer.Text(&buffer->Base).SetCode(null);
     }
 
     public static int GetLineCount(CFileCodeBuffer* buffer)

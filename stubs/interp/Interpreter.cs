@@ -597,8 +597,6 @@ namespace NcInterpAxes3
             double speed = rapid ? data->m_dSpeedG00 : (feed > 0 && data->m_nVelocityAssignment == 0 ? feed / 60 : data->m_dSpeedGxx);
             double acceleration = rapid ? data->m_nAccG00 : data->m_dAccGxx;
             double cycle = data->m_nHardwareCycle > 0 ? data->m_nHardwareCycle : 0.001;
-            if (speed <= 0) speed = 1;
-            if (acceleration <= 0) acceleration = 1000;
 
             // Trapezoid: accelerate to speed, run, decelerate; a triangle when the move is too short.
             double rampTime = speed / acceleration;
