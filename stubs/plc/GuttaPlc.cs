@@ -110,7 +110,7 @@ namespace Bravevia.Motion.PLC
                 {
                     list.Add(new Instruction(words));
                 }
-                catch (FormatException ex)
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
                 {
                     throw new FormatException(string.Format("{0}({1}): {2}: {3}", fileName, i + 1, lines[i].Trim(), ex.Message));
                 }
