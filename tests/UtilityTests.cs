@@ -171,6 +171,22 @@ namespace Tests
         [Fact]
         public void CultureIsStoredAndResourcesAreParsed()
         {
+            // The culture is initialized once in a process's domain, and the runtime's start does it: a domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("culture", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("dir", dir);
+                domain.DoCallBack(InitializeCulture);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void InitializeCulture()
+        {
+            string dir = (string)AppDomain.CurrentDomain.GetData("dir");
             using (ResourceWriter neutral = new ResourceWriter(Path.Combine(dir, "StringResources.resources")))
             {
                 neutral.AddResource("Title", "neutral");

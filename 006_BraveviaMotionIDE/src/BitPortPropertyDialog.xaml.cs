@@ -4,7 +4,7 @@ using Bravevia.MotionControl.Core;
 namespace Bravevia.Motion.IDE
 {
     /// <summary>
-    /// 修改端口属性：极性、测试状态和测试值；确定时写回端口
+    /// 修改端口属性：极性（端口的参数，调用者保存）；确定时写回端口
     /// </summary>
     public partial class BitPortPropertyDialog : Window
     {
@@ -16,8 +16,6 @@ namespace Bravevia.Motion.IDE
             this.bitPort = bitPort;
             this.groupBox1.Header = bitPort.Name;
             this.Polarity.IsChecked = bitPort.Polarity;
-            this.IsTested.IsChecked = bitPort.IsTested;
-            this.TestValue.IsChecked = bitPort.TestValue;
         }
 
         public static bool? Show(Window owner, string caption, IBitPort bitPort)
@@ -31,8 +29,6 @@ namespace Bravevia.Motion.IDE
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             this.bitPort.Polarity = this.Polarity.IsChecked == true;
-            this.bitPort.TestValue = this.TestValue.IsChecked == true;
-            this.bitPort.IsTested = this.IsTested.IsChecked == true;
             this.DialogResult = true;
         }
     }

@@ -328,7 +328,7 @@ namespace Bravevia.Motion.IDE
                 if (channel.ChannelState == ChannelState.Idle ||
                     (channel.ChannelState == ChannelState.Running 
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Estop && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }
@@ -520,7 +520,7 @@ namespace Bravevia.Motion.IDE
                 if (channel.ChannelState == ChannelState.Idle ||
                     (channel.ChannelState == ChannelState.Running
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Estop && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }
@@ -640,7 +640,7 @@ namespace Bravevia.Motion.IDE
                 if (channel.ChannelState == ChannelState.Idle ||
                     (channel.ChannelState == ChannelState.Running
                     && channel.CurrentMotion == ManualMotion ||
-                    (channel.ChannelState == ChannelState.Lock && auto != null && auto.CanReleaseLimit())))
+                    (channel.ChannelState == ChannelState.Estop && auto != null && auto.CanReleaseLimit())))
                 {
                     return false;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -186,6 +187,11 @@ namespace Bravevia.MotionControl.Core
             Directory.CreateDirectory(StartupSetting.UserDirectory);
             Directory.CreateDirectory(StartupSetting.DataDirectory);
             Mutex = new Mutex(true, "Bravevia.MotionControl.Runtime");
+            // 语言：程序资源所有的语言（中性资源为中文），用户选定的语言在其中时生效；语言对整个进程只初始化一次
+            if (LocalizedCulture.Cultures == null)
+            {
+                LocalizedCulture.Initialize(new StringCollection { "zh-CN", "en-US" }, "zh-CN", AppDomain.CurrentDomain, StartupSetting.DataDirectory);
+            }
             AddIns.Load(StartupSetting.ConfigDirectory);
             Log.LogEvent("s.runtime", LogLevel.Information, "运行时目录：" + StartupSetting.WorkingDirectory);
 

@@ -1,14 +1,18 @@
 // Stand-in for System.Windows.Interactivity (a behaviours library the package registry here does not serve):
-// behaviours and trigger actions that attach to an element, and the attached collection Interaction.Behaviors
-// that XAML fills. Only what 006 and its pages use.
+// behaviours and trigger actions that attach to an element, the attached collections Interaction.Behaviors
+// and Interaction.Triggers that XAML fills, and an EventTrigger that invokes its actions when an event of
+// the element is raised. Only what 006 and its pages use (the file page's and the parameter page's event
+// triggers).
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Markup;
 using System.Windows.Media.Animation;
 
 namespace System.Windows.Interactivity
 {
-    /// <summary>Base of behaviours and trigger actions: attaches to an element of a given type.</summary>
+    /// <summary>Base of behaviours, trigger actions and triggers: attaches to an element of a given type.</summary>
     public abstract class AttachedObject : Animatable
     {
         private readonly Type associatedType;
@@ -85,7 +89,22 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>An action that a trigger invokes.</summary>
-    public abstract class TriggerAction<T> : AttachedObject where T : DependencyObject
+    public abstract class TriggerAction : AttachedObject
+    {
+        internal TriggerAction(Type associatedType)
+            : base(associatedType)
+        {
+        }
+
+        internal void CallInvoke(object parameter)
+        {
+            Invoke(parameter);
+        }
+
+        protected abstract void Invoke(object parameter);
+    }
+
+    public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
     {
         protected TriggerAction()
             : base(typeof(T))
@@ -96,8 +115,91 @@ namespace System.Windows.Interactivity
         {
             get { return (T)base.AssociatedObject; }
         }
+    }
 
-        protected abstract void Invoke(object parameter);
+    /// <summary>A trigger: invokes its actions, which attach to the trigger's element.</summary>
+    [ContentProperty("Actions")]
+    public abstract class TriggerBase : AttachedObject
+    {
+        private static readonly DependencyPropertyKey ActionsPropertyKey =
+            DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata());
+
+        public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
+
+        internal TriggerBase()
+            : base(typeof(DependencyObject))
+        {
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
+        }
+
+        public TriggerActionCollection Actions
+        {
+            get { return (TriggerActionCollection)GetValue(ActionsProperty); }
+        }
+
+        protected void InvokeActions(object parameter)
+        {
+            foreach (TriggerAction action in Actions)
+            {
+                action.CallInvoke(parameter);
+            }
+        }
+
+        protected override void OnAttached()
+        {
+            Actions.Attach(AssociatedObject);
+        }
+
+        protected override void OnDetaching()
+        {
+            Actions.Detach();
+        }
+    }
+
+    /// <summary>Invokes its actions, with the event's arguments, when the element raises the named event (Loaded by default).</summary>
+    public class EventTrigger : TriggerBase
+    {
+        private Delegate handler;
+
+        public EventTrigger()
+        {
+            EventName = "Loaded";
+        }
+
+        public EventTrigger(string eventName)
+        {
+            EventName = eventName;
+        }
+
+        public string EventName { get; set; }
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            EventInfo eventInfo = AssociatedObject.GetType().GetEvent(EventName);
+            if (eventInfo == null)
+            {
+                throw new ArgumentException(AssociatedObject.GetType().Name + " has no event " + EventName + ".");
+            }
+            MethodInfo method = typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.NonPublic | BindingFlags.Instance);
+            handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, method);
+            eventInfo.AddEventHandler(AssociatedObject, handler);
+        }
+
+        protected override void OnDetaching()
+        {
+            if (handler != null)
+            {
+                AssociatedObject.GetType().GetEvent(EventName).RemoveEventHandler(AssociatedObject, handler);
+                handler = null;
+            }
+            base.OnDetaching();
+        }
+
+        private void OnEvent(object sender, EventArgs e)
+        {
+            InvokeActions(e);
+        }
     }
 
     /// <summary>
@@ -169,11 +271,30 @@ namespace System.Windows.Interactivity
         }
     }
 
-    /// <summary>The attached collection Interaction.Behaviors of an element.</summary>
+    public sealed class TriggerCollection : AttachableCollection<TriggerBase>
+    {
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerCollection();
+        }
+    }
+
+    public class TriggerActionCollection : AttachableCollection<TriggerAction>
+    {
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerActionCollection();
+        }
+    }
+
+    /// <summary>The attached collections Interaction.Behaviors and Interaction.Triggers of an element.</summary>
     public static class Interaction
     {
         private static readonly DependencyProperty BehaviorsProperty =
             DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction));
+
+        private static readonly DependencyProperty TriggersProperty =
+            DependencyProperty.RegisterAttached("ShadowTriggers", typeof(TriggerCollection), typeof(Interaction));
 
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
@@ -185,6 +306,18 @@ namespace System.Windows.Interactivity
                 obj.SetValue(BehaviorsProperty, behaviors);
             }
             return behaviors;
+        }
+
+        public static TriggerCollection GetTriggers(DependencyObject obj)
+        {
+            TriggerCollection triggers = (TriggerCollection)obj.GetValue(TriggersProperty);
+            if (triggers == null)
+            {
+                triggers = new TriggerCollection();
+                triggers.Attach(obj);
+                obj.SetValue(TriggersProperty, triggers);
+            }
+            return triggers;
         }
     }
 }
