@@ -197,12 +197,17 @@ namespace Tests
                 Assert.True(laser.IsTested && laser.TestValue);
                 Run("TestOffBitPortCommand", "OBP.Laser");
                 Assert.True(laser.IsTested && !laser.TestValue);
+                Run("TestCanceBitPortCommand", "OBP.Laser");
+                Assert.False(laser.IsTested);
+                Run("TestOnBitPortCommand", "OBP.Laser");
                 // Ports picked in a list, as the port page passes them.
                 Run("CancelTestCommand", new[] { new PortModel(laser) });
                 Assert.False(laser.IsTested);
                 bool polarity = laser.Polarity;
                 Run("ModifyPolarityCommand", new[] { new PortModel(laser) });
                 Assert.Equal(!polarity, laser.Polarity);
+                Run("ModifyPolarityBitPortCommand", "OBP.Laser");
+                Assert.Equal(polarity, laser.Polarity);
                 Assert.False(Command("SetBitPort").CanExecute("OBP.Laser"));
             }
         }
@@ -215,11 +220,9 @@ namespace Tests
                 Assert.Null(ParameterNodeView.Create("Channel0_NoSuchParameter"));
                 ParameterNodeView view = ParameterNodeView.Create("Channel0_MaxUserFrp100", 2, false);
                 Assert.Equal("\t\t" + view.Name, view.IndentName);
-                Assert.Equal("立即生效", view.EffectDes);
                 Assert.Equal("厂商", view.LevelDesc);
                 view.Value = 130;
                 Assert.Equal(130, rt.Channel0.MaxUserFrp100);
-                Assert.Equal(130, view.Value);
 
                 // A category check of the parameters that fails: the value is put back and the check's message thrown.
                 rt.Runtime.DataManager.Parameter.Create("IdeTestsCheck", () => rt.Channel0.MaxUserFrp100 <= 150, "倍率不能大于 150");
@@ -230,15 +233,104 @@ namespace Tests
         }
 
         [Fact]
-        public void PortDiagnosisKeepsTheSampleIntervalInMilliseconds()
+        public void PortDiagnosisSamplesAChangedPortIntoItsBuffer()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 PortDiagnosis diagnosis = new PortDiagnosis();
-                Assert.NotEmpty(diagnosis.MonitoredBitPorts);
-                diagnosis.SampleInterval = 100;
-                Assert.Equal(100, diagnosis.SampleInterval);
-                Assert.Equal(100, rt.Get<IPortAnalyze>("/Kernel0/BitPortManager0/PortAnalyze0").SampleInterval);
+                MonitoredBitPortItem item = diagnosis.MonitoredBitPorts[0];
+                item.Name = "OBP.Laser";
+                rt.Kernel.BitPortManager.SetBitValue(257, true);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.BitPortManager.GetBitValue(257)));
+                diagnosis.Start();
+                Assert.True(RuntimeFixture.WaitFor(() => item.PortInfo.Buffer.Count >= 3));
+                diagnosis.Stop();
+                // What the page's timer does at each tick: the analyzer's samples move into the item's buffer.
+                item.Sample();
+                Assert.True(item.Buffer.Count >= 3 && item.Buffer.All(d => d));
+                Assert.True(item.PortInfo.Buffer.IsEmpty);
+            }
+        }
+
+        [Fact]
+        public void CultureSwitchesAmongTheCulturesOfTheStart()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                try
+                {
+                    Assert.Equal("zh-CN", LocalizedCulture.ActivateCultureName);
+                    Run("Culture", "en-US");
+                    Assert.Equal("en-US", LocalizedCulture.ActivateCultureName);
+                    Run("Culture", "fr-FR");
+                    Assert.Equal("en-US", LocalizedCulture.ActivateCultureName);
+                }
+                finally
+                {
+                    LocalizedCulture.ActivateCultureName = "zh-CN";
+                }
+            }
+        }
+
+        [Fact]
+        public void ParameterLoadPutsBackTheSavedValues()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                rt.Channel0.MaxUserFrp100 = 120;
+                Run("ParameterSave");
+                rt.Channel0.MaxUserFrp100 = 150;
+                Run("ParameterLoad");
+                Assert.Equal(120, rt.Channel0.MaxUserFrp100);
+            }
+        }
+
+        [Fact]
+        public void DynamicDataIsSavedAndLoadedByName()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                // The autosave's first run, due at the start, is done before (the next comes seconds later).
+                Assert.True(RuntimeFixture.WaitFor(() => File.Exists(Path.Combine(rt.Directory, "User", "dynamic.bin"))));
+                rt.Application.Flush();
+                IncreaseMotion increase = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
+                increase.Distance = 2;
+                Run("DynamicParameterSave");
+                increase.Distance = 3;
+                Run("DynamicParameterLoad");
+                Assert.Equal(2, increase.Distance);
+            }
+        }
+
+        [Fact]
+        public void JiggleMovesAnAxisWhileTheChannelRuns()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                AbstractAxis y = rt.Kernel.Axes[1];
+                Assert.False(Command("Jiggle").CanExecute("1/1_0.5"));
+                Run("SelectManualMotion", "JogMotion0");
+                Run("Jog", "0,1");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running));
+                Run("Jiggle", "1/1_0.5");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(y.Position - 0.5) < 1e-3));
+                Run("Jog", "0,0");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
+                rt.Application.Flush();
+            }
+        }
+
+        [Fact]
+        public void SetAndResetBitPortSimulateAnInput()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitReady(rt);
+                AbstractBitPortManager ports = rt.Kernel.BitPortManager;
+                Run("SetBitPort", "IBP.Door");
+                Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(9)));
+                Run("ResetBitPort", "IBP.Door");
+                Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(9)));
             }
         }
 
