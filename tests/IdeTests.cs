@@ -106,6 +106,9 @@ namespace Tests
                 Assert.True(RuntimeFixture.WaitFor(() => x() > 1));
                 Run("TaskPause");
                 Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing));
+                double paused = x();
+                System.Threading.Thread.Sleep(50);
+                Assert.Equal(paused, x());
                 Run("TaskStartOrContine");
                 Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running && x() > 3));
                 Run("TaskPause");
@@ -340,7 +343,8 @@ namespace Tests
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 rt.Channel0.MaxUserFrp100 = 150;
-                // "F*2" with F the parameter, and an unknown name, which counts 0.
+                // "F*2" with F the parameter, and an unknown name, which counts 0. The tree is built here, as
+                // IdeGrammerAnalyzer would build it: its operand list is a WPF collection, which Mono can't load.
                 GrammerAnalyzer lexer = new GrammerAnalyzer("1*2");
                 lexer.Analyze();
                 IdeParameterOperand f = new IdeParameterOperand { Name = "F", ParameterPath = "Channel0_MaxUserFrp100" };
