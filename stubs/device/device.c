@@ -92,6 +92,7 @@ typedef struct {
 
 static void extras_frame(Device *d, Channel *c, Axis **axes, const AxisMotion *frame);  /* tool libraries, synchronous axes, feedback: below */
 static void extras_cycle(Device *d);
+static void packets_cycle(Device *d);  /* packet FIFOs: below */
 
 typedef void (*LogMessageEvent)(int id, int level, const char *text, int type);
 static LogMessageEvent logHook;
@@ -415,6 +416,7 @@ static void cycle(Device *d)
         run_fifo(d, c, FifoJiggle);
     }
     extras_cycle(d);
+    packets_cycle(d);
 }
 
 static void *cycle_thread(void *arg)
@@ -593,10 +595,44 @@ static int extras_execute(Device *d, FnapHeader *h)
     return 1;
 }
 
+/* ---- packet FIFOs ----
+ * FnapConfigurePacketFifo binds a component's down and up byte rings (the channel FIFO layout; a packet's
+ * byte 1 is its length). The board takes the packets written down each cycle; no follower answers them, so
+ * nothing comes up. FnapWritePackage (the follower's parameter and table packages) is accepted. */
+
+typedef struct { FnapHeader Header; ChannelRing *down, *up; } FnapConfigurePacketFifo;
+static struct { Device *d; char name[24]; ChannelRing *down, *up; } packetFifos[MAX_ITEMS];
+static int npacketFifos;
+
+static int packets_execute(Device *d, FnapHeader *h)
+{
+    if (is(h, "FnapWritePackage")) return h->Size > (int)sizeof(FnapHeader);
+    if (!is(h, "FnapConfigurePacketFifo")) return -1;
+    if (!expect(h, sizeof(FnapConfigurePacketFifo))) return 0;
+    int i = 0;
+    while (i < npacketFifos && (packetFifos[i].d != d || strncmp(packetFifos[i].name, h->Component, 23) != 0)) i++;
+    if (i == npacketFifos) {
+        if (i == MAX_ITEMS) return 0;
+        packetFifos[i].d = d;
+        strncpy(packetFifos[i].name, h->Component, 23);
+        packetFifos[i].down = channel_ring(); packetFifos[i].up = channel_ring();
+        __atomic_store_n(&npacketFifos, i + 1, __ATOMIC_RELEASE);
+    }
+    ((FnapConfigurePacketFifo *)h)->down = packetFifos[i].down; ((FnapConfigurePacketFifo *)h)->up = packetFifos[i].up;
+    return 1;
+}
+
+static void packets_cycle(Device *d)
+{
+    for (int i = 0, n = __atomic_load_n(&npacketFifos, __ATOMIC_ACQUIRE); i < n; i++)
+        if (packetFifos[i].d == d) ring_take(packetFifos[i].down, ring_count(packetFifos[i].down));
+}
+
 static int execute(Device *d, FnapHeader *h)
 {
     int extra = extras_execute(d, h);
     if (extra >= 0) return extra;
+    if ((extra = packets_execute(d, h)) >= 0) return extra;
     if (is(h, "FnapConfigureDevice")) { ((FnapConfigureDevice *)h)->pInterruptCounterInSW = &d->interrupts; return 1; }
     if (is(h, "FnapGetErrorInfo")) { ((FnapErrorInfo *)h)->TestCode = 0; return 1; }
     if (is(h, "FnapInitiateDevice")) {
