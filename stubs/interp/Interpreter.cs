@@ -7,13 +7,16 @@
 //
 // The G-code it reads (one block per line; N words, O words and '%' lines are skipped):
 //   G00 / G01 X Y Z F   rapid / linear move, modal, to absolute positions in mm (G91 incremental, G90
-//                       absolute again). A move is planned with the speeds and accelerations of
-//                       ProcessData (G00: SpeedG00 and AccG00; G01: the programmed F in mm/min, or
+//                       absolute again). X, Y and Z are the channel's first, second and third axis,
+//                       but an axis described X, Y or Z (the engine data's channel tells) takes that
+//                       letter, which then moves no other axis: Channel1's only axis, Z, moves by Z and
+//                       not by X. A move is planned with the speeds and accelerations of ProcessData (G00: SpeedG00 and AccG00; G01: the programmed F in mm/min, or
 //                       SpeedGxx when no F was given or the velocity assignment is "Default" (1), and
 //                       AccGxx): a trapezoidal speed profile cut into one frame per hardware cycle, each
 //                       frame carrying every axis' displacement, the last frame ending exactly on the
 //                       target. Work position + work coordinate offset (G54..G59 as ProcessData selects)
 //                       + public offset + tool offset = machine position.
+//   G53                 this block's positions are machine positions (no offset is added).
 //   G04 P<ms>           dwell: a Delay command.
 //   G54..G59            work coordinate of the following moves: a WorkCoorNo command.
 //   M64 P<address>      output on: a Port command for that PLC address with Value 1 (the address of an
@@ -22,7 +25,8 @@
 //                       stream ends with an End command (every run ends with one).
 //   G65 P"NAME" L<n>    runs the sub-program NAME of the public file n times (L1 when L is missing). In
 //                       the public file a sub-program starts with a line O"NAME" and ends with M99.
-//   #NAME=<value>       sets a named value (SetNamedParam); #NAME as a word value reads one (GetNamedParam).
+//   #NAME=<value>       sets a named value (SetNamedParam) once the moves sent before it have been made;
+//                       the value may be <a> + - * / <b>. #NAME as a word value reads one (GetNamedParam).
 //   (MSG,text)          a Message command with the text (the task expands {#NAME:format} in it).
 //   ( ... ) and ; ...   comments.
 // Each line of a file that holds a block is announced by a FilePositionG command carrying its line index
@@ -34,6 +38,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -167,6 +172,9 @@ namespace NcInterpAxes3
         private bool rapid = true;
         private double feed;
         private bool programEnd;
+        /// <summary>The axis index of X, Y and Z (Axes for none); the first axesOfChannel are the channel's.</summary>
+        private int[] axisOf = { 0, 1, 2 };
+        private int axesOfChannel = ProcessData.Axes;
         /// <summary>Program (work) position of each axis.</summary>
         private double[] position = new double[ProcessData.Axes];
         /// <summary>Machine position of each axis, as sent so far.</summary>
@@ -196,6 +204,7 @@ namespace NcInterpAxes3
                 engineData.Update();
             }
             simulating = taskType == CInterpEngineInterface.Simulating;
+            axisOf = AxisIndexes(engineData, out axesOfChannel);
             subPrograms = ReadSubPrograms(publicCode);
             CodeText main = program.Copy();
             CodeText first = before == null ? null : before.Copy();
@@ -364,9 +373,13 @@ namespace NcInterpAxes3
                         break;
                     case 'G': gs.Add((int)Value(word.Value)); break;
                     case 'M': ms.Add((int)Value(word.Value)); break;
-                    case 'X': target[0] = Value(word.Value); break;
-                    case 'Y': target[1] = Value(word.Value); break;
-                    case 'Z': target[2] = Value(word.Value); break;
+                    case 'X':
+                    case 'Y':
+                    case 'Z':
+                        int axis = axisOf["XYZ".IndexOf(word.Key)];
+                        double value = Value(word.Value);
+                        if (axis < ProcessData.Axes) target[axis] = value;
+                        break;
                     case 'F': feed = Value(word.Value); break;
                     case 'L': l = Value(word.Value); break;
                     case 'P':
@@ -378,6 +391,7 @@ namespace NcInterpAxes3
             }
 
             bool dwell = false;
+            bool machineCoor = false;
             bool callSub = false;
             foreach (int g in gs)
             {
@@ -386,6 +400,7 @@ namespace NcInterpAxes3
                     case 0: rapid = true; break;
                     case 1: rapid = false; break;
                     case 4: dwell = true; break;
+                    case 53: machineCoor = true; break;
                     case 54: case 55: case 56: case 57: case 58: case 59: SelectWorkcoor(g - 54); break;
                     case 65: callSub = true; break;
                     case 90: incremental = false; break;
@@ -421,7 +436,7 @@ namespace NcInterpAxes3
             }
             if (target[0].HasValue || target[1].HasValue || target[2].HasValue)
             {
-                Move(target);
+                Move(target, machineCoor);
             }
             foreach (int m in ms)
             {
@@ -542,9 +557,46 @@ namespace NcInterpAxes3
                 throw new ProgramError("bad assignment " + code);
             }
             string name = code.Substring(1, equal - 1).Trim();
-            double value = Value(code.Substring(equal + 1));
+            string expression = code.Substring(equal + 1).Trim();
+            int op = expression.IndexOfAny("+-*/".ToCharArray(), 1);
+            double value = Value(op < 0 ? expression : expression.Substring(0, op));
+            if (op >= 0)
+            {
+                double b = Value(expression.Substring(op + 1));
+                char o = expression[op];
+                value = o == '+' ? value + b : o == '-' ? value - b : o == '*' ? value * b : value / b;
+            }
             IEngineData engineData = NcInterpEngine.GetEngineData(data);
+            // The value takes effect where the program stands: once the axes have made the moves sent so far.
+            for (int i = 0; i < axesOfChannel && !simulating && engineData != null; i++)
+            {
+                engineData.UpdateSynInformation();
+                if (Math.Abs(data->m_nCurPos[i] - machine[i]) > 1e-3)
+                {
+                    if (stopping) throw new Stopped();
+                    Thread.Sleep(1);
+                    i = -1;
+                }
+            }
             if (engineData != null) engineData.SetNamedParam(name, value);
+        }
+
+        /// <summary>X, Y and Z as the axes of the engine data's channel are described.</summary>
+        private static int[] AxisIndexes(IEngineData engineData, out int axesOfChannel)
+        {
+            int[] axisOf = { 0, 1, 2 };
+            PropertyInfo property = engineData == null ? null : engineData.GetType().GetProperty("Channel");
+            Channel channel = property == null ? null : property.GetValue(engineData, null) as Channel;
+            axesOfChannel = channel == null || channel.Axes == null ? ProcessData.Axes : Math.Min(channel.Axes.Length, ProcessData.Axes);
+            for (int i = 0; channel != null && i < axesOfChannel; i++)
+            {
+                string description = channel.Axes[i].Description;
+                int named = string.IsNullOrEmpty(description) ? -1 : "XYZ".IndexOf(char.ToUpperInvariant(description[0]));
+                if (named < 0) continue;
+                for (int k = 0; k < axisOf.Length; k++) if (axisOf[k] == i) axisOf[k] = ProcessData.Axes;
+                axisOf[named] = i;
+            }
+            return axisOf;
         }
 
         /// <summary>
@@ -573,7 +625,7 @@ namespace NcInterpAxes3
         }
 
         /// <summary>Sends the frames of a move to the given program positions (missing axes stay).</summary>
-        private void Move(double?[] target)
+        private void Move(double?[] target, bool machineCoor)
         {
             double[] start = new double[ProcessData.Axes];
             double[] end = new double[ProcessData.Axes];
@@ -582,7 +634,7 @@ namespace NcInterpAxes3
             {
                 if (target[i].HasValue)
                 {
-                    position[i] = incremental ? position[i] + target[i].Value : target[i].Value;
+                    position[i] = machineCoor ? target[i].Value - Offset(i) : incremental ? position[i] + target[i].Value : target[i].Value;
                 }
                 start[i] = machine[i];
                 end[i] = position[i] + Offset(i);
