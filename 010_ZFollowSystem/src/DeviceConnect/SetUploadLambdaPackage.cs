@@ -28,9 +28,6 @@ namespace ZFollowSystem.DeviceConnect
             _device = device;
         }
 
-        /// <summary>每个包最多的数据个数</summary>
-        public const int MaxCountPerPackage = 57;
-
         private readonly object _uploadLocker = new object();
 
         /// <summary>
@@ -42,9 +39,9 @@ namespace ZFollowSystem.DeviceConnect
             if (_device == null)
                 return;
             var packages = new List<byte[]>();
-            for (int start = 0; start < NCount; start += MaxCountPerPackage)
+            for (int start = 0; start < NCount; start += 57)
             {
-                packages.Add(CreatePackage(packages.Count, start, System.Math.Min(MaxCountPerPackage, NCount - start)));
+                packages.Add(CreatePackage(packages.Count, start, System.Math.Min(57, NCount - start)));
             }
             ThreadPool.QueueUserWorkItem(o =>
             {

@@ -120,7 +120,7 @@ namespace ZFollowSystem.Actions.FollowControler
 
         public override void InitializeParameter(ParameterCategoryNode nnt, ParameterCategoryNode state)
         {
-            // 参数在 Configure 之前加载，加载时的设置也要上传
+            // 参数在 Configure 之前加载：那时设备未配置，UploadCfgParameters 只保留数值不下发，启动后随整个配置一并上传
             _preParameters = Owner.GetSubComponent<DeviceControl>().PrePrmtMgr;
             nnt.CreateParamterNode("LowKp", () => LowKp, v => LowKp = v, () => new ParameterProperty { Name = "低位跟随时的KP", EffectTime = ParameterEffectTime.Now, Desc = "跟随高度小于10mm时跟随使用的KP", Level = ParameterLevel.Manufacturer });
             // The extra delegate writes the field directly and skips the range check. It is
