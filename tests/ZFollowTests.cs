@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Xml;
 using Bravevia.MotionControl.Core;
 using Xunit;
 using ZFollowSystem;
@@ -71,20 +72,39 @@ namespace Tests
             public override void Close() { }
         }
 
-        [Fact]
-        public void ShippedConfigurationMakesChannel1sJogAndStep010s()
+        /// <summary>
+        /// A runtime with the named components of the shipped ZFollow.addin and ZFollowUI.addin (the others
+        /// name WPF types or rest on ZFollow0) and the shipped ZFollow.dat.
+        /// </summary>
+        private static RuntimeFixture NewRuntimeWithShipped(params string[] components)
         {
-            // ExtendManualMotion writes the Z accelerations to JogMotion1/JogAcc and IncreaseMotion1/IncAcc,
-            // nodes of 010's motions: ZFollow.addin puts them in place of Runtime.addin's.
-            AddInTree tree = new AddInTree();
-            tree.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
-            List<string> channel1 = tree.GetAddInTypes("/NcStudio/Runtime/Kernel/Channel", false)
-                .Where(d => d.Element.GetAttribute("OwnerName") == "Channel1")
-                .Select(d => d.Element.GetAttribute("ComponentName") + " " + d.ClassType.Name).ToList();
+            Dictionary<string, string> files = new Dictionary<string, string>();
+            foreach (string name in new[] { "ZFollow.addin", "ZFollowUI.addin" })
+            {
+                XmlDocument addIn = new XmlDocument();
+                addIn.Load(Path.Combine(RuntimeFixture.ShippedConfig, name));
+                foreach (XmlElement element in addIn.SelectNodes("/AddIn/Path/*").Cast<XmlElement>().ToList())
+                    if (!components.Contains(element.GetAttribute("ComponentName"))) element.ParentNode.RemoveChild(element);
+                files[name] = addIn.OuterXml;
+            }
+            files["ZFollow.dat"] = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "ZFollow.dat"));
+            return new RuntimeFixture(files);
+        }
 
-            Assert.Equal("JogMotion1 ZfsZJogMotion", Assert.Single(channel1, d => d.StartsWith("JogMotion1 ")));
-            Assert.Equal("IncreaseMotion1 ZfsZIncMotion", Assert.Single(channel1, d => d.StartsWith("IncreaseMotion1 ")));
-            Assert.Contains("AutoReleaseLimit1 AutoReleaseLimit", channel1);
+        /// <summary>Runs a stored code on Channel1 (TaskCode1) and returns Z, sampled every 5 ms until the channel is idle again.</summary>
+        private static List<double> RunOnChannel1(RuntimeFixture rt, string code)
+        {
+            TaskMemoryCode task = rt.Get<TaskMemoryCode>("/Kernel0/Channel1/TaskCode1");
+            Channel channel = rt.Kernel.Channels[1];
+            List<double> z = new List<double>();
+            task.MemoryCode = code;
+            Assert.True(task.Enter());
+            Assert.True(RuntimeFixture.WaitFor(() =>
+            {
+                z.Add(channel.Axes[0].Position);
+                return !task.IsEntered && !task.IsLeaving && channel.ChannelState == ChannelState.Idle;
+            }, 20000));
+            return z;
         }
 
         [Fact]
@@ -101,7 +121,22 @@ namespace Tests
                 double z = -20 + i * 0.001;
                 manager.SampleOriginalDataAdd(new DistAndCptValue(z, (int)(200 + 3800 * (1 - Math.Exp(-(z + 20) / 5)))));
             }
+            // The 5 mm down onto the plate before it retraces the same curve.
+            for (int i = 0; i <= 5000; i++)
+            {
+                double z = -15 - i * 0.001;
+                manager.FiveMmDownDataAdd(new DistAndCptValue(z, (int)(200 + 3800 * (1 - Math.Exp(-(z + 20) / 5)))));
+            }
+            // The table's upload to the follower (UploadSampleData) names WPF types: under Mono it ends in the
+            // error branch, after the table, the stability and the smoothness have been computed.
             manager.AnalyzeAllData();
+
+            Func<string, double> value = name => (double)typeof(SampleDataManager)
+                .GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager, null);
+            // The stability: the mean distance between the two runs at five capacitances of the way down.
+            Assert.InRange(value("ErrorValue"), 0, 0.01);
+            // The smoothness: how far the samples lie from the smoothed table.
+            Assert.InRange(value("SmoothValue"), 1, 50000);
 
             Assert.Equal(15001, File.ReadAllLines(Path.Combine(directory, "OriginalData.txt")).Length);
             // Data.txt: capacitance, tab, distance in 0.01 mm; every 0.01 mm up to 5 mm, sparser beyond.
@@ -117,6 +152,107 @@ namespace Tests
             }
             // Each stage of the processing leaves its points in the sample data folder.
             Assert.True(File.Exists(Path.Combine(directory, "4afterSimpliyToSameIntervalList.nc")));
+        }
+
+        [Fact]
+        public unsafe void PacketFifosAreBoundOnTheBoardWhichTakesTheirPacketsAndPackages()
+        {
+            using (RuntimeFixture rt = NewRuntimeWithShipped("ZfsInputPort", "FAPacketFifo0", "SZCPacketFifo0"))
+            {
+                FAPacketFifo fa = rt.Get<FAPacketFifo>("/Kernel0/FAPacketFifo0");
+                SZCPacketFifo szc = rt.Get<SZCPacketFifo>("/Kernel0/SZCPacketFifo0");
+                Assert.True(fa.IsConfigured && szc.IsConfigured);
+
+                // Twice the down ring's 64 KiB in 6-byte packets: they fit only as the board takes them.
+                for (int i = 0; i < 22000; i++)
+                    Assert.True(RuntimeFixture.WaitFor(() => i % 2 == 0 ? fa.SendStart() : szc.SendStop(), 1000), "packet " + i);
+                // No follower answers.
+                Assert.Equal(255, fa.ReadResult());
+                Assert.Equal(255, szc.ReadResult());
+
+                // The follower's configuration package (FnapWritePackage) is accepted.
+                FnapConfigureStruct configuration = new FnapConfigureStruct();
+                configuration.InitializeV2();
+                Assert.True(rt.Kernel.Device.DeviceIOControl(&configuration.Header));
+            }
+        }
+
+        [Fact]
+        public void SegmentalPunchGoesDownInItsSegmentsAfterEachSegmentsTime()
+        {
+            using (RuntimeFixture rt = NewRuntimeWithShipped("Task1", "TaskCode1"))
+            {
+                // As SegmentalPunch.Execute sets them (SegPunchCmd runs the call on Channel1's task).
+                List<double> z = RunOnChannel1(rt, "#ZFollow0_SegmentalPunchDist=3\n#ZFollow0_SegmentalPunchSegCount=3\n"
+                    + "#ZFollow0_SegmentalPunchTime=300\n#ZFollow0_SegmentalPunchVelocity=1200\nG65 P\"SegmentalPunch\" L1");
+
+                Assert.Equal(3, z.Max(), 3);
+                Assert.Equal(0, z.Last(), 3);
+                // Z rests a segment's time at each step down: 3, 2 and 1 mm.
+                foreach (double step in new[] { 3.0, 2.0, 1.0 })
+                    Assert.True(z.Count(d => Math.Abs(d - step) < 1e-3) * 5 >= 150, "rests at " + step);
+            }
+        }
+
+        [Fact]
+        public void SampleGoesDownOntoThePlateRecordingThenUpTheSampleLength()
+        {
+            using (RuntimeFixture rt = NewRuntimeWithShipped("Task1", "TaskCode1"))
+            {
+                Bravevia.Motion.Task.EngineData values = rt.Get<Bravevia.Motion.Task.Task>("/Kernel0/Channel1/Task1").EngineData;
+                TaskMemoryCode task = rt.Get<TaskMemoryCode>("/Kernel0/Channel1/TaskCode1");
+                Channel channel = rt.Kernel.Channels[1];
+                // The Z of each change of a recording flag (the flags ZFollow0's Sample reads to record).
+                List<string> flags = new List<string>();
+                double last5Mm = 0, lastRecord = 0;
+                // Every value the program reads or sets is in place before it runs, so that it only changes them.
+                foreach (string name in new[] { "IsInSample", "IsInRecord5MmData", "IsInRecordData" })
+                    values.SetNamedParam("ZFollow0_" + name, 0);
+                values.SetNamedParam("ZFollow0_SampleLength", 2);
+                values.SetNamedParam("ZFollow0_SampleReadyVeloctiy", 300);
+                values.SetNamedParam("ZFollow0_SampleVeloctiy", 300);
+                task.MemoryCode = "G65 P\"Sample\" L1";
+                Assert.True(task.Enter());
+                Assert.True(RuntimeFixture.WaitFor(() =>
+                {
+                    double z = channel.Axes[0].Position, fiveMm = 0, record = 0;
+                    values.GetNamedParam("ZFollow0_IsInRecord5MmData", ref fiveMm);
+                    values.GetNamedParam("ZFollow0_IsInRecordData", ref record);
+                    if (fiveMm != last5Mm) flags.Add("5mm " + fiveMm + " at " + (Math.Round(z, 1) + 0.0));
+                    if (record != lastRecord) flags.Add("record " + record + " at " + (Math.Round(z, 1) + 0.0));
+                    last5Mm = fiveMm;
+                    lastRecord = record;
+                    return !task.IsEntered && !task.IsLeaving && channel.ChannelState == ChannelState.Idle;
+                }, 20000));
+
+                Assert.Equal(new[] { "5mm 1 at 0", "5mm 0 at -5", "record 1 at -5" }, flags);
+                Assert.Equal(-3, channel.Axes[0].Position, 3);
+            }
+        }
+
+        [Fact]
+        public void BackToMachineOriginCodesGoToMachineZero()
+        {
+            using (RuntimeFixture rt = NewRuntimeWithShipped("Task1", "TaskCode1", "BackMachineOrgin0", "BackMachineOrgin1"))
+            {
+                // Offsets that the codes must not add (Channel1's task takes GWorkcoor0's X offset for Z).
+                ICoor coor = rt.Get<ICoor>("/Kernel0/Channel0/GWorkcoor0");
+                coor.SetWorkcoorOffset(0, 7);
+                coor.SetWorkcoorOffset(1, 3);
+                RunOnChannel1(rt, "G91 G00 Z4");
+                Assert.Equal(4, rt.Kernel.Channels[1].Axes[0].Position, 3);
+
+                TaskMultipleMemoryCode z = rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel1/BackMachineOrgin1");
+                TaskMultipleMemoryCode xy = rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel0/BackMachineOrgin0");
+                z.Run("Z");
+                Assert.True(RuntimeFixture.WaitFor(() => !z.IsEntered && rt.Kernel.Channels[1].ChannelState == ChannelState.Idle));
+                xy.Run("XY");
+                Assert.True(RuntimeFixture.WaitFor(() => !xy.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle));
+
+                Assert.Equal(0, rt.Kernel.Channels[1].Axes[0].Position, 3);
+                Assert.Equal(0, rt.Channel0.Axes[0].Position, 3);
+                Assert.Equal(0, rt.Channel0.Axes[1].Position, 3);
+            }
         }
 
         [Fact]

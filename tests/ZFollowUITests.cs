@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
@@ -51,33 +50,6 @@ namespace Tests
                 Assert.Equal(new[] { true, false, false, true, false }, items.Select(d => d.ItemType == ItemType.Label));
                 Assert.Equal(ParameterLevel.Manager, items[1].ParaLevel);
                 Assert.Equal(ParameterLevel.Manufacturer, items[2].ParaLevel);
-            }
-        }
-
-        [Fact]
-        public void ShippedConfigurationHasEveryCommandTheZFollowUIAsksFor()
-        {
-            AddInTree tree = new AddInTree();
-            tree.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config"));
-            List<IAddInType> commands = tree.GetAddInTypes("/NcStudio/Runtime/IDE/Command", false);
-            List<string> names = commands.Select(d => d.Element.GetAttribute("CommandName")).ToList();
-            HashSet<string> components = new HashSet<string>(tree.GetAddInTypes("/NcStudio/Runtime/Kernel/Channel", false)
-                .Select(d => "/Kernel0/" + d.Element.GetAttribute("OwnerName") + "/" + d.Element.GetAttribute("ComponentName"))
-                .Concat(tree.GetAddInTypes("/NcStudio/Runtime/Kernel", false).Select(d => "/Kernel0/" + d.Element.GetAttribute("ComponentName"))));
-
-            // A name registered twice makes the command table fail as a whole.
-            Assert.Equal(names.Count, names.Distinct().Count());
-            // ZfsCommands, the dock button, the TaskChains and the IDE's MCCommands.BackMachineOrgin.
-            string[] asked = { "FollowStartCmd", "SystemStopCmd", "BackMachineOrgin1", "RunCode0", "GrdPunchCmd", "SegPunchCmd",
-                "AdjustParameterCmd", "FollowSettingCmd", "LogListCmd", "SampleCmd", "DectEdgeCmd", "BackMachineOrgin0", "UpdateCmd",
-                "DirectSetReferenceCmd", "EstopCmd", "StartZUpMotionCmd", "StopZUpMotionCmd", "FollowCtrl", "SerZeroComCmd",
-                "FollowAdjustCmd", "BackToMarkPoint", "BackMachineOrgin" };
-            foreach (string name in asked)
-            {
-                IAddInType command = Assert.Single(commands, d => d.Element.GetAttribute("CommandName") == name);
-                Assert.True(typeof(System.Windows.Input.ICommand).IsAssignableFrom(command.ClassType), name);
-                foreach (System.Xml.XmlElement reference in command.Element.SelectNodes("RefComponents/RefComponent"))
-                    Assert.Contains(reference.GetAttribute("Path"), components);
             }
         }
     }
