@@ -558,7 +558,13 @@ namespace NcInterpAxes3
             }
             string name = code.Substring(1, equal - 1).Trim();
             string expression = code.Substring(equal + 1).Trim();
-            int op = expression.IndexOfAny("+-*/".ToCharArray(), 1);
+            int op = -1;
+            for (int k = 1; k < expression.Length && op < 0; k++)
+            {
+                // A sign after a number's exponent (1e-3) is no operator.
+                bool exponent = k > 1 && char.ToUpperInvariant(expression[k - 1]) == 'E' && char.IsDigit(expression[k - 2]);
+                if ("+-*/".IndexOf(expression[k]) >= 0 && !exponent) op = k;
+            }
             double value = Value(op < 0 ? expression : expression.Substring(0, op));
             if (op >= 0)
             {
