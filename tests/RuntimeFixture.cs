@@ -105,7 +105,11 @@ namespace Tests
         {
         }
 
-        public RuntimeFixture(string directory, IDictionary<string, string> addIns = null)
+        /// <summary>
+        /// A runtime in the directory, started in the configuration given (a subfolder of config; Default is config
+        /// itself), or, with null, in the one the Configuration command stored.
+        /// </summary>
+        public RuntimeFixture(string directory, IDictionary<string, string> addIns = null, string configuration = "Default")
         {
             Directory = directory;
             string config = Path.Combine(directory, "config");
@@ -114,13 +118,18 @@ namespace Tests
             // Initialize and parameter setters, which throw under Mono (so Channel1 keeps Runtime.addin's motions).
             // So do the files that rest on it: ZFollow.dat, ZFollowUI.addin (011's commands need ZFollow0's
             // components and Task1) and ZFollowSystem.Parameter.AddIn.addin (ZFollow0's parameters).
-            foreach (string file in System.IO.Directory.GetFiles(ShippedConfig))
+            foreach (string file in System.IO.Directory.GetFiles(ShippedConfig, "*", SearchOption.AllDirectories))
                 if (!Path.GetFileName(file).StartsWith("ZFollow"))
-                    File.Copy(file, Path.Combine(config, Path.GetFileName(file)), true);
+                {
+                    string copy = config + file.Substring(ShippedConfig.Length);
+                    System.IO.Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy, true);
+                }
             foreach (KeyValuePair<string, string> addIn in addIns ?? new Dictionary<string, string>())
                 File.WriteAllText(Path.Combine(config, addIn.Key), addIn.Value);
             Application = new TestApplication();
             Runtime = new MCRuntime(directory) { Application = Application };
+            if (configuration != null) Runtime.StartupSetting.Configuration = configuration;
             Runtime.Start();
         }
 

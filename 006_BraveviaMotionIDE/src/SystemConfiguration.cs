@@ -3,17 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Bravevia.MotionControl.Core;
+using Bravevia.Utility;
 
 namespace Bravevia.Motion.IDE
 {
     /// <summary>
-    /// 系统配置：程序的插件目录（config）下的各个配置子目录，以及选中的配置
+    /// 系统配置：程序的插件目录（config）本身即默认配置 Default，其下的各个子目录是其他配置；
+    /// 选中的配置保存在用户存储中，运行时下次启动时以其子目录中的文件代替插件目录中的同名文件
     /// </summary>
     public class SystemConfiguration
     {
-        private static readonly SystemConfiguration instance = new SystemConfiguration();
+        private const string DefaultConfig = "Default";
 
-        private string current = string.Empty;
+        private static readonly SystemConfiguration instance = new SystemConfiguration();
 
         public static SystemConfiguration Instance
         {
@@ -28,9 +30,9 @@ namespace Bravevia.Motion.IDE
             get
             {
                 string directory = MCRuntime.Instance.StartupSetting.ConfigDirectory;
-                return Directory.Exists(directory)
+                return new[] { DefaultConfig }.Concat(Directory.Exists(directory)
                     ? Directory.GetDirectories(directory).Select(d => Path.GetFileName(d))
-                    : Enumerable.Empty<string>();
+                    : Enumerable.Empty<string>());
             }
         }
 
@@ -39,14 +41,15 @@ namespace Bravevia.Motion.IDE
         /// </summary>
         public string Current
         {
-            get { return current; }
+            get { return UserStorage.Instance.Get(StartupSetting.ConfigurationKey) ?? DefaultConfig; }
             set
             {
                 if (!Configs.Contains(value))
                 {
                     throw new ArgumentException(value);
                 }
-                current = value;
+                UserStorage.Instance.Set(StartupSetting.ConfigurationKey, value);
+                UserStorage.Instance.Save();
             }
         }
     }

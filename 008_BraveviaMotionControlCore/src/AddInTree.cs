@@ -22,11 +22,19 @@ namespace Bravevia.MotionControl.Core
         private readonly Dictionary<string, AddInVirtualDirectory> directories = new Dictionary<string, AddInVirtualDirectory>();
 
         /// <summary>
-        /// 读取目录中的全部插件文件（按文件名排序）
+        /// 读取目录中的全部插件文件（按文件名排序）；configuration 是其下存在的子目录时，子目录中的文件代替目录中的同名文件
         /// </summary>
-        public void Load(string directory)
+        public void Load(string directory, string configuration = null)
         {
-            foreach (string file in Directory.GetFiles(directory, "*.addin").OrderBy(f => f, StringComparer.Ordinal))
+            Dictionary<string, string> files = Directory.GetFiles(directory, "*.addin").ToDictionary(f => Path.GetFileName(f));
+            if (!string.IsNullOrEmpty(configuration) && Directory.Exists(Path.Combine(directory, configuration)))
+            {
+                foreach (string file in Directory.GetFiles(Path.Combine(directory, configuration), "*.addin"))
+                {
+                    files[Path.GetFileName(file)] = file;
+                }
+            }
+            foreach (string file in files.Keys.OrderBy(f => f, StringComparer.Ordinal).Select(f => files[f]))
             {
                 XmlDocument document = new XmlDocument();
                 document.Load(file);

@@ -18,7 +18,14 @@ namespace Bravevia.MotionControl.Core
             ConfigDirectory = Path.Combine(workingDirectory, "config");
             UserDirectory = Path.Combine(workingDirectory, "User");
             DataDirectory = Path.Combine(workingDirectory, "data");
+            Configuration = UserStorage.Instance.Get(ConfigurationKey);
         }
+
+        /// <summary>用户存储中所选配置的键</summary>
+        public static readonly Guid ConfigurationKey = new Guid("{3F0C6A2E-8B1D-4E57-A9C4-5D2E7B61F083}");
+
+        /// <summary>所选配置：插件目录下的子目录名，其中的文件代替插件目录中的同名文件；启动时从用户存储读出</summary>
+        public string Configuration { get; set; }
 
         /// <summary>程序目录</summary>
         public string WorkingDirectory { get; private set; }
@@ -186,7 +193,7 @@ namespace Bravevia.MotionControl.Core
             Directory.CreateDirectory(StartupSetting.UserDirectory);
             Directory.CreateDirectory(StartupSetting.DataDirectory);
             Mutex = new Mutex(true, "Bravevia.MotionControl.Runtime");
-            AddIns.Load(StartupSetting.ConfigDirectory);
+            AddIns.Load(StartupSetting.ConfigDirectory, StartupSetting.Configuration);
             Log.LogEvent("s.runtime", LogLevel.Information, "运行时目录：" + StartupSetting.WorkingDirectory);
 
             foreach (IAddInType addInType in AddIns.GetAddInTypes(RuntimePath, true))
