@@ -164,31 +164,16 @@ namespace Tests
             }
         }
 
-        /// <summary>Channel0 with X, Y and a rotary axis A (008 MockRotaryAxis, kernel axis 3) and the tube component on it.</summary>
-        private static Dictionary<string, string> TubeAddIns()
+        /// <summary>The tube machine of the shipped configuration config/Tube, started as the runtime starts a chosen one.</summary>
+        private static RuntimeFixture Tube()
         {
-            string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
-                .Replace("ComponentName=\"AxisZ\" OwnerName=\"Kernel0\" Index=\"2\" Description=\"Z\" />", "ComponentName=\"AxisZ\" OwnerName=\"Kernel0\" Index=\"2\" Description=\"Z\" />\n    <Axis Class=\"Bravevia.MotionControl.Core.MockRotaryAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisA\" OwnerName=\"Kernel0\" Index=\"3\" Description=\"A\" />")
-                .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
-                    "<Frame ChannelName=\"Channel0\" NumOfAxis=\"3\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /></Frame>");
-            const string tube = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
-  <Tube Class=""NcEditor.CTubeComponent, NcEditor"" ComponentName=""TubeComponent0"" OwnerName=""Kernel0"">
-    <RefComponents>
-      <RefComponent Name=""Axis"" Path=""/Kernel0/AxisA"" />
-      <RefComponent Name=""Task"" Path=""/Kernel0/Channel0/Task0"" />
-      <RefComponent Name=""Workcoor"" Path=""/Kernel0/Channel0/GWorkcoor0"" />
-      <RefComponent Name=""JogMotion"" Path=""/Kernel0/Channel0/JogMotion0"" />
-      <RefComponent Name=""IncMotion"" Path=""/Kernel0/Channel0/IncreaseMotion0"" />
-    </RefComponents>
-  </Tube>
-</Path></AddIn>";
-            return new Dictionary<string, string> { { "Runtime.addin", runtime }, { "Tube.addin", tube } };
+            return new RuntimeFixture(RuntimeFixture.NewDirectory(), null, "Tube");
         }
 
         [Fact]
         public void TubeSetUpConvertsRotarySpeeds()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            using (RuntimeFixture rt = Tube())
             {
                 MCDataManager data = rt.Runtime.DataManager;
                 MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
@@ -249,16 +234,10 @@ namespace Tests
             Assert.True(rt.Channel0.DownFifo.WriteStruct(&command.Header));
         }
 
-        private const string LaserSpindle = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
-  <Spindle Class=""NcEditor.CSpindleComponent, NcEditor"" ComponentName=""Spindle0"" OwnerName=""Kernel0"">
-    <RefBitPorts><RefBitPort Name=""StartPort"" BitPort=""OBP.Spindle"" /><RefBitPort Name=""AlarmingPort"" BitPort=""IBP.SpindleAlarm"" /></RefBitPorts>
-  </Spindle>
-</Path></AddIn>";
-
         [Fact]
         public void AnalogValuesFollowTheSpindleCommands()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "Spindle.addin", LaserSpindle } }))
+            using (RuntimeFixture rt = Tube())
             {
                 MCDataManager data = rt.Runtime.DataManager;
                 CSpindleComponent spindle = rt.Get<CSpindleComponent>("/Kernel0/Spindle0");
@@ -311,49 +290,25 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// Channel0 with X, a gantry (AxisY drives Y1, its slave Y2 is kernel axis 3) and a rotary axis A (kernel axis 4)
-        /// whose branch B (kernel axis 5) turns with it; a slave or branch writes only what its master hands it.
-        /// Y2, A and B have encoders of their own.
-        /// </summary>
-        private static Dictionary<string, string> GantryAndRotaryAddIns()
-        {
-            const string axis = "<Axis Class=\"NcEditor.{0}, NcEditor\" ComponentName=\"{1}\" OwnerName=\"Kernel0\" Index=\"{2}\" Description=\"{1}\">{3}</Axis>\n    ";
-            const string feedback = "<AxisFeedback Class=\"Bravevia.MotionControl.Core.AxisFeedback, Bravevia.MotionControl.Core\" ComponentName=\"AxisFeedback{0}\" OwnerName=\"Kernel0\" Index=\"{1}\" />\n    ";
-            string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
-                .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
-                    "<Frame ChannelName=\"Channel0\" NumOfAxis=\"5\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /><Index value=\"4\" /><Index value=\"5\" /></Frame>")
-                .Replace("<Axis Class=\"Bravevia.MotionControl.Core.PhysicalAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisY\" OwnerName=\"Kernel0\" Index=\"1\" Description=\"Y\" />",
-                    string.Format(axis, "Y1PhysicalAxis", "AxisY", 1, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisY2\" /></RefComponents>")
-                    + string.Format(axis, "Y2PhysicalAxis", "AxisY2", 3, "")
-                    + string.Format(axis, "CMainRevAxisComponent", "AxisA", 4, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisB\" /><RefComponent Name=\"SynAxis\" Path=\"/Kernel0/Channel0/SynAxis0\" /></RefComponents>")
-                    + string.Format(axis, "CBranchRevAxisComponent", "AxisB", 5, "")
-                    + string.Format(feedback, "Y2", 3) + string.Format(feedback, "A", 4) + string.Format(feedback, "B", 5));
-            return new Dictionary<string, string> { { "Runtime.addin", runtime } };
-        }
-
         [Fact]
         public void FeedbackCountsFollowTheAxesTheGantrySlaveAndTheRotaryBranch()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(GantryAndRotaryAddIns()))
+            using (RuntimeFixture rt = Tube())
             {
                 CFeedbackComponent feedback = rt.Get<CFeedbackComponent>("/Kernel0/Feedback0");
                 AxisFeedback branch = rt.Get<AxisFeedback>("/Kernel0/AxisFeedbackB");
                 Assert.IsType<Y1PhysicalAxis>(rt.Channel0.Axes[1]);
-                Assert.IsType<CMainRevAxisComponent>(rt.Channel0.Axes[3]);
+                Assert.IsType<CMainRevAxisComponent>(rt.Channel0.Axes[2]);
                 WaitKernelReady(rt);
                 int x = feedback.GetCountInSWAxis0(), y1 = feedback.GetCountInSWAxis1(), y2 = feedback.GetCountInSWAxis3(), a = feedback.GetCountInSWAxis4(), b = branch.CountInSW;
 
                 CoordsTests.Step(rt, 0, 10);
                 CoordsTests.Step(rt, 1, 5);
-                CoordsTests.Step(rt, 3, 2);
+                CoordsTests.Step(rt, 2, 2);
                 Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis0() == x + 10000 && feedback.GetCountInSWAxis1() == y1 + 5000
                     && feedback.GetCountInSWAxis3() == y2 + 5000));
                 // Feedback0 reads the counts each tick, the branch's encoder is read here.
                 Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis4() != a && feedback.GetCountInSWAxis4() - a == branch.CountInSW - b));
-                // With the gantry the double-Y error check may be switched on.
-                rt.Runtime.DataManager.SetParameterValue("DbYErrorDetect0_Enable", true);
-                Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
             }
         }
 
@@ -532,7 +487,7 @@ namespace Tests
         [Fact]
         public void WorkcoorClearZeroZeroesEveryAxisButTheExcludedRotary()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            using (RuntimeFixture rt = Tube())
             {
                 GWorkcoor workcoor = rt.Get<GWorkcoor>("/Kernel0/Channel0/GWorkcoor0");
                 for (int i = 0; i < 3; i++) workcoor.SetWorkcoorOffset(i, 5 + i);
@@ -548,7 +503,7 @@ namespace Tests
         [Fact]
         public void CutTubeWorkcoorFoldsTheTubesWorkcoor()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            using (RuntimeFixture rt = Tube())
             {
                 MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
                 // The cut work coordinate of A is folded into [-30, 330] degrees.
@@ -577,12 +532,110 @@ namespace Tests
         [Fact]
         public void TubeSupportJogIsRefusedWhileATubeMessageIsShown()
         {
-            using (RuntimeFixture rt = new RuntimeFixture())
+            using (RuntimeFixture rt = Tube())
             {
                 IMCCommand jog = Command(rt, "TubeSupportJogYP");
                 Assert.True(jog.CanExecute(null));
                 rt.Kernel.BitPortManager.GetBitPort("SBP.TubeMsgShowThree").Value = true;
                 Assert.False(jog.CanExecute(null));
+            }
+        }
+
+        [Fact]
+        public void ConfigurationCommandStartsTheTubeMachineAtTheNextStart()
+        {
+            string directory = RuntimeFixture.NewDirectory();
+            Bravevia.Motion.IDE.ConfigManager configs = Bravevia.Motion.IDE.ConfigManager.GetInstance();
+            try
+            {
+                using (RuntimeFixture rt = new RuntimeFixture(directory))
+                {
+                    Assert.Null(rt.Runtime.DataManager.Commands["AjustHorizon"]);
+                    Assert.Equal(new[] { "Default", "Tube" }, configs.GetConfigList());
+                    Assert.False(configs.SetActivateConfig("Flat"));
+                    Command(rt, "Configuration").Execute("Tube");
+                    Assert.Null(rt.Get<CTubeComponent>("/Kernel0/TubeComponent0"));
+                }
+                using (RuntimeFixture rt = new RuntimeFixture(directory, null, null))
+                {
+                    Assert.Equal("Tube", configs.GetActivateConfig());
+                    Assert.IsType<Y1PhysicalAxis>(rt.Channel0.Axes[1]);
+                    Assert.IsType<CMainRevAxisComponent>(rt.Channel0.Axes[2]);
+                    Assert.NotNull(rt.Get<CTubeComponent>("/Kernel0/TubeComponent0"));
+                    Assert.IsType<CSpindleComponent>(rt.Get<object>("/Kernel0/Spindle0"));
+                    Assert.True(Command(rt, "AjustHorizon").CanExecute(null));
+                    // The shipped files that the configuration does not hold stay.
+                    Assert.NotNull(rt.Get<CRS232Component>("/Kernel0/RS232Component0"));
+                }
+            }
+            finally
+            {
+                Assert.True(configs.SetActivateConfig("Default"));
+            }
+        }
+
+        [Fact]
+        public void Rs232RelayCarriesBytesThroughTheCardsUart()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                CRS232Component rs232 = rt.Get<CRS232Component>("/Kernel0/RS232Component0");
+                // Host side: the transmit ring takes bytes at its write index, the receive ring gives them back.
+                int* tx = (int*)rs232.m_pTxFifoR3, rx = (int*)rs232.m_pRxFifoR3;
+                byte[] sent = { 0x55, 0x01, 0xAA };
+                foreach (byte b in sent)
+                {
+                    ((byte*)tx + 16)[tx[2]] = b;
+                    tx[2] = (tx[2] + 1) % tx[1];
+                }
+                // The stand-in's serial line is looped back: what the card sends comes in again.
+                Assert.True(RuntimeFixture.WaitFor(() => (rx[2] - rx[3] + rx[1]) % rx[1] == sent.Length));
+                Assert.Equal(tx[2], tx[3]);
+                for (int i = 0; i < sent.Length; i++) Assert.Equal(sent[i], ((byte*)rx + 16)[rx[3] + i]);
+            }
+        }
+
+        [Fact]
+        public void EdgingPointIsRecordedWhereTheEdgingPortOpens()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Machining.ESPoint point;
+                while (Module1.EspPoints.TryDequeue(out point)) { }
+                IMCBitPort edging = rt.Kernel.BitPortManager.GetBitPort("OBP.Edging");
+                StartProgram(rt, string.Format("G90 G01 X2 Y1 F1200\nM64 P{0}\nM65 P{0}\nG01 X3\nM30\n", edging.Index));
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && Math.Abs(rt.Channel0.Axes[0].Position - 3) < 1e-3));
+
+                Assert.True(Module1.EspPoints.TryDequeue(out point));
+                Assert.Equal(2, point.m_nX, 3);
+                Assert.Equal(1, point.m_nY, 3);
+                Assert.False(Module1.EspPoints.TryDequeue(out point));
+            }
+        }
+
+        [Fact]
+        public void DoubleYWarningOnlyOnARealDifferenceAndOnlyWithAY2()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
+                rt.Runtime.DataManager.SetParameterValue("DbYErrorDetect0_Enable", true);
+                Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
+            }
+            using (RuntimeFixture rt = Tube())
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                WaitKernelReady(rt);
+                data.SetParameterValue("DbYErrorDetect0_SameDirection", true);
+                Assert.Equal(true, data.GetParameterValue("DbYErrorDetect0_Enable"));
+                // Y2 follows Y: no difference, no warning after an idle check (every 2 s).
+                CoordsTests.Step(rt, 1, 10);
+                Thread.Sleep(2500);
+                Assert.Equal(0, data.GetParameterValue("DbYErrorDetect0_Warning"));
+                // Y2 left behind: the idle check warns.
+                data.SetParameterValue("AxisY_EnableY2", 0);
+                CoordsTests.Step(rt, 1, 10);
+                Assert.True(RuntimeFixture.WaitFor(() => (int)data.GetParameterValue("DbYErrorDetect0_Warning") == 1, 3000));
             }
         }
     }

@@ -11,6 +11,11 @@ namespace NcEditor
         protected CFeedbackComponent m_pFeedbackComponent;
 
         /// <summary>
+        /// 配置指定为Y2的轴的编码器反馈（RefComponent Y2Feedback）
+        /// </summary>
+        protected AxisFeedback m_pY2Feedback;
+
+        /// <summary>
         /// 是否使能
         /// </summary>
         protected bool m_nEnbale;
@@ -57,8 +62,8 @@ namespace NcEditor
             bool bReturn = false;
             try
             {
-                // Enable starts true even though SetEnable would force it false without a double-Y
-                // configuration; the initial value bypasses that check.
+                // Enable starts true; Configure passes it through SetEnable, so it stays on only with
+                // a double-Y configuration.
                 m_nEnbale = true;
                 m_bSameDirection = false;
                 m_nTypeWarning = 0;
@@ -233,7 +238,7 @@ namespace NcEditor
             }
 
             CFeedbackComponent pComp = m_pFeedbackComponent;
-            int nRealCount = pComp.GetCountInSWAxis2();
+            int nRealCount = m_pY2Feedback.CountInSW;
             // Uses the same scale as Y1: axis 1's PerPulse and the Y ratio, applied to Y2's own
             // count delta.
             double nReturn = Owner.Axes[1].PerPulse * ((nRealCount - m_nY2BaseCount) * nDirection * pComp.GetFDRY());
@@ -270,7 +275,7 @@ namespace NcEditor
                 // feedback positions 0 at that moment. Any pending warning is then cleared.
                 CFeedbackComponent pComp = m_pFeedbackComponent;
                 m_nY1BaseCount = pComp.GetCountInSWAxis1();
-                m_nY2BaseCount = pComp.GetCountInSWAxis2();
+                m_nY2BaseCount = m_pY2Feedback.CountInSW;
 
                 m_nTypeWarning = 0;
             }
@@ -299,17 +304,19 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// 内核有龙门主动轴（Y1PhysicalAxis）时为双Y配置
+        /// 配置指定了Y2的编码器反馈（RefComponent Y2Feedback）时为双Y配置
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsDoubleYConfig()
         {
-            return Owner != null && Owner.Axes != null && System.Array.Exists(Owner.Axes, a => a is Y1PhysicalAxis);
+            return RefComponentManager.GetComponent<AxisFeedback>("Y2Feedback") != null;
         }
 
         public override void Configure()
         {
             m_pFeedbackComponent = RefComponentManager.GetComponent<CFeedbackComponent>("Feedback");
+            m_pY2Feedback = RefComponentManager.GetComponent<AxisFeedback>("Y2Feedback");
+            SetEnable(m_nEnbale);
             IReferencePoint pReferenceY = Owner.Axes[1] as IReferencePoint;
             if (pReferenceY != null)
             {

@@ -108,11 +108,19 @@ namespace NcEditor
 
 
         /// <summary>
-        /// 占用串口登记表的第一个空位，串口号为位置加 1（1～15）。设备没有交出 UART 的 FIFO，
-        /// 控制器端的两个缓冲为空，定时转发不启动。
+        /// 占用串口登记表的第一个空位，串口号为位置加 1（1～15）。取设备交出的 UART 的两个 FIFO（控制器端的缓冲），
+        /// 取到时每个定时周期转发一次。
         /// </summary>
-        public override void Configure()
+        public override unsafe void Configure()
         {
+            FnapConfigureUart uart = default(FnapConfigureUart);
+            FnapHeader.Initialize(out uart.Header, sizeof(FnapConfigureUart), 0, "RS232", "FnapConfigureUart");
+            if (base.Owner.Device.DeviceIOControl(&uart.Header) && uart.pTxFifo != null && uart.pRxFifo != null)
+            {
+                this.m_pTxFifoR0 = (CRS232RingBuffer_R0*)uart.pTxFifo;
+                this.m_pRxFifoR0 = (CRS232RingBuffer_R0*)uart.pRxFifo;
+                base.Owner.MultimediaTimer.Elapsed += new EventHandler(OnMmTimerElapsed);
+            }
             for (int i = 0; i < CRS232Component.ms_arrayCRS232Components.Length && this.m_nID == 0u; i++)
             {
                 if (CRS232Component.ms_arrayCRS232Components[i] == null)

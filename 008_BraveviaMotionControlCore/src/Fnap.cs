@@ -60,6 +60,17 @@ namespace Bravevia.MotionControl.Core
         public fixed byte ComponentName[16];
     }
 
+    /// <summary>
+    /// 串口资源（ResourceType.Uart）的 FIFO：设备按资源名返回发送、接收两个字节环（标志、容量、写索引、读索引，其后为数据）
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 8)]
+    public unsafe struct FnapConfigureUart
+    {
+        public FnapHeader Header;
+        public void* pTxFifo;
+        public void* pRxFifo;
+    }
+
     [StructLayout(LayoutKind.Sequential, Pack = 8)]
     public unsafe struct FnapConfigureAxis
     {

@@ -92,6 +92,7 @@ typedef struct {
 
 static void extras_frame(Device *d, Channel *c, Axis **axes, const AxisMotion *frame);  /* tool libraries, synchronous axes, feedback: below */
 static void extras_cycle(Device *d);
+static void uart_cycle(Device *d);  /* the UART: below */
 
 typedef void (*LogMessageEvent)(int id, int level, const char *text, int type);
 static LogMessageEvent logHook;
@@ -415,6 +416,7 @@ static void cycle(Device *d)
         run_fifo(d, c, FifoJiggle);
     }
     extras_cycle(d);
+    uart_cycle(d);
 }
 
 static void *cycle_thread(void *arg)
@@ -593,8 +595,67 @@ static int extras_execute(Device *d, FnapHeader *h)
     return 1;
 }
 
+/* ---- UART (ResourceType 5): the allocation makes a byte ring each way (the layout of 003's RS232 relay:
+ * signature, capacity, write and read index, data), FnapConfigureUart hands them out by the resource's
+ * name, and each cycle the line is looped back: what the controller sends comes in again. ---- */
+#define UART_CAPACITY 480
+typedef struct { int32_t Signature, Capacity, WriteIndex, ReadIndex; uint8_t Data[UART_CAPACITY]; } UartRing;
+typedef struct { FnapHeader Header; UartRing *pTxFifo, *pRxFifo; } FnapConfigureUart;
+typedef struct { Device *device; char name[17]; UartRing *tx, *rx; } Uart;
+static Uart uarts[MAX_ITEMS];
+static int nuarts;
+
+static UartRing *uart_ring(void)
+{
+    UartRing *r = alloc(sizeof(UartRing));
+    r->Signature = AXIS_SIGNATURE;
+    r->Capacity = UART_CAPACITY;
+    return r;
+}
+
+/* Answers the UART's FnapResourceAlloc and FnapConfigureUart; -1 for any other command. */
+static int uart_execute(Device *d, FnapHeader *h)
+{
+    int allocation = is(h, "FnapResourceAlloc") && h->Size >= (int)sizeof(FnapResourceAlloc) && ((FnapResourceAlloc *)h)->Resource == 5;
+    if (!allocation && !is(h, "FnapConfigureUart")) return -1;
+    char name[17] = { 0 };
+    memcpy(name, allocation ? ((FnapResourceAlloc *)h)->ComponentName : h->Component, 16);
+    Uart *u = NULL;
+    for (int i = 0; i < nuarts; i++)
+        if (uarts[i].device == d && strcmp(uarts[i].name, name) == 0) u = &uarts[i];
+    if (allocation && !u && nuarts < MAX_ITEMS) {
+        u = &uarts[nuarts++];
+        u->device = d;
+        memcpy(u->name, name, sizeof name);
+        u->tx = uart_ring(); u->rx = uart_ring();
+    }
+    if (!u) return 0;
+    if (allocation) return 1;
+    if (!expect(h, sizeof(FnapConfigureUart))) return 0;
+    ((FnapConfigureUart *)h)->pTxFifo = u->tx; ((FnapConfigureUart *)h)->pRxFifo = u->rx;
+    return 1;
+}
+
+static void uart_cycle(Device *d)
+{
+    for (int i = 0; i < nuarts; i++) {
+        UartRing *tx = uarts[i].tx, *rx = uarts[i].rx;
+        if (uarts[i].device != d) continue;
+        for (;;) {
+            int read = tx->ReadIndex, write = __atomic_load_n(&tx->WriteIndex, __ATOMIC_ACQUIRE);
+            int rxWrite = rx->WriteIndex, rxRead = __atomic_load_n(&rx->ReadIndex, __ATOMIC_ACQUIRE);
+            if (read == write || (rxWrite + 1) % UART_CAPACITY == rxRead) break;
+            rx->Data[rxWrite] = tx->Data[read];
+            __atomic_store_n(&rx->WriteIndex, (rxWrite + 1) % UART_CAPACITY, __ATOMIC_RELEASE);
+            __atomic_store_n(&tx->ReadIndex, (read + 1) % UART_CAPACITY, __ATOMIC_RELEASE);
+        }
+    }
+}
+
 static int execute(Device *d, FnapHeader *h)
 {
+    int uart = uart_execute(d, h);
+    if (uart >= 0) return uart;
     int extra = extras_execute(d, h);
     if (extra >= 0) return extra;
     if (is(h, "FnapConfigureDevice")) { ((FnapConfigureDevice *)h)->pInterruptCounterInSW = &d->interrupts; return 1; }
