@@ -318,7 +318,7 @@ namespace NcEditor
             m_pY2Feedback = RefComponentManager.GetComponent<AxisFeedback>("Y2Feedback");
             SetEnable(m_nEnbale);
             IReferencePoint pReferenceY = Owner.Axes[1] as IReferencePoint;
-            if (pReferenceY != null)
+            if (pReferenceY != null && m_pY2Feedback != null)
             {
                 pReferenceY.ReferencePointChanged += ReferencePointChangedY;
             }

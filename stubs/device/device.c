@@ -597,7 +597,8 @@ static int extras_execute(Device *d, FnapHeader *h)
 
 /* ---- UART (ResourceType 5): the allocation makes a byte ring each way (the layout of 003's RS232 relay:
  * signature, capacity, write and read index, data), FnapConfigureUart hands them out by the resource's
- * name, and each cycle the line is looped back: what the controller sends comes in again. ---- */
+ * name (rings are kept by name, for the device that allocated them last), and each cycle the line is looped
+ * back: what the controller sends comes in again. ---- */
 #define UART_CAPACITY 480
 typedef struct { int32_t Signature, Capacity, WriteIndex, ReadIndex; uint8_t Data[UART_CAPACITY]; } UartRing;
 typedef struct { FnapHeader Header; UartRing *pTxFifo, *pRxFifo; } FnapConfigureUart;
@@ -622,15 +623,18 @@ static int uart_execute(Device *d, FnapHeader *h)
     memcpy(name, allocation ? ((FnapResourceAlloc *)h)->ComponentName : h->Component, 16);
     Uart *u = NULL;
     for (int i = 0; i < nuarts; i++)
-        if (uarts[i].device == d && strcmp(uarts[i].name, name) == 0) u = &uarts[i];
+        if (strcmp(uarts[i].name, name) == 0) u = &uarts[i];
     if (allocation && !u && nuarts < MAX_ITEMS) {
         u = &uarts[nuarts++];
-        u->device = d;
         memcpy(u->name, name, sizeof name);
         u->tx = uart_ring(); u->rx = uart_ring();
     }
-    if (!u) return 0;
-    if (allocation) return 1;
+    if (!u || (!allocation && u->device != d)) return 0;
+    if (allocation) {  /* the device that allocates it last owns it, with empty rings */
+        u->device = d;
+        u->tx->WriteIndex = u->tx->ReadIndex = u->rx->WriteIndex = u->rx->ReadIndex = 0;
+        return 1;
+    }
     if (!expect(h, sizeof(FnapConfigureUart))) return 0;
     ((FnapConfigureUart *)h)->pTxFifo = u->tx; ((FnapConfigureUart *)h)->pRxFifo = u->rx;
     return 1;
