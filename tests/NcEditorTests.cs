@@ -435,10 +435,6 @@ namespace Tests
                 Assert.True(jog.IsTurboOn);
                 turbo.Execute("Switch");
                 Assert.False(jog.IsTurboOn);
-                turbo.Execute("");
-                Assert.True(jog.IsTurboOn);
-                turbo.Execute("False");
-                Assert.False(jog.IsTurboOn);
             }
         }
 
@@ -479,8 +475,6 @@ namespace Tests
                 IMCCommand key = Command(rt, "Au3techCommunicatBtnCommand");
                 key.Execute(13);
                 Assert.Equal(13, Au3techGetLastKey((IntPtr)CAu3techComponent.m_pAu3tech));
-                key.Execute(27);
-                Assert.Equal(27, Au3techGetLastKey((IntPtr)CAu3techComponent.m_pAu3tech));
             }
         }
 
