@@ -31,7 +31,7 @@ namespace NcEditor
         {
         }
 
-        // 当前加工图层的信息，取自图层构件；没有图层构件时为 -1 和 0
+        // 当前加工图层的序号取自图层构件，没有图层构件时为 -1；图层的颜色、速度和功率没有来源，为 0
         public int GetIndex()
         {
             return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamIndex() : -1;
@@ -39,17 +39,17 @@ namespace NcEditor
 
         public uint GetColor()
         {
-            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(0) : 0;
+            return 0;
         }
 
         public uint GetSpeed()
         {
-            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(1) : 0;
+            return 0;
         }
 
         public uint GetPower()
         {
-            return CMachiningLayerInfo.Instance != null ? CMachiningLayerInfo.Instance.GetCurParamValue(2) : 0;
+            return 0;
         }
 
         [HandleProcessCorruptedStateExceptions]

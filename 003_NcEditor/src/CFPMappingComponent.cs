@@ -51,21 +51,58 @@ namespace NcEditor
             }
         }
 
+        /// <summary>
+        /// 使能时：功率指令（Reserved 为 0 的主轴指令）给出最大功率；其后每帧按 XY 速度经 MapFP 求功率，
+        /// 功率变化时在该帧之前补发一条功率指令
+        /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Put(void* pCommandHeader_)
         {
+            CommandHeader* pHeader = (CommandHeader*)pCommandHeader_;
+            if (m_bEnable && pHeader->CommandType == CommandType.DownAndUp && ((CommandSpindle*)pHeader)->Reserved == 0)
+            {
+                m_nMaxPower = ((CommandSpindle*)pHeader)->ProgSpindlerev;
+                m_nPower = m_nMaxPower;
+                m_bPowerCommandChanged = true;
+            }
+            else if (m_bEnable && m_bPowerCommandChanged && pHeader->CommandType == CommandType.Down
+                && pHeader->Size >= sizeof(CommandMotion) + 2 * sizeof(double) && ((CommandMotion*)pHeader)->Time > 0)
+            {
+                // 帧中各轴位移紧随帧头；速度折算为每 128 微秒的位移，MapFP 按此换算为每秒
+                double* pDisplacement = (double*)((byte*)pHeader + sizeof(CommandMotion));
+                double nLength = Math.Sqrt(pDisplacement[0] * pDisplacement[0] + pDisplacement[1] * pDisplacement[1]);
+                m_nMaxSpeed = m_Task.EngineData.SpeedGxx;
+                int nPower = MapFP(nLength * 128 / ((CommandMotion*)pHeader)->Time);
+                if (nPower != m_nPower)
+                {
+                    m_nPower = nPower;
+                    m_bPowerDirty = true;
+                }
+            }
             return Module1.PutToSlot(m_pCmd.ToPointer(), pCommandHeader_);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Get(void* pCommandHeader_)
         {
+            if (m_bPowerDirty)
+            {
+                CommandSpindle* pPower = (CommandSpindle*)pCommandHeader_;
+                pPower->Header.CommandType = CommandType.DownAndUp;
+                pPower->Header.Size = (ushort)sizeof(CommandSpindle);
+                pPower->ProgSpindlerev = m_nPower;
+                pPower->Reserved = 0;
+                m_bPowerDirty = false;
+                return true;
+            }
             return Module1.GetFromSlot(m_pCmd.ToPointer(), pCommandHeader_);
         }
 
         public unsafe void Clear()
         {
             ((CommandHeader*)m_pCmd.ToPointer())->Size = 0;
+            m_bPowerDirty = false;
+            m_bPowerCommandChanged = false;
         }
 
         protected unsafe void OnDisposing()
@@ -91,6 +128,7 @@ namespace NcEditor
         {
             m_Task = RefComponentManager.GetComponent<Bravevia.Motion.Task.Task>("Task");
             m_Spindle = RefComponentManager.GetComponent<Spindle>("Spindle");
+            MCRuntime.Instance.DataManager.State.Create(Name).CreateParamterNode<bool>("Enable", () => m_bEnable, value_ => m_bEnable = value_);
             base.Initialize();
         }
 

@@ -79,28 +79,9 @@ namespace NcEditor
         #endregion
 
 
-        /// <summary>
-        /// 扩展指令 ${ext:OpenFocusControl=1/0} 打开或关闭加工中的焦点控制
-        /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        public unsafe bool Process(IntPtr commandPtr_)
+        public bool Process(IntPtr commandPtr_)
         {
-            CommandHeader* pHeader = (CommandHeader*)commandPtr_.ToPointer();
-            if (pHeader->CommandType == CommandType.Message)
-            {
-                string strText = ((CommandMessage*)pHeader)->GetMessageAnsi();
-                if (strText.StartsWith("${ext:") && strText.EndsWith("}"))
-                {
-                    if (strText.IndexOf("OpenFocusControl=1") >= 0)
-                    {
-                        m_bEnableFocusCtrl = true;
-                    }
-                    else if (strText.IndexOf("OpenFocusControl=0") >= 0)
-                    {
-                        m_bEnableFocusCtrl = false;
-                    }
-                }
-            }
             return true;
         }
 

@@ -59,10 +59,22 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// 锁定表已由 Build 读入；008 没有锁定输入端口的板卡指令，锁定不能下发
+        /// 锁定表（Build 读入）下发为输入端口的测试图：LockFrom..LockTo 的输入位读作 LockValue
         /// </summary>
-        public override void Configure()
+        public override unsafe void Configure()
         {
+            for (int i = 0; i < m_nNumOfLockPorts; i++)
+            {
+                for (int nIndex = m_LockPorts[i].m_nLockFrom; nIndex <= m_LockPorts[i].m_nLockTo; nIndex++)
+                {
+                    IBitPort pPort = Owner.BitPortManager.GetBitPort(nIndex) as IBitPort;
+                    if (pPort != null)
+                    {
+                        pPort.IsTested = true;
+                        pPort.TestValue = m_LockPorts[i].m_bLockValue;
+                    }
+                }
+            }
         }
 
         public override bool Build(IAddInType addInType_, ref string buildError_)

@@ -46,15 +46,5 @@ namespace NcEditor
         {
             return m_nCurParamIndex;
         }
-
-        /// <summary>
-        /// 图层参数串（颜色,速度,功率）的第 nField_ 项，没有时为 0
-        /// </summary>
-        public uint GetCurParamValue(int nField_)
-        {
-            string[] arrayFields = (m_strCurParamString ?? "").Split(',');
-            uint nValue;
-            return nField_ < arrayFields.Length && uint.TryParse(arrayFields[nField_], out nValue) ? nValue : 0;
-        }
     }
 }

@@ -92,6 +92,10 @@ namespace NcEditor
             nodeParameter.CreateParamterNode<double>("MaxValue", ParameterUnit.None, GetMaxReserved, SetMaxReserved, InitializeMaxReserved, null, null);
             nodeParameter.CreateParamterNode<double>("DefaultValue", ParameterUnit.None, GetDefaultReserved, SetDefaultReserved, InitializeDefaultReserved, null, null);
             MCRuntime.Instance.DataManager.State.Create(Name).CreateParamterNode<double>("Percent", ParameterUnit.Percent, GetPercentReserved, SetPercentReserved, InitializePercentReserved, null, null);
+            nodeParameter.CreateParamterNode<double>("DefaultReservedUI", ParameterUnit.None, GetDefaultReservedUI, SetDefaultReservedUI, InitializeDefaultReservedUI, null, null);
+            nodeParameter.CreateParamterNode<int>("AirProportioningValve", ParameterUnit.None, GetAirProportioningValve, SetAirProportioningValve, InitializeAirProportioningValve, null, null);
+            nodeParameter.CreateParamterNode<int>("NitrogenProportioningValve", ParameterUnit.None, GetNitrogenProportioningValve, SetNitrogenProportioningValve, InitializeNitrogenProportioningValve, null, null);
+            nodeParameter.CreateParamterNode<int>("OxygenProportioningValve", ParameterUnit.None, GetOxygenProportioningValve, SetOxygenProportioningValve, InitializeOxygenProportioningValve, null, null);
         }
 
         /// <summary>

@@ -117,7 +117,8 @@ namespace NcEditor
 
 
         /// <summary>
-        /// 回零信号打开时记下点动与步进的速度，Z轴按回零方向点动并打开退刀位；信号关闭时停止点动、关闭退刀位
+        /// 回零信号打开时记下点动与步进的速度并打开退刀位，退刀位状态信号（若有）到位后Z轴按回零方向点动；
+        /// 信号关闭时停止点动、关闭退刀位并恢复记下的速度
         /// </summary>
         protected void OnMmTimerElapsed(object sender_, EventArgs e_)
         {
@@ -133,6 +134,10 @@ namespace NcEditor
                 {
                     m_pReceding.Value = true;
                 }
+            }
+            else if (bBackOrg && m_nIsRefering == 1 && (m_pRecedingReady == null || m_pRecedingReady.Value))
+            {
+                m_nIsRefering = 2;
                 m_pJogMotion.RunAxis(m_nBackOrgDir < 0 ? Direction.Negative : Direction.Positive, m_nAxisIndex);
             }
             else if (!bBackOrg && m_nIsRefering != 0)
@@ -143,6 +148,10 @@ namespace NcEditor
                 {
                     m_pReceding.Value = false;
                 }
+                m_pJogMotion.Velocity = m_nIniJogVelocity;
+                m_pJogMotion.VelocityQuick = m_nIniJogVelocityQ;
+                m_pIncreaseMotion.Velocity = m_nIniIncVelocity;
+                m_pIncreaseMotion.Distance = m_nIniIncDistance;
             }
         }
 

@@ -37,6 +37,9 @@ namespace NcEditor
         protected double m_nSegPerHeight;//模式下压提升高度
         protected int    m_nSegPerTime;  //模式下压时间
         protected int    m_nSegperSegments;//循环段数
+        protected int    m_nSegLeft;       //分段穿孔余下的段数
+        protected double m_nSegDistance;   //分段穿孔每段的距离
+        protected double m_nSegVelocity;   //分段穿孔的速度
 
         public CZMotionImpOtherComponent()
         {
@@ -262,13 +265,17 @@ namespace NcEditor
             MoveGivenDis(nHeight_, nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE);
         }
 
-        // 分段穿孔：高度和时间平分为若干段，各段速度相同，连续走完
+        // 分段穿孔：高度和时间平分为若干段，各段速度相同，一段走完再走下一段（定时器中接续）
         public virtual void DoSegPerAction(double nHeight_, int nTime_, int nSegments_)
         {
+            int nSegments = nSegments_ > 1 ? nSegments_ : 1;
             m_nSegPerHeight = nHeight_;
             m_nSegPerTime = nTime_;
             m_nSegperSegments = nSegments_;
-            MoveGivenDis(nHeight_, nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE);
+            m_nSegDistance = nHeight_ / nSegments;
+            m_nSegVelocity = nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE;
+            MoveGivenDis(m_nSegDistance, m_nSegVelocity);
+            m_nSegLeft = nSegments - 1;
         }
 
         /// <summary>
@@ -276,6 +283,11 @@ namespace NcEditor
         /// </summary>
         protected void OnMmTimerElapsed(object sender_, EventArgs e_)
         {
+            if (m_nSegLeft > 0 && !m_pIncreaseMotion.IsBusy)
+            {
+                m_nSegLeft = m_nSegLeft - 1;
+                MoveGivenDis(m_nSegDistance, m_nSegVelocity);
+            }
             if (m_pZPosReady != null)
             {
                 m_pZPosReady.Value = m_bNextReady;

@@ -24,10 +24,6 @@ namespace NcEditor
         public unsafe CFrogLeapingComponent2()
         {
             m_pDoer = Module1.ConstructDoer((CFrogLeapingDoer2*)Module1.@new((uint)sizeof(CFrogLeapingDoer2)));
-            // 执行器的参数从各自校验范围的下限起步
-            m_pDoer->m_nMathTolerance = 1.0;
-            m_pDoer->m_nMinCmdTime = 10;
-            m_pDoer->m_nMinLeapingLength = 0.01;
         }
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

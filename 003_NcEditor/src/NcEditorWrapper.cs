@@ -489,6 +489,45 @@ namespace NcEditor
         }
 
         /// <summary>
+        /// 出光点动：使能参数打开且参考端口（出光）有效时以手动低速点动，否则以手动高速；
+        /// 一次出光点动后保持低速，直到通道回到空闲或急停
+        /// </summary>
+        public override void Execute(object parameter_)
+        {
+            IJogMotion pJogMotion = GetJogMotion();
+
+            if (pJogMotion == null)
+            {
+                return;
+            }
+
+            if (this.m_nDir == 0)
+            {
+                pJogMotion.RunAxis(Direction.Undefined, this.m_nAxis);
+                return;
+            }
+
+            if (!pJogMotion.IsEntered && !pJogMotion.Enter())
+            {
+                return;
+            }
+
+            m_nManuSpeedLow = Convert.ToDouble(MCRuntime.Instance.DataManager.GetParameterValue("ManuSpeedComponent1_ManuSpeedLow"));
+            m_nManuSpeedHigh = Convert.ToDouble(MCRuntime.Instance.DataManager.GetParameterValue("ManuSpeedComponent1_ManuSpeedHigh"));
+
+            IMCBitPort pLaser = this.m_strRefBitPort.Length > 0 ? MCRuntime.Instance.CurrentKernel.BitPortManager.GetBitPort(this.m_strRefBitPort) : null;
+            bool bEnable = this.m_strEnableParam.Length == 0 || Convert.ToBoolean(MCRuntime.Instance.DataManager.GetParameterValue(this.m_strEnableParam));
+
+            if (bEnable && pLaser != null && pLaser.Value)
+            {
+                m_bExchange = true;
+            }
+
+            pJogMotion.Velocity = m_bExchange ? m_nManuSpeedLow : m_nManuSpeedHigh;
+            pJogMotion.RunAxis((Direction)this.m_nDir, this.m_nAxis);
+        }
+
+        /// <summary>
         /// Static, so the exchange flag and speeds are shared by every laser jog command, and one
         /// channel event resets it for all of them.
         /// </summary>

@@ -18,6 +18,8 @@
 //   G54..G59            work coordinate of the following moves: a WorkCoorNo command.
 //   M64 P<address>      output on: a Port command for that PLC address with Value 1 (the address of an
 //   M65 P<address>      output bit is its bit port Index); M65 switches it off (Value 0).
+//   M03 S<value> [P<n>] spindle on: a CommandSpindle (DownAndUp) with the S value as ProgSpindlerev and P as
+//   M05 [P<n>]          Reserved (0 when missing); M05 hands 0. S is modal.
 //   M30, M02            program end: the rest of the program is skipped; the code after it runs and the
 //                       stream ends with an End command (every run ends with one).
 //   G65 P"NAME" L<n>    runs the sub-program NAME of the public file n times (L1 when L is missing). In
@@ -166,6 +168,7 @@ namespace NcInterpAxes3
         private bool incremental;
         private bool rapid = true;
         private double feed;
+        private int spindle;
         private bool programEnd;
         /// <summary>Program (work) position of each axis.</summary>
         private double[] position = new double[ProcessData.Axes];
@@ -246,6 +249,7 @@ namespace NcInterpAxes3
                 incremental = false;
                 rapid = true;
                 feed = 0;
+                spindle = 0;
                 for (int i = 0; i < ProcessData.Axes; i++)
                 {
                     machine[i] = data->m_nCurPos[i];
@@ -368,6 +372,7 @@ namespace NcInterpAxes3
                     case 'Y': target[1] = Value(word.Value); break;
                     case 'Z': target[2] = Value(word.Value); break;
                     case 'F': feed = Value(word.Value); break;
+                    case 'S': spindle = (int)Value(word.Value); break;
                     case 'L': l = Value(word.Value); break;
                     case 'P':
                         if (word.Value.StartsWith("\"")) call = word.Value.Trim('"');
@@ -437,6 +442,14 @@ namespace NcInterpAxes3
                         port.PlcAddress = (int)p.Value;
                         port.Value = m == 64 ? 1 : 0;
                         if (!simulating) Emit(&port.Header, sizeof(CommandPort));
+                        break;
+                    case 3:
+                    case 5:
+                        CommandSpindle power = default(CommandSpindle);
+                        power.Header.CommandType = CommandType.DownAndUp;
+                        power.ProgSpindlerev = m == 3 ? spindle : 0;
+                        power.Reserved = (int)(p ?? 0);
+                        if (!simulating) Emit(&power.Header, sizeof(CommandSpindle));
                         break;
                     default: throw new ProgramError("unsupported M" + m);
                 }

@@ -12,7 +12,7 @@
  *    quadrant-error compensator, which corrects nothing (zero correction), are such queues;
  *  - a simulated laser holding its values by name (serial or Ethernet);
  *  - a simulated Au3tech height controller holding its values by parameter ID, its connect state and the
- *    last key code and command ID sent to it.
+ *    last key code sent to it; it knows no command IDs, so a command changes nothing.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -50,15 +50,15 @@ void GetLocalTime(SYSTEMTIME *st)
 
 /* ---- the editor's message target: the last message sent ---- */
 
-static uint32_t last_target, last_message;
+static uint32_t last_message;
 static uintptr_t last_wparam;
-static intptr_t last_lparam;
 static int message_count;
 static char last_name[256], last_code[256];
 
 int SendTargetMessage(uint32_t target, uint32_t message, uintptr_t wparam, intptr_t lparam)
 {
-    last_target = target; last_message = message; last_wparam = wparam; last_lparam = lparam;
+    (void)target;
+    last_message = message; last_wparam = wparam;
     message_count++;
     /* A named command (0x8411) names its target and control code by strings the caller frees after the call. */
     if (message == 0x8411) {
@@ -236,7 +236,7 @@ void boardClose(int type, int board) { (void)type; (void)board; }
 /* ---- the Au3tech height controller: values by parameter ID ---- */
 
 #define AU3TECH_VALUES 64
-typedef struct { int connected, last_key, last_command, count; int ids[AU3TECH_VALUES]; double values[AU3TECH_VALUES]; } Au3tech;
+typedef struct { int connected, last_key, count; int ids[AU3TECH_VALUES]; double values[AU3TECH_VALUES]; } Au3tech;
 
 void *Au3techCreate(const char *config_file) { (void)config_file; return calloc(1, sizeof(Au3tech)); }
 void Au3techDestroy(Au3tech *a) { free(a); }
@@ -244,7 +244,7 @@ int Au3techIsConnected(Au3tech *a) { return a->connected; }
 void Au3techConnect(Au3tech *a) { a->connected = 1; }
 void Au3techSendKey(Au3tech *a, int key) { a->last_key = key; }
 int Au3techGetLastKey(Au3tech *a) { return a->last_key; }
-void Au3techSendCommand(Au3tech *a, int id) { a->last_command = id; }
+void Au3techSendCommand(Au3tech *a, int id) { (void)a; (void)id; }
 
 /* A value never set reads 0. */
 double Au3techGetValue(Au3tech *a, int id)
