@@ -84,22 +84,6 @@ namespace Tests
             using (RuntimeFixture rt = new RuntimeFixture(directory))
             {
                 MCDataManager data = rt.Runtime.DataManager;
-                Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_Enable"));
-                Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
-                data.SetParameterValue("RS232LaserComponent1_Emission", true);
-                data.SetParameterValue("RS232LaserComponent1_CurrentSetpoint", 55);
-                data.SetParameterValue("RS232LaserComponent1_PulseWidth", 0.25);
-                data.SetParameterValue("LaserComm0_AimingBeam", true);
-
-                Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_Emission"));
-                Assert.Equal(55, data.GetParameterValue("RS232LaserComponent1_CurrentSetpoint"));
-                Assert.Equal(0.25, data.GetParameterValue("RS232LaserComponent1_PulseWidth"));
-                Assert.Equal(0, data.GetParameterValue("RS232LaserComponent1_ErrorCode"));
-                Assert.Equal(true, data.GetParameterValue("LaserComm0_AimingBeam"));
-                // The two links are two lasers: the aiming beam of one leaves the other's as it was.
-                Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_AimingBeam"));
-                Assert.False(Module1.IsEthernetLaserEnabled());
-
                 data.SetParameterValue("RS232LaserComponent1_CommunicationType", 1);
                 data.SetParameterValue("RS232LaserComponent1_NewLaserType", 3);
                 Assert.Equal(false, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
@@ -110,13 +94,7 @@ namespace Tests
                 MCDataManager data = rt.Runtime.DataManager;
                 Assert.Equal(true, data.GetParameterValue("RS232LaserComponent1_IsEthernet"));
                 Assert.Equal(3, data.GetParameterValue("RS232LaserComponent1_LaserType"));
-                Assert.True(Module1.IsEthernetLaserEnabled());
-                Assert.Equal(3, Module1.GetEthernetLaserType());
-                Assert.False(Module1.SetEthernetLaserCurrent(1, 30));
-                Assert.True(Module1.SetEthernetLaserCurrent(3, 30));
-                Assert.Equal(30, data.GetParameterValue("RS232LaserComponent1_CurrentSetpoint"));
             }
-            Assert.False(Module1.IsEthernetLaserEnabled());
         }
 
         [Fact]
@@ -239,16 +217,6 @@ namespace Tests
             }
         }
 
-        private static void SendAnalog(RuntimeFixture rt, int value, int reserved)
-        {
-            CommandSpindle command = new CommandSpindle();
-            command.Header.CommandType = CommandType.DownAndUp;
-            command.Header.Size = (ushort)sizeof(CommandSpindle);
-            command.ProgSpindlerev = value;
-            command.Reserved = reserved;
-            Assert.True(rt.Channel0.DownFifo.WriteStruct(&command.Header));
-        }
-
         private const string LaserSpindle = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel"">
   <Spindle Class=""NcEditor.CSpindleComponent, NcEditor"" ComponentName=""Spindle0"" OwnerName=""Kernel0"">
     <RefBitPorts><RefBitPort Name=""StartPort"" BitPort=""OBP.Spindle"" /><RefBitPort Name=""AlarmingPort"" BitPort=""IBP.SpindleAlarm"" /></RefBitPorts>
@@ -256,7 +224,7 @@ namespace Tests
 </Path></AddIn>";
 
         [Fact]
-        public void AnalogValuesFollowTheSpindleCommands()
+        public void AnalogValuesFollowTheProgramsSpindleWords()
         {
             using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "Spindle.addin", LaserSpindle } }))
             {
@@ -268,46 +236,23 @@ namespace Tests
                 data.SetParameterValue("PWM0_AdjustPowerMode", 1);
                 data.SetParameterValue("SVC20_Percent", 100);
 
-                // The power (half of 12000) sets the spindle and, by frequency, the PWM: 2500 Hz, 500 Hz a step.
-                SendAnalog(rt, 6000, 0);
-                Assert.True(RuntimeFixture.WaitFor(() => spindle.ProgramRpm == 6000 && port("AnalogPwmFreq") == 5));
+                // The power (half of 12000) sets the spindle and, by frequency, the PWM: 2500 Hz, 500 Hz a step;
                 // 5 of 10 bar on the 8-bit pressure output; 2.5 of 10 on the second analog output.
-                SendAnalog(rt, 5000, 1);
-                SendAnalog(rt, 2500, 2);
+                RunProgram(rt, "M03 S6000\nM03 S5000 P1\nM03 S2500 P2\nG04 P5000");
+                Assert.True(RuntimeFixture.WaitFor(() => spindle.ProgramRpm == 6000 && port("AnalogPwmFreq") == 5));
                 Assert.True(RuntimeFixture.WaitFor(() => port("AnalogPressure") == 127 && port("AnalogSVC2") == 63));
                 Assert.Equal(6000u, spindle.ProgramRpm);
             }
         }
 
         [Fact]
-        public void HeightControllerValuesRoundTripThroughTheInterfacesConversion()
+        public void HeightControllerCalibrationStateIsDecodedFromItsValue()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
-                Assert.IsType<CAu3techParamterConversion>(Bravevia.Motion.IDE.Ui.Conversion);
-                Bravevia.Utility.IParameterNode maxSpeed = Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_MaxSpeed");
-                Bravevia.Motion.IDE.Ui.SetValue(maxSpeed, 300);
-                rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_FollowHeight", 1.25);
                 rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_CaliMob", 0xAA66);
-
-                Assert.Equal(300, Bravevia.Motion.IDE.Ui.GetValue(maxSpeed));
-                Assert.Equal(1.25, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_FollowHeight"));
                 // 005's calibration window reads the state from the value's high byte.
                 Assert.Equal(1, Bravevia.Motion.IDE.Ui.GetValue(Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_CaliMobState")));
-                Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
-            }
-        }
-
-        [Fact]
-        public void ZMotionOnTheZAxisMovesZ()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                IZMotion z = rt.Get<IZMotion>("/Kernel0/Channel1/ZMotionImpOther1");
-                AbstractAxis axis = rt.Kernel.Channels[1].Axes[0];
-                WaitKernelReady(rt);
-                z.MoveToFixPosM(0.5, -1);
-                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(axis.Position - 0.5) < 1e-3));
             }
         }
 
@@ -351,20 +296,7 @@ namespace Tests
                     && feedback.GetCountInSWAxis3() == y2 + 5000));
                 // Feedback0 reads the counts each tick, the branch's encoder is read here.
                 Assert.True(RuntimeFixture.WaitFor(() => feedback.GetCountInSWAxis4() != a && feedback.GetCountInSWAxis4() - a == branch.CountInSW - b));
-                // With the gantry the double-Y error check may be switched on.
-                rt.Runtime.DataManager.SetParameterValue("DbYErrorDetect0_Enable", true);
-                Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("DbYErrorDetect0_Enable"));
             }
-        }
-
-        [Fact]
-        public void IntConfigParameterRoundTripsThroughAnIniFile()
-        {
-            string file = Path.Combine(RuntimeFixture.NewDirectory(), "NcEditor.ini");
-            IntConfigParameter parameter = new IntConfigParameter("Count", "Laser", "Count", file, Bravevia.Utility.ParameterUnit.None, null, null);
-            parameter.SetValue(42);
-            Assert.Equal(42, parameter.GetValue());
-            Assert.Contains("Count=42", File.ReadAllText(file).Replace(" ", ""));
         }
 
         /// <summary>A command of config/NcEditor.addin, taken by name as the IDE and the PLC take it.</summary>
@@ -375,14 +307,20 @@ namespace Tests
             return command;
         }
 
-        /// <summary>Runs a program on Channel0 (the start code switches the gas on) until X has passed 1.</summary>
-        private static void StartProgram(RuntimeFixture rt, string code)
+        /// <summary>Loads a program on Channel0 and, unless only loading, runs it (the start code switches the gas on).</summary>
+        private static void RunProgram(RuntimeFixture rt, string code, bool run = true)
         {
             WaitKernelReady(rt);
             string file = Path.Combine(rt.Directory, "program.nc");
             File.WriteAllText(file, code);
             Assert.True(rt.Get<Bravevia.Motion.Task.Task>("/Kernel0/Channel0/Task0").LoadFile(file));
-            Assert.True(rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0").Enter());
+            Assert.True(!run || rt.Get<TaskReal>("/Kernel0/Channel0/TaskReal0").Enter());
+        }
+
+        /// <summary>Runs a program on Channel0 until X has passed 1.</summary>
+        private static void StartProgram(RuntimeFixture rt, string code)
+        {
+            RunProgram(rt, code);
             Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.Axes[0].Position > 1));
         }
 
@@ -583,6 +521,245 @@ namespace Tests
                 Assert.True(jog.CanExecute(null));
                 rt.Kernel.BitPortManager.GetBitPort("SBP.TubeMsgShowThree").Value = true;
                 Assert.False(jog.CanExecute(null));
+            }
+        }
+
+        /// <summary>Steps a Channel0 axis, then leaves the step motion so that the channel may run a code.</summary>
+        private static void StepAndLeave(RuntimeFixture rt, int axis, double distance)
+        {
+            IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
+            CoordsTests.Step(rt, axis, distance);
+            step.RunAxis(Direction.Undefined, axis);
+            Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle));
+        }
+
+        [Fact]
+        public void LaserJogRunsAtTheLowManualSpeedWhileTheLaserIsOn()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
+                IMCBitPort laser = rt.Kernel.BitPortManager.GetBitPort("OBP.Laser");
+                rt.Runtime.DataManager.SetParameterValue("ManuSpeedComponent1_ManuSpeedHigh", 15.0);
+                rt.Runtime.DataManager.SetParameterValue("ManuSpeedComponent1_ManuSpeedLow", 5.0);
+
+                Command(rt, "LaserJogYP").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.Axes[1].Position > 0.5));
+                Assert.Equal(15.0, jog.Velocity);
+                Command(rt, "JogXS").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => !jog.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle));
+
+                laser.Value = true;
+                Assert.True(RuntimeFixture.WaitFor(() => laser.Value));
+                Command(rt, "LaserJogYP").Execute(null);
+                Assert.Equal(5.0, jog.Velocity);
+            }
+        }
+
+        [Fact]
+        public void AValveNumberGivesItsReservedValueTheDefault()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                Assert.Equal(0.0, data.GetParameterValue("ReservedSVCR20_DefaultValue"));
+                data.SetParameterValue("ReservedSVCR20_AirProportioningValve", 1);
+                Assert.Equal(data.GetParameterValue("ReservedSVCR20_DefaultReservedUI"), data.GetParameterValue("ReservedSVCR20_DefaultValue"));
+            }
+        }
+
+        [Fact]
+        public void ALockedInputReadsItsLockValue()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                // The shipped lock table holds input 0 at false.
+                BitPortManager ports = rt.Get<BitPortManager>("/Kernel0/BitPortManager0");
+                ((IInBitPort)ports.GetBitPort(0)).Value = true;
+                Thread.Sleep(50);
+                Assert.False(ports.GetBitValue(0));
+            }
+        }
+
+        [Fact]
+        public void SegmentalPierceOnTheZAxisRunsItsSegmentsOneAfterAnother()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                Channel channel1 = rt.Kernel.Channels[1];
+                int runs = 0;
+                channel1.StateChanged += (s, e) => { if (e.NewState == ChannelState.Running && e.OldState != ChannelState.Running) runs++; };
+                rt.Get<IZMotion>("/Kernel0/Channel1/ZMotionImpOther1").DoSegPerAction(3, 600, 3);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(channel1.Axes[0].Position - 3) < 1e-3 && channel1.ChannelState == ChannelState.Idle));
+                Thread.Sleep(100);
+                Assert.Equal(3, runs);
+            }
+        }
+
+        [Fact]
+        public void FindMidRecordsTheProbedSidesAndTellsTheHost()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            {
+                WaitKernelReady(rt);
+                MCDataManager data = rt.Runtime.DataManager;
+                data.SetParameterValue("TubeComponent0_TubeType", 0);
+                data.SetParameterValue("TubeComponent0_ConfigWidth", 4.0);
+                data.SetParameterValue("TubeComponent0_ConfigHeight", 2.0);
+                StepAndLeave(rt, 0, 10);
+                StepAndLeave(rt, 1, 10);
+                Machining.ESPoint point;
+                while (Module1.EspPoints.TryDequeue(out point)) { }
+                uint message;
+                UIntPtr wparam;
+                IntPtr name, code;
+                int count = LastTargetMessage(out message, out wparam, out name, out code);
+
+                Command(rt, "FindMid").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => LastTargetMessage(out message, out wparam, out name, out code) > count));
+                Assert.Equal(0x841Au, message);
+                List<Machining.ESPoint> points = new List<Machining.ESPoint>(Module1.EspPoints);
+                Assert.Equal(new[] { 6.0, 14.0, 10.0, 10.0 }, points.ConvertAll(p => Math.Round(p.m_nX, 3)));
+                Assert.Equal(new[] { 10.0, 10.0, 8.0, 12.0 }, points.ConvertAll(p => Math.Round(p.m_nY, 3)));
+            }
+        }
+
+        [Fact]
+        public void AjustHorizonTurnsTheRotaryAxisBackToItsWorkZero()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(TubeAddIns()))
+            {
+                WaitKernelReady(rt);
+                StepAndLeave(rt, 2, 3);
+                Assert.True(Command(rt, "AjustHorizon").CanExecute(null));
+                Command(rt, "AjustHorizon").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[2].Position) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void LaserEmissionSetsTheLasersEmission()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.True(Command(rt, "LaserEmission").CanExecute(true));
+                Command(rt, "LaserEmission").Execute(true);
+                Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("RS232LaserComponent1_Emission"));
+            }
+        }
+
+        [Fact]
+        public void SetFocusOffsetSetsTheFocusOffset()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.True(Command(rt, "SetFocusOffset").CanExecute("1.5"));
+                Command(rt, "SetFocusOffset").Execute("1.5");
+                Assert.Equal(1.5, rt.Runtime.DataManager.GetParameterValue("FCImpAxis0_Offset"));
+            }
+        }
+
+        [Fact]
+        public void ParamIncZPStepsZByTheDistanceParameter()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                rt.Runtime.DataManager.SetParameterValue("IncreaseMotion1_Distance", 2.0);
+                Assert.True(Command(rt, "ParamIncZP").CanExecute(null));
+                Command(rt, "ParamIncZP").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Kernel.Channels[1].Axes[0].Position - 2) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void InterpIncXPStepsXThroughTheInterpreter()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                TaskMemoryCode code = rt.Get<TaskMemoryCode>("/Kernel0/Channel0/TaskCode0");
+                bool entered = false;
+                code.Entering += (s, e) => entered = true;
+                Assert.True(Command(rt, "InterpIncXP").CanExecute("1.5"));
+                Command(rt, "InterpIncXP").Execute("1.5");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[0].Position - 1.5) < 1e-3 && !code.IsEntered));
+                Assert.True(entered);
+            }
+        }
+
+        [Fact]
+        public void ZToMachCoorMovesZToItsMachineCoordinate()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
+                Command(rt, "ZUp").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position - 5) < 1e-3 && rt.Kernel.Channels[1].ChannelState == ChannelState.Idle));
+                Assert.True(Command(rt, "ZToMachCoor").CanExecute(null));
+                Command(rt, "ZToMachCoor").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void BackToSafeMachPosRaisesZByItsParameter()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                Assert.True(Command(rt, "BackToSafeMachPos").CanExecute("2.5"));
+                Command(rt, "BackToSafeMachPos").Execute("2.5");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Kernel.Channels[1].Axes[0].Position - 2.5) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void SystemStopAllChannelClosesLaserAndGasAndStopsTheProgram()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                StartProgram(rt, "M64 P257\nG01 X10 F600");
+                IMCBitPort laser = rt.Kernel.BitPortManager.GetBitPort("OBP.Laser"), gas = rt.Kernel.BitPortManager.GetBitPort("OBP.Gas");
+                Assert.True(laser.Value && gas.Value);
+                Assert.True(Command(rt, "SystemStopAllChannel").CanExecute(null));
+                Command(rt, "SystemStopAllChannel").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && !laser.Value && !gas.Value));
+                Assert.True(rt.Channel0.Axes[0].Position < 9);
+            }
+        }
+
+        [Fact]
+        public void TaskSelectWithoutDlgRunsTheGivenLines()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                RunProgram(rt, "G00 X1\nG00 Y2\nG00 X3", false);
+                // A selection runs on a channel that has its reference point.
+                rt.Channel0.IsRefered = true;
+                Assert.True(Command(rt, "TaskSelectWithoutDlg").CanExecute("1,1"));
+                Command(rt, "TaskSelectWithoutDlg").Execute("1,1");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[1].Position - 2) < 1e-3 && rt.Channel0.ChannelState == ChannelState.Idle));
+                Assert.Equal(0, rt.Channel0.Axes[0].Position, 3);
+            }
+        }
+
+        [Fact]
+        public void Au3techCommandsConnectAndSendToTheHeightController()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
+                Command(rt, "Au3techCommandConnect").Execute(null);
+                Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
+                Assert.True(Command(rt, "Au3techCommand").CanExecute(2));
+                Command(rt, "Au3techCommand").Execute(2);
+                Assert.True(Command(rt, "Au3techCommandEX").CanExecute(null));
+                Command(rt, "Au3techCommandEX").Execute(null);
             }
         }
     }

@@ -32,12 +32,16 @@ namespace NcEditor
         }
 
         /// <summary>
-        /// 经存储代码运动（引用 "TaskMotion"）运行找中心的代码
+        /// 经存储代码运动（引用 "TaskMotion"）运行当前管体类型的找中心代码：Codes 以 "|" 分隔各管体类型
+        /// （0、1、2…）的代码，超出的类型和没有管体类型参数时取第一段
         /// </summary>
         public override void Execute(Object parameter_)
         {
+            String[] arrayCodes = m_strCodes.Split('|');
+            IParameterNode pTubeType = MCRuntime.Instance.DataManager.GetParaemterNode(m_strKeyOfTubeType);
+            int nTubeType = (pTubeType != null) ? Convert.ToInt32(pTubeType.Value) : 0;
             TaskMemoryCode pCodeMotion = MCRefComponentManager.GetComponent<TaskMemoryCode>("TaskMotion");
-            pCodeMotion.MemoryCode = m_strCodes;
+            pCodeMotion.MemoryCode = arrayCodes[(nTubeType >= 0 && nTubeType < arrayCodes.Length) ? nTubeType : 0];
             pCodeMotion.Enter();
         }
         #endregion

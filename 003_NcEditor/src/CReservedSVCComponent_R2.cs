@@ -84,8 +84,9 @@ namespace NcEditor
             base.Initialize();
             m_AnalogPort1 = RefComponentManager.GetComponent<AnalogPort>("AnalogPort");
             m_pRefBitPort = RefBitPortManager.GetBitPort("RefBitPort");
-            // 三个比例阀（空气、氮气、氧气）的编号 1..3 依次对应构建的前三个实例
-            Array.Resize(ref m_arrayInstances, (m_arrayInstances == null ? 0 : m_arrayInstances.Length) + 1);
+            // 三个比例阀（空气、氮气、氧气）的编号 1..3 依次对应本内核构建的前三个实例（先前内核的实例不算）
+            m_arrayInstances = Array.FindAll(m_arrayInstances ?? new CReservedSVCComponent_R2[0], pInstance => pInstance.Owner == Owner);
+            Array.Resize(ref m_arrayInstances, m_arrayInstances.Length + 1);
             m_arrayInstances[m_arrayInstances.Length - 1] = this;
             ParameterCategoryNode nodeParameter = MCRuntime.Instance.DataManager.Parameter.Create(Name);
             nodeParameter.CreateParamterNode<double>("Value", ParameterUnit.None, GetReservedSVC, SetReservedSVC, InitializeReservedSVC, null, null);

@@ -265,7 +265,7 @@ namespace NcEditor
             MoveGivenDis(nHeight_, nTime_ > 0 ? System.Math.Abs(nHeight_) * 1000 / nTime_ : INVALID_VALUE);
         }
 
-        // 分段穿孔：高度和时间平分为若干段，各段速度相同，一段走完再走下一段（定时器中接续）
+        // 分段穿孔：高度和时间平分为若干段，各段速度相同，一段走完（切段使能）再走下一段（定时器中接续）
         public virtual void DoSegPerAction(double nHeight_, int nTime_, int nSegments_)
         {
             int nSegments = nSegments_ > 1 ? nSegments_ : 1;
@@ -283,7 +283,7 @@ namespace NcEditor
         /// </summary>
         protected void OnMmTimerElapsed(object sender_, EventArgs e_)
         {
-            if (m_nSegLeft > 0 && !m_pIncreaseMotion.IsBusy)
+            if (m_nSegLeft > 0 && m_bNextReady)
             {
                 m_nSegLeft = m_nSegLeft - 1;
                 MoveGivenDis(m_nSegDistance, m_nSegVelocity);
