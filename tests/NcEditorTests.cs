@@ -599,6 +599,39 @@ namespace Tests
             }
         }
 
+        /// <summary>The Z homing with its request, receding output and receding-ready input on ports of the shipped configuration.</summary>
+        private const string ZHoming = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel/Channel"">
+  <ZBackMachOrg Class=""NcEditor.CZBackMachOrgComponent, NcEditor"" ComponentName=""ZBackMachOrg1"" OwnerName=""Channel1"">
+    <RefComponents><RefComponent Name=""Axis"" Path=""/Kernel0/AxisZ"" /><RefComponent Name=""JogMotion"" Path=""/Kernel0/Channel1/JogMotion1"" /><RefComponent Name=""IncreaseMotion"" Path=""/Kernel0/Channel1/IncreaseMotion1"" /></RefComponents>
+    <RefBitPorts><RefBitPort Name=""ZBackOrg"" BitPort=""SBP.Start"" /><RefBitPort Name=""Receding"" BitPort=""OBP.ToolCW"" /><RefBitPort Name=""RecedingReady"" BitPort=""IBP.HandWheelX100"" /></RefBitPorts>
+  </ZBackMachOrg>
+</Path></AddIn>";
+
+        [Fact]
+        public void ZHomingJogsOnceRecedingIsReadyAndRestoresTheSpeedsAfter()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "ZHoming.addin", ZHoming } }))
+            {
+                WaitKernelReady(rt);
+                IMCBitPort request = rt.Kernel.BitPortManager.GetBitPort("SBP.Start"), receding = rt.Kernel.BitPortManager.GetBitPort("OBP.ToolCW");
+                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel1/JogMotion1");
+                AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
+                double velocity = jog.Velocity;
+
+                request.Value = true;
+                Assert.True(RuntimeFixture.WaitFor(() => receding.Value));
+                Thread.Sleep(100);
+                Assert.Equal(0, z.Position, 3);
+                jog.Velocity = velocity / 2;
+                ((IInBitPort)rt.Kernel.BitPortManager.GetBitPort("IBP.HandWheelX100")).Value = true;
+                Assert.True(RuntimeFixture.WaitFor(() => z.Position > 0.1));
+
+                request.Value = false;
+                Assert.True(RuntimeFixture.WaitFor(() => !receding.Value && !jog.IsEntered));
+                Assert.Equal(velocity, jog.Velocity);
+            }
+        }
+
         [Fact]
         public void FindMidRecordsTheProbedSidesAndTellsTheHost()
         {
