@@ -2,7 +2,7 @@
 // package registry here does not serve): CallMethodAction, which calls a method of an object when its trigger
 // fires, and ChangePropertyAction, which sets a property of an object. Only what the shipped pages use (the file
 // page hands its list's selection to the file browser and opens a folder or file on a double click; the parameter
-// page hands the grid's cell selection and edits to the parameter view).
+// page hands the grid's cell selection and edits to the parameter view; the tools page, the backups' selection).
 using System;
 using System.Reflection;
 using System.Windows;
@@ -11,7 +11,7 @@ using System.Windows.Interactivity;
 namespace Microsoft.Expression.Interactivity.Core
 {
     /// <summary>
-    /// Calls the public method MethodName of TargetObject (the element's data context when not set): a method
+    /// Calls the public method MethodName of TargetObject (the element when not set): a method
     /// without parameters, or one of (object sender, EventArgs e) whose second parameter takes the trigger's
     /// argument; the sender is the element.
     /// </summary>
@@ -37,11 +37,7 @@ namespace Microsoft.Expression.Interactivity.Core
 
         protected override void Invoke(object parameter)
         {
-            object target = TargetObject ?? DataContextOf(AssociatedObject);
-            if (target == null || string.IsNullOrEmpty(MethodName))
-            {
-                return;
-            }
+            object target = TargetObject ?? AssociatedObject;
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (method.Name != MethodName || method.ReturnType != typeof(void))
@@ -63,15 +59,9 @@ namespace Microsoft.Expression.Interactivity.Core
             }
             throw new ArgumentException(target.GetType().Name + " has no method " + MethodName + " to call.");
         }
-
-        internal static object DataContextOf(DependencyObject element)
-        {
-            FrameworkElement frameworkElement = element as FrameworkElement;
-            return frameworkElement == null ? null : frameworkElement.DataContext;
-        }
     }
 
-    /// <summary>Sets the public property PropertyName of TargetObject (the element's data context when not set) to Value.</summary>
+    /// <summary>Sets the public property PropertyName of TargetObject (the element when not set) to Value.</summary>
     public class ChangePropertyAction : TriggerAction<DependencyObject>
     {
         public static readonly DependencyProperty TargetObjectProperty =
@@ -103,11 +93,7 @@ namespace Microsoft.Expression.Interactivity.Core
 
         protected override void Invoke(object parameter)
         {
-            object target = TargetObject ?? CallMethodAction.DataContextOf(AssociatedObject);
-            if (target == null || string.IsNullOrEmpty(PropertyName))
-            {
-                return;
-            }
+            object target = TargetObject ?? AssociatedObject;
             PropertyInfo property = target.GetType().GetProperty(PropertyName, BindingFlags.Public | BindingFlags.Instance);
             if (property == null || !property.CanWrite)
             {

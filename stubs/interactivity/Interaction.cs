@@ -1,8 +1,8 @@
 // Stand-in for System.Windows.Interactivity (a behaviours library the package registry here does not serve):
 // behaviours and trigger actions that attach to an element, the attached collections Interaction.Behaviors
 // and Interaction.Triggers that XAML fills, and an EventTrigger that invokes its actions when an event of
-// the element is raised. Only what 006 and its pages use (the file page's and the parameter page's event
-// triggers).
+// the element is raised. Only what 006 and its pages use (the event triggers of the file, parameter and tools
+// pages).
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -164,11 +164,6 @@ namespace System.Windows.Interactivity
         public EventTrigger()
         {
             EventName = "Loaded";
-        }
-
-        public EventTrigger(string eventName)
-        {
-            EventName = eventName;
         }
 
         public string EventName { get; set; }
