@@ -194,7 +194,7 @@ namespace Bravevia.MotionControl.Core
             Directory.CreateDirectory(StartupSetting.UserDirectory);
             Directory.CreateDirectory(StartupSetting.DataDirectory);
             Mutex = new Mutex(true, "Bravevia.MotionControl.Runtime");
-            // 语言：程序资源所有的语言（中性资源为中文），用户选定的语言在其中时生效；语言对整个进程只初始化一次
+            // 语言：中文（中性资源）和英文（没有英文资源，文字仍取中性资源），用户选定的语言在其中时生效；语言对整个进程只初始化一次
             if (LocalizedCulture.Cultures == null)
             {
                 LocalizedCulture.Initialize(new StringCollection { "zh-CN", "en-US" }, "zh-CN", AppDomain.CurrentDomain, StartupSetting.DataDirectory);
