@@ -114,7 +114,7 @@ namespace NcEditor
         public override unsafe void Configure()
         {
             FnapConfigureUart uart = default(FnapConfigureUart);
-            FnapHeader.Initialize(out uart.Header, sizeof(FnapConfigureUart), 0, "RS232", "FnapConfigureUart");
+            FnapHeader.Initialize(out uart.Header, sizeof(FnapConfigureUart), sizeof(FnapConfigureUart), "RS232", "FnapConfigureUart");
             if (base.Owner.Device.DeviceIOControl(&uart.Header) && uart.pTxFifo != null && uart.pRxFifo != null)
             {
                 this.m_pTxFifoR0 = (CRS232RingBuffer_R0*)uart.pTxFifo;

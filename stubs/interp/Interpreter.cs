@@ -10,7 +10,8 @@
 //                       absolute again). X, Y and Z are the channel's first, second and third axis,
 //                       but an axis described X, Y or Z (the engine data's channel tells) takes that
 //                       letter, which then moves no other axis: Channel1's only axis, Z, moves by Z and
-//                       not by X. A move is planned with the speeds and accelerations of ProcessData (G00: SpeedG00 and AccG00; G01: the programmed F in mm/min, or
+//                       not by X. A move is planned with the speeds and accelerations of ProcessData
+//                       (G00: SpeedG00 and AccG00; G01: the programmed F in mm/min, or
 //                       SpeedGxx when no F was given or the velocity assignment is "Default" (1), and
 //                       AccGxx): a trapezoidal speed profile cut into one frame per hardware cycle, each
 //                       frame carrying every axis' displacement, the last frame ending exactly on the
