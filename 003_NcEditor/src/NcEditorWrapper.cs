@@ -496,19 +496,9 @@ namespace NcEditor
         {
             IJogMotion pJogMotion = GetJogMotion();
 
-            if (pJogMotion == null)
+            if (pJogMotion == null || this.m_nDir == 0)
             {
-                return;
-            }
-
-            if (this.m_nDir == 0)
-            {
-                pJogMotion.RunAxis(Direction.Undefined, this.m_nAxis);
-                return;
-            }
-
-            if (!pJogMotion.IsEntered && !pJogMotion.Enter())
-            {
+                base.Execute(parameter_);
                 return;
             }
 
@@ -524,7 +514,7 @@ namespace NcEditor
             }
 
             pJogMotion.Velocity = m_bExchange ? m_nManuSpeedLow : m_nManuSpeedHigh;
-            pJogMotion.RunAxis((Direction)this.m_nDir, this.m_nAxis);
+            base.Execute(parameter_);
         }
 
         /// <summary>
