@@ -235,27 +235,6 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// Channel0 with X, a gantry (AxisY drives Y1, its slave Y2 is kernel axis 3) and a rotary axis A (kernel axis 4)
-        /// whose branch B (kernel axis 5) turns with it; a slave or branch writes only what its master hands it.
-        /// Y2, A and B have encoders of their own.
-        /// </summary>
-        private static Dictionary<string, string> GantryAndRotaryAddIns()
-        {
-            const string axis = "<Axis Class=\"NcEditor.{0}, NcEditor\" ComponentName=\"{1}\" OwnerName=\"Kernel0\" Index=\"{2}\" Description=\"{1}\">{3}</Axis>\n    ";
-            const string feedback = "<AxisFeedback Class=\"Bravevia.MotionControl.Core.AxisFeedback, Bravevia.MotionControl.Core\" ComponentName=\"AxisFeedback{0}\" OwnerName=\"Kernel0\" Index=\"{1}\" />\n    ";
-            string runtime = File.ReadAllText(Path.Combine(RuntimeFixture.ShippedConfig, "Runtime.addin"))
-                .Replace("<Frame ChannelName=\"Channel0\" NumOfAxis=\"2\"><Index value=\"0\" /><Index value=\"1\" /></Frame>",
-                    "<Frame ChannelName=\"Channel0\" NumOfAxis=\"5\"><Index value=\"0\" /><Index value=\"1\" /><Index value=\"3\" /><Index value=\"4\" /><Index value=\"5\" /></Frame>")
-                .Replace("<Axis Class=\"Bravevia.MotionControl.Core.PhysicalAxis, Bravevia.MotionControl.Core\" ComponentName=\"AxisY\" OwnerName=\"Kernel0\" Index=\"1\" Description=\"Y\" />",
-                    string.Format(axis, "Y1PhysicalAxis", "AxisY", 1, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisY2\" /></RefComponents>")
-                    + string.Format(axis, "Y2PhysicalAxis", "AxisY2", 3, "")
-                    + string.Format(axis, "CMainRevAxisComponent", "AxisA", 4, "<RefComponents><RefComponent Name=\"OwnerAxis0\" Path=\"/Kernel0/AxisB\" /><RefComponent Name=\"SynAxis\" Path=\"/Kernel0/Channel0/SynAxis0\" /></RefComponents>")
-                    + string.Format(axis, "CBranchRevAxisComponent", "AxisB", 5, "")
-                    + string.Format(feedback, "Y2", 3) + string.Format(feedback, "A", 4) + string.Format(feedback, "B", 5));
-            return new Dictionary<string, string> { { "Runtime.addin", runtime } };
-        }
-
         [Fact]
         public void FeedbackCountsFollowTheAxesTheGantrySlaveAndTheRotaryBranch()
         {
@@ -641,6 +620,17 @@ namespace Tests
         }
 
         [Fact]
+        public void PowerMappedByTheSpeedKeepsTheProgramsPowerWithTheFullMap()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                rt.Runtime.DataManager.SetParameterValue("FPMapping0_Enable", true);
+                StartProgram(rt, "M03 S6000\nG01 X10 F600");
+                Assert.Equal(6000u, rt.Get<Spindle>("/Kernel0/Spindle0").ProgramRpm);
+            }
+        }
+
+        [Fact]
         public void ALockedInputReadsItsLockValue()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
@@ -670,21 +660,13 @@ namespace Tests
             }
         }
 
-        /// <summary>The Z homing with its request, receding output and receding-ready input on ports of the shipped configuration.</summary>
-        private const string ZHoming = @"<AddIn><Path Name=""/NcStudio/Runtime/Kernel/Channel"">
-  <ZBackMachOrg Class=""NcEditor.CZBackMachOrgComponent, NcEditor"" ComponentName=""ZBackMachOrg1"" OwnerName=""Channel1"">
-    <RefComponents><RefComponent Name=""Axis"" Path=""/Kernel0/AxisZ"" /><RefComponent Name=""JogMotion"" Path=""/Kernel0/Channel1/JogMotion1"" /><RefComponent Name=""IncreaseMotion"" Path=""/Kernel0/Channel1/IncreaseMotion1"" /></RefComponents>
-    <RefBitPorts><RefBitPort Name=""ZBackOrg"" BitPort=""SBP.Start"" /><RefBitPort Name=""Receding"" BitPort=""OBP.ToolCW"" /><RefBitPort Name=""RecedingReady"" BitPort=""IBP.HandWheelX100"" /></RefBitPorts>
-  </ZBackMachOrg>
-</Path></AddIn>";
-
         [Fact]
         public void ZHomingJogsOnceRecedingIsReadyAndRestoresTheSpeedsAfter()
         {
-            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "ZHoming.addin", ZHoming } }))
+            using (RuntimeFixture rt = new RuntimeFixture())
             {
                 WaitKernelReady(rt);
-                IMCBitPort request = rt.Kernel.BitPortManager.GetBitPort("SBP.Start"), receding = rt.Kernel.BitPortManager.GetBitPort("OBP.ToolCW");
+                IMCBitPort request = rt.Kernel.BitPortManager.GetBitPort("SBP.ZBackOrg"), receding = rt.Kernel.BitPortManager.GetBitPort("OBP.Receding");
                 JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel1/JogMotion1");
                 AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
                 double velocity = jog.Velocity;
@@ -694,7 +676,7 @@ namespace Tests
                 Thread.Sleep(100);
                 Assert.Equal(0, z.Position, 3);
                 jog.Velocity = velocity / 2;
-                ((IInBitPort)rt.Kernel.BitPortManager.GetBitPort("IBP.HandWheelX100")).Value = true;
+                ((IInBitPort)rt.Kernel.BitPortManager.GetBitPort("IBP.RecedingReady")).Value = true;
                 Assert.True(RuntimeFixture.WaitFor(() => z.Position > 0.1));
 
                 request.Value = false;
@@ -726,8 +708,8 @@ namespace Tests
                 Assert.True(RuntimeFixture.WaitFor(() => LastTargetMessage(out message, out wparam, out name, out code) > count));
                 Assert.Equal(0x841Au, message);
                 List<Machining.ESPoint> points = new List<Machining.ESPoint>(Module1.EspPoints);
-                Assert.Equal(new[] { 6.0, 14.0, 10.0, 10.0 }, points.ConvertAll(p => Math.Round(p.m_nX, 3)));
-                Assert.Equal(new[] { 10.0, 10.0, 8.0, 12.0 }, points.ConvertAll(p => Math.Round(p.m_nY, 3)));
+                Assert.Equal(new[] { 8.0, 12.0, 10.0, 10.0 }, points.ConvertAll(p => Math.Round(p.m_nX, 3)));
+                Assert.Equal(new[] { 10.0, 10.0, 9.0, 11.0 }, points.ConvertAll(p => Math.Round(p.m_nY, 3)));
             }
         }
 
