@@ -612,10 +612,18 @@ namespace Tests
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
+                // Valves 1 to 3 are the kernel's R2 reserved values ReservedSVCR20..22.
                 MCDataManager data = rt.Runtime.DataManager;
-                Assert.Equal(0.0, data.GetParameterValue("ReservedSVCR20_DefaultValue"));
-                data.SetParameterValue("ReservedSVCR20_AirProportioningValve", 1);
-                Assert.Equal(data.GetParameterValue("ReservedSVCR20_DefaultReservedUI"), data.GetParameterValue("ReservedSVCR20_DefaultValue"));
+                data.SetParameterValue("ReservedSVCR20_MaxValue", 5.0);
+                data.SetParameterValue("ReservedSVCR20_Value", 5.0);
+                data.SetParameterValue("ReservedSVCR20_DefaultReservedUI", 2.0);
+                data.SetParameterValue("ReservedSVCR20_NitrogenProportioningValve", 2);
+                data.SetParameterValue("ReservedSVCR20_OxygenProportioningValve", 3);
+                Func<string, object> value = name => data.GetParameterValue(name + "_DefaultValue");
+                Assert.Equal(new object[] { 0.0, 2.0, 2.0 }, new[] { value("ReservedSVCR20"), value("ReservedSVCR21"), value("ReservedSVCR22") });
+                data.SetParameterValue("ReservedSVCR20_OxygenProportioningValve", 0);
+                data.SetParameterValue("ReservedSVCR20_DefaultReservedUI", 1.0);
+                Assert.Equal(new object[] { 0.0, 1.0, 0.0 }, new[] { value("ReservedSVCR20"), value("ReservedSVCR21"), value("ReservedSVCR22") });
             }
         }
 

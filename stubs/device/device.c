@@ -75,7 +75,7 @@ typedef struct {
 typedef struct { char name[24]; Bitset *value, *filter; Bitset polarity, testMap, testMask; uint32_t address[32];
                  Bitset pins, shown; int atRest; } InPort;
 typedef struct { char name[24]; Bitset *value; uint32_t address[32]; } OutPort;
-typedef struct { char name[24]; int32_t *cell; } Cell;  /* counters, hand wheel, analog ports, feedback */
+typedef struct { char name[36]; int32_t *cell; } Cell;  /* counters, hand wheel, analog ports, feedback */
 
 typedef struct {
     pthread_mutex_t lock;
@@ -135,10 +135,10 @@ static Channel *channel_by_name(Device *d, const char *name, int create)
 static int32_t *cell(Device *d, const char *name)
 {
     for (int i = 0; i < d->ncells; i++)
-        if (strncmp(d->cells[i].name, name, 23) == 0) return d->cells[i].cell;
+        if (strncmp(d->cells[i].name, name, 35) == 0) return d->cells[i].cell;
     if (d->ncells == MAX_ITEMS * 4) return NULL;
     Cell *c = &d->cells[d->ncells++];
-    strncpy(c->name, name, 23);
+    strncpy(c->name, name, 35);
     c->cell = alloc(64);
     return c->cell;
 }
@@ -599,7 +599,8 @@ static int extras_execute(Device *d, FnapHeader *h)
 /* ---- packet FIFOs ----
  * FnapConfigurePacketFifo binds a component's down and up byte rings (the channel FIFO layout; a packet's
  * byte 1 is its length). The board takes the packets written down each cycle; no follower answers them, so
- * nothing comes up. FnapWritePackage (the follower's parameter and table packages) is accepted. */
+ * nothing comes up. FnapWritePackage (the follower's parameter and table packages) is accepted. The rings are
+ * kept by name, for the device that configured them last, as the UART's are. */
 
 typedef struct { FnapHeader Header; ChannelRing *down, *up; } FnapConfigurePacketFifo;
 static struct { Device *d; char name[24]; ChannelRing *down, *up; } packetFifos[MAX_ITEMS];
@@ -611,14 +612,15 @@ static int packets_execute(Device *d, FnapHeader *h)
     if (!is(h, "FnapConfigurePacketFifo")) return -1;
     if (!expect(h, sizeof(FnapConfigurePacketFifo))) return 0;
     int i = 0;
-    while (i < npacketFifos && (packetFifos[i].d != d || strncmp(packetFifos[i].name, h->Component, 23) != 0)) i++;
+    while (i < npacketFifos && strncmp(packetFifos[i].name, h->Component, 23) != 0) i++;
     if (i == npacketFifos) {
         if (i == MAX_ITEMS) return 0;
-        packetFifos[i].d = d;
         strncpy(packetFifos[i].name, h->Component, 23);
         packetFifos[i].down = channel_ring(); packetFifos[i].up = channel_ring();
         __atomic_store_n(&npacketFifos, i + 1, __ATOMIC_RELEASE);
     }
+    packetFifos[i].d = d;  /* the device that configures it last owns it, with empty rings */
+    packetFifos[i].down->WriteIndex = packetFifos[i].down->ReadIndex = packetFifos[i].up->WriteIndex = packetFifos[i].up->ReadIndex = 0;
     ((FnapConfigurePacketFifo *)h)->down = packetFifos[i].down; ((FnapConfigurePacketFifo *)h)->up = packetFifos[i].up;
     return 1;
 }
@@ -848,7 +850,7 @@ static int execute(Device *d, FnapHeader *h)
     if (is(h, "FnapConfigureAnalogPort") || is(h, "FnapConfigureShareCounter")
         || is(h, "FnapConfigureHandWheel") || is(h, "FnapConfigureCounter")) {
         char key[64];
-        snprintf(key, sizeof key, "%.12s%.11s", h->Command + 4, h->Component);
+        snprintf(key, sizeof key, "%.12s%.23s", h->Command + 4, h->Component);
         int32_t *p = cell(d, key);
         if (!p) return 0;
         if (is(h, "FnapConfigureShareCounter")) {
