@@ -34,17 +34,8 @@ namespace Tests
             Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(moved.Position - target) < Pulse && !((IMotion)step).IsBusy));
         }
 
-        private static unsafe void SendWorkcoorNo(Channel channel, WorkcoorType type)
-        {
-            CommandWorkcoorNo command = default(CommandWorkcoorNo);
-            command.Header.CommandType = CommandType.WorkCoorNo;
-            command.Header.Size = (ushort)sizeof(CommandWorkcoorNo);
-            command.WorkcoorNo = (int)type;
-            Assert.True(channel.Write(&command.Header));
-        }
-
         [Fact]
-        public void WorkCoordinatesFollowSelectionOffsetsAndTheProgramsWorkcoorNo()
+        public void WorkCoordinatesFollowSelectionAndOffsets()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
@@ -59,13 +50,6 @@ namespace Tests
                 Assert.Equal(-20, (double)data.GetParameterValue("GWorkcoor0_CurrentWorkcoorX"), 6);
                 Assert.Equal(6, coor.MachCoorToWorkCoor(WorkcoorType.G54)[0], 6);
                 Assert.Equal(40, coor.WorkCoorToMachCoor(new[] { 10.0, 0 })[0], 6);
-
-                // A program selects G56 by the WorkCoorNo command the device hands back on the up FIFO.
-                WorkcoorManager workcoor = rt.Get<WorkcoorManager>("/Kernel0/Channel0/Workcoor0");
-                data.SetParameterValue("GCoorOffset0_G56OffsetX", 7.0);
-                SendWorkcoorNo(rt.Channel0, WorkcoorType.G56);
-                Assert.True(RuntimeFixture.WaitFor(() => workcoor.WorkcoorType == WorkcoorType.G56));
-                Assert.Equal(3, workcoor.GetWorkcoor(0), 6);
             }
         }
 

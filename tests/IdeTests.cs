@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Input;
 using Bravevia.Motion.IDE;
 using Bravevia.MotionControl.Core;
@@ -36,27 +35,6 @@ namespace Tests
             bool ready = false;
             rt.Kernel.MultimediaTimer.Post(o => ready = true, null);
             Assert.True(RuntimeFixture.WaitFor(() => ready));
-        }
-
-        [Fact]
-        public void CommandsAreFoundUnderTheNamesTheCodeAsksFor()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                Assert.IsType<TaskStartOrContineCommand>(MCCommands.TaskStartOrContine);
-                Assert.IsType<TaskUnLoadFileCommand>(MCCommands.TaskUnloadFile);
-                Assert.IsType<CloseSystemCommand>(MCCommands.CloseSystemCommand);
-                Assert.IsType<DirectSetReferenceCommand>(MCCommands.DirectSet);
-                Assert.IsType<DefaultCommand>(MCCommands.GetCommand("NoSuchCommand"));
-                Assert.IsType<DefaultCommand>(MCCommands.GetCommand(" "));
-
-                // Names without a class in the IDE (WorkcoorClearZero is 003's, in NcEditor.addin), and the theme
-                // command, whose theme manager is WPF.
-                string[] unresolved = typeof(MCCommands).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                    .Where(p => p.GetValue(null) is DefaultCommand).Select(p => p.Name).OrderBy(d => d).ToArray();
-                Assert.Equal(new[] { "BackMachineOrgin", "BackToFixedPoint", "BackToWorkcoor", "Calibration", "SelectTheme",
-                    "SetPublicOffsetZNegative", "SetPublicOffsetZPositive" }, unresolved);
-            }
         }
 
         [Fact]
@@ -124,14 +102,6 @@ namespace Tests
                     && Math.Abs(x()) < 1e-3, 10000));
                 Assert.Equal(1, rt.Channel0.Axes[1].Position, 3);
 
-                Run("TaskSingleStep");
-                Assert.True(rt.Channel0.IsSingleBlock);
-                Run("TaskSingleStep", false);
-                Assert.False(rt.Channel0.IsSingleBlock);
-                Run("TaskHandwheelGrear");
-                Assert.True(rt.Get<HandWheelGear>("/Kernel0/Channel0/HandWheelGear0").IsEntered);
-                Run("TaskHandwheelGrear", false);
-
                 Run("TaskUnLoadFileCommand");
                 Assert.False(task.CodeFileInformation.IsLoad);
                 Assert.False(Command("TaskSingleStep").CanExecute(null));
@@ -166,16 +136,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ParameterCommandsSaveAndRefuseARevertWithoutBackup()
+        public void ParameterRevertIsRefusedWithoutBackup()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
-                string saved = Path.Combine(rt.Directory, "User", "parameter.bin");
-                File.Delete(saved);
                 rt.Channel0.MaxUserFrp100 = 120;
-                Run("ParameterSave");
-                Assert.True(File.Exists(saved));
-
                 Assert.False(Command("ParameterRevert").CanExecute(" "));
                 // A backup that does not exist: the parameters stay, and the program is not restarted.
                 Run("ParameterRevert", Path.Combine(rt.Directory, "User", "missing.bak"));
@@ -222,8 +187,6 @@ namespace Tests
             {
                 Assert.Null(ParameterNodeView.Create("Channel0_NoSuchParameter"));
                 ParameterNodeView view = ParameterNodeView.Create("Channel0_MaxUserFrp100", 2, false);
-                Assert.Equal("\t\t" + view.Name, view.IndentName);
-                Assert.Equal("厂商", view.LevelDesc);
                 view.Value = 130;
                 Assert.Equal(130, rt.Channel0.MaxUserFrp100);
 

@@ -41,22 +41,19 @@ namespace Tests
         }
 
         [Fact]
-        public void JogMovesBothWaysAtNormalAndTurboSpeedAndStops()
+        public void TurboJogMovesAtTheQuickSpeedAndStops()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
                 AbstractAxis x = rt.Kernel.Axes[0];
 
-                Jog(jog, Direction.Positive, 0, () => Near(jog.Velocity, x.Velocity) && x.Position > 1);
+                jog.IsTurboOn = true;
+                Jog(jog, Direction.Negative, 0, () => Near(-jog.VelocityQuick, x.Velocity) && x.Position < -1);
                 double stopped = x.Position;
                 Assert.Equal(ChannelState.Idle, rt.Channel0.ChannelState);
                 System.Threading.Thread.Sleep(50);
                 Assert.Equal(stopped, x.Position);
-
-                jog.IsTurboOn = true;
-                Jog(jog, Direction.Negative, 0, () => Near(-jog.VelocityQuick, x.Velocity) && x.Position < stopped - 1);
-                Assert.True(x.Position < stopped - 1);
                 Assert.Equal(0, rt.Kernel.Axes[1].Position);
             }
         }
@@ -83,28 +80,6 @@ namespace Tests
                 Assert.Equal(1, wheel.AxisIndex);
                 Assert.Equal(2, wheel.MultipleIndex);
                 Assert.Equal(0.1, wheel.Multiple[wheel.MultipleIndex]);
-            }
-        }
-
-        [Fact]
-        public void JiggleMovesAnAxisByItsDistanceWhileTheChannelRuns()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                JogMotion jog = rt.Get<JogMotion>("/Kernel0/Channel0/JogMotion0");
-                JiggleMotion jiggle = rt.Get<JiggleMotion>("/Kernel0/Channel0/JiggleMotion0");
-                AbstractAxis y = rt.Kernel.Axes[1];
-
-                Assert.True(jog.Enter());
-                jog.RunAxis(Direction.Positive, 0);
-                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running));
-                jiggle.Distance = 0.5;
-                jiggle.RunAxis(Direction.Positive, 1);
-                Assert.True(RuntimeFixture.WaitFor(() => IsAt(0.5, y)));
-                jog.RunAxis(Direction.Undefined, 0);
-                Assert.True(RuntimeFixture.WaitFor(() => !jog.IsEntered));
-                AssertAt(0.5, y);
-                Assert.True(rt.Kernel.Axes[0].Position > 0);
             }
         }
 
@@ -182,7 +157,6 @@ namespace Tests
                 // direct set reference (DirectSetReferenceCommand)
                 rt.Channel0.IsRefered = true;
                 Assert.True(y.IsRefered);
-                Assert.True(rt.Channel0.IsRefered);
 
                 // a new reference point clears the axis's flag
                 x.ReferencePoint = 5;

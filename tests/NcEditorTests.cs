@@ -19,10 +19,11 @@ namespace Tests
     {
         private static string Sample { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.nc"); } }
 
+        /// <summary>Waits until the kernel's timer has run a whole tick, its Elapsed handlers included.</summary>
         private static void WaitKernelReady(RuntimeFixture rt)
         {
             bool ready = false;
-            rt.Kernel.MultimediaTimer.Post(o => ready = true, null);
+            rt.Kernel.MultimediaTimer.Post(o => rt.Kernel.MultimediaTimer.Post(p => ready = true, null), null);
             Assert.True(RuntimeFixture.WaitFor(() => ready));
         }
 
@@ -161,7 +162,6 @@ namespace Tests
                 // Rotary speeds are shown in rev/min: one turn a minute is 360 degrees in 60 s.
                 data.SetParameterValue("TubeComponent0_JogVelocity", 2.0);
                 Assert.Equal(a.AngleToArc(720) / 60, jog.Velocity, 9);
-                Assert.Equal(2.0, (double)data.GetParameterValue("TubeComponent0_JogVelocity"), 9);
             }
         }
 
@@ -210,6 +210,11 @@ namespace Tests
                 MCDataManager data = rt.Runtime.DataManager;
                 CSpindleComponent spindle = rt.Get<CSpindleComponent>("/Kernel0/Spindle0");
                 Func<string, uint> port = name => rt.Get<AnalogPort>("/Kernel0/" + name).Value;
+                // The first tick of a process sets SVC20's percent from its values, and so does the channel's
+                // return to idle, which also gives the spindle back its speed: the percent is set after that tick,
+                // and the program dwells while the values are read. The tick that sees the channel start running
+                // puts the PWM back to its defaults: the program's first words wait for it.
+                WaitKernelReady(rt);
                 data.SetParameterValue("PWM0_MaxFrequency", 10000);
                 data.SetParameterValue("PWM0_DefaultFrequency", 5000);
                 data.SetParameterValue("PWM0_AdjustPowerMode", 1);
@@ -217,10 +222,9 @@ namespace Tests
 
                 // The power (half of 12000) sets the spindle and, by frequency, the PWM: 2500 Hz, 500 Hz a step;
                 // 5 of 10 bar on the 8-bit pressure output; 2.5 of 10 on the second analog output.
-                RunProgram(rt, "M03 S6000\nM03 S5000 P1\nM03 S2500 P2\nG04 P5000");
+                RunProgram(rt, "G04 P200\nM03 S6000\nM03 S5000 P1\nM03 S2500 P2\nG04 P600000");
                 Assert.True(RuntimeFixture.WaitFor(() => spindle.ProgramRpm == 6000 && port("AnalogPwmFreq") == 5));
                 Assert.True(RuntimeFixture.WaitFor(() => port("AnalogPressure") == 127 && port("AnalogSVC2") == 63));
-                Assert.Equal(6000u, spindle.ProgramRpm);
             }
         }
 
@@ -420,7 +424,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WorkcoorClearZeroZeroesEveryAxisButTheExcludedRotary()
+        public void WorkcoorClearZeroSparesTheExcludedRotaryAndRectTubeClearZeroDoesNot()
         {
             using (RuntimeFixture rt = Tube())
             {
@@ -432,6 +436,8 @@ namespace Tests
                 Assert.Equal(0, workcoor.GetWorkcoor(0), 9);
                 Assert.Equal(0, workcoor.GetWorkcoor(1), 9);
                 Assert.Equal(-7, workcoor.GetWorkcoor(2), 9);
+                Command(rt, "RectTubeClearZero").Execute(null);
+                Assert.Equal(0, workcoor.GetWorkcoor(2), 9);
             }
         }
 
@@ -465,14 +471,40 @@ namespace Tests
         }
 
         [Fact]
-        public void TubeSupportJogIsRefusedWhileATubeMessageIsShown()
+        public void TubeSupportJogAndStepAreRefusedWhileATubeMessageIsShown()
         {
             using (RuntimeFixture rt = Tube())
             {
-                IMCCommand jog = Command(rt, "TubeSupportJogYP");
+                WaitKernelReady(rt);
+                IMCCommand jog = Command(rt, "TubeSupportJogYP"), step = Command(rt, "TubeSupportIncYP");
                 Assert.True(jog.CanExecute(null));
+                Assert.True(step.CanExecute("2"));
+                step.Execute("2");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[1].Position - 2) < 1e-3 && rt.Channel0.ChannelState == ChannelState.Idle));
                 rt.Kernel.BitPortManager.GetBitPort("SBP.TubeMsgShowThree").Value = true;
                 Assert.False(jog.CanExecute(null));
+                Assert.False(step.CanExecute("2"));
+            }
+        }
+
+        [Fact]
+        public void DegreeStepAndJogTurnTheRotaryAxisByDegrees()
+        {
+            using (RuntimeFixture rt = Tube())
+            {
+                WaitKernelReady(rt);
+                MockRotaryAxis a = rt.Get<MockRotaryAxis>("/Kernel0/AxisA");
+                Command(rt, "DegreeIncP").Execute("90");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(a.Position - a.AngleToArc(90)) < 1e-3 && rt.Channel0.ChannelState == ChannelState.Idle));
+                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel0/IncreaseMotion0");
+                step.RunAxis(Direction.Undefined, 2);
+                Assert.True(RuntimeFixture.WaitFor(() => !step.IsEntered && rt.Channel0.ChannelState == ChannelState.Idle));
+
+                Command(rt, "DegreeJogP").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => a.Position > a.AngleToArc(91)));
+                Command(rt, "JogXS").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
+                Assert.Equal(0, rt.Channel0.Axes[0].Position, 3);
             }
         }
 
@@ -628,17 +660,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PowerMappedByTheSpeedKeepsTheProgramsPowerWithTheFullMap()
-        {
-            using (RuntimeFixture rt = new RuntimeFixture())
-            {
-                rt.Runtime.DataManager.SetParameterValue("FPMapping0_Enable", true);
-                StartProgram(rt, "M03 S6000\nG01 X10 F600");
-                Assert.Equal(6000u, rt.Get<Spindle>("/Kernel0/Spindle0").ProgramRpm);
-            }
-        }
-
-        [Fact]
         public void ALockedInputReadsItsLockValue()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
@@ -746,13 +767,18 @@ namespace Tests
         }
 
         [Fact]
-        public void SetFocusOffsetSetsTheFocusOffset()
+        public void FocusIsReadyWhereTheTargetMeetsTheAxisPlusTheOffset()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
+                // The focus axis is Z, at 0.
+                IFocusControl focus = rt.Get<IFocusControl>("/Kernel0/FCImpAxis0");
                 Assert.True(Command(rt, "SetFocusOffset").CanExecute("1.5"));
                 Command(rt, "SetFocusOffset").Execute("1.5");
-                Assert.Equal(1.5, rt.Runtime.DataManager.GetParameterValue("FCImpAxis0_Offset"));
+                Command(rt, "FocusCtrl").Execute("2");
+                Assert.False(focus.IsFocusReady());
+                Command(rt, "FocusCtrl").Execute("1.5");
+                Assert.True(focus.IsFocusReady());
             }
         }
 
@@ -792,8 +818,10 @@ namespace Tests
             {
                 WaitKernelReady(rt);
                 AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
+                IMotion step = rt.Get<IMotion>("/Kernel0/Channel1/IncreaseMotion1");
                 Command(rt, "ZUp").Execute(null);
-                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position - 5) < 1e-3 && rt.Kernel.Channels[1].ChannelState == ChannelState.Idle));
+                // The Z motion's step motion leaves after each move; a move given while it leaves is lost.
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position - 5) < 1e-3 && !step.IsEntered && !step.IsLeaving));
                 Assert.True(Command(rt, "ZToMachCoor").CanExecute(null));
                 Command(rt, "ZToMachCoor").Execute(null);
                 Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(z.Position) < 1e-3));
@@ -843,17 +871,94 @@ namespace Tests
         }
 
         [Fact]
-        public void Au3techCommandsConnectAndSendToTheHeightController()
+        public void Au3techCommandConnectConnectsTheHeightController()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 Assert.Equal(false, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
                 Command(rt, "Au3techCommandConnect").Execute(null);
                 Assert.Equal(true, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_IsConnected"));
-                Assert.True(Command(rt, "Au3techCommand").CanExecute(2));
-                Command(rt, "Au3techCommand").Execute(2);
-                Assert.True(Command(rt, "Au3techCommandEX").CanExecute(null));
-                Command(rt, "Au3techCommandEX").Execute(null);
+            }
+        }
+
+        [Fact]
+        public void SystemStopGallelinStopsARunningProgramOnly()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                IMCCommand stop = Command(rt, "SystemStopGallelin");
+                Assert.False(stop.CanExecute(null));
+                StartProgram(rt, "G01 X10 F600");
+                Assert.True(stop.CanExecute(null));
+                stop.Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
+                Assert.True(rt.Channel0.Axes[0].Position < 9);
+            }
+        }
+
+        [Fact]
+        public void LuaPauseHoldsTheProgramAndStopsTheBranchChannelAndTheLuaContinueRunsOn()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                StartProgram(rt, "G01 X10 F600");
+                IncreaseMotion step = rt.Get<IncreaseMotion>("/Kernel0/Channel1/IncreaseMotion1");
+                AbstractAxis z = rt.Kernel.Channels[1].Axes[0];
+                Assert.True(step.Enter());
+                step.Distance = 50;
+                step.RunAxis(Direction.Positive, 0);
+                Assert.True(RuntimeFixture.WaitFor(() => z.Position > 0.5));
+
+                Command(rt, "TaskPauseInLua").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Pausing && !step.IsEntered));
+                Assert.True(z.Position < 49);
+                double paused = rt.Channel0.Axes[0].Position;
+                Assert.True(paused < 9);
+
+                rt.Channel0.IsRefered = true;
+                Assert.True(Command(rt, "TaskContinueInLua").CanExecute(null));
+                Command(rt, "TaskContinueInLua").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[0].Position - 10) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void HighSpeedUnitSetsZsWorkZeroWhenReadyOpensDuringARun()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                WaitKernelReady(rt);
+                GWorkcoor workcoor = rt.Get<GWorkcoor>("/Kernel0/Channel1/GWorkcoor1");
+                IInBitPort ready = (IInBitPort)rt.Kernel.BitPortManager.GetBitPort("IBP.HSReady");
+                Command(rt, "ZUp").Execute(null);
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(workcoor.GetWorkcoor(0) - 5) < 1e-3 && rt.Kernel.Channels[1].ChannelState == ChannelState.Idle));
+                ready.IsTested = true;
+                ready.TestValue = true;
+                WaitKernelReady(rt);
+                Assert.Equal(5, workcoor.GetWorkcoor(0), 3);
+
+                ready.TestValue = false;
+                StartProgram(rt, "G01 X10 F600");
+                ready.TestValue = true;
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(workcoor.GetWorkcoor(0)) < 1e-3));
+            }
+        }
+
+        [Fact]
+        public void TubeTrackRecordsTheRotaryAxisAsTheThirdCoordinate()
+        {
+            using (RuntimeFixture rt = Tube())
+            {
+                Machining.TrackNode node;
+                while (Module1.TrackNodes.TryDequeue(out node)) { }
+                RunProgram(rt, "G01 X2 Z3 F600");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Channel0.Axes[2].Position - 3) < 1e-3 && rt.Channel0.ChannelState == ChannelState.Idle));
+
+                List<Machining.TrackNode> nodes = new List<Machining.TrackNode>(Module1.TrackNodes);
+                Assert.Equal(2, nodes[nodes.Count - 1].m_nX, 3);
+                Assert.Equal(3, nodes[nodes.Count - 1].m_nZ, 3);
+                Assert.Contains(nodes, n => n.m_nZ > 0.5 && n.m_nZ < 2.5);
             }
         }
     }

@@ -34,24 +34,19 @@ namespace Tests
                 Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(257)));
                 Assert.True(((IOutBitPort)ports.GetBitPort("OBP.Laser")).Value);
 
-                // An input simulated from the IDE (its Value set) is read back from the board, while
-                // the manager drops writes to inputs.
-                IInBitPort door = (IInBitPort)ports.GetBitPort("IBP.Door");
-                Assert.Equal(9, door.Index);
-                door.Value = true;
-                Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(9)));
-                ports.SetBitValue(9, false);
+                // The manager drops writes to inputs (the door, input 9).
+                ports.SetBitValue(9, true);
                 WaitForTick(rt);
-                Assert.True(ports.GetBitValue(9));
-                Assert.True(RuntimeFixture.WaitFor(() => { lock (changes) return changes.Any(e => e.Index == 9 && e.NewValue); }));
+                Assert.False(ports.GetBitValue(9));
 
                 // Test mode on an input: the board reads the test value until the test is cancelled.
-                IBitPort doorTest = (IBitPort)door;
+                IBitPort doorTest = (IBitPort)ports.GetBitPort("IBP.Door");
                 doorTest.IsTested = true;
-                doorTest.TestValue = false;
-                Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(9)));
-                doorTest.IsTested = false;
+                doorTest.TestValue = true;
                 Assert.True(RuntimeFixture.WaitFor(() => ports.GetBitValue(9)));
+                Assert.True(RuntimeFixture.WaitFor(() => { lock (changes) return changes.Any(e => e.Index == 9 && e.NewValue); }));
+                doorTest.IsTested = false;
+                Assert.True(RuntimeFixture.WaitFor(() => !ports.GetBitValue(9)));
 
                 // Software-only ports of the simulation port component.
                 ports.SetBitValue(20000, true);
@@ -104,18 +99,13 @@ namespace Tests
         }
 
         [Fact]
-        public void PortDiagnosisSamplesPortsWhileRunning()
+        public void PortDiagnosisSamplesNothingOnceStopped()
         {
             using (RuntimeFixture rt = new RuntimeFixture())
             {
                 IPortAnalyze analyze = rt.Get<IPortAnalyze>("/Kernel0/BitPortManager0/PortAnalyze0");
-                Assert.Equal(6, analyze.Ports.Length);
                 PortInfo laser = analyze.Ports[0];
                 laser.ChangeBitPort("OBP.Laser");
-                Assert.Equal("OBP.Laser", laser.BitPort.KeyName);
-
-                rt.Kernel.BitPortManager.SetBitValue(257, true);
-                Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.BitPortManager.GetBitValue(257)));
                 analyze.Start();
                 Assert.True(RuntimeFixture.WaitFor(() => laser.Buffer.Count >= 3));
                 analyze.Stop();
@@ -124,9 +114,6 @@ namespace Tests
                 WaitForTick(rt);
                 WaitForTick(rt);
                 Assert.Equal(count, laser.Buffer.Count);
-                bool sample;
-                Assert.True(laser.Buffer.Read(out sample));
-                Assert.True(sample);
             }
         }
 

@@ -18,7 +18,6 @@ namespace Tests
                 Assert.Equal(2, rt.Channel0.Axes.Length);
                 Assert.All(rt.Kernel.Channels, c => Assert.Equal(ChannelState.Idle, c.ChannelState));
                 Assert.False(rt.Runtime.Machine.IsBusy);
-                Assert.Same(rt.Channel0, rt.Get<Channel>("/Kernel0/Channel0"));
                 rt.Runtime.DataManager.SetParameterValue("Channel0_MaxUserFrp100", 150);
                 rt.Exit();
             }

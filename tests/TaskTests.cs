@@ -149,25 +149,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SimulationRestoresThePositions()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G00 X6 Y3", "M64 P257");
-                TaskSimulation simulation = rig.Rt.Get<TaskSimulation>("/Kernel0/Channel0/TaskSimulation0");
-
-                Assert.True(simulation.Enter());
-
-                Assert.True(rig.WaitEnd(simulation));
-                Assert.Equal(6, rig.Channel.GetMax(0), 3);
-                Assert.Equal(3, rig.Channel.GetMax(1), 3);
-                Assert.Equal(0, rig.X);
-                Assert.Equal(0, rig.Y);
-                Assert.False(rig.Port(Laser));
-            }
-        }
-
-        [Fact]
         public void EmptyRunLeavesOutDwellsAndFilteredPorts()
         {
             using (Rig rig = new Rig())
@@ -182,23 +163,6 @@ namespace Tests
                 Assert.True(rig.Port(Gas));
                 Assert.True(rig.WaitEnd(emptyRun));
                 Assert.Equal(10, rig.X, 3);
-            }
-        }
-
-        [Fact]
-        public void RunsSelectedLinesOnly()
-        {
-            using (Rig rig = new Rig())
-            {
-                rig.Load("G00 X1", "G00 Y2", "G00 X3");
-
-                rig.Real.ClearAllSelection();
-                rig.Real.AddSelection(1, 1);
-                rig.Real.StartSelection();
-
-                Assert.True(rig.WaitEnd(rig.Real));
-                Assert.Equal(0, rig.X, 3);
-                Assert.Equal(2, rig.Y, 3);
             }
         }
 

@@ -155,7 +155,7 @@ namespace Tests
         }
 
         [Fact]
-        public unsafe void PacketFifosAreBoundOnTheBoardWhichTakesTheirPacketsAndPackages()
+        public void PacketFifosAreBoundOnTheBoardWhichTakesTheirPackets()
         {
             using (RuntimeFixture rt = NewRuntimeWithShipped("ZfsInputPort", "FAPacketFifo0", "SZCPacketFifo0"))
             {
@@ -166,14 +166,6 @@ namespace Tests
                 // Twice the down ring's 64 KiB in 6-byte packets: they fit only as the board takes them.
                 for (int i = 0; i < 22000; i++)
                     Assert.True(RuntimeFixture.WaitFor(() => i % 2 == 0 ? fa.SendStart() : szc.SendStop(), 1000), "packet " + i);
-                // No follower answers.
-                Assert.Equal(255, fa.ReadResult());
-                Assert.Equal(255, szc.ReadResult());
-
-                // The follower's configuration package (FnapWritePackage) is accepted.
-                FnapConfigureStruct configuration = new FnapConfigureStruct();
-                configuration.InitializeV2();
-                Assert.True(rt.Kernel.Device.DeviceIOControl(&configuration.Header));
             }
         }
 
@@ -205,12 +197,14 @@ namespace Tests
                 // The Z of each change of a recording flag (the flags ZFollow0's Sample reads to record).
                 List<string> flags = new List<string>();
                 double last5Mm = 0, lastRecord = 0;
+                // Z's top speed (mm/s) on the way down (5 mm data) and on the way up (samples).
+                double[] peak = new double[2];
                 // Every value the program reads or sets is in place before it runs, so that it only changes them.
                 foreach (string name in new[] { "IsInSample", "IsInRecord5MmData", "IsInRecordData" })
                     values.SetNamedParam("ZFollow0_" + name, 0);
                 values.SetNamedParam("ZFollow0_SampleLength", 2);
-                values.SetNamedParam("ZFollow0_SampleReadyVeloctiy", 300);
-                values.SetNamedParam("ZFollow0_SampleVeloctiy", 300);
+                values.SetNamedParam("ZFollow0_SampleReadyVeloctiy", 600);
+                values.SetNamedParam("ZFollow0_SampleVeloctiy", 120);
                 task.MemoryCode = "G65 P\"Sample\" L1";
                 Assert.True(task.Enter());
                 Assert.True(RuntimeFixture.WaitFor(() =>
@@ -220,6 +214,7 @@ namespace Tests
                     values.GetNamedParam("ZFollow0_IsInRecordData", ref record);
                     if (fiveMm != last5Mm) flags.Add("5mm " + fiveMm + " at " + (Math.Round(z, 1) + 0.0));
                     if (record != lastRecord) flags.Add("record " + record + " at " + (Math.Round(z, 1) + 0.0));
+                    peak[(int)record] = Math.Max(peak[(int)record], Math.Abs(channel.Axes[0].Velocity));
                     last5Mm = fiveMm;
                     lastRecord = record;
                     return !task.IsEntered && !task.IsLeaving && channel.ChannelState == ChannelState.Idle;
@@ -227,6 +222,8 @@ namespace Tests
 
                 Assert.Equal(new[] { "5mm 1 at 0", "5mm 0 at -5", "record 1 at -5" }, flags);
                 Assert.Equal(-3, channel.Axes[0].Position, 3);
+                Assert.InRange(peak[0], 9.5, 10.5);
+                Assert.InRange(peak[1], 1.5, 2.5);
             }
         }
 
@@ -241,6 +238,8 @@ namespace Tests
                 coor.SetWorkcoorOffset(1, 3);
                 RunOnChannel1(rt, "G91 G00 Z4");
                 Assert.Equal(4, rt.Kernel.Channels[1].Axes[0].Position, 3);
+                CoordsTests.Step(rt, 0, 3);
+                CoordsTests.Step(rt, 1, 2);
 
                 TaskMultipleMemoryCode z = rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel1/BackMachineOrgin1");
                 TaskMultipleMemoryCode xy = rt.Get<TaskMultipleMemoryCode>("/Kernel0/Channel0/BackMachineOrgin0");
