@@ -191,7 +191,12 @@ namespace GuttaPlcManager
                 object parameter = null;
                 if (IsValidParameter)
                 {
-                    parameter = list.Count > 0 ? list[index] : index;
+                    parameter = ParameterValue.Count > 0 ? ParameterValue[index] : index;
+                }
+
+                if (Command == null)
+                {
+                    return;
                 }
 
                 if (Command.CanExecute(parameter))
