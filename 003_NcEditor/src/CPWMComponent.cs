@@ -364,7 +364,7 @@ namespace NcEditor
 
             // The clamp is stored back, so the current duty cycle never stays above the maximum
             // after an update.
-            m_nCurDutyCycles = Math.Min(m_nCurDutyCycles, m_nMaxDutyCycles);
+            m_nCurDutyCycles = Math.Max(0, Math.Min(m_nCurDutyCycles, m_nMaxDutyCycles));
             if ((int)m_AnalogPortDuty.Value != m_nCurDutyCycles)
             {
                 m_AnalogPortDuty.Value = (uint)m_nCurDutyCycles;
@@ -386,7 +386,8 @@ namespace NcEditor
             // Rounds (frequency - start) / step to the nearest step, then adds the base. Example:
             // start 1000, base 10, step 100, frequency 1260 gives (50 - 1000 + 1260) / 100 = 3,
             // plus 10 = 13.
-            uint nPortValue = (uint)((nStep / 2 - nStart + m_nCurFrequency) / nStep + nBase);
+            int nRawPortValue = (nStep / 2 - nStart + m_nCurFrequency) / nStep + nBase;
+            uint nPortValue = nRawPortValue < 0 ? 0u : (uint)nRawPortValue;
             if (nPortValue >= c_nMaxFrequencyPortValue)
             {
                 nPortValue = c_nMaxFrequencyPortValue;
