@@ -34,6 +34,8 @@ namespace NcEditor
 		bool m_bIsStopping;
 		bool m_bIsPausing;
 		bool m_bIsParsing;
+		readonly object m_pRequestLock = new object();
+		int m_nRequestCount;
 		public Action<double, double> m_actionMoveGivenDis;
 		public Action m_actionStopMoveGivenDis;
 
@@ -110,8 +112,12 @@ namespace NcEditor
 			m_bIsStopping = true; //先停止，再分析，前提是当前不在分析过程的时候
 			m_bIsPausing = true; //先停止，再分析，前提是当前不在分析过程的时候
 			m_pContinuingResetEvent.Set();
-			m_bIsParsing = true; //正在分析，即Execute在运行
-			m_pDoingResetEvent.Set();
+			lock (m_pRequestLock)
+			{
+				m_bIsParsing = true; //正在分析，即Execute在运行
+				m_nRequestCount++;
+				m_pDoingResetEvent.Set();
+			}
 		}
 		public void Continue()
 		{
@@ -159,6 +165,12 @@ namespace NcEditor
                 // and any leftover continue signal discarded so a stale one cannot skip the first
                 // move wait.
                 m_pDoingResetEvent.WaitOne();
+                int nRequest;
+                lock (m_pRequestLock)
+                {
+                    nRequest = m_nRequestCount;
+                    m_pDoingResetEvent.Reset();
+                }
                 m_bIsStopping = false;
                 m_bIsPausing = false;
                 m_pContinuingResetEvent.Reset();    // 重设
@@ -197,9 +209,12 @@ namespace NcEditor
                 }
                 // After a pause or stop, the parsing flag is left set so channel events are still
                 // handled; only a pass that runs to the end clears it.
-                if (!bInterrupted)
+                lock (m_pRequestLock)
                 {
-                    m_bIsParsing = false;
+                    if (!bInterrupted && nRequest == m_nRequestCount)
+                    {
+                        m_bIsParsing = false;
+                    }
                 }
             }
         }
@@ -294,12 +309,14 @@ namespace NcEditor
 			else if (_strAction.StartsWith("OpenPort")) //打开端口
 			{
 				string strPortIdentifier = _strAction.Substring(8).Trim('=', '(', ')');
-				GetBitPort(strPortIdentifier).Value = true;
+				IMCBitPort pOpenPort = GetBitPort(strPortIdentifier);
+				if (pOpenPort != null) pOpenPort.Value = true;
 			}
 			else if (_strAction.StartsWith("ClosePort")) //关闭端口
 			{
 				string strPortIdentifier = _strAction.Substring(9).Trim('=', '(', ')');
-				GetBitPort(strPortIdentifier).Value = false;
+				IMCBitPort pClosePort = GetBitPort(strPortIdentifier);
+				if (pClosePort != null) pClosePort.Value = false;
 			}
 			else if (_strAction.StartsWith("WaitPort")) //等待端口状态
 			{
@@ -374,7 +391,7 @@ namespace NcEditor
 						// parentheses, so "(#delay)(+)(50)" becomes three parts (operand,
 						// operator, operand), and a single part is a plain assignment. An even
 						// count means a malformed expression and is ignored.
-						actionParams = actionParams[1].Trim('(', ')').Split('(', ')');
+						actionParams = actionParams[1].Trim('(', ')').Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
 						if (actionParams.Length % 2 != 0)
 						{
 							string strFrontValue = actionParams[0].Trim(' ');
@@ -436,7 +453,7 @@ namespace NcEditor
 					// The repeat count comes from the text after the first '=' following the
 					// closing brace, e.g. "H=(#times)"; a count of zero or less runs the block no
 					// times.
-					string strTimes = actionParams[2].Split('=')[1];
+					string strTimes = actionParams[2].Split('=')[1].Trim('(', ')', ';');
 					string strParaValue = GetNamedParameterValueString(strTimes);
 					if (strParaValue != null) strTimes = strParaValue;
 					int nTimes = Int32.Parse(strTimes);
@@ -508,6 +525,7 @@ namespace NcEditor
 			if (disposing)
 			{
 				// 清理托管资源，如果直接或间接保留了托管资源的引用。
+				MCRuntime.Instance.CurrentKernel.Channels[0].StateChanged -= Channel0Changed;
 				DeleteParser();
 			}
 		}
