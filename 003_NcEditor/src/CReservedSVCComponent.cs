@@ -281,7 +281,7 @@ namespace NcEditor
                 // The output is the percentage times the program value, scaled to the port's full
                 // range over the maximum and rounded by adding 0.5. For example, 50 percent of 6
                 // on a 16-bit port with a maximum of 10 gives 0.5*6*65535/10 + 0.5 = 19661.
-                uint nValue = (uint)(m_nPrecentReserved / 100.0 * m_nProgramReserved * nTemp / m_nMaxReserved + 0.5);
+                uint nValue = (uint)(m_nPrecentReserved / 100.0 * m_nProgramReserved * (uint)nTemp / m_nMaxReserved + 0.5);
                 // Clamps the result to the port's full scale.
                 if (nValue > (uint)nTemp)
                 {
