@@ -154,7 +154,9 @@ namespace NcEditor
                 // 100. For example, default 2 and program 5 gives 40%, and default 6 and program 5
                 // is capped at 100%.
                 nProgramReservedPercent = (m_nDefaultReserved / m_nProgramReserved) * 100;
-                if (nProgramReservedPercent < 100)
+                if (m_pRefBitPort != null && !m_pRefBitPort.Value)
+                    m_nPrecentReserved = 0;
+                else if (nProgramReservedPercent < 100)
                     m_nPrecentReserved = nProgramReservedPercent;
                 else
                     m_nPrecentReserved = 100;
@@ -427,8 +429,14 @@ namespace NcEditor
         /// <returns>无</returns>
         public void SetAirProportioningValve(int nValue_)
         {
-            // A valve number of 0 means "unassigned" and touches no instance. Any other number is
-            // used as a 1-based index into the shared instance array.
+            // A valve number of 0 means "unassigned" and gives no instance the UI default. Any other number is
+            // used as a 1-based index into the shared instance array. A previously assigned slot that
+            // no other valve names is reset to 0.
+            if (0 != m_nAirProportioningValue && nValue_ != m_nAirProportioningValue
+                && m_nAirProportioningValue != m_nNitrogenProportioningValue && m_nAirProportioningValue != m_nOxygenValvePropertyValue)
+            {
+                m_arrayInstances[m_nAirProportioningValue - 1].m_nDefaultReserved = 0;
+            }
             m_nAirProportioningValue = nValue_;
 
             if (0 != m_nAirProportioningValue)
@@ -471,6 +479,11 @@ namespace NcEditor
         /// <returns>无</returns>
         public void SetNitrogenProportioningValve(int nValue_)
         {
+            if (0 != m_nNitrogenProportioningValue && nValue_ != m_nNitrogenProportioningValue
+                && m_nNitrogenProportioningValue != m_nAirProportioningValue && m_nNitrogenProportioningValue != m_nOxygenValvePropertyValue)
+            {
+                m_arrayInstances[m_nNitrogenProportioningValue - 1].m_nDefaultReserved = 0;
+            }
             m_nNitrogenProportioningValue = nValue_;
 
             if (0 != m_nNitrogenProportioningValue)
@@ -513,6 +526,11 @@ namespace NcEditor
         /// <returns>无</returns>
         public void SetOxygenProportioningValve(int nValue_)
         {
+            if (0 != m_nOxygenValvePropertyValue && nValue_ != m_nOxygenValvePropertyValue
+                && m_nOxygenValvePropertyValue != m_nAirProportioningValue && m_nOxygenValvePropertyValue != m_nNitrogenProportioningValue)
+            {
+                m_arrayInstances[m_nOxygenValvePropertyValue - 1].m_nDefaultReserved = 0;
+            }
             m_nOxygenValvePropertyValue = nValue_;
 
             if (0 != m_nOxygenValvePropertyValue)
