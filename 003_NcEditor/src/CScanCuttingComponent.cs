@@ -125,13 +125,13 @@ namespace NcEditor
         [return: MarshalAs(UnmanagedType.U1)]
         public override unsafe bool Build(IAddInType addInType_, ref string buildError_)
         {
-            // Only Version 0 or 2 is taken from the attribute; any other number keeps the current
+            // Only Version 1 or 2 is taken from the attribute; any other number keeps the current
             // value. A non-numeric text makes Convert.ToInt32 throw.
             string sVersion = addInType_.Element.GetAttribute("Version");
             if (!string.IsNullOrEmpty(sVersion))
             {
                 int nVersion = Convert.ToInt32(sVersion);
-                if (nVersion == 0 || nVersion == 2)
+                if (nVersion == 1 || nVersion == 2)
                 {
                     this.m_nVersion = nVersion;
                 }
