@@ -275,7 +275,7 @@ namespace NcEditor
                     // Piercing time is added only on a 0 to 1 transition, where a start tick
                     // exists. A jump to 1 from another state still calls EndPerforate but adds no
                     // time.
-                    if (nState == 0)
+                    if (nState == 0 && Module1.s_nPerforateBeginTick != 0)
                     {
                         Int64 interval_t = Module1.GetTickCount() - Module1.s_nPerforateBeginTick;
                         Module1.s_nPerforateBeginTick = 0;
