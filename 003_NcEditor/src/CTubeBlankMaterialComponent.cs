@@ -173,8 +173,9 @@ namespace NcEditor
             {
                 m_nLastTime = GetTickCount();
 
-                // The handler is added again on each CutOffEnd without first removing it, so two
-                // CutOffEnd lines in a row subscribe it twice.
+                // Any earlier subscription is removed first, so two CutOffEnd lines in a row
+                // leave the handler subscribed once.
+                Owner.Owner.MultimediaTimer.Elapsed -= OnMmTimerElapsed;
                 Owner.Owner.MultimediaTimer.Elapsed += OnMmTimerElapsed;
                 return true;
             }
