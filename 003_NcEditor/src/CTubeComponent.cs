@@ -883,7 +883,7 @@ namespace NcEditor
         #region 切割用到的方法
         /// <summary>
         /// Applies the same [-30, 330] degree fold as GetDegreeTaskStart. It then writes the result
-        /// back, converted to arc, as the work coordinate of axis index 2. Because of this, a task
+        /// back, converted to arc, as the work coordinate of the rotary axis. Because of this, a task
         /// starts within one turn of its current angle.
         /// </summary>
         public void CutWorkcoor()
@@ -898,7 +898,7 @@ namespace NcEditor
             {
                 tempDegreeTaskStart = tempDegreeTaskStart - 360;
             }
-            m_pRefGWorkcoor.SetWorkcoor(2,m_pRefMockRotaryAxis.AngleToArc(tempDegreeTaskStart));
+            m_pRefGWorkcoor.SetWorkcoor(m_nIndexOfAxis,m_pRefMockRotaryAxis.AngleToArc(tempDegreeTaskStart));
         }
         /// <summary>
         /// Returns the value set in the constructor or through the DiameterError node.
