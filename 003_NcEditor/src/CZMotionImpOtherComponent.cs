@@ -325,12 +325,11 @@ namespace NcEditor
             {
                 return INVALID_VALUE;
             }
-            // Conversion is given a one-element array, so only the first axis coordinate is read
-            // back.
-            nTempValue = new double[]{
-                                     nMachcoor
-                                    };
-            return m_pWorkcoor.MachCoorToWorkCoor(nTempValue)[0];
+            // Conversion is given one slot per axis with only this axis set, and this axis
+            // coordinate is read back.
+            nTempValue = new double[Owner.Axes.Length];
+            nTempValue[m_nAxisIndex] = nMachcoor;
+            return m_pWorkcoor.MachCoorToWorkCoor(nTempValue)[m_nAxisIndex];
         }
         protected Double _WorkCoorToMachCoor(double nWorkCoor_)
         {
