@@ -44,7 +44,15 @@ public class ChildDoubleParameter
         // Child names are passed to native lookup as ANSI strings. An empty child list throws an
         // index error here.
         IntPtr pFirstName = Marshal.StringToHGlobalAnsi(m_arrayChildParam[0]);
-        IParameterNode firstNode = Module1._GetParameterNode((sbyte*)pFirstName.ToPointer());
+        IParameterNode firstNode;
+        try
+        {
+            firstNode = Module1._GetParameterNode((sbyte*)pFirstName.ToPointer());
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(pFirstName);
+        }
         // The first child must hold a double in this parameter's unit. Otherwise the final "Child
         // Param is different!" is thrown.
         if (typeof(double) == ((object)firstNode.Value).GetType() && firstNode.Unit == m_nParameterUnit)
@@ -53,7 +61,15 @@ public class ChildDoubleParameter
             for (int i = 1; i < m_arrayChildParam.Length; ++i)
             {
                 IntPtr pName = Marshal.StringToHGlobalAnsi(m_arrayChildParam[i]);
-                IParameterNode node = Module1._GetParameterNode((sbyte*)pName.ToPointer());
+                IParameterNode node;
+                try
+                {
+                    node = Module1._GetParameterNode((sbyte*)pName.ToPointer());
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(pName);
+                }
                 if (node.Unit != firstNode.Unit)
                 {
                     throw new Exception("Child param type is different!");
