@@ -46,6 +46,7 @@ public class ChildIntParameter
         // index error here.
         IntPtr pFirstName = Marshal.StringToHGlobalAnsi(m_arrayChildParam[0]);
         IParameterNode firstNode = Module1._GetParameterNode((sbyte*)pFirstName.ToPointer());
+        Marshal.FreeHGlobal(pFirstName);
         // The first child must hold an int in this parameter's unit. Otherwise the final "Child
         // Param is different!" is thrown.
         if (typeof(int) == ((object)firstNode.Value).GetType() && firstNode.Unit == m_nParameterUnit)
@@ -55,6 +56,7 @@ public class ChildIntParameter
             {
                 IntPtr pName = Marshal.StringToHGlobalAnsi(m_arrayChildParam[i]);
                 IParameterNode node = Module1._GetParameterNode((sbyte*)pName.ToPointer());
+                Marshal.FreeHGlobal(pName);
                 if (node.Unit != firstNode.Unit)
                 {
                     throw new Exception("Child param type is different!");
