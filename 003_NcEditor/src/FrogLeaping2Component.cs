@@ -181,16 +181,17 @@ namespace NcEditor
             {
                 char[] separator = new char[6] { ' ', ',', ';', '\t', '\r', '\n' };
                 string[] asStr = str.Split(separator);
+                int nCount = 0;
                 for (int i = 0; i < asStr.Length; ++i)
                 {
                     string strVal = asStr[i];
                     int address = 0;
                     if (Int32.TryParse(strVal, out address))
                     {
-                        // The array is resized to i + 1 with i the piece index, so skipped pieces
-                        // leave zero entries, e.g. "5,,7" yields {5, 0, 7}.
-                        Array.Resize<int>(ref m_arrayPortAddress, i + 1);
-                        m_arrayPortAddress[i] = address;
+                        // The array grows by one for each parsed address, so skipped pieces
+                        // leave no entries, e.g. "5,,7" yields {5, 7}.
+                        Array.Resize<int>(ref m_arrayPortAddress, nCount + 1);
+                        m_arrayPortAddress[nCount++] = address;
                     }
                 }
             }
