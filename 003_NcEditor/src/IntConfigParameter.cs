@@ -35,8 +35,11 @@ public class IntConfigParameter
 
     public virtual int GetValue()
     {
-        // An empty, decimal or non-numeric entry makes Convert.ChangeType throw.
-        return (int)Convert.ChangeType(Module1.ReadIniValue(m_strSection, m_strKey, "", m_strFile), typeof(int));
+        // A missing or empty entry reads as zero; a decimal or non-numeric entry makes Convert.ChangeType throw.
+        string strValue = Module1.ReadIniValue(m_strSection, m_strKey, "", m_strFile);
+        if (string.IsNullOrEmpty(strValue))
+            return default(int);
+        return (int)Convert.ChangeType(strValue, typeof(int));
     }
 
     public virtual void SetValue(int Value_)
