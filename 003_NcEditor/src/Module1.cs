@@ -3208,7 +3208,7 @@ internal partial class Module1
 						// When the big regrow runs out of memory, a smaller regrow for 4 more
 						// slots is tried, and the end pointer is set again at the same offset into
 						// the new block.
-						System.IntPtr intPtr5 = new System.IntPtr((int)(*__pexit_list_size * 4 + 8));
+						System.IntPtr intPtr5 = new System.IntPtr((int)(*__pexit_list_size * 4 + 16));
 						System.IntPtr intPtr6 = new System.IntPtr((void*)ptr);
 						System.IntPtr intPtr8 = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(intPtr6, intPtr5);
 						ptr2 = (delegate*<void>*)((byte*)intPtr8.ToPointer() + ((byte*)ptr2 - (byte*)ptr));
