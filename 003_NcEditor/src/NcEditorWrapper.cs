@@ -202,10 +202,10 @@ namespace NcEditor
             }
 
             // The Boolean check keeps the command disabled when the parameter exists with another
-            // type. Checking the argument's type first means a null argument throws here.
+            // type. A null argument also keeps the command disabled.
             if (!(pParamNode == null) && pParamNode.Value.GetType().FullName == "System.Boolean")
             {
-                if (parameter_.GetType().FullName == "System.String")
+                if (parameter_ != null && parameter_.GetType().FullName == "System.String")
                 {
                     if (parameter_.ToString() == "" || parameter_.ToString() == "True" || parameter_.ToString() == "False" || parameter_.ToString() == "Switch")
                     {
