@@ -23,6 +23,7 @@ namespace param
             _timer = new Timer(100);
             _timer.Elapsed += UpdateCaliState;
             _timer.Start();
+            Closed += (s, e) => _timer.Stop();
         }
 
         /// <summary>
