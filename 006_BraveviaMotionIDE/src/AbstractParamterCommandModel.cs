@@ -54,12 +54,12 @@ namespace Bravevia.Motion.IDE
                 return this.isAllowBusy;
             }
 
-            // Setting true subscribes to machine state changes and false unsubscribes; setting
-            // true twice adds the handler twice.
+            // Setting false subscribes to machine state changes and true unsubscribes; setting
+            // false twice adds the handler twice.
             set
             {
                 this.isAllowBusy = value;
-                if (value == true)
+                if (value == false)
                 {
                     MCRuntime.Instance.Machine.StateChanged += this.OnMachineStateChanged;
                 }
@@ -96,8 +96,8 @@ namespace Bravevia.Motion.IDE
         public override bool CanExecute(object parameter)
         {
             // With IsAllowBusy true only the node view must exist; otherwise the command is
-            // enabled only while CanModifyParameter is false.
-            return this.ParameterNodeView != null && (this.IsAllowBusy || (!this.IsAllowBusy && !MCRuntime.Instance.Machine.CanModifyParameter));
+            // enabled only while CanModifyParameter is true.
+            return this.ParameterNodeView != null && (this.IsAllowBusy || (!this.IsAllowBusy && MCRuntime.Instance.Machine.CanModifyParameter));
         }
 
         /// <summary>
