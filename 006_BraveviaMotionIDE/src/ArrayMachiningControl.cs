@@ -161,7 +161,7 @@ namespace Bravevia.Motion.IDE
             //模板命令初始化
             this.GenerateArrayFileCommand = new DelegateCommand(
                 d => { GenerateArrayFile(); },
-                o => { return File.Exists(filePath); });
+                o => { return File.Exists(FilePath); });
             this.ChangeFileCommand = new DelegateCommand(d => { ChangeFile(); });
         } 
         #endregion
