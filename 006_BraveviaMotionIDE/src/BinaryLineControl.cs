@@ -284,8 +284,7 @@ namespace Bravevia.Motion.IDE
         }
 
         /// <summary>
-        /// Upper limit for End and PageDown; it stays 1 because nothing shown updates it from the
-        /// rendered width, so these keys move a marker to at most x = 1.
+        /// Upper limit for End and PageDown; it is updated from the rendered width on each render.
         /// </summary>
         private double actualWidth = 1;
         private bool isLeftLine = true;
@@ -393,6 +392,7 @@ namespace Bravevia.Motion.IDE
 
             double width = this.RenderSize.Width;
             double height = this.RenderSize.Height;
+            actualWidth = width;
             if (isResetRightX)
             {
                 rightX = width;
