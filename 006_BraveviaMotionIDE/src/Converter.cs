@@ -64,16 +64,16 @@ namespace Bravevia.Motion.IDE
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A null value becomes the target type's default, e.g. 0 for int; a reference target
-            // gets a new instance through its parameterless constructor.
+            // gets a new instance through its parameterless constructor, and a string target gets an empty string.
             if (value == null)
-                return Activator.CreateInstance(targetType);
+                return targetType == typeof(string) ? string.Empty : Activator.CreateInstance(targetType);
             return System.Convert.ChangeType(value, targetType);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value == null)
-                return Activator.CreateInstance(targetType);
+                return targetType == typeof(string) ? string.Empty : Activator.CreateInstance(targetType);
             return System.Convert.ChangeType(value, targetType);
         }
     }
