@@ -8,14 +8,14 @@ namespace Bravevia.Motion.IDE
 	public class DynamicParameterLoadCommand : CommandBase
 	{
 		/// <summary>
-		/// Machine is dereferenced before the null checks on Instance and DataManager, so those
-		/// checks only guard the Dynamic store.
+		/// Instance is checked before Machine is dereferenced; the DataManager checks guard
+		/// the Dynamic store.
 		/// </summary>
 		public override bool CanExecute(object parameter)
 		{
             // 只有系统运行时才允许加载参数
-            return (MCRuntime.Instance.Machine.CanModifyParameter  //机床状态允许
-                && MCRuntime.Instance != null && MCRuntime.Instance.DataManager != null && MCRuntime.Instance.DataManager.Dynamic != null);
+            return (MCRuntime.Instance != null && MCRuntime.Instance.Machine.CanModifyParameter  //机床状态允许
+                && MCRuntime.Instance.DataManager != null && MCRuntime.Instance.DataManager.Dynamic != null);
 		}
 
 		public override void Execute(object parameter)
