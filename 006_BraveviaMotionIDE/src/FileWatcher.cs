@@ -56,11 +56,19 @@ namespace Bravevia.Motion.IDE
             if (Directory.Exists(path))
             {
                 DirectoryInfo dirInfo = new DirectoryInfo(path);
+                if (dirInfo.Attributes == (FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System | FileAttributes.Directory))
+                {
+                    return;
+                }
                 ncFileInfo = GetNcFileInfo(dirInfo);
             }
             else
             {
                 var fileInfo = new FileInfo(path);
+                if (fileInfo.Attributes == (FileAttributes.ReadOnly | FileAttributes.Hidden | FileAttributes.System) || !IsListedExtension(path))
+                {
+                    return;
+                }
                 ncFileInfo = GetNcFileInfo(fileInfo);
             }
             Action action = () =>
@@ -119,6 +127,10 @@ namespace Bravevia.Motion.IDE
                     return;
                 }
                 var fileInfo = new FileInfo(e.FullPath);
+                if (!fileInfo.Exists)
+                {
+                    return;
+                }
                 FileSystemInfos[index].LastTime = fileInfo.LastWriteTime;
                 FileSystemInfos[index].Length = fileInfo.Length;
             };
@@ -206,6 +218,18 @@ namespace Bravevia.Motion.IDE
                 LastTime = dirInfo.LastWriteTime,
                 FullName = dirInfo.FullName
             };
+        }
+        private bool IsListedExtension(string fullName)
+        {
+            string ext = System.IO.Path.GetExtension(fullName).ToLower();
+            for (int i = 1; i < FileFilterList.Count; i += 2)
+            {
+                if (FileFilterList[i].Split(new[] { "*", ";*" }, StringSplitOptions.RemoveEmptyEntries).Contains(ext))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
         private int GetIndexByName(string fileName)
         {
