@@ -65,9 +65,8 @@ namespace Bravevia.Motion.IDE
                     this.abstrackTask = MCRuntime.Instance.GetComponent<AbstractTask>(this.TaskVirtualDirectory);
                     if (this.abstrackTask != null)
                     {
-                        System.Action update = () => { Update(); };
-                        this.abstrackTask.FileLoaded += (o, e) => { Dispatcher.BeginInvoke(update); };
-                        this.abstrackTask.FileUnloaded += (o, e) => { Dispatcher.BeginInvoke(update); };
+                        this.abstrackTask.FileLoaded += OnTaskFileChanged;
+                        this.abstrackTask.FileUnloaded += OnTaskFileChanged;
                     }
                 }
                 return this.abstrackTask;
@@ -82,6 +81,13 @@ namespace Bravevia.Motion.IDE
             this.Loaded += (o, e) => 
             {
                 SigletonTimerInterval.OnTimerInterval -= OnTimerInterval;
+                if (this.abstrackTask != null)
+                {
+                    this.abstrackTask.FileLoaded -= OnTaskFileChanged;
+                    this.abstrackTask.FileUnloaded -= OnTaskFileChanged;
+                    this.abstrackTask.FileLoaded += OnTaskFileChanged;
+                    this.abstrackTask.FileUnloaded += OnTaskFileChanged;
+                }
                 if (IsVisible)
                     Update();
             };
@@ -90,7 +96,16 @@ namespace Bravevia.Motion.IDE
                 // The static timer event holds this control until the handler is removed; Update
                 // adds it back only when a file is loaded.
                 SigletonTimerInterval.OnTimerInterval -= OnTimerInterval;
+                if (this.abstrackTask != null)
+                {
+                    this.abstrackTask.FileLoaded -= OnTaskFileChanged;
+                    this.abstrackTask.FileUnloaded -= OnTaskFileChanged;
+                }
             };
+        }
+        private void OnTaskFileChanged(object sender, System.EventArgs e)
+        {
+            Dispatcher.BeginInvoke((System.Action)Update);
         }
         public override void OnApplyTemplate()
         {
