@@ -529,7 +529,7 @@ namespace Bravevia.Motion.IDE
         }
         protected override void OnDeactivated(object sender, EventArgs e)
         {
-            if (isRun != true)
+            if (isRun != true || JogMotion == null)
             {
                 return;
             }
@@ -558,7 +558,7 @@ namespace Bravevia.Motion.IDE
         protected override void OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             Mouse.Capture(null);
-            if (isRun != true)
+            if (isRun != true || JogMotion == null)
             {
                 return;
             }
@@ -566,14 +566,13 @@ namespace Bravevia.Motion.IDE
         }
 
         /// <summary>
-        /// The stop is sent only while IsBusy is false, so a key release during a busy channel
-        /// leaves the jog untouched.
+        /// Releasing the key always sends the Direction.Undefined stop, busy or not.
         /// </summary>
         protected override void OnPreviewKeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key && AssociatedObject.IsVisible)
             {
-                if (isRun == true && IsBusy == false)
+                if (isRun == true && JogMotion != null)
                 {
                     JogMotion.RunAxis(Direction.Undefined, AxisIndex);
                 }
