@@ -45,6 +45,12 @@ namespace Bravevia.Motion.IDE
         /// </summary>
         protected override void OnAttached()
         {
+            if (this.TargetFunction == null)
+            {
+                base.OnAttached();
+                return;
+            }
+
             // AssociatedObject is set first so the function's Condition can inspect the element.
             this.TargetFunction.AssociatedObject = this.AssociatedObject;
             if (this.Condition == false)
@@ -88,10 +94,10 @@ namespace Bravevia.Motion.IDE
                 return;
             }
 
-            // The element is cleared before the function's OnDetaching, which unhooks Loaded and
+            // The element is cleared after the function's OnDetaching, which unhooks Loaded and
             // Unloaded through AssociatedObject and therefore throws when it is null.
-            this.TargetFunction.AssociatedObject = null;
             this.TargetFunction.OnDetaching();
+            this.TargetFunction.AssociatedObject = null;
 
             base.OnDetaching();
         }
