@@ -43,6 +43,12 @@ namespace Bravevia.Motion.IDE
         /// </summary>
         protected override void OnAttached()
         {
+            if (this.TargetFunction == null)
+            {
+                base.OnAttached();
+                return;
+            }
+
             this.TargetFunction.AssociatedObject = this.AssociatedObject;
             if (this.Condition == false)
             {
@@ -83,10 +89,10 @@ namespace Bravevia.Motion.IDE
                 return;
             }
 
-            // Cleared before the function's OnDetaching, which reads AssociatedObject to unhook
+            // Cleared after the function's OnDetaching, which reads AssociatedObject to unhook
             // events and so throws when it is null.
-            this.TargetFunction.AssociatedObject = null;
             this.TargetFunction.OnDetaching();
+            this.TargetFunction.AssociatedObject = null;
 
             base.OnDetaching();
         }
