@@ -110,8 +110,8 @@ namespace Bravevia.Motion.IDE
                 var str = this.Text;
                 var title = this.Title;
                 // Content must be convertible to double, or this throws before the dialog opens.
-                // For example, "2.5" is parsed with the current culture, and null throws.
-                var v = (double)Convert.ChangeType(Content, typeof(double));
+                // For example, "2.5" is parsed with the current culture, and null gives 0.
+                var v = Content == null ? 0d : (double)Convert.ChangeType(Content, typeof(double));
                 double outValue = 0;
                 if (MCMessageBox.ShowDouble(owner, str, title, v, out outValue) == true)
                 {
