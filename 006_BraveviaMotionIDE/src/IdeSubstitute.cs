@@ -32,6 +32,10 @@ namespace Bravevia.Motion.IDE
             get
             {
                 // Gives display text such as "X:1.5", not a number; use Convert for the number.
+                if (NameValue == null)
+                {
+                    return base.Value;
+                }
                 return NameValue.Name + ":" + NameValue.Value;
             }
         }
