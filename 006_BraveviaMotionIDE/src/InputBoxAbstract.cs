@@ -246,8 +246,8 @@ namespace Bravevia.Motion.IDE
         }
 
         /// <summary>
-        /// With an input box, its text is converted to the runtime type of Current, so Current must
-        /// be non-null and the text convertible or the conversion throws. Without an input box,
+        /// With an input box, its text is converted to the runtime type of Current (or to T when
+        /// Current is null), and the text must be convertible or the conversion throws. Without an input box,
         /// Current itself is checked.
         /// </summary>
         protected virtual bool OnValidate()
@@ -258,7 +258,7 @@ namespace Bravevia.Motion.IDE
                 if (input != null)
                 {
                     // Conversion uses the current culture's number format.
-                    object value = Convert.ChangeType(input.Text, Current.GetType());
+                    object value = Convert.ChangeType(input.Text, Current != null ? Current.GetType() : (Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)));
                     if (value != null && !ValidateCodition((T)value))
                     {
                         MCMessageBox.Show(this.ConditionText);
