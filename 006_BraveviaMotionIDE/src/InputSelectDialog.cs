@@ -56,6 +56,7 @@ namespace Bravevia.Motion.IDE
         }
         protected override bool OnValidate()
         {
+            Tuple<int, int> backRange = Current;
             try
             {
                 // int.Parse throws on empty or non-numeric text or on overflow. The catch below
@@ -64,13 +65,13 @@ namespace Bravevia.Motion.IDE
                 var PART_INPUT_TO = this.GetTemplateChild("PART_INPUT_TO") as TextBox;
                 From = int.Parse(PART_INPUT_FROM.Text);
                 To = int.Parse(PART_INPUT_TO.Text);
-                Tuple<int, int> backRange = Current;
                 Tuple<int, int> range =Tuple.Create<int, int>(From, To);
-                var current = Current;
-                // Rejected when From exceeds To or To exceeds the upper bound of Current. With
-                // Current (1, 100), 10–5 and 5–120 are refused.
+                var current = backRange;
+                // Rejected when From exceeds To or leaves the bounds of Current. With
+                // Current (1, 100), 10–5, 5–120 and 0–5 are refused.
                 if (range.Item1 > range.Item2 || range.Item2 > current.Item2 || range.Item1 < current.Item1)
                 {
+                    SetValue(InputBoxAbstract<Tuple<int, int>>.CurrentProperty, backRange);
                     MCMessageBox.Show(string.Format(IDE.Properties.Resources.Log_OneInputSelectedRowNoRangedError, range.Item1, range.Item2));
                     return false;
                 }
@@ -90,6 +91,7 @@ namespace Bravevia.Motion.IDE
             }
             catch (Exception ex)
             {
+                SetValue(InputBoxAbstract<Tuple<int, int>>.CurrentProperty, backRange);
                 MCMessageBox.Show(ex.Message);
                 return false;
             }
