@@ -56,8 +56,8 @@ namespace Bravevia.Motion.IDE
                 string[] jog = jogParameters.Split('/', '_', ',');
                 if (jog.Count() == 3)
                 {
-                    // int.Parse and double.Parse throw on text that is not a number and use the
-                    // current culture for the decimal separator.
+                    // int.Parse and double.Parse throw on text that is not a number; the distance
+                    // is read with the invariant culture, so '.' is the decimal separator.
                     int id = int.Parse(jog[0]);
                     int dir = int.Parse(jog[1]);
                     // Any direction other than 1 or -1 stays Undefined and is passed on as such.
@@ -72,7 +72,7 @@ namespace Bravevia.Motion.IDE
                     }
                     // Distance is set before RunAxis because the motion reads it when the run
                     // starts.
-                    this.jiggleMotion.Distance = double.Parse(jog[2]);
+                    this.jiggleMotion.Distance = double.Parse(jog[2], System.Globalization.CultureInfo.InvariantCulture);
                     this.jiggleMotion.RunAxis(direction, id);
                 }
             }
