@@ -185,7 +185,7 @@ namespace Bravevia.Motion.IDE
             }
             try
             {
-                using (var reader = new FileStream(XamlPath, FileMode.Open))
+                using (var reader = new FileStream(XamlPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     // XamlReader.Load parses the whole stream before returning, so the stream can
                     // be closed right after. A root that is not a UIElement fails the cast and is
