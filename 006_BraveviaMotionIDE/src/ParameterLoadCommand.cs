@@ -8,14 +8,14 @@ namespace Bravevia.Motion.IDE
 	public class ParameterLoadCommand : CommandBase
 	{
 		/// <summary>
-		/// Machine is read before the null checks that follow, so a null Instance throws here
-		/// instead of returning false.
+		/// Instance is checked for null before Machine is read, so a null Instance
+		/// returns false.
 		/// </summary>
 		public override bool CanExecute(object parameter)
 		{
             // 只有系统运行时才允许加载参数
-            return (MCRuntime.Instance.Machine.CanModifyParameter  //机床状态允许
-                && MCRuntime.Instance != null && MCRuntime.Instance.DataManager != null && MCRuntime.Instance.DataManager.Parameter != null);
+            return (MCRuntime.Instance != null && MCRuntime.Instance.Machine.CanModifyParameter  //机床状态允许
+                && MCRuntime.Instance.DataManager != null && MCRuntime.Instance.DataManager.Parameter != null);
 		}
 
 		public override void Execute(object parameter)
