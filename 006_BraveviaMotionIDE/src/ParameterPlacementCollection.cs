@@ -257,9 +257,12 @@ namespace Bravevia.Motion.IDE
             ParameterCategoryNode categoryNode;
             for (i = 0; i < length; i++)
             {
-                // Unlike the vertical layout, a category that cannot be found is not skipped, and
-                // categoryNode.Name then throws.
+                // As in the vertical layout, a category that cannot be found is skipped.
                 categoryNode = parameters.GetCategory(this.categorys[i]);
+                if (categoryNode == null)
+                {
+                    continue;
+                }
                 ParameterNodeViewCollection groupData = new ParameterNodeViewCollection();
                 groupData.Name = categoryNode.Name;
                 // Each column is one category, listed in the dictionary's value order.
@@ -293,6 +296,10 @@ namespace Bravevia.Motion.IDE
                 // comma the category name is used for both.
                 string[] strs = str.Split(new char[] { ','});
                 categoryNode = parameters.GetCategory(strs[0]);
+                if (categoryNode == null)
+                {
+                    continue;
+                }
                 col = new ParameterNodeViewCollection();
                 // The header level starts at Develop and drops to the lowest level among its
                 // parameters, so its visibility follows the most visible child.
@@ -334,8 +341,12 @@ namespace Bravevia.Motion.IDE
             }
             ParameterManager parameters = MCRuntime.Instance.DataManager.Parameter;
             // The count check above guarantees exactly one category; a category that cannot be
-            // found throws.
+            // found leaves the list empty.
             ParameterCategoryNode categoryNode = parameters.GetCategory(this.categorys[0]);
+            if (categoryNode == null)
+            {
+                return;
+            }
             ParameterNodeViewCollection col;
             foreach (KeyValuePair<string, IParameterNode> keyValue in categoryNode.ParameterNodes)
             {
