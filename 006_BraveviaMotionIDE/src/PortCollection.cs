@@ -42,6 +42,7 @@ namespace Bravevia.Motion.IDE
                 // not IBitPort are skipped.
                 if (manager == null)
                     return;
+                this.Clear();
                 foreach (IMCBitPort port in manager)
                 {
                     if (port == null)
