@@ -16,15 +16,15 @@ namespace Bravevia.Motion.IDE
     {
         public StatisticView()
         {
-            // Duplicates are ignored; when full, the last entry is removed before the new one is
+            // Duplicates are ignored; when full, the oldest entries are removed before the new one is
             // appended at the end.
             action = (d) => 
                 {
                     if (!this.Contains(d))
                     {
-                        if (this.Count >= statistic.RecordCount)
+                        while (this.Count > 0 && this.Count >= statistic.RecordCount)
                         {
-                            this.RemoveAt(statistic.RecordCount-1);
+                            this.RemoveAt(0);
                         }
                         this.Add(d);
                     }
