@@ -10,6 +10,7 @@ namespace Bravevia.Motion.IDE
         {
             // Pausing is only offered while the channel waits to continue under a task motion.
             return base.CanExecute(parameter)
+                   && this.AbstrackTask.Owner != null
                    && this.AbstrackTask.Owner.CurrentMotion != null
                    && this.AbstrackTask.Owner.CurrentMotion is AbstractTaskMotion
                    && this.AbstrackTask.Owner.ChannelState == ChannelState.Running;
