@@ -50,7 +50,7 @@ namespace Bravevia.Motion.IDE
                     string currentThemes = Settings.Default.Themes;
                     current = string.IsNullOrWhiteSpace(Settings.Default.Themes)
                         ? themes.FirstOrDefault()
-                        : themes.FirstOrDefault(d => d.ThemeName == currentThemes);
+                        : (themes.FirstOrDefault(d => d.ThemeName == currentThemes) ?? themes.FirstOrDefault());
 
                     return current;
 
