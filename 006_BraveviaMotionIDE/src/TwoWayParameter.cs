@@ -61,7 +61,8 @@ namespace Bravevia.Motion.IDE
         }
         /// <summary>
         /// Applies a screen-side change of Content back to the parameter. Skipped in the designer,
-        /// and skipped until the first timer tick has set initialize. Without that gate, the first
+        /// and skipped until initialize is set by the first timer tick, or on load when IsRealTime
+        /// is false. Without that gate, the first
         /// Content assignment made in OnAssociatedObjectLoaded would write straight back to the
         /// parameter.
         /// </summary>
@@ -80,9 +81,15 @@ namespace Bravevia.Motion.IDE
             if (parameter != null)
             {
                 // The new value is converted to the runtime type of the current parameter value,
-                // so a boxed int parameter stays an int. If the current value is null, GetType
-                // throws. If the conversion fails, Convert.ChangeType throws.
-                parameter.Value = Convert.ChangeType(e.NewValue, parameter.Value.GetType());
+                // so a boxed int parameter stays an int. If the current value is null, the new value
+                // is stored as is. A value that cannot be converted is ignored.
+                try
+                {
+                    parameter.Value = parameter.Value == null ? e.NewValue : Convert.ChangeType(e.NewValue, parameter.Value.GetType());
+                }
+                catch (InvalidCastException) { }
+                catch (FormatException) { }
+                catch (OverflowException) { }
             }
         }
 
@@ -133,6 +140,10 @@ namespace Bravevia.Motion.IDE
                 // This runs while initialize is still false, so the callback does not write the
                 // value back to the parameter.
                 Content = parameter.Value;
+            }
+            if (IsRealTime == false)
+            {
+                initialize = true;
             }
         }
 
