@@ -80,7 +80,7 @@ namespace Bravevia.Motion.IDE
             {
                 // Parsed with the stream's own location unknown, so relative references inside the
                 // XAML are not resolved against the file.
-                using (System.IO.FileStream stream = new System.IO.FileStream(this.XamlPath, System.IO.FileMode.Open))
+                using (System.IO.FileStream stream = new System.IO.FileStream(this.XamlPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
                 {
                     return XamlReader.Load(stream) as ResourceDictionary;
                 }
