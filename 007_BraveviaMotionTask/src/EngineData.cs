@@ -1390,9 +1390,8 @@ namespace Bravevia.Motion.Task
                 {
                     SetAngleToArcDiameter(i, mockRotary.Diameter);
                 }
-                // kinetic is dereferenced for every axis, so every axis in the first MaxAxes must
-                // implement IKinetic or Update returns false.
-                if (double.IsNaN(StartUpSpeed) || StartUpSpeed > kinetic.StartupVelocity)
+                // Only axes implementing IKinetic contribute a startup velocity.
+                if (kinetic != null && (double.IsNaN(StartUpSpeed) || StartUpSpeed > kinetic.StartupVelocity))
                     StartUpSpeed = kinetic.StartupVelocity; // 此轴的起始速度 < 通道的起始速度
             }
         }
