@@ -520,9 +520,9 @@ namespace Bravevia.Motion.Task
         {
             if (disposing)
             {
-                // Stop is called only when the engine reports idle. Exit and Dispose then run in
+                // Stop is called only when the engine is not idle. Exit and Dispose then run in
                 // every case.
-                if (this.InterpEngine.IsIdle())
+                if (!this.InterpEngine.IsIdle())
                 {
                     this.InterpEngine.Stop();
                 }
