@@ -65,9 +65,9 @@ namespace Bravevia.MotionControl.Core
             {
                 return;
             }
-            // Keeps Frames, not the frames in use before, so RestoreChannelFrame reapplies this
-            // motion's own frames.
-            oldFrames = Frames;
+            // Keeps the frames in use before, so RestoreChannelFrame reapplies the prior
+            // configuration.
+            oldFrames = this.Owner.Owner.ChannelManager.Frames;
             this.Owner.Owner.ChannelManager.Frames = Frames;
             this.Owner.Owner.ChannelManager.Apply();
 
