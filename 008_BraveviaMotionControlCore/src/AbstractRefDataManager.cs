@@ -69,7 +69,7 @@ namespace Bravevia.MotionControl.Core
                     XmlElement elem = item as XmlElement;
 
                     // An entry missing either attribute, or a duplicate Name, throws. The catch
-                    // keeps the entries mapped so far and skips the rest.
+                    // passes the exception on to the caller.
                     string name = elem.Attributes["Name"].Value;
                     string value = elem.Attributes[refAttrValue].Value;
                     RefDataDictionary.Add(name, value);
@@ -77,6 +77,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
