@@ -156,7 +156,7 @@ namespace Bravevia.MotionControl.Core
 			FnapHeader.Initialize(out op.Header, sizeof(FnapConfigureAxisFeedback), sizeof(FnapConfigureAxisFeedback), this.Name, "FnapConfigureAxisFeedback");
 			// Cleared so a driver that does not fill it is caught by the check below.
 			op.m_pnCountInSW = null;
-			op.m_nType = AxisEncoderType.Feedback;
+			op.m_nType = this.AxisEncoderType;
 
 			Owner.Device.DeviceIOControl((FnapHeader*)&op);
 
