@@ -114,14 +114,14 @@ namespace Bravevia.MotionControl.Core
         /// <param name="e">一个包含事件数据的 <see cref="Bravevia.MotionControl.Core.ReferencePointChangedEventAgrs" /> 对象。</param>
         private void OnReferencePointChanged(object sender, ReferencePointChangedEventAgrs e)
         {
-            // The sender is compared with the helpers, so only a helper raising the event
+            // The sender is compared with the helpers' axes, so only the axis raising the event
             // refreshes its own nominal value.
-            if (sender == helper0)
+            if (sender == (object)helper0.Axis)
             {
                 helper0.UpdateUpNominal();
             }
 
-            if (sender == helperNeedCompensate)
+            if (sender == (object)helperNeedCompensate.Axis)
             {
                 helperNeedCompensate.UpdateUpNominal();
             }
