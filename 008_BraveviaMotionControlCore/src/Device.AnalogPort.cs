@@ -274,9 +274,9 @@ namespace Bravevia.MotionControl.Core
             node.CreateParamterNode<uint>("Value", Utility.ParameterUnit.None
                 , () => Value,
                 (d) => Value = d);
-            // This reports the current Value rather than Initvalue.
+            // This reports the configured Initvalue.
             node.CreateParamterNode<uint>("InitialValue", Utility.ParameterUnit.None
-                , () => Value);
+                , () => Initvalue);
             base.Initialize();
         }
 
