@@ -66,9 +66,13 @@ namespace Bravevia.MotionControl.Core
         /// </param>
         private void LogMessage(int id, int level, IntPtr szBuffer, int type)
         {
-            // Ids outside the table range give an index out of bounds and an
-            // IndexOutOfRangeException here, inside the native callback.
+            // Ids outside the table range have no table entry; they are only logged.
             int index = id - 0x00ff0000;
+            if (index < 0 || index >= logItems.Length)
+            {
+                Log.LogEvent("s.LogMessage", LogLevel.Warning, szBuffer != IntPtr.Zero ? Marshal.PtrToStringAuto(szBuffer) : id.ToString());
+                return;
+            }
 
             DeviceErrorItem item = logItems[index];
 
