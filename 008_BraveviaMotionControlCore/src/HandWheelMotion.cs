@@ -582,7 +582,7 @@ namespace Bravevia.MotionControl.Core
                 ResetLimitSign();
 
                 bool isValidAxisIndex = axisIndex >= 0 && axisIndex < Owner.Axes.Length;
-                bool isValidMulIndex = multipleIndex >= 0;
+                bool isValidMulIndex = multipleIndex >= 0 && multipleIndex < multiple.Length;
                 //有一轴为正常速度
                 bool isValidMaxVelocity = isValidAxisIndex
                     ? ((HandWheelMotionInterpolator)interpolators[axisIndex]).MaxVelocity != 0
@@ -742,8 +742,7 @@ namespace Bravevia.MotionControl.Core
         private void ResetLimitSign()
         {
             bool isValidAxisIndex = axisIndex >= 0 && axisIndex < Owner.Axes.Length;
-            bool isValidMulIndex = multipleIndex >= 0;
-
+            bool isValidMulIndex = multipleIndex >= 0 && multipleIndex < multiple.Length;
             //如果手轮轴号 或者倍率事先修改，都会，使limitAxisIndex 恢复为0
             if (!isValidAxisIndex || !isValidMulIndex)
             {
