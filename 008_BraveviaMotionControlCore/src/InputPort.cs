@@ -72,9 +72,11 @@ namespace Bravevia.MotionControl.Core
 
                 for (int i = 0; i < element.ChildNodes.Count; i++)
                 {
-                    // This cast throws on comment or text child nodes, which ends the whole build
-                    // as a failure.
-                    XmlElement node = (XmlElement)element.ChildNodes[i];
+                    // Comment or text child nodes are skipped.
+                    XmlElement node = element.ChildNodes[i] as XmlElement;
+
+                    if (node == null)
+                        continue;
 
                     if (node.Name == "InputBitPort" && element.NodeType == XmlNodeType.Element)
                     {
