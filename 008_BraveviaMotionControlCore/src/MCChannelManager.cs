@@ -156,6 +156,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception )
             {
+                throw;
             }
         }
 
@@ -172,8 +173,10 @@ namespace Bravevia.MotionControl.Core
                 Array.Clear(item.AxisKeys, 0, item.AxisKeys.Length);
             }
 
-            // Frame 0 takes as many axes as its key array holds, with keys 0..n-1.
-            this.Frames[0].NumOfAxis = this.Frames[0].AxisKeys.Length;
+            // Frame 0 takes every axis of the owner, with keys 0..n-1.
+            int numOfAxes = this.Owner.Axes.Count();
+            this.Frames[0].AxisKeys = new object[numOfAxes];
+            this.Frames[0].NumOfAxis = numOfAxes;
 
             // 添加所有轴
             for (int i = 0; i < this.Frames[0].AxisKeys.Length; i++)
@@ -282,8 +285,7 @@ namespace Bravevia.MotionControl.Core
                 for (int i = 0; i < this.Channels.Length; i++)
                 {
                     Channel channel = this.Channels[i];
-                    // Frames are matched to channels by name; a channel without a frame throws,
-                    // which the catch swallows, leaving later channels unassigned.
+                    // Frames are matched to channels by name; a channel without a frame throws.
                     frame = this.Frames.Where(d => d.ChannelName == channel.Name).FirstOrDefault();
 
                     if(null!= channel.Axes)
@@ -320,6 +322,7 @@ namespace Bravevia.MotionControl.Core
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
