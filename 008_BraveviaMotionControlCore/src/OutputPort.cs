@@ -47,10 +47,10 @@ namespace Bravevia.MotionControl.Core
                 //开始查找关心的子元素
                 for (int i = 0; i < element.ChildNodes.Count; i++)
                 {
-                    // This cast throws on a non-element child such as a comment, and the catch in
-                    // Build turns that into a false result.
-                    XmlElement tempElement = (XmlElement)element.ChildNodes[i];
-                    if (tempElement.Name == "OutputBitPort")
+                    // Non-element children such as comments are skipped instead of failing the
+                    // cast.
+                    XmlElement tempElement = element.ChildNodes[i] as XmlElement;
+                    if (tempElement != null && tempElement.Name == "OutputBitPort")
                     {
                         if ((element.NodeType == XmlNodeType.Element))
                         {
