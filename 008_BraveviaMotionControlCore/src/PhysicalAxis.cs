@@ -691,7 +691,7 @@ namespace Bravevia.MotionControl.Core
 			op.m_nIndex = this.Index;
 			// The position is rounded to a whole pulse before scaling: Position 1.234 with
 			// PerPulse 0.01 gives 123 pulses, sent as 15744.
-			op.nPos128 = (long)(Math.Truncate(Position / PerPulse + 0.5)) * 128;
+			op.nPos128 = (long)(Math.Floor(Position / PerPulse + 0.5)) * 128;
 			// Acceleration scales by T squared and velocities by T, all in 1/128 pulse.
 			// MaxAcceleration 400, T 0.001 and PerPulse 0.01 give 5.12, which the cast truncates
 			// to 5.
