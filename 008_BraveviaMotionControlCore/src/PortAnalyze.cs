@@ -124,10 +124,11 @@ namespace Bravevia.MotionControl.Core
                 // This is copied per loop so that each getter and setter pair captures its own
                 // slot.
                 int index = i;
-                pg.CreateRefParamterNode<string>("BitPortName" + index, () => { return Ports[index].BitPort.KeyName; }, (string p) => 
+                pg.CreateRefParamterNode<string>("BitPortName" + index, () => { return Ports[index] == null ? null : Ports[index].BitPort.KeyName; }, (string p) => 
                 {
                     // An unknown name assigns a null port, and the getter then fails when it reads
-                    // KeyName.
+                    // KeyName. A slot past the manager's ports stays empty.
+                    if (Ports[index] == null) return;
                     IMCBitPort port= this.Owner.GetBitPort(p);
                     Ports[index].BitPort = port; 
                 });
@@ -178,7 +179,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     for (int i = 0; i < DiagnosePortsSize; i++)
                     {
-                        Ports[i].Sample();
+                        if (Ports[i] != null) Ports[i].Sample();
                     }
                     
                     timerTicks = 0;
@@ -223,7 +224,7 @@ namespace Bravevia.MotionControl.Core
 
             for (int i = 0; i < this.DiagnosePortsSize; i++)
             {
-                Ports[i].Buffer.Clear();
+                if (Ports[i] != null) Ports[i].Buffer.Clear();
             }
 
         }
