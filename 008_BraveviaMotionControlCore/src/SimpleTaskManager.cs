@@ -706,10 +706,11 @@ namespace Bravevia.MotionControl.Core
                 }
 
                 int count = 0;
+                bool entered;
 
                 // Retries Enter every 10 ms, up to 10000 tries, about 100 s. It stops early when
                 // Count drops to 0.
-                while (!taskMotion.Enter())
+                while (!(entered = taskMotion.Enter()))
                 {
                     count++;
                     System.Threading.Thread.Sleep(10);
@@ -727,6 +728,11 @@ namespace Bravevia.MotionControl.Core
                         break;
                     }
 
+                }
+
+                if (entered)
+                {
+                    return;
                 }
             }
             catch (Exception exception)
