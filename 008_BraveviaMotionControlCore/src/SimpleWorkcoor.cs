@@ -194,9 +194,9 @@ namespace Bravevia.MotionControl.Core
                 return;
             }
 
-            // The new offset is the axis position minus the value minus the public offset; at
-            // position 150 with a value of 20 and a public offset of 5 it becomes 125.
-            workcoorOffset[index] = Owner.Axes[index].Position - value - publicOffset[index];
+            // The new offset is the value minus the public offset, so GetOrign returns value; a
+            // value of 105 with a public offset of 5 gives 100.
+            workcoorOffset[index] = value - publicOffset[index];
         }
 
         /// <summary>
