@@ -118,8 +118,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     foreach (var str in this.sysBitPortDes)
                     {
-                        // A name that does not resolve adds null, and a null entry makes the later
-                        // Index check in WriteFifo throw.
+                        // A name that does not resolve adds null, and WriteFifo skips a null entry.
                         this.FilterSynBitPort.Add(this.Owner.Owner.BitPortManager.GetBitPort(str));
                     }
                 }
@@ -193,7 +192,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     foreach (var port in FilterSynBitPort)
                     {
-                        if (port.Index == synPointer->PlcAddress)
+                        if (port != null && port.Index == synPointer->PlcAddress)
                         {
                             synPointer->TimeOut = 0;
                             break;
