@@ -24,9 +24,9 @@ namespace Bravevia.MotionControl.Core
                 TaskStatisticRecord record = GenerateStatisticHistroys(normal, isReal);
                 if (RecordCount <= records.Count)
                 {
-                    // Once full, the entry at index RecordCount - 1 is removed before the new one
+                    // Once full, the oldest entry at index 0 is removed before the new one
                     // is added.
-                    records.RemoveAt(RecordCount - 1);
+                    records.RemoveAt(0);
                 }
                 records.Add(record);
                 Save();
