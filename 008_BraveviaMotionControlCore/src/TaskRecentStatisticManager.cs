@@ -28,10 +28,9 @@ namespace Bravevia.MotionControl.Core
                     records.Sort((a, b) => a.StartTime.CompareTo(b.StartTime));
                     if (records.Count >= RecordCount)
                     {
-                        // Removes the entry at index RecordCount - 1 to make room; with
-                        // RecordCount 20 and 20 records, index 19 goes before the new one is
-                        // added.
-                        records.RemoveAt(RecordCount - 1);
+                        // Removes the oldest entry (index 0 after the sort) to make room
+                        // before the new one is added.
+                        records.RemoveAt(0);
                     }
                     records.Add(statisRecord);
                 }
