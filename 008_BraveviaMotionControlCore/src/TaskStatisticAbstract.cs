@@ -258,11 +258,11 @@ namespace Bravevia.MotionControl.Core
             {
                 return;
             }
-            // The cast yields null for a motion of another type, and the next line would then
-            // throw.
+            // The cast yields null for a motion of another type, and such a motion is not
+            // resumed.
             AbstractTaskMotionWithSelection motion = Owner.CurrentMotion as AbstractTaskMotionWithSelection;
             // Resume only when the selection starts at the owner's current file position.
-            if (motion.LineNoFrom != Owner.FilePosition)
+            if (motion == null || motion.LineNoFrom != Owner.FilePosition)
             {
                 return;
             }
