@@ -93,14 +93,17 @@ namespace Bravevia.Utility
                 // never "is T".
                 if (!(value is T))
                     return;
+                if (setParameter != null)
+                {
+                    // Reads the ParameterVerify property, so a verifier supplied through the
+                    // factory applies as well.
+                    if (ParameterVerify != null)
+                        if (!ParameterVerify.Verify(value))
+                            throw new ArgumentException();
+                }
                 _value = (T)value;
                 if (setParameter != null)
                 {
-                    // Reads the field rather than the ParameterVerify property, so a verifier
-                    // supplied through the factory applies only once that property has been read.
-                    if (_parameterVerify != null)
-                        if (!_parameterVerify.Verify(value))
-                            throw new ArgumentException();
                     this.setParameter((T)value);
                     // Raised only when a setter callback exists and the value passed verification.
                     OnPropertyChanged("Value");
