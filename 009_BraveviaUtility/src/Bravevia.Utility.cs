@@ -320,9 +320,15 @@ namespace Bravevia.Utility
                     if (cpn.Value != null) objType = cpn.Value.GetType();
                     SupportType sType = ParameterXmlSupport.GetSupportType(objType);
                     // This must run before the node is added to errorNodes. The failed source node
-                    // then carries this category's setter, so the caller can apply its value
-                    // later.
-                    SetNodeSetParameter(sType, cpn, subNode.Value);
+                    // then carries this category's setter when both node types match, so the
+                    // caller can apply its value later.
+                    try
+                    {
+                        SetNodeSetParameter(sType, cpn, subNode.Value);
+                    }
+                    catch (NullReferenceException)
+                    {
+                    }
                     errorNodes.Add(subNode.Key, cpn);
                 }
             }
