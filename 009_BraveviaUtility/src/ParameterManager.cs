@@ -439,6 +439,7 @@ namespace Bravevia.Utility
                 LoadSource();
                 if (SourceFromFileDictionary == null) return false;
                 ParameterNodeDictionary subdic = null;
+                subcategoryDictionary = new ParameterCategoryDictionary();
                 foreach (KeyValuePair<string, ParameterCategoryNode> cag in categoryDictionary)
                 {
                     ParameterCategoryNode tempcag = null;
@@ -458,9 +459,8 @@ namespace Bravevia.Utility
                         if (subdic.Count != 0)
                         {
                             subcag.ParameterNodes = subdic;
-                            // Add throws if this category key is already in subcategoryDictionary,
-                            // for example on a second Load call on the same manager; the outer
-                            // catch then makes Load return false.
+                            // subcategoryDictionary is rebuilt on every Load call, so each category
+                            // key is added at most once here.
                             subcategoryDictionary.Add(cag.Key, subcag);
                         }
                     }
@@ -470,8 +470,8 @@ namespace Bravevia.Utility
                 foreach (KeyValuePair<string, ParameterCategoryNode> cag in subcategoryDictionary)
                 {
                     ParameterCategoryNode subCategory = null;
-                    subcategoryDictionary.TryGetValue(cag.Key, out subCategory);
-                    cag.Value.SetParameter(subCategory);
+                    if (categoryDictionary.TryGetValue(cag.Key, out subCategory))
+                        subCategory.SetParameter(cag.Value);
                 }
                 // notFindFileDictionary holds what is registered but absent from the file;
                 // notFindRegisterDictionary holds what is in the file but not registered. Both are
@@ -630,13 +630,13 @@ namespace Bravevia.Utility
                     {
                         if (sign == "AllSame")
                         {
-                            // "AllSame" counts a parameter when any of these holds: name and unit
-                            // match; both verify expressions exist and match; or both properties
-                            // exist with matching name, description and effect time.
-                            if (!((compare2Item1ParameterNodes[pni.Key].Name == pni.Value.Name) && (compare2Item1ParameterNodes[pni.Key].Unit == pni.Value.Unit)
-                        || (compare2Item1ParameterNodes[pni.Key].ParameterVerify != null && pni.Value.ParameterVerify != null && compare2Item1ParameterNodes[pni.Key].ParameterVerify.Expression == pni.Value.ParameterVerify.Expression)
-                        || (compare2Item1ParameterNodes[pni.Key].ParameterProperty != null && pni.Value.ParameterProperty != null && compare2Item1ParameterNodes[pni.Key].ParameterProperty.Name == pni.Value.ParameterProperty.Name 
-                        && compare2Item1ParameterNodes[pni.Key].ParameterProperty.Desc == pni.Value.ParameterProperty.Desc && compare2Item1ParameterNodes[pni.Key].ParameterProperty.EffectTime == pni.Value.ParameterProperty.EffectTime)))
+                            // "AllSame" counts a parameter when name and unit match and no verify
+                            // rule or property present on both sides differs, which is exactly the
+                            // complement of "KeySame".
+                            if ((compare2Item1ParameterNodes[pni.Key].Name != pni.Value.Name) || (compare2Item1ParameterNodes[pni.Key].Unit != pni.Value.Unit)
+                        || (compare2Item1ParameterNodes[pni.Key].ParameterVerify != null && pni.Value.ParameterVerify != null && compare2Item1ParameterNodes[pni.Key].ParameterVerify.Expression != pni.Value.ParameterVerify.Expression)
+                        || (compare2Item1ParameterNodes[pni.Key].ParameterProperty != null && pni.Value.ParameterProperty != null && (compare2Item1ParameterNodes[pni.Key].ParameterProperty.Name != pni.Value.ParameterProperty.Name 
+                        || compare2Item1ParameterNodes[pni.Key].ParameterProperty.Desc != pni.Value.ParameterProperty.Desc || compare2Item1ParameterNodes[pni.Key].ParameterProperty.EffectTime != pni.Value.ParameterProperty.EffectTime)))
                                 continue;
                             else
                             {
@@ -823,11 +823,11 @@ namespace Bravevia.Utility
 
                 // Only entries with no property text on either side and no old verify expression
                 // take the plain key, value and unit format. Entries with property names on only
-                // one side match none of the branches and are not written.
+                // one side, or otherwise matching no specific format, use the general format.
                 if (propertyName_1 == string.Empty && propertyName_2 == string.Empty && verifyExpression_1 == string.Empty && propertyDesc_1 == string.Empty && propertyDesc_2 == string.Empty)
                     sw.WriteLine(string.Format("\t【参数信息-键名：{0}\t值：{1}\t单位：{2}】 => 【键名：{3}\t值：{4}\t单位：{5}】",
                         item.Key, item.Value.Value, ParameterUnitHelper.GetDescription(item.Value.Unit), item.Key, dicNew.ParameterNodes[item.Key].Value, ParameterUnitHelper.GetDescription(dicNew.ParameterNodes[item.Key].Unit)));
-                if (propertyName_1 != string.Empty && propertyName_2 != string.Empty)
+                else if (propertyName_1 != string.Empty && propertyName_2 != string.Empty)
                 {
                     if (propertyDesc_1 != string.Empty && propertyDesc_2 != string.Empty)
                     {
@@ -847,7 +847,13 @@ namespace Bravevia.Utility
                     else if(verifyExpression_1 != string.Empty && verifyExpression_2 != string.Empty)
                         sw.WriteLine(string.Format("\t【参数信息-名称：{0}\t值：{1}\t单位：{2}\t验证表达式：{3}】 => 【名称：{4}\t值：{5}\t单位：{6}\t验证表达式：{7}】",
                                 propertyName_1, item.Value.Value, ParameterUnitHelper.GetDescription(item.Value.Unit), verifyExpression_1, propertyName_2, dicNew.ParameterNodes[item.Key].Value, ParameterUnitHelper.GetDescription(dicNew.ParameterNodes[item.Key].Unit), verifyExpression_2));
+                    else
+                        sw.WriteLine(string.Format("\t【参数信息-名称：{0}\t值：{1}\t单位：{2}】 => 【名称：{3}\t值：{4}\t单位：{5}】",
+                                propertyName_1, item.Value.Value, ParameterUnitHelper.GetDescription(item.Value.Unit), propertyName_2, dicNew.ParameterNodes[item.Key].Value, ParameterUnitHelper.GetDescription(dicNew.ParameterNodes[item.Key].Unit)));
                 }
+                else
+                    sw.WriteLine(string.Format("\t【参数信息-键名：{0}\t名称：{1}\t值：{2}\t单位：{3}\t验证表达式：{4}\t描述：{5}】 => 【键名：{6}\t名称：{7}\t值：{8}\t单位：{9}\t验证表达式：{10}\t描述：{11}】",
+                        item.Key, propertyName_1, item.Value.Value, ParameterUnitHelper.GetDescription(item.Value.Unit), verifyExpression_1, propertyDesc_1, item.Key, propertyName_2, dicNew.ParameterNodes[item.Key].Value, ParameterUnitHelper.GetDescription(dicNew.ParameterNodes[item.Key].Unit), verifyExpression_2, propertyDesc_2));
             }
             
             if (dicOld.ParameterNodes.Count != 0)
@@ -965,9 +971,9 @@ namespace Bravevia.Utility
                         result11.ParameterNodes.Add(item2.Key, item2.Value);
                     else
                     {
-                        // GetType() never returns null. A null Value on either side throws
-                        // NullReferenceException here, and it is not caught in this method.
-                        if ((optNode.Value.GetType() == null && item2.Value.Value.GetType() == null) || (ParameterXmlSupport.GetSupportType(optNode.Value.GetType()) == ParameterXmlSupport.GetSupportType(item2.Value.Value.GetType())))
+                        // Two null values count as matching; a null value on one side only leaves
+                        // the key out of the result.
+                        if ((optNode.Value == null && item2.Value.Value == null) || (optNode.Value != null && item2.Value.Value != null && ParameterXmlSupport.GetSupportType(optNode.Value.GetType()) == ParameterXmlSupport.GetSupportType(item2.Value.Value.GetType())))
                             result11.ParameterNodes.Add(item2.Key, optNode);
                     }
                 }
