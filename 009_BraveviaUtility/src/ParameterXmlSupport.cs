@@ -376,7 +376,7 @@ namespace Bravevia.Utility
             /// <summary>
             /// Reserved. Do not use.
             /// </summary>
-            public uint RESERVED;
+            public UIntPtr RESERVED;
         }
 
         /// <summary>
