@@ -120,8 +120,7 @@ namespace Bravevia.Utility
             int count = Count;
             for (int i = 0; i < count; i++)
             {
-                T t = default(T);
-                Read(out t);
+                T t = data[(riTemp + i) % capacity];
                 yield return t;
             }
             readIndex = riTemp;
