@@ -70,7 +70,7 @@ namespace ZFollowSystem.Actions.CheckFrequencyDividingRatio
 
         public void Left()
         {
-            if (_checkPgState != 1)
+            if (_checkPgState < 1)
                 return;
             Action leftAction = LeftMethod;
             // The settle wait takes up to seconds, so it runs off the caller's thread; the
