@@ -58,6 +58,7 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
                 {
                     // Reset to -1 so the first detected crossing increments to slot 0.
                     _curSetPointIndex=-1;
+                    _lastCptValue = -1;
                     DeviceTimer.Instance.AddElapsedEventHandler(CptValueChanged);
                 }
                 if (IsInDetectEdgeChanged != null)
