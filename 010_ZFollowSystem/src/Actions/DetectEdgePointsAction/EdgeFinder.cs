@@ -131,8 +131,8 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 				// A drop of more than 0.01 below the starting Z ends the search. The result is the
 				// midpoint of the first and last X seen at the highest Z, so a flat top of equal
 				// maxima gives its centre. If the drop happens on the very first tick, the list is
-				// still empty and indexing it throws.
-				if (this._zfsAxes.CurrentZ < this._orgZPos - 0.01)
+				// still empty, so the search ends on a later tick once an X has been recorded.
+				if (this._zfsAxes.CurrentZ < this._orgZPos - 0.01 && this._listXPosWhenZMax.Count > 0)
 				{
 					this.EdgePort.Value = true;
 					this._XAxisPosWhenZPosMax = (this._listXPosWhenZMax[0] + this._listXPosWhenZMax[this._listXPosWhenZMax.Count - 1]) / 2.0;
