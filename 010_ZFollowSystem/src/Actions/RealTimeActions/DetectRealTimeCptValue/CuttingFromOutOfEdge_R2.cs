@@ -778,10 +778,11 @@ namespace ZFollowSystem.Actions.RealTimeActions.DetectRealTimeCptValue
                 {
                     _signalCount = 0;
                 }
-                // This is a depth guard independent of capacitance. Whenever a surface exists, the
-                // edge is forced to out-edge once Z reaches MaxDropDownDis below it. For example,
+                // This is a depth guard independent of capacitance. Once the surface is trusted
+                // (level 3 or higher), the edge is forced to out-edge once Z reaches
+                // MaxDropDownDis below it. For example,
                 // with a surface of -20 and a depth of 2, this happens at Z <= -22.
-                if (m_CreditLevel > 0
+                if (m_CreditLevel >= 3
                     && m_ZAxis.CurrentZ <= MaterialSurfaceCoor - MaxDropDownDis
                     )
                 {
