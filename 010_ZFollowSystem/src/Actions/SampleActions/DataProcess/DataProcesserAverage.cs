@@ -131,7 +131,7 @@ namespace ZFollowSystem.Actions.SampleActions.DataProcess
         {
             var result = new Point();
             var first = sourceList[0];//设置开始的点为0点
-            var last = sourceList[index + neighbourRadius];
+            var last = sourceList[Math.Min(index + neighbourRadius, sourceList.Count - 1)];
             var current = sourceList[index];
             RealProcess(first, last, current, ref result);
 
@@ -161,9 +161,15 @@ namespace ZFollowSystem.Actions.SampleActions.DataProcess
         {
             result.Y = current.Y;
             // Finds X on the line from first to last at current's Y; first (1,2), last (5,6) and
-            // current Y 3 give X 2. If first and last have equal Y, the double division gives
-            // infinity or NaN instead of throwing.
-            result.X = (last.X - first.X) * (current.Y - first.Y) / (last.Y - first.Y) + first.X;
+            // current Y 3 give X 2. If first and last have equal Y, current's X is kept.
+            if (last.Y == first.Y)
+            {
+                result.X = current.X;
+            }
+            else
+            {
+                result.X = (last.X - first.X) * (current.Y - first.Y) / (last.Y - first.Y) + first.X;
+            }
         }
     }
 }
