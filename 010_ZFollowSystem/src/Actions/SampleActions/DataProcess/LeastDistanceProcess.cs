@@ -38,11 +38,11 @@ namespace ZFollowSystem.Actions.SampleActions.DataProcess
             _searchCount = SearchLength;
             // The window shrinks near the end so the look-ahead never passes the last index; fewer
             // than SearchLength+1 points yields an empty output.
-            for (int i = 0; i < inputList.Count - _searchCount; i++ )
+            for (int i = 0; i < inputList.Count - 1 && inputList.Count > SearchLength; i++ )
             {
                 if (inputList.Count - i <= SearchLength && _searchCount > 0)
                 {
-                    --_searchCount;
+                    _searchCount = inputList.Count - i;
                 }
                 if (i  == 0)
                 {
