@@ -36,9 +36,9 @@ namespace ZFollowSystem.Actions.SampleActions.DataProcess
             int begIndex;
             var neibIndexLeft = neibDis - 1;
             var inputCount = inputList.Count;
-            if (inputCount <= neibIndexLeft)
+            if (inputCount <= neibIndexLeft * 2 + 1)
             {
-                begIndex = inputCount - 1;
+                begIndex = (inputCount - 1) / 2;
             }
             else
             {
@@ -173,14 +173,13 @@ namespace ZFollowSystem.Actions.SampleActions.DataProcess
             {
                 int absValuePerGrade = Math.Max(1,valuePerGrade);
 
-                // Assumes at least 501 points whenever anything remains; with fewer, this indexing
-                // throws.
-                distValue = inputList[500].DistValue;
+                // Uses element 500, or the last element when the list has fewer than 501 points.
+                distValue = inputList[Math.Min(500, inputList.Count - 1)].DistValue;
                 for (; i < inputList.Count; i++)
                 {
                     var data = inputList[i];
-                    // Steps are measured from the distance of element 500, not the first point
-                    // beyond 500.
+                    // Steps are measured from the distance of that reference element, not the first
+                    // point beyond 500.
                     if ((data.DistValue - distValue)%absValuePerGrade == 0)
                     {
                         processedList.Add(data);
