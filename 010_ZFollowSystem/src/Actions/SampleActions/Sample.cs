@@ -190,6 +190,7 @@ namespace ZFollowSystem.Actions.SampleActions
                     // Turning sampling on starts threshold detection and clears previously
                     // collected samples.
                     DeviceTimer.Instance.AddElapsedEventHandler(AutoSetCollidedValue);
+                    DeviceTimer.Instance.AddElapsedEventHandler(CollectOtherData);
 
  
                     _sampleDataManager.Reset();
@@ -326,7 +327,7 @@ namespace ZFollowSystem.Actions.SampleActions
                 // 0.000667, 0.33333/0.000667 = 500, rounded to 500, halved to 250. The threshold
                 // is also cleared at the start.
                 _nT = (int)((_nTLength / (this.SampleReadyVeloctiy / 60 / 1000)) + 0.5);
-                _nT = _nT / 2;
+                _nT = Math.Max(_nT / 2, 1);
 
                 _deviceControl.PrePrmtMgr.CollideValue = 0;
             }
