@@ -154,6 +154,7 @@ namespace ZFollowSystem.Actions.SensitivityLevelAction
         {
             if (this._zPositionList.Count < 11)
             {
+                this._zPositionList.Clear();
                 return false;
             }
             double waveValue = 0;
@@ -175,7 +176,7 @@ namespace ZFollowSystem.Actions.SensitivityLevelAction
                 isStabile = true;
             }
 
-            // Cleared only after an evaluation, so the next level starts with an empty buffer.
+            // Cleared after every evaluation, so the next level starts with an empty buffer.
             this._zPositionList.Clear();
             return isStabile;
         }
