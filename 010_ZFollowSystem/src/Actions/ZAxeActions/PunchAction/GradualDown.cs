@@ -274,6 +274,10 @@ namespace ZFollowSystem.Actions.ZAxeActions.PunchAction
                         RecordData.RecordRunString( "渐进向下遇到跟随到位，关闭渐进向下" );
                     }
                 }
+                else
+                {
+                    _signalCount = 0;
+                }
             }
             else
             {
