@@ -36,6 +36,7 @@ namespace ZFollowSystem.Actions.ZAxeActions
         /// working the queue, later ticks return without doing anything.
         /// </summary>
         private static bool m_bCanEnter = true;
+        private static readonly object CanEnterLocker = new object();
 
         private class MotionAction
         {
@@ -185,14 +186,22 @@ namespace ZFollowSystem.Actions.ZAxeActions
                     return;
             }
 
-            if (m_bCanEnter == false)
+            lock (CanEnterLocker)
             {
-                return;
-            }
+                if (m_bCanEnter == false)
+                {
+                    return;
+                }
 
-            m_bCanEnter = false;
+                m_bCanEnter = false;
+            }
+            try
+            {
+            MotionAction curAct;
             // While the float motion is running, a queued stop request is moved to the front so it
             // is not held behind other moves.
+            lock (_actionListLocker)
+            {
             if (_isZUpState)
             {//StopZUpMotion 给上去
                 var stopZupIndex = _actionList.FindIndex(o2 =>
@@ -212,7 +221,10 @@ namespace ZFollowSystem.Actions.ZAxeActions
                     }
                 }
             }
-            var curAct = _actionList[0];
+            if (_actionList.Count == 0)
+                return;
+            curAct = _actionList[0];
+            }
             if (CanInvoke(curAct))
             {
                 var act = curAct.Act;
@@ -251,7 +263,11 @@ namespace ZFollowSystem.Actions.ZAxeActions
                 }
             }
 
-            m_bCanEnter = true;
+            }
+            finally
+            {
+                m_bCanEnter = true;
+            }
 
         }
 
@@ -344,7 +360,6 @@ namespace ZFollowSystem.Actions.ZAxeActions
 
         public void MoveDistValue(double distanceValue, double velocityMmPerSecond, VarStepMotionType motionType)
         {
-            CurrentMotionType = motionType;
             // Renames the incoming type object itself, so the new name is kept by every holder of
             // that instance.
             if (motionType.MotionName == "MoveGivenDis")//特殊Motion名称
@@ -393,6 +408,8 @@ namespace ZFollowSystem.Actions.ZAxeActions
 
 
             #endregion
+
+            CurrentMotionType = motionType;
 
             Action a = () =>
             {
