@@ -48,6 +48,8 @@ namespace ZFollowSystem.DeviceConnect.DeviceSimu
         {
             int index = (endIndex + beginIndex) / 2;
             int value = SimPosList[index] - curPos;
+            if (Math.Abs(value) < 0.1)
+                beginIndex = endIndex = index;
             if (Math.Abs(value) < 0.1 
                 || Math.Abs(beginIndex - endIndex) < 2)
                 return true;
