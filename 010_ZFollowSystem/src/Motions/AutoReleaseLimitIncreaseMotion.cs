@@ -163,6 +163,11 @@ namespace ZFollowSystem.Motions
                     return;
                 }
             }
+            else
+            {
+                base.RunAxis(direction, index);
+                return;
+            }
 
             if (AutoReleaseLimit.IsInLimitState(index))//处于限位状态
             {
