@@ -45,7 +45,7 @@ namespace ZFollowSystem.Motions
         {
             double velocity = Math.Abs(_lastTimeV);
             double acc = AccVelocity;
-            ModifiedLeft = velocity * velocity / (2 * acc);
+            ModifiedLeft = (_lastTimeV < 0 ? -1 : 1) * velocity * velocity / (2 * acc);
         }
         public double Next()
         {
