@@ -43,7 +43,7 @@ namespace ZFollowSystem.Motions
             if (IsStop)
             {
                 // Stopping replaces the remaining distance with the braking distance v²/(2·Delta).
-                Left = this.current * this.current * 0.5 / Delta;
+                Left = this.current * Math.Abs(this.current) * 0.5 / Delta;
                 IsStop = false;
             }
             double current = this.current;
@@ -85,7 +85,7 @@ namespace ZFollowSystem.Motions
         {
             if (IsStop)
             {
-                Left = this.current * this.current * 0.5 / Delta;
+                Left = this.current * Math.Abs(this.current) * 0.5 / Delta;
                 IsStop = false;
             }
             double current = this.current;
@@ -152,6 +152,8 @@ namespace ZFollowSystem.Motions
                 {
                     nextV = max;
                 }
+                if (v2 < nextV)
+                    nextV = v2;
             }
 
             int sign = left > 0 ? 1 : -1;
