@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Interop;
 using ZFollowSystemUI.UI.EditorUI;
@@ -144,7 +145,7 @@ namespace ZFollowSystemUI.Commands
            // original type. For an int parameter of 10 and a delta of 0.6, 10.6 becomes 11
            // (Convert rounds to even).
            oldValue = Convert.ChangeType(oldValue, typeof (decimal));
-           var changeValue = Convert.ChangeType(adjustValue, typeof(decimal));
+           var changeValue = Convert.ChangeType(adjustValue, typeof(decimal), CultureInfo.InvariantCulture);
            var newValue=(decimal)oldValue + (decimal) changeValue;
            var newObject =Convert.ChangeType(newValue, valueType);
            try
