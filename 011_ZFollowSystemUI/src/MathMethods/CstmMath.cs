@@ -31,7 +31,7 @@ namespace ZFollowSystemUI.MathMethods
 
             //3.正数表示的数字个数为处理后的数的对数的向下取整
             // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
-            intValue = (int)Math.Log(Math.Abs(roundNum), 10);
+            intValue = roundNum == 0 ? 0 : (int)Math.Log(Math.Abs(roundNum), 10);
             num += intValue;
 
             // The point and fraction digits are counted only when the value is not a whole number.
@@ -58,8 +58,8 @@ namespace ZFollowSystemUI.MathMethods
             double num = Math.Round(digit, length);
             // Counts the decimals needed until rounding reproduces the value. Example: 0.25 gives
             // 2. Math.Round(double, n) accepts n only up to 15, so a binary value that is still
-            // unmatched at 15 makes it throw.
-            while (num != digit)
+            // unmatched at 15 is counted as 15.
+            while (num != digit && length < 15)
             {
                 length++;
                 num = Math.Round(digit, length);
@@ -91,7 +91,7 @@ namespace ZFollowSystemUI.MathMethods
 
             //3.正数表示的数字个数为处理后的数的对数的向下取整
             // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
-            intValue = (int)Math.Log((double)Math.Abs(roundNum), 10);
+            intValue = roundNum == 0 ? 0 : (int)Math.Log((double)Math.Abs(roundNum), 10);
             num += intValue;
 
             if (roundNum != digit)
