@@ -10,13 +10,13 @@ namespace ZFollowSystemUI.ZfsIde.IdeControls
     public class MultiLangButtonImg : Button
     {
         /// <summary>
-        /// These are registered with MultiLangImageToggleButton as owner, so they are not owned by
+        /// These are registered with MultiLangButtonImg as owner, so they are owned by
         /// this class.
         /// </summary>
-        public static readonly DependencyProperty m_NormalBkgndProperty = DependencyProperty.Register("m_ButtonNormalBkgnd", typeof(CMyBitmapSource), typeof(MultiLangImageToggleButton));
-        public static readonly DependencyProperty m_DisabledBkgndProperty = DependencyProperty.Register("m_ButtonDisabledBkgnd", typeof(CMyBitmapSource), typeof(MultiLangImageToggleButton));
-        public static readonly DependencyProperty m_MouseOverBkgndProperty = DependencyProperty.Register("m_ButtonMouseOverBkgnd", typeof(CMyBitmapSource), typeof(MultiLangImageToggleButton));
-        public static readonly DependencyProperty m_PressedBkgndProperty = DependencyProperty.Register("m_ButtonPressedBkgnd", typeof(CMyBitmapSource), typeof(MultiLangImageToggleButton));
+        public static readonly DependencyProperty m_NormalBkgndProperty = DependencyProperty.Register("m_ButtonNormalBkgnd", typeof(CMyBitmapSource), typeof(MultiLangButtonImg));
+        public static readonly DependencyProperty m_DisabledBkgndProperty = DependencyProperty.Register("m_ButtonDisabledBkgnd", typeof(CMyBitmapSource), typeof(MultiLangButtonImg));
+        public static readonly DependencyProperty m_MouseOverBkgndProperty = DependencyProperty.Register("m_ButtonMouseOverBkgnd", typeof(CMyBitmapSource), typeof(MultiLangButtonImg));
+        public static readonly DependencyProperty m_PressedBkgndProperty = DependencyProperty.Register("m_ButtonPressedBkgnd", typeof(CMyBitmapSource), typeof(MultiLangButtonImg));
 
         public BitmapSource NormalBkgndImage
         {
@@ -107,8 +107,8 @@ namespace ZFollowSystemUI.ZfsIde.IdeControls
         }
 
         /// <summary>
-        /// Registered with ButtonImg as owner.
+        /// Registered with MultiLangButtonImg as owner.
         /// </summary>
-        public static readonly DependencyProperty BkgndImageTypeProperty = DependencyProperty.Register("MultiBkgndImageType", typeof(int), typeof(ButtonImg));
+        public static readonly DependencyProperty BkgndImageTypeProperty = DependencyProperty.Register("MultiBkgndImageType", typeof(int), typeof(MultiLangButtonImg));
     }
 }
