@@ -59,8 +59,8 @@ namespace ZFollowSystemUI.ZfsIde.IdeControls
         {
             //回调函数--连接依附属性和背后的字段
             ParameterItem ucButton = (ParameterItem)obj;
-            ucButton.nameBehavior.ParameterPath = args.NewValue.ToString();
-            ucButton.ValueBehavior.ParameterPath = args.NewValue.ToString();
+            ucButton.nameBehavior.ParameterPath = (string)args.NewValue;
+            ucButton.ValueBehavior.ParameterPath = (string)args.NewValue;
         }
 
         static Boolean ParaPathCallback(object sender)
