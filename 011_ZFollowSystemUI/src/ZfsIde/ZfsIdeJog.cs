@@ -130,9 +130,8 @@ namespace ZFollowSystemUI.ZfsIde
 
         protected override void OnPreviewKeyUp(object sender, KeyEventArgs e)
         {
-            // Only the configured key stops the axis, and only while it is running and the base
-            // reports not busy.
-            if (e.Key == this.Key && AssociatedObject.IsVisible && isRun && !base.IsBusy)
+            // Only the configured key stops the axis, and only while it is running.
+            if (e.Key == this.Key && AssociatedObject.IsVisible && isRun)
             {
                 ManualJogMotion.RunAxis(Direction.Undefined, AxisIndex);
             }
