@@ -264,8 +264,8 @@ namespace GuttaPlcManager
 
             object parameter = null;
             if (IsValidParameter) {
-                if (list.Count > 0) {
-                    parameter = list[index];
+                if (ParameterValue.Count > 0) {
+                    parameter = ParameterValue[index];
                 } else {
                     parameter = index;
                 }
