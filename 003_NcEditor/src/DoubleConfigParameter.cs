@@ -35,9 +35,12 @@ public class DoubleConfigParameter
 
     public virtual double GetValue()
     {
-        // Conversion follows Convert.ChangeType with the current culture, so an empty or
-        // non-numeric entry throws instead of giving a default.
-        return (double)Convert.ChangeType(Module1.ReadIniValue(m_strSection, m_strKey, "", m_strFile), typeof(double));
+        // Conversion follows Convert.ChangeType with the current culture; a missing or empty entry
+        // reads as zero, and a non-numeric entry throws.
+        string strValue = Module1.ReadIniValue(m_strSection, m_strKey, "", m_strFile);
+        if (string.IsNullOrEmpty(strValue))
+            return default(double);
+        return (double)Convert.ChangeType(strValue, typeof(double));
     }
 
     public virtual void SetValue(double Value_)
