@@ -13,6 +13,7 @@ namespace Bravevia.Motion.IDE
             // (the simulation locks the channel) with a file loaded; any other running motion keeps
             // this command disabled.
             return base.CanExecute(parameter)
+                && this.AbstrackTask.Owner != null
                 && this.AbstrackTask.Owner.CurrentMotion != null
                 && this.AbstrackTask.Owner.CurrentMotion is TaskSimulation
                 && this.AbstrackTask.Owner.ChannelState == ChannelState.Lock
