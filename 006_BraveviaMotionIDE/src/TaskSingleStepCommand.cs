@@ -14,7 +14,7 @@ namespace Bravevia.Motion.IDE
             if (base.CanExecute(parameter)
                 && this.AbstrackTask.CodeFileInformation.IsLoad)
             {
-                return (this.AbstrackTask.Owner.IsRefered || !this.IsRefered)
+                return this.AbstrackTask.Owner != null && (this.AbstrackTask.Owner.IsRefered || !this.IsRefered)
                     && (this.AbstractTaskMotion != null && this.AbstractTaskMotion is ITaskReal);
             }
             return false;
