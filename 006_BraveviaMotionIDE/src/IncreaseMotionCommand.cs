@@ -31,7 +31,7 @@ namespace Bravevia.Motion.IDE
         protected bool CanParser(string parser)
         {
             // Expects "axis,direction" or "axis,direction,distance", e.g. "0,1,0.5" for a distance
-            // of 0.5 on axis 0. The distance uses the current culture. With two parts, distance
+            // of 0.5 on axis 0. The distance uses the invariant culture. With two parts, distance
             // resets to NaN.
             try
             {
@@ -40,7 +40,7 @@ namespace Bravevia.Motion.IDE
                     return false;
                 axisIndex = int.Parse(parms[0]);
                 dir = (Direction)int.Parse(parms[1]);
-                distance = parms.Length == 3 ? double.Parse(parms[2]) : double.NaN;
+                distance = parms.Length == 3 ? double.Parse(parms[2], System.Globalization.CultureInfo.InvariantCulture) : double.NaN;
                 return true;
             }
             catch (Exception)
