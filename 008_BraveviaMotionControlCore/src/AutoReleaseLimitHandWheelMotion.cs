@@ -52,7 +52,7 @@ namespace Bravevia.MotionControl.Core
                 int axis = this.AxisIndex;
                 int multi = this.MultipleIndex;
                 bool isAxisValid = (axis >= 0 && axis < this.Owner.Axes.Length);
-                bool isMultipleValid = multi >= 0;
+                bool isMultipleValid = multi >= 0 && multi < this.Multiple.Length;
 
 
                 //解锁
