@@ -31,9 +31,10 @@ namespace Bravevia.MotionControl.Core
                 XmlElement element = addInType.Element;
                 for (int i = 0; i < element.ChildNodes.Count; i++)
                 {
-                    // The cast throws on a non-element child such as a comment, and Build then
-                    // returns false.
-                    XmlElement item = (XmlElement)element.ChildNodes[i];
+                    // Comment or text child nodes are skipped.
+                    XmlElement item = element.ChildNodes[i] as XmlElement;
+                    if (item == null)
+                        continue;
                     // Other child elements are ignored.
                     if (item.Name == "Sites" || item.Name == "Multipliers")
                     {
