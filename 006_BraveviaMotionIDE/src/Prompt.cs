@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
@@ -34,7 +35,7 @@ namespace Bravevia.Motion.IDE
             Dictionary<string, string> promptDic = null;
 
             XmlElement element = addInType.Element;
-            foreach (XmlElement item in element.ChildNodes)
+            foreach (XmlElement item in element.ChildNodes.OfType<XmlElement>())
             {
                 string Key = item.GetAttribute("Key");
                 string Value = item.GetAttribute("Value");
