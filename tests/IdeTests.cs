@@ -280,6 +280,19 @@ namespace Tests
                 Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running));
                 Run("Jiggle", "1/1_0.5");
                 Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(y.Position - 0.5) < 1e-3));
+
+                // The distance keeps its dot where the culture writes decimals with a comma.
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    Run("Jiggle", "1/1_0.5");
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(y.Position - 1) < 1e-3));
                 Run("Jog", "0,0");
                 Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
                 rt.Application.Flush();

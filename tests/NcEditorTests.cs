@@ -328,6 +328,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ActionsComputeParenthesisedOperandsAndRepeatAG65BlockByAParenthesisedCount()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture())
+            {
+                MCDataManager data = rt.Runtime.DataManager;
+                data.SetParameterValue("ManuSpeedComponent1_ManuSpeedLow", 2.0);
+                PunchStringParser.DoAction("#ManuSpeedComponent1_ManuSpeedLow=(#ManuSpeedComponent1_ManuSpeedLow)(+)(3)");
+                Assert.Equal(5.0, data.GetParameterValue("ManuSpeedComponent1_ManuSpeedLow"));
+                PunchStringParser.DoAction("G65{#ManuSpeedComponent1_ManuSpeedLow=(#ManuSpeedComponent1_ManuSpeedLow)(*)(2)}H=(2)");
+                Assert.Equal(20.0, data.GetParameterValue("ManuSpeedComponent1_ManuSpeedLow"));
+            }
+        }
+
+        [Fact]
         public void PauseCommandClosesTheGasOnceTheChannelIsPausing()
         {
             using (RuntimeFixture rt = new RuntimeFixture())

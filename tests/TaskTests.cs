@@ -192,6 +192,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AFullHistoryDropsItsOldestRecord()
+        {
+            using (Rig rig = new Rig())
+            {
+                TaskHistroyStatisticManager history = rig.Rt.Get<TaskHistroyStatisticManager>("/Kernel0/Channel0/SimpleTaskManager0/TaskHistroy0");
+                history.RecordCount = 2;
+                string[] files = new string[3];
+                for (int i = 0; i < files.Length; i++)
+                {
+                    files[i] = rig.Load("G91 G00 X1");
+                    Assert.True(rig.Real.Enter());
+                    Assert.True(rig.WaitEnd(rig.Real));
+                    Assert.True(RuntimeFixture.WaitFor(() => history.Records.Count == Math.Min(i + 1, 2) && history.Records.Last().FullFileName == files[i]));
+                }
+                Assert.Equal(new[] { files[1], files[2] }, history.Records.Select(d => d.FullFileName));
+            }
+        }
+
+        [Fact]
         public void ProgramErrorIsNoNormalEndAndNoPiece()
         {
             using (Rig rig = new Rig())

@@ -72,6 +72,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AParameterWhoseTypeChangedLeavesTheRestOfTheFileLoading()
+        {
+            int count = 3;
+            double speed = 12.5;
+            ParameterManager pm = new ParameterManager();
+            pm.Create("A").CreateParamterNode<int>("Count", () => count, v => count = v);
+            pm.Create("B").CreateParamterNode<double>("Speed", () => speed, v => speed = v);
+            pm.ParameterFile = new ParameterXmlFile(Path.Combine(dir, "p.xml"));
+            pm.Save();
+
+            double newCount = 0, newSpeed = 0;
+            ParameterManager pm2 = new ParameterManager();
+            pm2.Create("A").CreateParamterNode<double>("Count", () => newCount, v => newCount = v);
+            pm2.Create("B").CreateParamterNode<double>("Speed", () => newSpeed, v => newSpeed = v);
+            pm2.ParameterFile = pm.ParameterFile;
+            Assert.True(pm2.Load());
+            Assert.Equal(12.5, newSpeed);
+        }
+
+        [Fact]
         public void BinaryFileWithWrongCrcIsRejected()
         {
             string file = Path.Combine(dir, "p.bin");

@@ -412,5 +412,24 @@ namespace Tests
                 Assert.Equal(1100, data.CptValueList[0]);
             }
         }
+
+        [Fact]
+        public void AVariableStepLeftOnItsWayDownBrakesDownwards()
+        {
+            ZFollowSystem.Motions.VariableStepMotionInterpolator step = new ZFollowSystem.Motions.VariableStepMotionInterpolator { AccVelocity = 1, MaxVelocity = 10, IsRunning = true, ModifiedLeft = -100 };
+            double position = 0;
+            for (int i = 0; i < 5; i++)
+            {
+                position += step.Next();
+            }
+            step.NormalLeave();
+            while (step.IsRunning)
+            {
+                double next = step.Next();
+                Assert.True(next <= 0);
+                position += next;
+            }
+            Assert.Equal(-27.5, position, 6);
+        }
     }
 }
