@@ -538,13 +538,13 @@ namespace Bravevia.Utility
                         continue;
                     }
                     // 不存在
-                    ParameterCategoryNode result2 = null;
-                    if (!result.TryGetValue(item1.Key, out result2))
+                    ParameterCategoryNode missingCategory = null;
+                    if (!result.TryGetValue(item1.Key, out missingCategory))
                     {
-                        result2 = new ParameterCategoryNode(item1.Key);
-                        result.Add(item1.Key, result2);
+                        missingCategory = new ParameterCategoryNode(item1.Key);
+                        result.Add(item1.Key, missingCategory);
                     }
-                    result2.ParameterNodes.Add(pni.Key, pni.Value); 
+                    missingCategory.ParameterNodes.Add(pni.Key, pni.Value); 
                 }
             }
             return result;
@@ -616,8 +616,8 @@ namespace Bravevia.Utility
                     continue;
                 ParameterNodeDictionary item1ParameterNodes = item1.Value.ParameterNodes;
                 ParameterNodeDictionary compare2Item1ParameterNodes = compare2Item1.ParameterNodes;
-                ParameterCategoryNode result2 = new ParameterCategoryNode(item1.Key);
-                ParameterCategoryNode result3 = new ParameterCategoryNode(item1.Key);
+                ParameterCategoryNode leftCategory = new ParameterCategoryNode(item1.Key);
+                ParameterCategoryNode rightCategory = new ParameterCategoryNode(item1.Key);
                 foreach (KeyValuePair<string, IParameterNode> pni in item1ParameterNodes)
                 {
                     IParameterNode compare2pni = null;
@@ -641,8 +641,8 @@ namespace Bravevia.Utility
                             else
                             {
                                 count++;
-                                result2.ParameterNodes.Add(pni.Key, pni.Value);
-                                result3.ParameterNodes.Add(pni.Key, compare2Item1ParameterNodes[pni.Key]);
+                                leftCategory.ParameterNodes.Add(pni.Key, pni.Value);
+                                rightCategory.ParameterNodes.Add(pni.Key, compare2Item1ParameterNodes[pni.Key]);
                             }
                         }
                         else if (sign == "KeySame")
@@ -658,16 +658,16 @@ namespace Bravevia.Utility
                             else
                             {
                                 count++;
-                                result2.ParameterNodes.Add(pni.Key, pni.Value);
-                                result3.ParameterNodes.Add(pni.Key, compare2Item1ParameterNodes[pni.Key]);
+                                leftCategory.ParameterNodes.Add(pni.Key, pni.Value);
+                                rightCategory.ParameterNodes.Add(pni.Key, compare2Item1ParameterNodes[pni.Key]);
                             }
                         }
                     }
                 }
 
-                // result2 holds compare1's nodes and result3 holds compare2's, so each report line
+                // leftCategory holds compare1's nodes and rightCategory compare2's, so each report line
                 // shows the compare1 side on the left.
-                ToStreamSubWriter(result2, result3, sw);
+                ToStreamSubWriter(leftCategory, rightCategory, sw);
             }
         }
 
@@ -718,8 +718,8 @@ namespace Bravevia.Utility
 
                 ParameterNodeDictionary item1ParameterNodes = item1.Value.ParameterNodes;
                 ParameterNodeDictionary compare1ParameterNodes = compare1[item1.Key].ParameterNodes;
-                ParameterCategoryNode result2 = new ParameterCategoryNode(item1.Key);
-                ParameterCategoryNode result3 = new ParameterCategoryNode(item1.Key);
+                ParameterCategoryNode leftCategory = new ParameterCategoryNode(item1.Key);
+                ParameterCategoryNode rightCategory = new ParameterCategoryNode(item1.Key);
                 foreach (KeyValuePair<string, IParameterNode> item in compare1ParameterNodes)
                 {
                     if (item1ParameterNodes.ContainsKey(item.Key))
@@ -735,14 +735,14 @@ namespace Bravevia.Utility
                                 // Here the left column holds compare2's node and the right holds
                                 // compare1's, which is the reverse of the AllSame and KeySame
                                 // sections.
-                                result2.ParameterNodes.Add(item.Key, item1ParameterNodes[item.Key]);
-                                result3.ParameterNodes.Add(item.Key, item.Value);
+                                leftCategory.ParameterNodes.Add(item.Key, item1ParameterNodes[item.Key]);
+                                rightCategory.ParameterNodes.Add(item.Key, item.Value);
                             }
                         }
                         
                     }
                 }
-                ToStreamSubWriter(result2, result3, sw);
+                ToStreamSubWriter(leftCategory, rightCategory, sw);
             }
         }
 
@@ -949,36 +949,36 @@ namespace Bravevia.Utility
             // A null child set returns dicAll itself rather than a copy.
             if (dicChild == null) return dicAll;
             ParameterCategoryNode node = null;
-            foreach(KeyValuePair<string, ParameterCategoryNode> item1 in dicAll)
+            foreach(KeyValuePair<string, ParameterCategoryNode> category in dicAll)
             {
-                if (!dicChild.TryGetValue(item1.Key, out node))
+                if (!dicChild.TryGetValue(category.Key, out node))
                 {
                     // Categories with no child counterpart are taken whole from dicAll.
-                    result.Add(item1.Key, item1.Value);
+                    result.Add(category.Key, category.Value);
                     continue;
                 }
                 ParameterNodeDictionary compare1 = node.ParameterNodes;
-                ParameterNodeDictionary compare2 = item1.Value.ParameterNodes;
+                ParameterNodeDictionary compare2 = category.Value.ParameterNodes;
                 IParameterNode optNode = null;
-                ParameterCategoryNode result11 = new ParameterCategoryNode(item1.Key);
+                ParameterCategoryNode mergedCategory = new ParameterCategoryNode(category.Key);
 
                 // Parameters missing from the child set keep dicAll's node. Shared keys take the
                 // child's node only when both values map to the same supported XML type; otherwise
                 // the key is left out of the result.
-                foreach (KeyValuePair<string, IParameterNode> item2 in compare2)
+                foreach (KeyValuePair<string, IParameterNode> parameter in compare2)
                 {
-                    if (!compare1.TryGetValue(item2.Key, out optNode))
-                        result11.ParameterNodes.Add(item2.Key, item2.Value);
+                    if (!compare1.TryGetValue(parameter.Key, out optNode))
+                        mergedCategory.ParameterNodes.Add(parameter.Key, parameter.Value);
                     else
                     {
                         // Two null values count as matching; a null value on one side only leaves
                         // the key out of the result.
-                        if ((optNode.Value == null && item2.Value.Value == null) || (optNode.Value != null && item2.Value.Value != null && ParameterXmlSupport.GetSupportType(optNode.Value.GetType()) == ParameterXmlSupport.GetSupportType(item2.Value.Value.GetType())))
-                            result11.ParameterNodes.Add(item2.Key, optNode);
+                        if ((optNode.Value == null && parameter.Value.Value == null) || (optNode.Value != null && parameter.Value.Value != null && ParameterXmlSupport.GetSupportType(optNode.Value.GetType()) == ParameterXmlSupport.GetSupportType(parameter.Value.Value.GetType())))
+                            mergedCategory.ParameterNodes.Add(parameter.Key, optNode);
                     }
                 }
                
-                result.Add(item1.Key, result11);
+                result.Add(category.Key, mergedCategory);
             }
 
             return result;
@@ -992,37 +992,37 @@ namespace Bravevia.Utility
         public static ParameterCategoryDictionary CheckChildXml(ParameterCategoryDictionary pcdAll, ParameterCategoryDictionary pcdChild)
         {
             ParameterCategoryDictionary result = new ParameterCategoryDictionary();
-            foreach (KeyValuePair<string, ParameterCategoryNode> item1 in pcdChild)
+            foreach (KeyValuePair<string, ParameterCategoryNode> childCategory in pcdChild)
             {
                 ParameterCategoryNode pcd1 = null;
-                if (!pcdAll.TryGetValue(item1.Key, out pcd1))
+                if (!pcdAll.TryGetValue(childCategory.Key, out pcd1))
                 {
                     // A child category absent from pcdAll is reported whole.
-                    result.Add(item1.Key, item1.Value);
+                    result.Add(childCategory.Key, childCategory.Value);
                     continue;
                 }
                 ParameterNodeDictionary compare1 = pcd1.ParameterNodes;
-                ParameterNodeDictionary compare2 = item1.Value.ParameterNodes;
+                ParameterNodeDictionary compare2 = childCategory.Value.ParameterNodes;
                 IParameterNode optNode = null;
-                ParameterCategoryNode result11 = new ParameterCategoryNode(item1.Key);
-                foreach (KeyValuePair<string, IParameterNode> item2 in compare2)
+                ParameterCategoryNode mismatchedCategory = new ParameterCategoryNode(childCategory.Key);
+                foreach (KeyValuePair<string, IParameterNode> childParameter in compare2)
                 {
-                    if (!compare1.TryGetValue(item2.Key, out optNode))
-                        result11.ParameterNodes.Add(item2.Key, item2.Value);
+                    if (!compare1.TryGetValue(childParameter.Key, out optNode))
+                        mismatchedCategory.ParameterNodes.Add(childParameter.Key, childParameter.Value);
                     else
                     {
                         // A shared key is reported when the runtime node types differ, for example
                         // ParameterNode<int> against ParameterNode<double>.
-                        if (optNode.GetType() != item2.Value.GetType())
-                            result11.ParameterNodes.Add(item2.Key, item2.Value);
+                        if (optNode.GetType() != childParameter.Value.GetType())
+                            mismatchedCategory.ParameterNodes.Add(childParameter.Key, childParameter.Value);
                         else
                             continue;
                     }
                 }
 
                 // Categories where every parameter matched produce no entry.
-                if(!result.ContainsKey(item1.Key) && result11.ParameterNodes.Count != 0)
-                    result.Add(item1.Key, result11);
+                if(!result.ContainsKey(childCategory.Key) && mismatchedCategory.ParameterNodes.Count != 0)
+                    result.Add(childCategory.Key, mismatchedCategory);
             }
             return result;
         }
