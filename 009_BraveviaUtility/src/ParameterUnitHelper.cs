@@ -37,14 +37,14 @@ namespace Bravevia.Utility
                 {
                     // ChangeType back to the value's own type keeps the result a double, since
                     // only doubles reach here.
-                    double v1 = (double)Convert.ChangeType(value, typeof(double));
-                    return Convert.ChangeType(v1 * 60, value.GetType());
+                    double perSecond = (double)Convert.ChangeType(value, typeof(double));
+                    return Convert.ChangeType(perSecond * 60, value.GetType());
                 }
                 else if (parameterUnit == ParameterUnit.VelocityMinute && targetUnit == ParameterUnit.VelocitySecond)
                 {
-                    double v1 = (double)Convert.ChangeType(value, typeof(double));
+                    double perMinute = (double)Convert.ChangeType(value, typeof(double));
                     // Per-minute to per-second divides by 60: 150 mm/min becomes 2.5 mm/s.
-                    return Convert.ChangeType(v1 / 60, value.GetType());
+                    return Convert.ChangeType(perMinute / 60, value.GetType());
                 }
             }
             // Any other unit pair, including the same unit on both sides, returns the value
