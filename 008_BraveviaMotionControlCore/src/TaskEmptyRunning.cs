@@ -133,17 +133,17 @@ namespace Bravevia.MotionControl.Core
         
         protected override void OnEntered(object sender, EventArgs e)
         {
-            var obj1 = MCRuntime.Instance.DataManager.Parameter.GetParameterValue(this.SpeedG00Filter);
-            var obj2 = MCRuntime.Instance.DataManager.Parameter.GetParameterValue(this.SpeedGxxFilter);
+            var g00Filter = MCRuntime.Instance.DataManager.Parameter.GetParameterValue(this.SpeedG00Filter);
+            var gxxFilter = MCRuntime.Instance.DataManager.Parameter.GetParameterValue(this.SpeedGxxFilter);
             // The speed override is published only when at least one of the two parameters is a
             // double; the other value is still written as found, possibly null.
-            if ((obj1 != null && obj1.GetType().FullName == "System.Double") ||
-                (obj2 != null && obj2.GetType().FullName == "System.Double"))
+            if ((g00Filter != null && g00Filter.GetType().FullName == "System.Double") ||
+                (gxxFilter != null && gxxFilter.GetType().FullName == "System.Double"))
             {
                 var taskName = this.OwnerTask.Name;
                 MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_VelocityAssignmentFilter", 1);
-                MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SpeedG00Filter", obj1);
-                MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SpeedGxxFilter", obj2);
+                MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SpeedG00Filter", g00Filter);
+                MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SpeedGxxFilter", gxxFilter);
                 MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SlowlyStartFilter", (this.SlowlyStartFilter == "True" ? true : false));
                 // The tick count lets readers tell this entry apart from an older one.
                 MCRuntime.Instance.DataManager.State.SetParameterValue(taskName + "_SpeedFilterStamp", System.Environment.TickCount);
