@@ -35,15 +35,15 @@ namespace Bravevia.Motion.IDE
                     // Assumes the keypad sits in a Grid whose parent Grid holds the target TextBox
                     // as its second child; any other layout throws or leaves box null, and the
                     // catch swallows it.
-                    var panel01 = (Grid)this.Parent;
-                    var panel02 = (Grid)panel01.Parent;
-                    var uuu = panel02.Children;
-                    box = uuu[1] as TextBox;
+                    var keypadGrid = (Grid)this.Parent;
+                    var outerGrid = (Grid)keypadGrid.Parent;
+                    var outerChildren = outerGrid.Children;
+                    box = outerChildren[1] as TextBox;
                 }
-                var tablename = (Button)sender;
-                String text01 = tablename.Content.ToString();
-                String text02 = box.Text.ToString();
-                if (text01 == "Back")
+                var keyButton = (Button)sender;
+                String keyText = keyButton.Content.ToString();
+                String boxText = box.Text.ToString();
+                if (keyText == "Back")
                 {
                     if (i == 0)
                     {
@@ -52,10 +52,10 @@ namespace Bravevia.Motion.IDE
                     }
                     else
                     {
-                        if (text02.Length > 0)
+                        if (boxText.Length > 0)
                         {
                             // Drops one character; an empty box is left unchanged.
-                            this.box.Text = this.box.Text.Substring(0, text02.Length - 1);
+                            this.box.Text = this.box.Text.Substring(0, boxText.Length - 1);
                         }
                         
                     }
@@ -64,12 +64,12 @@ namespace Bravevia.Motion.IDE
                 {
                     if (i == 0)
                     {
-                        box.Text = text01;
+                        box.Text = keyText;
                         i++;
                     }
                     else
                     {
-                        box.Text = box.Text + text01;
+                        box.Text = box.Text + keyText;
                     }
                     
                 }
