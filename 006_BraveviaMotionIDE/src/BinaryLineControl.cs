@@ -463,12 +463,12 @@ namespace Bravevia.Motion.IDE
             // e.g. 50 units apart with len 10 and UnitTime 0.002 gives 0.01 plus UnitName.
             // Invariant culture keeps a dot as decimal separator while tick labels follow the
             // current culture.
-            string str1 = ((Math.Abs(leftX - rightX) * UnitTime / len)).ToString(CultureInfo.InvariantCulture) + UnitName;
+            string spanText = ((Math.Abs(leftX - rightX) * UnitTime / len)).ToString(CultureInfo.InvariantCulture) + UnitName;
 
             // Text is centred between the markers by the same 3.5-units-per-character estimate.
-            drawingContext.DrawText(new FormattedText(str1, CultureInfo.CurrentCulture,
+            drawingContext.DrawText(new FormattedText(spanText, CultureInfo.CurrentCulture,
                                 FlowDirection.LeftToRight, new Typeface("Verdana"), 11, TimeLineColor)
-                                , new Point((leftX < rightX ? leftX : rightX) + Math.Abs(leftX - rightX) / 2 - str1.Length * 3.5, 45));
+                                , new Point((leftX < rightX ? leftX : rightX) + Math.Abs(leftX - rightX) / 2 - spanText.Length * 3.5, 45));
 
             base.OnRender(drawingContext);
         }
