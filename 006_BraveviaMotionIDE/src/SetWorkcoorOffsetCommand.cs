@@ -17,12 +17,12 @@ namespace Bravevia.Motion.IDE
 			// The parameter is "n,name": n is passed through as the int before the comma, and name
 			// is looked up in the data manager; its value must render as text double.Parse
 			// accepts, e.g. "1,G54X" sets offset 1 from parameter G54X.
-			string[] ff = parameter.ToString().Split(',');
-			int n = int.Parse(ff[0]);
-			string s = ff[1];
+			string[] parts = parameter.ToString().Split(',');
+			int index = int.Parse(parts[0]);
+			string parameterName = parts[1];
 			// A missing comma throws IndexOutOfRange, and a non-numeric parameter value throws
 			// FormatException here.
-			this.Coor.SetWorkcoorOffset(n, double.Parse(MCRuntime.Instance.DataManager.GetParameterValue(s).ToString()));
+			this.Coor.SetWorkcoorOffset(index, double.Parse(MCRuntime.Instance.DataManager.GetParameterValue(parameterName).ToString()));
 		}
 	}
 }
