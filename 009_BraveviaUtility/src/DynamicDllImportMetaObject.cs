@@ -43,14 +43,14 @@ namespace  Bravevia.Utility
             MethodInfo info = (base.Value as DynamicDllImport).GetInvokeMethod(binder.Name, returnType, argTypes);
             // A dynamic call site expects object, so a void call yields null and other results are
             // boxed.
-            Expression expression2 = info.ReturnType == typeof(void) ? Expression.Block(Expression.Call(info, arguments), Expression.Default(typeof(object))) : Expression.Convert(Expression.Call(info, arguments), typeof(object));
+            Expression callExpression = info.ReturnType == typeof(void) ? Expression.Block(Expression.Call(info, arguments), Expression.Default(typeof(object))) : Expression.Convert(Expression.Call(info, arguments), typeof(object));
             // The rule is restricted to this receiver instance and to the runtime types of the arguments.
             BindingRestrictions restrictions = BindingRestrictions.GetInstanceRestriction(base.Expression, base.Value);
             foreach (DynamicMetaObject arg in args)
             {
                 restrictions = restrictions.Merge(arg.Value == null ? BindingRestrictions.GetInstanceRestriction(arg.Expression, null) : BindingRestrictions.GetTypeRestriction(arg.Expression, arg.LimitType));
             }
-            return new DynamicMetaObject(expression2, restrictions);
+            return new DynamicMetaObject(callExpression, restrictions);
         }
         private Type GetMethodReturnType(InvokeMemberBinder binder)
         {
