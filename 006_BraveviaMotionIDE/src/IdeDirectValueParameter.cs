@@ -40,7 +40,7 @@ namespace Bravevia.Motion.IDE
         [Description("设定的目标值")]
         public object TargetValue
         {
-            get { return (object)GetValue(TargetValueProperty); }
+            get { return GetValue(TargetValueProperty); }
             set { SetValue(TargetValueProperty, value); }
         }
         #endregion 

@@ -50,7 +50,7 @@ namespace Bravevia.Motion.IDE
         [Description("参数值，把此值与界面的值需要双向绑定")]
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
 
