@@ -70,9 +70,7 @@ namespace Bravevia.MotionControl.Core
                     "s.RotaryAxis.Round", LogLevel.Information, Resources.Log_RotaryPulseError);
             }
 
-            int temp = oldRound;
-
-            Round = temp;
+            Round = oldRound;
         }
 
         /// <summary>
