@@ -709,9 +709,9 @@ namespace Bravevia.MotionControl.Core
         /// <returns>输出速度</returns>
         protected override double GetNormalVelocity(AbstractAxis axis, double velocity)
         {
-            // Because temp starts equal to velocity, the channel-limit check never changes it;
+            // Because limitedVelocity starts as velocity, the channel-limit check never changes it;
             // only the axis limit and the pulses-per-cycle cap apply.
-            double temp = velocity;
+            double limitedVelocity = velocity;
             AbstractDevice device = axis.Owner.Device;
             double t = device.T;
             IKinetic kinetic = (IKinetic)axis;
@@ -719,24 +719,24 @@ namespace Bravevia.MotionControl.Core
             double pluse = axis.PerPulse;
 
             //轴最大速度限制
-            if (temp > maxVelocity)
+            if (limitedVelocity > maxVelocity)
             {
-                temp = maxVelocity;
+                limitedVelocity = maxVelocity;
             }
             //通道最大速度限制
-            if (temp > velocity)
+            if (limitedVelocity > velocity)
             {
-                temp = velocity;
+                limitedVelocity = velocity;
             }
             //周期内速度限制
-            temp *= t;
-            double c = device.MaxPpc * pluse;
-            if (temp > c)
+            limitedVelocity *= t;
+            double maxPerCycle = device.MaxPpc * pluse;
+            if (limitedVelocity > maxPerCycle)
             {
-                temp = c;
+                limitedVelocity = maxPerCycle;
             }
 
-            return temp;
+            return limitedVelocity;
         }
 
         private void ResetLimitSign()
