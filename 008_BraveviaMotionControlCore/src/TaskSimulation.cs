@@ -73,8 +73,8 @@ namespace Bravevia.MotionControl.Core
             OnPreparStartSimulation();
             // If the task fails to start, the state is left at once, which restores the saved
             // positions.
-            bool b = OwnerTask.Start();
-            if (!b)
+            bool started = OwnerTask.Start();
+            if (!started)
             {
                 Leave(false);
             }
