@@ -224,10 +224,10 @@ namespace Bravevia.MotionControl.Core
             {
                 //获取配置文件中除了父类关注的参数外，和本积累关系的信息
                 XmlElement element = addInType.Element;
-                string d = element.GetAttribute("DealyMilliseconds");
-                if (!string.IsNullOrWhiteSpace(d))
+                string delayText = element.GetAttribute("DealyMilliseconds");
+                if (!string.IsNullOrWhiteSpace(delayText))
                 {
-                    this.DealyMilliseconds = double.Parse(d);
+                    this.DealyMilliseconds = double.Parse(delayText);
                 }
 
                 return base.Build(addInType, ref buildError);
