@@ -1357,11 +1357,11 @@ namespace Bravevia.Motion.Task
                 {
                     SetMaxSpeed(i, ((IKinetic)axis).MaxVelocity);
                 }
-                var ref2 = axis as IReferencePoint;
-                if (ref2 != null)
+                var referencePoint = axis as IReferencePoint;
+                if (referencePoint != null)
                 {
-                    SetIsRefered(i, ref2.IsRefered);
-                    SetRefPoint(i, ref2.ReferencePoint);
+                    SetIsRefered(i, referencePoint.IsRefered);
+                    SetRefPoint(i, referencePoint.ReferencePoint);
                 }
                 var rotary = axis as IRotary;
                 if (rotary != null)
