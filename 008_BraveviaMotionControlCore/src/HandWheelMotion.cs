@@ -224,10 +224,10 @@ namespace Bravevia.MotionControl.Core
             {
                 //获取配置文件中除了父类关注的参数外，和本积累关系的信息
                 XmlElement element = addInType.Element;
-                string d = element.GetAttribute("DealyMilliseconds");
-                if (!string.IsNullOrWhiteSpace(d))
+                string delayText = element.GetAttribute("DealyMilliseconds");
+                if (!string.IsNullOrWhiteSpace(delayText))
                 {
-                    this.DealyMilliseconds = double.Parse(d);
+                    this.DealyMilliseconds = double.Parse(delayText);
                 }
 
                 return base.Build(addInType, ref buildError);
@@ -709,9 +709,9 @@ namespace Bravevia.MotionControl.Core
         /// <returns>输出速度</returns>
         protected override double GetNormalVelocity(AbstractAxis axis, double velocity)
         {
-            // Because temp starts equal to velocity, the channel-limit check never changes it;
+            // Because limitedVelocity starts as velocity, the channel-limit check never changes it;
             // only the axis limit and the pulses-per-cycle cap apply.
-            double temp = velocity;
+            double limitedVelocity = velocity;
             AbstractDevice device = axis.Owner.Device;
             double t = device.T;
             IKinetic kinetic = (IKinetic)axis;
@@ -719,24 +719,24 @@ namespace Bravevia.MotionControl.Core
             double pluse = axis.PerPulse;
 
             //轴最大速度限制
-            if (temp > maxVelocity)
+            if (limitedVelocity > maxVelocity)
             {
-                temp = maxVelocity;
+                limitedVelocity = maxVelocity;
             }
             //通道最大速度限制
-            if (temp > velocity)
+            if (limitedVelocity > velocity)
             {
-                temp = velocity;
+                limitedVelocity = velocity;
             }
             //周期内速度限制
-            temp *= t;
-            double c = device.MaxPpc * pluse;
-            if (temp > c)
+            limitedVelocity *= t;
+            double maxPerCycle = device.MaxPpc * pluse;
+            if (limitedVelocity > maxPerCycle)
             {
-                temp = c;
+                limitedVelocity = maxPerCycle;
             }
 
-            return temp;
+            return limitedVelocity;
         }
 
         private void ResetLimitSign()
