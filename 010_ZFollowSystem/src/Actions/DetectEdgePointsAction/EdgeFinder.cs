@@ -175,22 +175,22 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 
 		private EdgeFinder.DPoint Rotate2D(EdgeFinder.DPoint spt, EdgeFinder.DPoint dpt, double angle)
 		{
-			EdgeFinder.DPoint pt = this.Subduction(spt, dpt);
-			EdgeFinder.DPoint pt2 = this.Rotate2D(pt, angle);
-			return this.Addition(pt2, dpt);
+			EdgeFinder.DPoint relative = this.Subduction(spt, dpt);
+			EdgeFinder.DPoint rotated = this.Rotate2D(relative, angle);
+			return this.Addition(rotated, dpt);
 		}
 
 		private EdgeFinder.DPoint Rotate2D(EdgeFinder.DPoint pt, double angle)
 		{
-			double num = this.Angle2Radian(angle);
-			double num2 = Math.Cos(num);
-			double num3 = Math.Sin(num);
+			double radian = this.Angle2Radian(angle);
+			double cos = Math.Cos(radian);
+			double sin = Math.Sin(radian);
 			double x = pt.x;
 			double y = pt.y;
 			return new EdgeFinder.DPoint
 			{
-				x = x * num2 - y * num3,
-				y = x * num3 + y * num2
+				x = x * cos - y * sin,
+				y = x * sin + y * cos
 			};
 		}
 
@@ -221,10 +221,10 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 			{
 				return pt2.x;
 			}
-			// num is the ratio of the Y distances from nY to each point. Solving num*(X - pt2.x) =
+			// ratio is the ratio of the Y distances from nY to each point. Solving ratio*(X - pt2.x) =
 			// X - pt1.x for X gives the intersection.
-			double num = (nY - pt1.y) / (nY - pt2.y);
-			return (num * pt2.x - pt1.x) / (num - 1.0);
+			double ratio = (nY - pt1.y) / (nY - pt2.y);
+			return (ratio * pt2.x - pt1.x) / (ratio - 1.0);
 		}
 
 		public double GetMidXFromLine(EdgeFinder.DPoint pt1, EdgeFinder.DPoint pt2)
@@ -234,30 +234,30 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 			// be writable. The array has 15 spare slots for the three summary lines.
 			if (this._CollectCount > 0)
 			{
-				string text = "c:\\getMidX.txt";
-				string[] array = new string[this._MaxCollectCount + 15];
-				double num = 0.0;
-				int num2 = 0;
+				string logPath = "c:\\getMidX.txt";
+				string[] logLines = new string[this._MaxCollectCount + 15];
+				double sum = 0.0;
+				int count = 0;
 				for (int i = 0; i < this._CollectCount; i++)
 				{
-					double num3 = this._CollectData[i].x - this.GetXFromLine(pt1, pt2, this._CollectData[i].y);
-					num += num3;
-					array[i] = string.Concat(new string[]
+					double midX = this._CollectData[i].x - this.GetXFromLine(pt1, pt2, this._CollectData[i].y);
+					sum += midX;
+					logLines[i] = string.Concat(new string[]
 					{
 						"x:",
 						this._CollectData[i].x.ToString(),
 						"y:",
 						this._CollectData[i].y.ToString(),
 						"getMidX:",
-						num3.ToString()
+						midX.ToString()
 					});
-					num2++;
+					count++;
 				}
-				array[num2] = "AllX:" + (num / (double)num2).ToString() + "OldX:" + (this.m_nX5 - this.GetXFromLine(pt1, pt2, this.m_nY5)).ToString();
-				array[num2 + 1] = "OldX:" + this.m_nX5.ToString() + "OldY:" + this.m_nY5.ToString();
-				array[num2 + 2] = "FollowHeight:" + this._deviceControl.OtherPrmtMgr.FollowHeight.ToString();
-				System.IO.File.WriteAllLines(text, array);
-				return num / (double)num2;
+				logLines[count] = "AllX:" + (sum / (double)count).ToString() + "OldX:" + (this.m_nX5 - this.GetXFromLine(pt1, pt2, this.m_nY5)).ToString();
+				logLines[count + 1] = "OldX:" + this.m_nX5.ToString() + "OldY:" + this.m_nY5.ToString();
+				logLines[count + 2] = "FollowHeight:" + this._deviceControl.OtherPrmtMgr.FollowHeight.ToString();
+				System.IO.File.WriteAllLines(logPath, logLines);
+				return sum / (double)count;
 			}
 			// Without samples, the single stored point (m_nX5, m_nY5) is used instead.
 			return this.m_nX5 - this.GetXFromLine(pt1, pt2, this.m_nY5);
@@ -271,38 +271,38 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 		public double GetMid()
 		{
 			this.GetOffsetXY();
-			EdgeFinder.DPoint pt;
-			pt.x = this.m_nOffsetX;
-			pt.y = this.m_nOffsetY;
-			EdgeFinder.DPoint pt2;
-			pt2.x = 0.0;
-			pt2.y = this.m_nGetEdgeHeiht1;
-			EdgeFinder.DPoint pt3;
-			pt3.x = 5.0;
-			pt3.y = this.m_nGetEdgeHeiht1;
-			EdgeFinder.DPoint pt4 = this.Rotate2D(pt2, pt, this.rotate_angle);
-			EdgeFinder.DPoint pt5 = this.Rotate2D(pt3, pt, this.rotate_angle);
-			double midXFromLine = this.GetMidXFromLine(pt4, pt5);
+			EdgeFinder.DPoint offset;
+			offset.x = this.m_nOffsetX;
+			offset.y = this.m_nOffsetY;
+			EdgeFinder.DPoint lineStart;
+			lineStart.x = 0.0;
+			lineStart.y = this.m_nGetEdgeHeiht1;
+			EdgeFinder.DPoint lineEnd;
+			lineEnd.x = 5.0;
+			lineEnd.y = this.m_nGetEdgeHeiht1;
+			EdgeFinder.DPoint rotatedStart = this.Rotate2D(lineStart, offset, this.rotate_angle);
+			EdgeFinder.DPoint rotatedEnd = this.Rotate2D(lineEnd, offset, this.rotate_angle);
+			double midXFromLine = this.GetMidXFromLine(rotatedStart, rotatedEnd);
 			double midXFromLine2 = midXFromLine;
 			this.m_nMidX1 = midXFromLine2;
-			EdgeFinder.DPoint dpoint;
-			dpoint.x = midXFromLine2 + this.m_nQuadTubeWith * 0.5;
-			dpoint.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight * 0.5;
-			EdgeFinder.DPoint dpoint2;
-			dpoint2.x = midXFromLine2;
-			dpoint2.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight;
-			EdgeFinder.DPoint dpoint3;
-			dpoint3.x = midXFromLine2 - this.m_nQuadTubeWith * 0.5;
-			dpoint3.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight * 0.5;
-			EdgeFinder.DPoint dpoint4;
-			dpoint4.x = pt.x + midXFromLine;
-			dpoint4.y = pt.y;
-			EdgeFinder.DPoint pt6 = this.Rotate2D(dpoint, dpoint4, 90.0);
-			EdgeFinder.DPoint pt7 = this.Rotate2D(dpoint2, dpoint4, 180.0);
-			EdgeFinder.DPoint pt8 = this.Rotate2D(dpoint3, dpoint4, 270.0);
-			this.m_nMidX2 = pt6.x;
-			this.m_nMidX3 = pt7.x;
-			this.m_nMidX4 = pt8.x;
+			EdgeFinder.DPoint rightSide;
+			rightSide.x = midXFromLine2 + this.m_nQuadTubeWith * 0.5;
+			rightSide.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight * 0.5;
+			EdgeFinder.DPoint bottomSide;
+			bottomSide.x = midXFromLine2;
+			bottomSide.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight;
+			EdgeFinder.DPoint leftSide;
+			leftSide.x = midXFromLine2 - this.m_nQuadTubeWith * 0.5;
+			leftSide.y = this.m_nGetEdgeHeiht1 - this.m_nQuadTubeHeight * 0.5;
+			EdgeFinder.DPoint rotationCenter;
+			rotationCenter.x = offset.x + midXFromLine;
+			rotationCenter.y = offset.y;
+			EdgeFinder.DPoint rotatedRight = this.Rotate2D(rightSide, rotationCenter, 90.0);
+			EdgeFinder.DPoint rotatedBottom = this.Rotate2D(bottomSide, rotationCenter, 180.0);
+			EdgeFinder.DPoint rotatedLeft = this.Rotate2D(leftSide, rotationCenter, 270.0);
+			this.m_nMidX2 = rotatedRight.x;
+			this.m_nMidX3 = rotatedBottom.x;
+			this.m_nMidX4 = rotatedLeft.x;
 			return this.m_nMidX1;
 		}
 
@@ -647,20 +647,20 @@ namespace ZFollowSystem.Actions.DetectEdgePointsAction
 					return;
 				}
 				double currentZ = this.CurrentZ;
-				bool flag = false;
+				bool isFollowReady = false;
 				if (this._IsUseFollowReady)
 				{
-					flag = this._deviceControl.StatusMgr.IsReady;
+					isFollowReady = this._deviceControl.StatusMgr.IsReady;
 				}
 				// The edge counts only when Z has dropped at least OutEdgeFindHeight below the
 				// reference and, if enabled, the follow-ready signal is off. Any tick that fails
 				// resets the count, so the condition must hold continuously. With a delay of 10
 				// that means 5 consecutive ticks.
-				if (currentZ <= this._nOrgZPos - this._outEdgeFindHeight && !flag)
+				if (currentZ <= this._nOrgZPos - this._outEdgeFindHeight && !isFollowReady)
 				{
 					this._signalCount++;
-					int num = 2;
-					if (this._signalCount * num >= this._outEdgeeFindDetecDelay)
+					int delayPerTick = 2;
+					if (this._signalCount * delayPerTick >= this._outEdgeeFindDetecDelay)
 					{
 						this.EdgePort.Value = true;
 						this._edgeX = this.CurrentX;
