@@ -130,30 +130,30 @@ namespace ZFollowSystem.Motions
             double left = this.Left;
             double delta = this.Delta;
             double max = this.Max;
-            double v1 = Math.Abs(lastDist);
-            double v2 = Math.Abs(left);
+            double lastSpeed = Math.Abs(lastDist);
+            double remaining = Math.Abs(left);
             double nextV = 0;
 
-            double accDist = v1 * v1 / (2.0 * delta);
-            // When braking from v1 already needs all of the remaining distance, the speed drops by
+            double accDist = lastSpeed * lastSpeed / (2.0 * delta);
+            // When braking from lastSpeed needs all of the remaining distance, the speed drops by
             // Delta, never below 0 and never above what remains.
-            if (accDist >= v2)//剩余量不足
+            if (accDist >= remaining)//剩余量不足
             {
-                nextV = v1 - delta;
+                nextV = lastSpeed - delta;
                 if (nextV < 0)
                     nextV = 0;
-                if (v2 < nextV) //按剩余的值来算
-                    nextV = v2;
+                if (remaining < nextV) //按剩余的值来算
+                    nextV = remaining;
             }
             else
             {
-                nextV = v1 + delta;
+                nextV = lastSpeed + delta;
                 if (nextV>max)
                 {
                     nextV = max;
                 }
-                if (v2 < nextV)
-                    nextV = v2;
+                if (remaining < nextV)
+                    nextV = remaining;
             }
 
             int sign = left > 0 ? 1 : -1;
