@@ -123,16 +123,16 @@ namespace ZFollowSystem.Motions
                     }
                     //确定是否可能取到需要的端口
                     bool bExistShield = false;
-                    foreach (var item2 in this.RefBitPortManager.RefDataDictionary)
+                    foreach (var candidate in this.RefBitPortManager.RefDataDictionary)
                     {
                         // A port is skipped while a companion port named "Shield" + its key exists
                         // and reads true.
                         string shieldName = "Shield" + item.Key;
 
-                        var temPort = RefBitPortManager.GetBitPort(item2.Key);
+                        var temPort = RefBitPortManager.GetBitPort(candidate.Key);
                         
                         if (null != temPort
-                            && item2.Key == shieldName
+                            && candidate.Key == shieldName
                             && temPort.Value
                             )
                         {
