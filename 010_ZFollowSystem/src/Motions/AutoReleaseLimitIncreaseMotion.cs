@@ -131,14 +131,14 @@ namespace ZFollowSystem.Motions
 
             interpolator.Max = GetNormalVelocity(axis, this.Velocity);
             // Startup velocity is capped at Max so the profile never starts above its top speed.
-            double tmp = GetNormalVelocity(axis, kinetic.StartupVelocity);
-            if (tmp > interpolator.Max)
+            double startupVelocity = GetNormalVelocity(axis, kinetic.StartupVelocity);
+            if (startupVelocity > interpolator.Max)
             {
                 interpolator.Startup = interpolator.Max;
             }
             else
             {
-                interpolator.Startup = tmp;
+                interpolator.Startup = startupVelocity;
             }
         }
 

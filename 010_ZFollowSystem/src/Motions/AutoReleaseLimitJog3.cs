@@ -97,12 +97,12 @@ namespace ZFollowSystem.Motions
                 AbstractAxis abstractAxis = Owner.Axes[i];
                 IKinetic kinetical = (IKinetic)Owner.Axes[i];
                 JogMotionInterpolator jogMotionInterpolator = (JogMotionInterpolator)interpolators[i];
-                double num = this.GetNormalVelocity(abstractAxis, base.GetMinVelocity());
+                double normalMinVelocity = this.GetNormalVelocity(abstractAxis, base.GetMinVelocity());
                 double normalVelocity = this.GetNormalVelocity(abstractAxis, kinetical.StartupVelocity);
-                jogMotionInterpolator.Max = num;
+                jogMotionInterpolator.Max = normalMinVelocity;
                 // Startup is capped at the maximum velocity so the interpolator never starts
                 // faster than it may run.
-                jogMotionInterpolator.Startup = ((normalVelocity > num) ? num : normalVelocity);
+                jogMotionInterpolator.Startup = ((normalVelocity > normalMinVelocity) ? normalMinVelocity : normalVelocity);
             }
         }
         public override void RunAxis(Direction direction, int index)
