@@ -148,32 +148,32 @@ namespace ZFollowSystem.DeviceConnect
         /// </summary>
         private static void SetStopType()
         {
-            ushort f = 0;
-            int t;
+            ushort mask = 0;
+            int bit;
 
             // Math.Pow returns a double, so each term is cast back to ushort. The powers are exact
             // for these small exponents, so the sum is exact.
-            t = StopTypeIsInitialized ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 0));
+            bit = StopTypeIsInitialized ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 0));
 
-            t = StopTypeIsCollided ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 3));
+            bit = StopTypeIsCollided ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 3));
 
-            t = StopTypeIsCpctValueSmall ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 4));
+            bit = StopTypeIsCpctValueSmall ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 4));
 
-            t = StopTypeIsJump ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 5));
+            bit = StopTypeIsJump ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 5));
 
-            t = StopTypeIsDynErrorBig ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 6));
+            bit = StopTypeIsDynErrorBig ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 6));
 
-            t = StopTypeIsSpeedBig ? 1 : 0;
-            f += (ushort)(t * Math.Pow(2, 7));
+            bit = StopTypeIsSpeedBig ? 1 : 0;
+            mask += (ushort)(bit * Math.Pow(2, 7));
 
             // The whole mask is written every time, so the flag order here must match the bit
             // positions the device expects.
-            CfgPrmtr.StopStatus = f;
+            CfgPrmtr.StopStatus = mask;
         }
 
         public static SetPreParameters CfgPrmtr;
