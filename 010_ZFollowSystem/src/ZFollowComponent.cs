@@ -91,13 +91,13 @@ namespace ZFollowSystem
                 {      
                     // Starts as "not busy", so with no handler setting it the kernel state alone
                     // decides.
-                    OneEventArgs<bool> ptr = new OneEventArgs<bool>(false);
+                    OneEventArgs<bool> busyArgs = new OneEventArgs<bool>(false);
                     // A multicast call passes the same argument object to every handler, so one
                     // handler reporting busy makes the channel busy unless a later handler clears
                     // it.
-                    _extendChannel1Busy(ptr);
+                    _extendChannel1Busy(busyArgs);
                     
-                    channel1IsIdle = channel1IsIdle && !ptr.FirstArg;
+                    channel1IsIdle = channel1IsIdle && !busyArgs.FirstArg;
                 }
                 return channel1IsIdle;
             }
@@ -118,27 +118,27 @@ namespace ZFollowSystem
             add
             {
                 Action<OneEventArgs<bool>> handler;
-                Action<OneEventArgs<bool>> others;
+                Action<OneEventArgs<bool>> updated;
                 // Lock-free subscribe: retry until no other thread has swapped the delegate
                 // between read and write, so no concurrent add is lost.
                 do
                 {
                     handler = _extendChannel1Busy;
-                    others = (Action<OneEventArgs<bool>>)Delegate.Combine(handler, value);
+                    updated = (Action<OneEventArgs<bool>>)Delegate.Combine(handler, value);
                 }
-                while (Interlocked.CompareExchange<Action<OneEventArgs<bool>>>(ref _extendChannel1Busy, others, handler) != handler);
+                while (Interlocked.CompareExchange<Action<OneEventArgs<bool>>>(ref _extendChannel1Busy, updated, handler) != handler);
             }
 
             remove
             {
                 Action<OneEventArgs<bool>> handler;
-                Action<OneEventArgs<bool>> others;
+                Action<OneEventArgs<bool>> updated;
                 do
                 {
                     handler = _extendChannel1Busy;
-                    others = (Action<OneEventArgs<bool>>)Delegate.Remove(handler, value);
+                    updated = (Action<OneEventArgs<bool>>)Delegate.Remove(handler, value);
                 }
-                while (Interlocked.CompareExchange<Action<OneEventArgs<bool>>>(ref _extendChannel1Busy, others, handler) != handler);
+                while (Interlocked.CompareExchange<Action<OneEventArgs<bool>>>(ref _extendChannel1Busy, updated, handler) != handler);
             }
         }
 
@@ -414,18 +414,18 @@ namespace ZFollowSystem
               
                 // A condition with no "=" gives fewer than two parts and leaves the version
                 // unchanged.
-                var srtCondisiton = _VersionCondition.Split(new[]{"="}, StringSplitOptions.None);
-                if (srtCondisiton.Length < 2) return;
+                var conditionParts = _VersionCondition.Split(new[]{"="}, StringSplitOptions.None);
+                if (conditionParts.Length < 2) return;
                 
-                if (srtCondisiton[0].ToLower().Trim() == "controller0")
+                if (conditionParts[0].ToLower().Trim() == "controller0")
                 {
                     // Here the name is compared without trimming, unlike the controller1 branch,
                     // so surrounding spaces prevent a match.
-                    if (srtCondisiton[1] == GetInformation("controller", "0")) Version = _nChangeVersion;
+                    if (conditionParts[1] == GetInformation("controller", "0")) Version = _nChangeVersion;
                 }
-                else if (srtCondisiton[0].ToLower().Trim() == "controller1")
+                else if (conditionParts[0].ToLower().Trim() == "controller1")
                 {
-                    if (srtCondisiton[1].Trim() == GetInformation("controller", "1").Trim()) Version = _nChangeVersion;
+                    if (conditionParts[1].Trim() == GetInformation("controller", "1").Trim()) Version = _nChangeVersion;
                 }
 
             }
