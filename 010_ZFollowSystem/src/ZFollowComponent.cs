@@ -451,8 +451,7 @@ namespace ZFollowSystem
 
                         // The Id must parse as an integer; a parse failure falls into the catch
                         // and yields an empty string.
-                        string data = method.Invoke(component, (new object[]{Int32.Parse(Id)})) as string;                       
-                        return data;
+                        return method.Invoke(component, (new object[]{Int32.Parse(Id)})) as string;
                     }
                 } catch(Exception)
                 {
