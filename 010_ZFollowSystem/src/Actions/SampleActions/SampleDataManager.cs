@@ -387,11 +387,11 @@ namespace ZFollowSystem.Actions.SampleActions
             int interval = fiveMmDownData.Count / 6;
             var findIndexs = new List<int>();
             var findDownDataList = new List<DistAndCptValue>();
-            int temp = 0;
+            int probeIndex = 0;
             for (int i = 0; i < 5; ++i)
             {
-                temp += interval;
-                findIndexs.Add(temp);
+                probeIndex += interval;
+                findIndexs.Add(probeIndex);
             }
 
             int addValue = -1;
