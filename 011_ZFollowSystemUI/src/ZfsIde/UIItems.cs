@@ -62,13 +62,13 @@ namespace ZFollowSystemUI.ZfsIde
             StackPanel left = new StackPanel();//标签栈
             left.Margin = new Thickness(5, 5, 0, 0);//外部栈
             StackPanel right = new StackPanel();//标签下的部分
-            ParaItem temp1 = new ParaItem();
+            ParaItem paraItem = new ParaItem();
             for (int i = 0; i < paraitems.Count; i++)
             {
-                temp1 = paraitems[i];
+                paraItem = paraitems[i];
                 // A Label row closes the current group: pending parameter rows go under the
                 // previous label before a new outer stack starts.
-                if (temp1.ItemType == ItemType.Label)
+                if (paraItem.ItemType == ItemType.Label)
                 {
                     if (right.Children.Count != 0)
                     {
@@ -82,17 +82,17 @@ namespace ZFollowSystemUI.ZfsIde
                         left.Margin = new Thickness(5, 5, 0, 0);
                     }
                     Label label = new Label();
-                    label.Content = temp1.HeaderText;
+                    label.Content = paraItem.HeaderText;
                     left.Children.Add(label);
                 }
                 else
                 {
                     // Only parameters whose level is at or below the display level are shown; the
                     // label is still added even if all its rows are filtered out.
-                    if (ShowLevel >= temp1.ParaLevel)
+                    if (ShowLevel >= paraItem.ParaLevel)
                     {
                         ZfsIde.IdeControls.ParameterItem tempBar = new ZfsIde.IdeControls.ParameterItem();
-                        tempBar.ParameterPath = temp1.ParameterPath;
+                        tempBar.ParameterPath = paraItem.ParameterPath;
                         right.Children.Add(tempBar);
                     }
                 }
