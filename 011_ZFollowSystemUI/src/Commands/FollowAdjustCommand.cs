@@ -90,7 +90,7 @@ namespace ZFollowSystemUI.Commands
                 {
                     // Local state follows the device flag, and the result is read only on a
                     // transition.
-                    _IsRunning = packetFifo.runningPort.Value ? true : false;
+                    _IsRunning = packetFifo.runningPort.Value;
                     byte result = packetFifo.ReadResult();
                     // A result of 255 is skipped. Any other code is logged and the UI state is
                     // refreshed.
