@@ -76,11 +76,11 @@ namespace ZFollowSystemUI.Commands
                                                                         // The flag is read again on the UI thread, not
                                                                         // captured when the update was queued.
                                                                         this._IsRunning = this.packetFifo.runningPort.Value;
-                                                                        byte tempResult = this.packetFifo.ReadResult();
+                                                                        byte result = this.packetFifo.ReadResult();
                                                                         // 0xFF logs nothing, 0x00 logs success, and any
                                                                         // other value logs failure.
-                                                                        if (tempResult == 0xFF) { }
-                                                                        else if (tempResult == 0x00)
+                                                                        if (result == 0xFF) { }
+                                                                        else if (result == 0x00)
                                                                         {
                                                                             Bravevia.Utility.Log.ShowEvent("o.zfs.szc", LogLevel.Information, Properties.Resources.Log_Information_SZCSucceed); //“零速比较成功”
                                                                         }
