@@ -156,8 +156,8 @@ namespace ZFollowSystemUI.UI.EditorUI.TestUI
             double value = 0.00001;
             // TryParse overwrites the initial value, leaving 0 on failure; the early return makes
             // that unused.
-            bool boolOper = double.TryParse(txtBoxValue.Text, out value);
-            if (!boolOper)
+            bool parsed = double.TryParse(txtBoxValue.Text, out value);
+            if (!parsed)
             {
                 return;
             }
@@ -176,14 +176,14 @@ namespace ZFollowSystemUI.UI.EditorUI.TestUI
             double valueDist = 0.00001;
             // Both distance and time must parse before any motion starts; a bad entry in either
             // does nothing.
-            bool boolOper = double.TryParse(dist.Text, out valueDist);
-            if (!boolOper)
+            bool parsed = double.TryParse(dist.Text, out valueDist);
+            if (!parsed)
             {
                 return;
             }
             double valueTime = 0.00001;
-            boolOper = double.TryParse(time.Text, out valueTime);
-            if (!boolOper)
+            parsed = double.TryParse(time.Text, out valueTime);
+            if (!parsed)
             {
                 return;
             }
