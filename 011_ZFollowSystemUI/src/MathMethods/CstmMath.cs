@@ -19,32 +19,32 @@ namespace ZFollowSystemUI.MathMethods
             // The count is a sign character, plus floor(log10) of the rounded integer part, plus
             // the point and the fraction digits. Example: -12.5 rounds to -13, giving 1 + 1 + 1 +
             // 1 = 4.
-            int num = 0;
+            int count = 0;
             int intValue = 0;
             //1.获取四舍五入后的整数
             double roundNum = Math.Round(digit, 0, MidpointRounding.AwayFromZero);
             //2.判断数值是否为负数
             if (digit < 0)
             {
-                num++;
+                count++;
             }
 
             //3.正数表示的数字个数为处理后的数的对数的向下取整
             // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
             intValue = roundNum == 0 ? 0 : (int)Math.Log(Math.Abs(roundNum), 10);
-            num += intValue;
+            count += intValue;
 
             // The point and fraction digits are counted only when the value is not a whole number.
             if (roundNum != digit)
             {
                 //小数点长度是1
-                num++;
+                count++;
 
                 //若存在小数点，则需获取小数点后数字的长度
                 int length = DecimalPartLength(digit);
-                num += length;
+                count += length;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -55,14 +55,14 @@ namespace ZFollowSystemUI.MathMethods
         public static int DecimalPartLength(double digit)
         {
             int length = 0;
-            double num = Math.Round(digit, length);
+            double rounded = Math.Round(digit, length);
             // Counts the decimals needed until rounding reproduces the value. Example: 0.25 gives
             // 2. Math.Round(double, n) accepts n only up to 15, so a binary value that is still
             // unmatched at 15 is counted as 15.
-            while (num != digit && length < 15)
+            while (rounded != digit && length < 15)
             {
                 length++;
-                num = Math.Round(digit, length);
+                rounded = Math.Round(digit, length);
             }
             return length;
         }
@@ -79,31 +79,31 @@ namespace ZFollowSystemUI.MathMethods
         public static int GetDigitLength(decimal digit)
         {
             // This is the same rule as the double version, applied to exact decimal values.
-            int num = 0;
+            int count = 0;
             int intValue = 0;
             //1.获取四舍五入后的整数
             decimal roundNum = Math.Round(digit, 0, MidpointRounding.AwayFromZero);
             //2.判断数值是否为负数
             if (digit < 0)
             {
-                num++;
+                count++;
             }
 
             //3.正数表示的数字个数为处理后的数的对数的向下取整
             // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
             intValue = roundNum == 0 ? 0 : (int)Math.Log((double)Math.Abs(roundNum), 10);
-            num += intValue;
+            count += intValue;
 
             if (roundNum != digit)
             {
                 //小数点长度是1
-                num++;
+                count++;
                 //若存在小数点，则需获取小数点后数字的长度
                 int callLength;
                 callLength = DecimalPartLength(digit);
-                num += callLength;
+                count += callLength;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -118,13 +118,13 @@ namespace ZFollowSystemUI.MathMethods
         public static int DecimalPartLength(decimal digit)
         {
             int length = 0;
-            decimal num = Math.Round(digit, length);
+            decimal rounded = Math.Round(digit, length);
             // Decimal holds exactly what was written, so 0.1m gives 1. Math.Round(decimal, n)
             // accepts n up to 28, so the loop ends by then.
-            while (num != digit)
+            while (rounded != digit)
             {
                 length++;
-                num = Math.Round(digit, length);
+                rounded = Math.Round(digit, length);
             }
             return length;
         }
