@@ -1117,7 +1117,7 @@ internal partial class Module1
 		delete(*(void**)e);
 	}
 
-	internal unsafe static void DeallocateListNode(std.ListNodeAllocator* e, std.NodeList._Node* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateListNode(std.ListNodeAllocator* e, std.NodeList._Node* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -1125,22 +1125,22 @@ internal partial class Module1
 	internal unsafe static void ConstructStringAt(NativeCopyHelper* _Alval, NativeBuffer* _Pdest, NativeBuffer* _Src)
 	{
 		NativeBuffer* ptr = _Pdest;
-		bool flag = false;
+		bool constructed = false;
 		try
 		{
 			if (_Pdest != null)
 			{
 				StringConstruct(_Pdest, _Src);
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
 				delete(ptr, _Pdest);
 			}
@@ -1159,40 +1159,40 @@ internal partial class Module1
 
 	internal unsafe static double NormalizeAngle360(double* nAngle_)
 	{
-		double num = *nAngle_;
+		double nAngle = *nAngle_;
 		// The angle is wrapped into [0, 360) one turn at a time. Examples: -30 becomes 330, 725
 		// becomes 5. Very large values take many loop passes, and NaN leaves both loops at once.
-		if (num < 0.0)
+		if (nAngle < 0.0)
 		{
 			do
 			{
-				num += 360.0;
+				nAngle += 360.0;
 			}
-			while (num < 0.0);
+			while (nAngle < 0.0);
 		}
-		if (num >= 360.0)
+		if (nAngle >= 360.0)
 		{
 			do
 			{
-				num -= 360.0;
+				nAngle -= 360.0;
 			}
-			while (num >= 360.0);
+			while (nAngle >= 360.0);
 		}
-		return num;
+		return nAngle;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool SetAxisFollowParameters(NcEditor.CAxisFollowHelper* e, NcEditor.CAxisFollowHelper.RTFParam* pParam_)
 	{
 		*(double*)((byte*)e + (nint)32) = *(double*)pParam_;
-		double num = *(double*)((byte*)pParam_ + (nint)8);
-		*(double*)((byte*)e + (nint)40) = num;
+		double nHeight = *(double*)((byte*)pParam_ + (nint)8);
+		*(double*)((byte*)e + (nint)40) = nHeight;
 		// The half diagonal and the two Atan2 angles are computed from the stored width and
 		// height. Example: 30 and 40 give a half diagonal of 25. The offset at 80 is then worked
 		// out again from the current position at 72, so the next ComputeAxisFollowDelta starts
 		// from these parameters.
-		double num2 = *(double*)((byte*)e + (nint)32);
-		*(double*)((byte*)e + (nint)48) = System.Math.Sqrt(num2 * num2 + num * num) * 0.5;
+		double nWidth = *(double*)((byte*)e + (nint)32);
+		*(double*)((byte*)e + (nint)48) = System.Math.Sqrt(nWidth * nWidth + nHeight * nHeight) * 0.5;
 		*(double*)((byte*)e + (nint)56) = System.Math.Atan2(*(double*)((byte*)e + (nint)40), *(double*)((byte*)e + (nint)32));
 		*(double*)((byte*)e + (nint)64) = System.Math.Atan2(*(double*)((byte*)e + (nint)32), *(double*)((byte*)e + (nint)40));
 		*(double*)((byte*)e + (nint)80) = ComputeAxisFollowOffset(e, *(double*)((byte*)e + (nint)72));
@@ -1201,11 +1201,11 @@ internal partial class Module1
 
 	internal unsafe static double ComputeAxisFollowDelta(NcEditor.CAxisFollowHelper* e)
 	{
-		double num = ComputeAxisFollowOffset(e, *(double*)((byte*)e + (nint)72));
+		double nOffset = ComputeAxisFollowOffset(e, *(double*)((byte*)e + (nint)72));
 		// Returns the change in offset since the last call and stores the new offset, so two calls
 		// in a row with no position change return 0 the second time.
-		double result = num - *(double*)((byte*)e + (nint)80);
-		*(double*)((byte*)e + (nint)80) = num;
+		double result = nOffset - *(double*)((byte*)e + (nint)80);
+		*(double*)((byte*)e + (nint)80) = nOffset;
 		return result;
 	}
 
@@ -1251,7 +1251,7 @@ internal partial class Module1
 		delete(*(void**)e);
 	}
 
-	internal unsafe static void DeallocatePointerListNode(std.PointerListNodeAllocator* e, std.PointerNodeList._Node* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocatePointerListNode(std.PointerListNodeAllocator* e, std.PointerNodeList._Node* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -1260,22 +1260,22 @@ internal partial class Module1
 	{
 		void* pdest = _Pdest;
 		void** ptr = _Pdest;
-		bool flag = false;
+		bool constructed = false;
 		try
 		{
 			if (_Pdest != null)
 			{
 				*(int*)_Pdest = *(int*)_Src;
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
 				delete(ptr, pdest);
 			}
@@ -1344,22 +1344,22 @@ internal partial class Module1
 	internal unsafe static void ConstructPointerValueAt(NativePointerPair* _Alval, void** _Pdest, void** _Src)
 	{
 		void** ptr = _Pdest;
-		bool flag = false;
+		bool constructed = false;
 		try
 		{
 			if (_Pdest != null)
 			{
 				*(int*)_Pdest = *(int*)_Src;
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
 				delete(ptr, _Pdest);
 			}
@@ -1451,7 +1451,7 @@ internal partial class Module1
 		delete(*(void**)e);
 	}
 
-	internal unsafe static void DeallocateRecordListNode(std.RecordListNodeAllocator* e, std.RecordNodeList._Node* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateRecordListNode(std.RecordListNodeAllocator* e, std.RecordNodeList._Node* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -1576,12 +1576,12 @@ internal partial class Module1
 		*(int*)((byte*)e + (nint)8) = 0;
 	}
 
-	internal unsafe static void DeallocateFeedbackNodes(std.FeedbackNodeAllocator* e, Machining.FeedbackNode* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateFeedbackNodes(std.FeedbackNodeAllocator* e, Machining.FeedbackNode* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
 
-	internal unsafe static void DeallocateSendNodes(NativeAssignHelper* e, Machining.SendNode* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateSendNodes(NativeAssignHelper* e, Machining.SendNode* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -1628,26 +1628,26 @@ internal partial class Module1
 			return true;
 		}
 		NcEditor.CCommunicateTarget_CSharp* ptr = (NcEditor.CCommunicateTarget_CSharp*)@new(132u);
-		bool flag = false;
+		bool constructed = false;
 		NcEditor.CCommunicateTarget_CSharp* ptr2;
 		try
 		{
 			if (ptr != null)
 			{
 				ptr2 = ConstructCommunicateTarget(ptr);
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
 				ptr2 = null;
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
 			// If construction throws, the raw 132-byte block is freed. A null from allocation
 			// gives null with no exception.
-			if (!flag)
+			if (!constructed)
 			{
 				___CxxCallUnwindDelDtor((delegate*<void*, void>)(&DeletePointer), ptr);
 			}
@@ -1663,24 +1663,24 @@ internal partial class Module1
 	internal unsafe static CObject* CreateCommunicateTargetObject()
 	{
 		NcEditor.CCommunicateTarget_CSharp* ptr = (NcEditor.CCommunicateTarget_CSharp*)@new(132u);
-		bool flag = false;
+		bool constructed = false;
 		NcEditor.CCommunicateTarget_CSharp* result;
 		try
 		{
 			if (ptr != null)
 			{
 				result = ConstructCommunicateTarget(ptr);
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
 				result = null;
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
 				___CxxCallUnwindDelDtor((delegate*<void*, void>)(&DeletePointer), ptr);
 			}
@@ -1750,34 +1750,34 @@ internal partial class Module1
 
 	internal unsafe static void PushString(std.StringVector* e, NativeBuffer* _Val)
 	{
-		uint num = (uint)(*(int*)((byte*)e + (nint)4));
+		uint nLast = (uint)(*(int*)((byte*)e + (nint)4));
 		// Checks whether _Val points inside the vector's own storage. If it does, its index is
 		// saved before growing, because the reserve may move the storage and leave _Val dangling,
 		// and the source is found again from the index afterward.
-		if ((nuint)_Val >= num || (uint)(*(int*)e) > (nuint)_Val)
+		if ((nuint)_Val >= nLast || (uint)(*(int*)e) > (nuint)_Val)
 		{
-			if ((int)num == *(int*)((byte*)e + (nint)8))
+			if ((int)nLast == *(int*)((byte*)e + (nint)8))
 			{
 				ReserveStrings(e, 1u);
 			}
 			void* ptr2 = *(void**)((byte*)e + (nint)4);
 			NativeBuffer* ptr3 = (NativeBuffer*)ptr2;
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr2 != null)
 				{
 					StringConstruct((NativeBuffer*)ptr2, _Val);
-					flag = true;
+					constructed = true;
 				}
 				else
 				{
-					flag = true;
+					constructed = true;
 				}
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					delete(ptr3, ptr2);
 				}
@@ -1787,28 +1787,28 @@ internal partial class Module1
 		else
 		{
 			nint index = (nint)_Val - *(int*)e >> 2;
-			if ((int)num == *(int*)((byte*)e + (nint)8))
+			if ((int)nLast == *(int*)((byte*)e + (nint)8))
 			{
 				ReserveStrings(e, 1u);
 			}
 			NativeBuffer* ptr4 = *(NativeBuffer**)((byte*)e + (nint)4);
 			NativeBuffer* ptr5 = ptr4;
-			bool flag2 = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr4 != null)
 				{
 					StringConstruct(ptr4, (NativeBuffer*)(index * 4 + *(int*)e));
-					flag2 = true;
+					constructed = true;
 				}
 				else
 				{
-					flag2 = true;
+					constructed = true;
 				}
 			}
 			finally
 			{
-				if (!flag2)
+				if (!constructed)
 				{
 					delete(ptr5, ptr4);
 				}
@@ -1842,7 +1842,7 @@ internal partial class Module1
 		*(int*)((byte*)e + (nint)8) = 0;
 	}
 
-	internal unsafe static void DeallocateStrings(NativeCopyHelper* e, NativeBuffer* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateStrings(NativeCopyHelper* e, NativeBuffer* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -2126,21 +2126,21 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CountParameters(NcEditor.CParamManager_CSharp* e, int* pnParameterCount_)
 	{
-		int num = 0;
+		int nCount = 0;
 		NcEditor.CParamManager_CSharp* ptr = (NcEditor.CParamManager_CSharp*)((byte*)e + (nint)12);
 		// Counts entries of 8 bytes each from offset 12 until one is idle, and stops at 1024 so an
 		// array that never hits an idle entry cannot be overrun. This also resets the counter at
 		// offset 8 to zero.
 		while (!IsParserIdle((ATL.z*)ptr))
 		{
-			num++;
+			nCount++;
 			ptr = (NcEditor.CParamManager_CSharp*)((byte*)ptr + (nint)8);
-			if (num >= 1024)
+			if (nCount >= 1024)
 			{
 				break;
 			}
 		}
-		*pnParameterCount_ = num;
+		*pnParameterCount_ = nCount;
 		*(int*)((byte*)e + (nint)8) = 0;
 		return true;
 	}
@@ -2175,14 +2175,14 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool TryDequeueByte(ByteRingBuffer* e, byte* pT_)
 	{
-		int num = *(int*)((byte*)e + (nint)12);
+		int nReadIndex = *(int*)((byte*)e + (nint)12);
 		// Equal read and write indexes mean the ring is empty. This is why a full ring must stop
 		// one byte short, otherwise full and empty would look the same.
-		if (num == *(int*)((byte*)e + (nint)8))
+		if (nReadIndex == *(int*)((byte*)e + (nint)8))
 		{
 			return false;
 		}
-		*pT_ = *(byte*)((byte*)e + (nint)num + (nint)16);
+		*pT_ = *(byte*)((byte*)e + (nint)nReadIndex + (nint)16);
 		*(int*)((byte*)e + (nint)12) = (int)((uint)(*(int*)((byte*)e + (nint)12) + 1) % 48000u);
 		return true;
 	}
@@ -2190,16 +2190,16 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool TryEnqueueByte(ByteRingBuffer* e, byte* pT_)
 	{
-		uint num = (uint)(*(int*)((byte*)e + (nint)8));
+		uint nWriteIndex = (uint)(*(int*)((byte*)e + (nint)8));
 		// Ring of 48000 bytes that keeps one slot free: a difference of 47999 between write and
 		// read index means full, so a full ring holds 47999 bytes. Adding 48000 before the modulo
 		// keeps the unsigned difference from wrapping when the write index is behind the read
 		// index, e.g. write 5, read 10 gives (5-10+48000)%48000 = 47995.
-		if ((uint)((int)num - *(int*)((byte*)e + (nint)12) + 48000) % 48000u == 47999u)
+		if ((uint)((int)nWriteIndex - *(int*)((byte*)e + (nint)12) + 48000) % 48000u == 47999u)
 		{
 			return false;
 		}
-		*(byte*)((byte*)e + (nint)num + (nint)16) = *pT_;
+		*(byte*)((byte*)e + (nint)nWriteIndex + (nint)16) = *pT_;
 		*(int*)((byte*)e + (nint)8) = (int)((uint)(*(int*)((byte*)e + (nint)8) + 1) % 48000u);
 		return true;
 	}
@@ -2219,24 +2219,24 @@ internal partial class Module1
 	internal unsafe static RS232.CRS232Port* CreateCRS232Port()
 	{
 		NcEditor.CRS232PortImp_EX30A* ptr = (NcEditor.CRS232PortImp_EX30A*)@new(284u);
-		bool flag = false;
+		bool constructed = false;
 		NcEditor.CRS232PortImp_EX30A* result;
 		try
 		{
 			if (ptr != null)
 			{
 				result = ConstructRS232PortImp(ptr);
-				flag = true;
+				constructed = true;
 			}
 			else
 			{
 				result = null;
-				flag = true;
+				constructed = true;
 			}
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
 				delete(ptr);
 			}
@@ -2331,56 +2331,56 @@ internal partial class Module1
 
 	internal unsafe static int ComputeCrossingDirection(NcEditor.CScanCuttingDoer* e, double nStartX_, double nStartY_, double nEndX_, double nEndY_, double nTargetX_, double nTargetY_, double nToleranceX_, double nToleranceY_)
 	{
-		int num = 0;
+		int nDirX = 0;
 		// Result for each axis: 1 or -1 when the target lies past the segment on one side, 2 when
 		// it lies strictly between start and end, 0 when the segment is shorter than the
 		// tolerance. Later checks overwrite earlier ones.
 		if ((nTargetX_ > nStartX_ && nTargetX_ >= nEndX_ && nEndX_ > nStartX_) || (nTargetX_ < nStartX_ && nTargetX_ <= nEndX_ && nStartX_ > nEndX_))
 		{
-			num = 1;
+			nDirX = 1;
 		}
 		if ((nTargetX_ >= nStartX_ && nTargetX_ > nEndX_ && nEndX_ < nStartX_) || (nTargetX_ <= nStartX_ && nTargetX_ < nEndX_ && nStartX_ < nEndX_))
 		{
-			num = -1;
+			nDirX = -1;
 		}
 		if ((nTargetX_ > nStartX_ && nTargetX_ < nEndX_) || (nTargetX_ < nStartX_ && nTargetX_ > nEndX_))
 		{
-			num = 2;
+			nDirX = 2;
 		}
 		if (System.Math.Abs(nStartX_ - nEndX_) < nToleranceX_)
 		{
-			num = 0;
+			nDirX = 0;
 		}
-		int num2 = 0;
+		int nDirY = 0;
 		if ((nTargetY_ > nStartY_ && nTargetY_ > nEndY_ && nEndY_ > nStartY_) || (nTargetY_ < nStartY_ && nTargetY_ < nEndY_ && nStartY_ > nEndY_))
 		{
-			num2 = 1;
+			nDirY = 1;
 		}
 		if ((nTargetY_ > nStartY_ && nTargetY_ > nEndY_ && nEndY_ < nStartY_) || (nTargetY_ < nStartY_ && nTargetY_ < nEndY_ && nStartY_ < nEndY_))
 		{
-			num2 = -1;
+			nDirY = -1;
 		}
 		if ((nTargetY_ > nStartY_ && nTargetY_ < nEndY_) || (nTargetY_ < nStartY_ && nTargetY_ > nEndY_))
 		{
-			num2 = 2;
+			nDirY = 2;
 		}
 		if (System.Math.Abs(nStartY_ - nEndY_) < nToleranceY_)
 		{
-			num2 = 0;
+			nDirY = 0;
 		}
 		// The axes are merged: if they agree, or one is 0, the other is returned. If they disagree
 		// otherwise the result is 2.
-		if (num == num2)
+		if (nDirX == nDirY)
 		{
-			return num;
+			return nDirX;
 		}
-		if (num2 == 0)
+		if (nDirY == 0)
 		{
-			return num;
+			return nDirX;
 		}
-		if (num == 0)
+		if (nDirX == 0)
 		{
-			return num2;
+			return nDirY;
 		}
 		return 2;
 	}
@@ -2402,7 +2402,7 @@ internal partial class Module1
 		return (NcEditor.CScanCuttingDoer.PortPos*)(*(byte**)e + (nint)(_Pos * 24u));
 	}
 
-	internal unsafe static void DeallocatePortPositions(NativePair* e, NcEditor.CScanCuttingDoer.PortPos* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocatePortPositions(NativePair* e, NcEditor.CScanCuttingDoer.PortPos* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -2581,7 +2581,7 @@ internal partial class Module1
 		*(int*)((byte*)e + (nint)8) = 0;
 	}
 
-	internal unsafe static void DeallocateStatisticItems(NativeBlock* e, Machining.StatisticItem* _Ptr, uint __unnamed001)
+	internal unsafe static void DeallocateStatisticItems(NativeBlock* e, Machining.StatisticItem* _Ptr, uint _Count)
 	{
 		delete(_Ptr);
 	}
@@ -2655,26 +2655,26 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool TryWriteRingBuffer(TimeRingBuffer* e, void* pData_)
 	{
-		int num = *(ushort*)pData_;
+		int nLength = *(ushort*)pData_;
 		// The first ushort of pData_ is the byte count to copy, and it counts itself. Zero is
 		// rejected. The free space is (write - read + 65535) % 65536, one slot short of 65536, so
 		// a full ring can be told apart from an empty one. Example: with read 100 and write 90
 		// there are (90-100+65535)%65536 = 65525 bytes free.
-		if (num <= 0 || (uint)num > (uint)(*(int*)((byte*)e + (nint)65540) - *(int*)((byte*)e + (nint)65544) + 65535) % 65536)
+		if (nLength <= 0 || (uint)nLength > (uint)(*(int*)((byte*)e + (nint)65540) - *(int*)((byte*)e + (nint)65544) + 65535) % 65536)
 		{
 			return false;
 		}
-		int num2 = 0;
-		if (0 < num)
+		int i = 0;
+		if (0 < nLength)
 		{
 			do
 			{
-				*(byte*)((byte*)e + (nint)((num2 + *(int*)((byte*)e + (nint)65544)) % 65536) + (nint)4) = *(byte*)((byte*)pData_ + (nint)num2);
-				num2++;
+				*(byte*)((byte*)e + (nint)((i + *(int*)((byte*)e + (nint)65544)) % 65536) + (nint)4) = *(byte*)((byte*)pData_ + (nint)i);
+				i++;
 			}
-			while (num2 < num);
+			while (i < nLength);
 		}
-		*(int*)((byte*)e + (nint)65544) = (num + *(int*)((byte*)e + (nint)65544)) % 65536;
+		*(int*)((byte*)e + (nint)65544) = (nLength + *(int*)((byte*)e + (nint)65544)) % 65536;
 		return true;
 	}
 
@@ -2927,9 +2927,9 @@ internal partial class Module1
 		// the last domain count is released.
 		if (unloadCounter != 0 && System.Threading.Interlocked.Exchange(ref unloadSignaled, 1) == 0)
 		{
-			bool num = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
 			RunAppExitCallback();
-			if (num ? true : false)
+			if (lastDomain)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -2943,9 +2943,9 @@ internal partial class Module1
 	{
 		try
 		{
-			bool num = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
+			bool lastDomain = System.Threading.Interlocked.Decrement(ref domainCount) == 0;
 			RunAppExitCallback();
-			if (num ? true : false)
+			if (lastDomain)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -3184,24 +3184,24 @@ internal partial class Module1
 			{
 				delegate*<void>* ptr = (delegate*<void>*)DecodePointer(*__ponexitbegin_e);
 				delegate*<void>* ptr2 = (delegate*<void>*)DecodePointer(*__ponexitend_e);
-				int num = (int)((byte*)ptr2 - (byte*)ptr);
+				int nUsedBytes = (int)((byte*)ptr2 - (byte*)ptr);
 				// The list grows once it is full. With size 0 the unsigned subtraction wraps, so
 				// the test fails and no growth happens. The size grows by min(size, 512) entries,
 				// and the byte size by min(size*4, 2048). Example: 32 entries become 64.
-				if (*__pexit_list_size - 1u < (uint)num >> 2)
+				if (*__pexit_list_size - 1u < (uint)nUsedBytes >> 2)
 				{
 					try
 					{
-						uint num2 = *__pexit_list_size * 4u;
-						uint num3 = ((num2 < 2048) ? num2 : 2048u);
-						System.IntPtr intPtr = new System.IntPtr((int)(num2 + num3));
+						uint nBytes = *__pexit_list_size * 4u;
+						uint nGrowBytes = ((nBytes < 2048) ? nBytes : 2048u);
+						System.IntPtr intPtr = new System.IntPtr((int)(nBytes + nGrowBytes));
 						System.IntPtr intPtr2 = new System.IntPtr((void*)ptr);
 						System.IntPtr intPtr4 = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(intPtr2, intPtr);
-						ptr2 = (delegate*<void>*)((byte*)intPtr4.ToPointer() + num);
+						ptr2 = (delegate*<void>*)((byte*)intPtr4.ToPointer() + nUsedBytes);
 						ptr = (delegate*<void>*)intPtr4.ToPointer();
-						uint num5 = *__pexit_list_size;
-						uint num6 = ((num5 < 512) ? num5 : 512u);
-						*__pexit_list_size = num5 + num6;
+						uint nSize = *__pexit_list_size;
+						uint nGrowSlots = ((nSize < 512) ? nSize : 512u);
+						*__pexit_list_size = nSize + nGrowSlots;
 					}
 					catch (System.OutOfMemoryException)
 					{
