@@ -1891,8 +1891,7 @@ internal partial class Module1
 		}
 		else
 		{
-			uint num = ReadArchiveCount(o);
-			SetStringArraySize(e, (int)num, -1);
+			SetStringArraySize(e, (int)ReadArchiveCount(o), -1);
 		}
 		SerializeStringElements(o, *(NativeBuffer**)((byte*)e + (nint)4), *(int*)((byte*)e + (nint)8));
 	}
@@ -2305,8 +2304,7 @@ internal partial class Module1
 		*(uint*)((byte*)e + (nint)80) = nSynPortAddr_;
 		*(uint*)((byte*)e + (nint)84) = nSynPortMask_;
 		*(int*)((byte*)e + (nint)136) = nGXXPortIndex_;
-		int num = GetOpenPortPolarity();
-		*(int*)((byte*)e + (nint)144) = num;
+		*(int*)((byte*)e + (nint)144) = GetOpenPortPolarity();
 		return true;
 	}
 
@@ -3240,9 +3238,8 @@ internal partial class Module1
 	[System.Diagnostics.DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (EnsureHandleAllocated() == flag)
+		if (EnsureHandleAllocated())
 		{
 			// Starts with 128 bytes, 32 slots of 4 bytes, and an empty range where begin equals
 			// end.
@@ -3259,8 +3256,7 @@ internal partial class Module1
 	[System.Security.SecurityCritical]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (EnsureHandleAllocated() == flag)
+		if (EnsureHandleAllocated())
 		{
 			System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
 			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(buffer.ToPointer());
