@@ -143,9 +143,9 @@ namespace NcEditor
             // maximum and as the ramp target.
             if (MCRuntime.Instance.CurrentKernel.CurrentChannel.ChannelState == ChannelState.Idle)
             {
-                uint num;
-                this.m_nCurMaxPower = (num = this.m_nDefaultMaxPower);
-                this.m_nTargetSrp = (float)num;
+                uint maxPower;
+                this.m_nCurMaxPower = (maxPower = this.m_nDefaultMaxPower);
+                this.m_nTargetSrp = (float)maxPower;
             }
         }
 
@@ -187,18 +187,18 @@ namespace NcEditor
                     // Each tick adds interval*100/speed. For example, an interval of 1 and a speed
                     // of 500 add 0.2 per tick, so going from 0 to 100 takes 500 ms. The result is
                     // capped at the target.
-                    float num = (float)(this.m_nCurrentSrp + (float)nInterval_ * 100.0 / (float)srpIncreasingSpeed);
-                    this.m_nCurrentSrp = num;
-                    float srp2;
-                    if (num < this.m_nTargetSrp)
+                    float rampedSrp = (float)(this.m_nCurrentSrp + (float)nInterval_ * 100.0 / (float)srpIncreasingSpeed);
+                    this.m_nCurrentSrp = rampedSrp;
+                    float cappedSrp;
+                    if (rampedSrp < this.m_nTargetSrp)
                     {
-                        srp2 = num;
+                        cappedSrp = rampedSrp;
                     }
                     else
                     {
-                        srp2 = this.m_nTargetSrp;
+                        cappedSrp = this.m_nTargetSrp;
                     }
-                    this.m_nCurrentSrp = srp2;
+                    this.m_nCurrentSrp = cappedSrp;
                 }
                 this.Srp = (uint)this.m_nCurrentSrp;
             }
@@ -216,10 +216,10 @@ namespace NcEditor
             // The power reset fires when the channel turns Idle and also once on the first tick.
             if ((Module1.s_lastChannelState != ChannelState.Idle && channelState == ChannelState.Idle) || Module1.s_nTimerTickCount == 1)
             {
-                uint num;
-                this.m_nCurMaxPower = (num = this.m_nDefaultMaxPower);
-                float num2 = (float)num;
-                this.m_nTargetSrp = num2;
+                uint maxPower;
+                this.m_nCurMaxPower = (maxPower = this.m_nDefaultMaxPower);
+                float targetSrp = (float)maxPower;
+                this.m_nTargetSrp = targetSrp;
                 if (Module1.s_nTimerTickCount == 1)
                 {
                     // On the first tick the present Srp is kept as the idle level; on later resets
@@ -231,7 +231,7 @@ namespace NcEditor
                 }
                 else
                 {
-                    this.m_nSrpIdle = (uint)num2;
+                    this.m_nSrpIdle = (uint)targetSrp;
                     MCRuntime.Instance.Application.BeginCall(new Action(this.ResetLaserCurrentToIdle));
                 }
             }
@@ -245,15 +245,15 @@ namespace NcEditor
             if ((Module1.s_nStaticInitFlags & 1u) == 0u)
             {
                 Module1.s_nStaticInitFlags |= 1u;
-                bool flag = false;
+                bool done = false;
                 try
                 {
                     Module1.s_bEthernetLaserEnabled = Module1.IsEthernetLaserEnabled();
-                    flag = true;
+                    done = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!done)
                     {
                         Module1.s_nStaticInitFlags &= 4294967294u;
                     }
@@ -277,39 +277,39 @@ namespace NcEditor
             if ((Module1.s_nStaticInitFlags & 2u) == 0u)
             {
                 Module1.s_nStaticInitFlags |= 2u;
-                bool flag = false;
+                bool done = false;
                 try
                 {
                     Module1.s_nEthernetLaserType = Module1.GetEthernetLaserType();
-                    flag = true;
+                    done = true;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!done)
                     {
                         Module1.s_nStaticInitFlags &= 4294967293u;
                     }
                 }
             }
-            bool flag2 = Module1.SetEthernetLaserCurrent(Module1.s_nEthernetLaserType, (int)nTargetCurrent_);
-            if (flag2)
+            bool sent = Module1.SetEthernetLaserCurrent(Module1.s_nEthernetLaserType, (int)nTargetCurrent_);
+            if (sent)
             {
                 // For type 0, it waits in proportion to the rise. For example, a rise of 50 at
                 // speed 200 gives 0.5*200, a 100 ms sleep.
                 if (Module1.s_nEthernetLaserType == 0 && nTargetCurrent_ > CSpindleComponent._s_nLastLaserCurrent)
                 {
-                    double num = (double)((float)(nTargetCurrent_ - CSpindleComponent._s_nLastLaserCurrent) / 100f);
-                    num = (double)((float)this.GetSrpIncreasingSpeed() * num);
-                    if ((int)num > 0)
+                    double delayMs = (double)((float)(nTargetCurrent_ - CSpindleComponent._s_nLastLaserCurrent) / 100f);
+                    delayMs = (double)((float)this.GetSrpIncreasingSpeed() * delayMs);
+                    if ((int)delayMs > 0)
                     {
-                        Module1.Sleep((uint)num);
+                        Module1.Sleep((uint)delayMs);
                     }
                 }
                 // The last value is updated only when sending succeeded, so a failed send is
                 // attempted again next time.
                 CSpindleComponent._s_nLastLaserCurrent = nTargetCurrent_;
             }
-            return flag2;
+            return sent;
         }
 
         private void ResetLaserCurrentToIdle()
