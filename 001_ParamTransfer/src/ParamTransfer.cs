@@ -249,20 +249,20 @@ namespace ParamTransfer
                         // Only keys present in the template are visited, so entries that exist
                         // only in the backup are dropped and entries new in the template keep
                         // their default values.
-                        foreach (var item2 in item.Value.ParameterNodes)
+                        foreach (var parameter in item.Value.ParameterNodes)
                         {
                             IParameterNode ipn = null;
-                            if (node2.ParameterNodes.TryGetValue(item2.Key, out ipn))
+                            if (node2.ParameterNodes.TryGetValue(parameter.Key, out ipn))
                             {
                                 {
                                     // A template value is overwritten only when both values are
                                     // null or both have the same supported type, so a backup value
                                     // of another type leaves the template default in place.
-                                    if ((item2.Value.Value == null && ipn.Value == null)
-                                        || (item2.Value.Value != null && ipn.Value != null
-                                        && ParameterXmlSupport.GetSupportType(item2.Value.Value.GetType())
+                                    if ((parameter.Value.Value == null && ipn.Value == null)
+                                        || (parameter.Value.Value != null && ipn.Value != null
+                                        && ParameterXmlSupport.GetSupportType(parameter.Value.Value.GetType())
                                         == ParameterXmlSupport.GetSupportType(ipn.Value.GetType())))
-                                    item2.Value.Value = node2.ParameterNodes[item2.Key].Value;
+                                    parameter.Value.Value = node2.ParameterNodes[parameter.Key].Value;
                                 }
                             }
                         }
