@@ -642,19 +642,19 @@ namespace NcEditor
                 int nMaxPpc = (int)m_pRefMockRotaryAxis.Owner.Device.MaxPpc;
                 double per1 = m_pRefMockRotaryAxis.PerPulse * nMaxPpc;
                 double per2 = per1 / m_pRefMockRotaryAxis.Owner.Device.T;
-                double temp2 = nMaxVelocity_ * 360;
-                double temp1 = m_pRefMockRotaryAxis.AngleToArc(temp2) / 60;
-                double temp = temp1 - per2;
+                double nDegPerMin = nMaxVelocity_ * 360;
+                double nArcVelocity = m_pRefMockRotaryAxis.AngleToArc(nDegPerMin) / 60;
+                double nExcess = nArcVelocity - per2;
                 // A request that lands above the device ceiling by less than 1e-6 is pulled down
                 // by 1e-6, which puts it just under the ceiling. Larger excesses are passed on
                 // unchanged and left to the axis range check.
-                if ((temp < 0.000001) && (temp > 0))
+                if ((nExcess < 0.000001) && (nExcess > 0))
                 {
-                    m_pRefMockRotaryAxis.MaxVelocity = temp1 - 0.000001;
+                    m_pRefMockRotaryAxis.MaxVelocity = nArcVelocity - 0.000001;
                 }
                 else
                 {
-                    m_pRefMockRotaryAxis.MaxVelocity = m_pRefMockRotaryAxis.AngleToArc(temp2) / 60;
+                    m_pRefMockRotaryAxis.MaxVelocity = m_pRefMockRotaryAxis.AngleToArc(nDegPerMin) / 60;
                 }
             }
             catch (ParameterRangeOutOfArgumentException e)
