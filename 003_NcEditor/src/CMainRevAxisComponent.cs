@@ -282,7 +282,7 @@ namespace NcEditor
                     dis = 0;
                     break;
             }
-            bool flag = base.Write(dis, shareDownFifoType);
+            bool allWritten = base.Write(dis, shareDownFifoType);
             dis = 0;
             switch (m_nEnableMode)
             {
@@ -298,9 +298,9 @@ namespace NcEditor
             {
                 // Every branch is written even after one fails; the result is true only if all
                 // writes succeeded.
-                flag &= m_arrayBranchAxis[i].MainAxisWrite(dis, shareDownFifoType);
+                allWritten &= m_arrayBranchAxis[i].MainAxisWrite(dis, shareDownFifoType);
             }
-            return flag;
+            return allWritten;
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
