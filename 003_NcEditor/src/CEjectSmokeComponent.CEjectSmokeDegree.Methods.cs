@@ -166,15 +166,15 @@ namespace NcEditor
         public void SetStartPos(double nStartPos_)
         {
             PhysicalAxis ref_axis = this.m_pRefAxis;
-            double num = ref_axis.LowerLimit;
-            double num2 = ref_axis.UpperLimit;
-            if ((nStartPos_ >= num) && (nStartPos_ <= num2))
+            double lowerLimit = ref_axis.LowerLimit;
+            double upperLimit = ref_axis.UpperLimit;
+            if ((nStartPos_ >= lowerLimit) && (nStartPos_ <= upperLimit))
             {
                 this.m_nStartPos = nStartPos_;
             }
             else
             {
-                throw new ParameterRangeOutOfArgumentException(nStartPos_, num, num2);
+                throw new ParameterRangeOutOfArgumentException(nStartPos_, lowerLimit, upperLimit);
             }
         }
         /// <summary>
