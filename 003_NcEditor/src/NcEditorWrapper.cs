@@ -1140,20 +1140,20 @@ namespace NcEditor
             }
 
             this.m_strSpeedParam = pElement.GetAttribute("Speed");
-            string strValue2 = null;
-            strValue2 = pElement.GetAttribute("MotionType");
+            string strMotionType = null;
+            strMotionType = pElement.GetAttribute("MotionType");
 
             // An absent MotionType keeps "G01". Any value other than G00 or G01, compared
             // case-insensitively, fails the build. The value is stored as written, so "g00" stays
             // lowercase.
-            if (!string.IsNullOrEmpty(strValue2))
+            if (!string.IsNullOrEmpty(strMotionType))
             {
-                if (string.Compare(strValue2, "G00", true) != 0 && string.Compare(strValue2, "G01", true) != 0)
+                if (string.Compare(strMotionType, "G00", true) != 0 && string.Compare(strMotionType, "G01", true) != 0)
                 {
                     return false;
                 }
 
-                this.m_strMotionType = strValue2;
+                this.m_strMotionType = strMotionType;
             }
 
             return base.Build(addInType_, ref buildError_);
