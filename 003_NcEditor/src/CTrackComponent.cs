@@ -57,24 +57,24 @@ namespace NcEditor
                 double dVal = 1;
 
                 //10 20 等增加10的倍数时（但是整数不等于100时），需要对dVal增加相同的倍数
-                int nTemp = model_v - 10;
-                int n0 = model_v - 10;
-                // Below 20 there are no full tens, so nTemp stays at model_v - 10. For example, 15
+                int nUnits = model_v - 10;
+                int nTens = model_v - 10;
+                // Below 20 there are no full tens, so nUnits stays at model_v - 10. For example, 15
                 // gives 1.5.
-                if (n0 >= 10)
+                if (nTens >= 10)
                 {
-                    n0 = Math.DivRem((int)n0, (int)10, out nTemp);
-                    if (0 != n0)
+                    nTens = Math.DivRem((int)nTens, (int)10, out nUnits);
+                    if (0 != nTens)
                     {
                         do
                         {
                             //dVal提高的倍数递增
                             dVal *= 2;
-                            --n0;
-                        } while (0 != n0);
+                            --nTens;
+                        } while (0 != nTens);
                     }
                 }
-                dVal = (nTemp / 10.0 + 1) * dVal;
+                dVal = (nUnits / 10.0 + 1) * dVal;
                 m_pTimeGear->MachineSpeed = (dVal < 1e-9 ? 1e-9 : dVal);
             } else
             {
