@@ -228,15 +228,15 @@ namespace NcEditor
             UpdataReserved();
             // Stores this tick's state so the next tick can detect the transition into Running.
             m_LastChannelState = nState;
-            int nTemp0 = m_nEnterCount;
+            int nEnterCount = m_nEnterCount;
             // The count wraps back to 1, never to 0, so the first-tick branch runs only once.
-            if (nTemp0 >= 100000)
+            if (nEnterCount >= 100000)
             {
                 m_nEnterCount = 1;
             }
             else
             {
-                m_nEnterCount = nTemp0 + 1;
+                m_nEnterCount = nEnterCount + 1;
             }
         }
 
