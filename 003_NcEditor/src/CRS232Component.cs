@@ -49,9 +49,9 @@ namespace NcEditor
             if (CRS232Component.ms_arrayCRS232Components == null)
             {
                 CRS232Component.ms_arrayCRS232Components = new CRS232Component[15];
-                for (int num = 0; num < CRS232Component.ms_arrayCRS232Components.Length; num++)
+                for (int i = 0; i < CRS232Component.ms_arrayCRS232Components.Length; i++)
                 {
-                    CRS232Component.ms_arrayCRS232Components[num] = null;
+                    CRS232Component.ms_arrayCRS232Components[i] = null;
                 }
             }
         }
