@@ -63,7 +63,7 @@ namespace NcEditor
                 // gives 1.5.
                 if (nTens >= 10)
                 {
-                    nTens = Math.DivRem((int)nTens, (int)10, out nUnits);
+                    nTens = Math.DivRem(nTens, 10, out nUnits);
                     if (0 != nTens)
                     {
                         do
