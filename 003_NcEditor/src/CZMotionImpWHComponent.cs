@@ -163,11 +163,7 @@ namespace NcEditor
 			m_pPunchAction = new PunchAction();
 			m_pPunchAction.Build(pXmlElement);
 			// 把z运动连接到穿孔类里
-			Action<double, double> _action0;
-			_action0 = new Action<double, double>(_MoveGivenDisAction);
-			Action _action1;
-			_action1 = new Action(_StopMovingGivenDisAction);
-			m_pPunchAction.SetZMotionAction(_action0, _action1);
+			m_pPunchAction.SetZMotionAction(new Action<double, double>(_MoveGivenDisAction), new Action(_StopMovingGivenDisAction));
 
 			return base.Build(addInType_, ref buildError_);
 		}
