@@ -268,14 +268,13 @@ namespace Bravevia.MotionControl.Core
         {
             get
             {
-                // Stored per second and returned per minute: a stored 10 is read back as 600. The
-                // setter stores its argument unscaled, so a value read here and written back grows
-                // 60 times.
+                // Stored per second and returned per minute: a stored 10 is read back as 600, and
+                // the setter takes per minute too.
                 return Interlocked.CompareExchange(ref progFeedRote, 0, 0) * 60;
             }
             set
             {
-                Interlocked.Exchange(ref progFeedRote, value);
+                Interlocked.Exchange(ref progFeedRote, value / 60);
             }
         }
 
