@@ -153,31 +153,34 @@ namespace Bravevia.MotionControl.Core
                 return;
             }
             // Resets on emergency stop, on an out-of-limit lock, or when the channel leaves
-            // Running for Idle, and then drops the queued jog steps.
+            // Running for Idle, and then drops the queued jog steps; the next jog reads its
+            // settings again.
             if (e.NewState == ChannelState.Estop
                    || (e.NewState == ChannelState.Lock && e.NewPrompt == PromptType.LockOutOfLimit)
                    || (e.OldState == ChannelState.Running && e.NewState == ChannelState.Idle))
             {
                 this.OnInterpolatorReset();
                 Owner.ClearBuffer(this.GetDownFifo());
+                Counter = 0;
             }
         }
 
         public virtual void RunAxis(Direction direction, int index)
         {
             // A jog is accepted only while the channel is in a running state and no earlier jog is
-            // still moving.
+            // still moving; a stop brakes the jog that moves.
             if (!ChannelStateHelper.IsRunning(Owner.ChannelState))
-            {
-                return;
-            }
-            if (IsInterpBusy)
             {
                 return;
             }
             if (direction == Direction.Undefined)
             {
                 interpolators[index].IsStop = true;
+                return;
+            }
+            if (IsInterpBusy)
+            {
+                return;
             }
             var intepolator = interpolators[index];
             // The interpolator is reset before Left is checked, so the zero test sees the value
