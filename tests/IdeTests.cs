@@ -189,6 +189,11 @@ namespace Tests
                 ParameterNodeView view = ParameterNodeView.Create("Channel0_MaxUserFrp100", 2, false);
                 view.Value = 130;
                 Assert.Equal(130, rt.Channel0.MaxUserFrp100);
+                // The programmed feed rate is shown and written per minute.
+                ParameterNodeView feed = ParameterNodeView.Create("Channel0_ProgFeedRote");
+                feed.Value = 600.0;
+                feed.Value = feed.Value;
+                Assert.Equal(600.0, rt.Channel0.ProgFeedRote, 9);
 
                 // A category check of the parameters that fails: the value is put back and the check's message thrown.
                 rt.Runtime.DataManager.Parameter.Create("IdeTestsCheck", () => rt.Channel0.MaxUserFrp100 <= 150, "倍率不能大于 150");
@@ -293,7 +298,27 @@ namespace Tests
                     System.Threading.Thread.CurrentThread.CurrentCulture = culture;
                 }
                 Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(y.Position - 1) < 1e-3));
+
+                // A stop brakes a jiggle that moves.
+                JiggleMotion jiggle = rt.Get<JiggleMotion>("/Kernel0/Channel0/JiggleMotion0");
+                Run("Jiggle", "1/1_50");
+                Assert.True(RuntimeFixture.WaitFor(() => y.Position > 1.1));
+                jiggle.RunAxis(Direction.Undefined, 1);
+                Assert.True(RuntimeFixture.WaitFor(() => !jiggle.IsBusy));
+                Assert.True(y.Position < 2);
+
+                // The channel stops under a moving jiggle; the next jiggle, of another axis, reads its own settings.
+                Run("Jiggle", "1/1_50");
                 Run("Jog", "0,0");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle && !jiggle.IsBusy));
+                Run("SelectManualMotion", "JogMotion0");
+                Run("Jog", "1,1");
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Running));
+                AbstractAxis x = rt.Kernel.Axes[0];
+                double start = x.Position;
+                Run("Jiggle", "0/1_0.5");
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(x.Position - start - 0.5) < 1e-3));
+                Run("Jog", "1,0");
                 Assert.True(RuntimeFixture.WaitFor(() => rt.Channel0.ChannelState == ChannelState.Idle));
                 rt.Application.Flush();
             }
