@@ -185,14 +185,13 @@ namespace Tests
                 Assert.Equal(5, encoder.Position, 3);
 
                 // The follower writes each frame of Y to the synchronous axis and reads it back with Y;
-                // the synchronous axis drops what is below 1/128 pulse of each frame.
+                // the synchronous axis carries what is below 1/128 pulse of a frame into the next.
                 SynAxis follower = rt.Get<SynAxis>("/Kernel0/Channel0/SynAxis0");
                 double followed = 0;
-                int frames = 0;
-                y.WritingFifo += (sender, e) => { follower.Write(e.NominalDisplacement); frames++; };
+                y.WritingFifo += (sender, e) => follower.Write(e.NominalDisplacement);
                 y.ReadingFifo += (sender, e) => followed += follower.Read();
                 Step(rt, 1, -2);
-                Assert.InRange(followed + 2, 0, frames * Pulse / 128);
+                Assert.InRange(followed + 2, 0, Pulse / 128);
                 Assert.Equal(3, encoder.Position, 3);
             }
         }

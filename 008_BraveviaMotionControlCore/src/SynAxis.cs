@@ -35,21 +35,27 @@ namespace Bravevia.MotionControl.Core
         public PhysicalAxis RealAxis { get; private set; }
 
         /// <summary>
+        /// 插值剩余
+        /// </summary>
+        private double remained = 0;
+
+        /// <summary>
         /// 写位置给下同步FIFO
         /// </summary>
         /// <param name="physicalDisplacement"></param>
         /// <returns></returns>
         public virtual unsafe bool Write(double physicalDisplacement)
         {
-            // Unlike AbstractAxis.Write, no remainder is carried here: the fraction below 1/128
-            // pulse is dropped on every call, so repeated small writes can lose distance.
-            double prePhysicalDisplacement = physicalDisplacement;
+            // As in AbstractAxis.Write, the fraction below 1/128 pulse is carried into the next
+            // call, so repeated small writes lose no distance.
+            double prePhysicalDisplacement = physicalDisplacement + remained;
             // The cast truncates toward zero. With PerPulse 0.001 and 0.00251, 2.51 pulses times
             // 128 gives 321.28, which becomes 321. Values beyond int range overflow the cast.
             int pulse128 = (int)(prePhysicalDisplacement / RealAxis.PerPulse*128);
             // The displacement stored is the quantized one, 321 * 0.001 / 128 = 0.00250781, not
-            // the requested value.
+            // the requested value; the 0.00000219 left goes to the next call.
             double physicalPrecisionDisplacement =pulse128*RealAxis.PerPulse/128;
+            remained = prePhysicalDisplacement - physicalPrecisionDisplacement;
             AxisMotion motion = new AxisMotion{ Pulse128 = pulse128, PhysicalDisplacement = physicalPrecisionDisplacement};
 
             return DownFifo.Write(&motion);
