@@ -106,6 +106,14 @@ namespace Tests
             ParameterManager pm2 = Register(new Axis());
             pm2.ParameterFile = new ParameterBinaryFile(file);
             Assert.False(pm2.Load());
+
+            // A save that could not write (its folder is missing) writes the same values at the next save.
+            string later = Path.Combine(dir, "later", "p.bin");
+            pm.ParameterFile = new ParameterBinaryFile(later);
+            Assert.ThrowsAny<IOException>(() => pm.Save());
+            Directory.CreateDirectory(Path.GetDirectoryName(later));
+            pm.Save();
+            Assert.NotNull(new ParameterBinaryFile(later).Load());
         }
 
         [Fact]

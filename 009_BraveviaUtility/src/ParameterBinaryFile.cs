@@ -87,11 +87,6 @@ namespace Bravevia.Utility
             }
             #endregion
 
-            // The cache holds the payload only, not the header, so the next Save compares like
-            // with like.
-            this.dataBufferCache = fileBuffer;
-            this.dataLengthCache = fileLength;
-
             #region 虚拟化文件头。
             // The header is fixed at 22 bytes. BinaryWriter writes 'W' and 'H' as one UTF-8 byte
             // each, then five 4-byte ints: 2 + 5 × 4 = 22. ReadBinaryReader starts its CRC at
@@ -131,6 +126,11 @@ namespace Bravevia.Utility
                 file.Flush(true);
             }
             #endregion
+
+            // The cache holds the payload only, not the header, so the next Save compares like
+            // with like. It is kept only once the file is written, so a failed write is retried.
+            this.dataBufferCache = fileBuffer;
+            this.dataLengthCache = fileLength;
         }
 
         /// <summary>
