@@ -236,6 +236,10 @@ namespace Tests
                 rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_CaliMob", 0xAA66);
                 // 005's calibration window reads the state from the value's high byte.
                 Assert.Equal(1, Bravevia.Motion.IDE.Ui.GetValue(Bravevia.Motion.IDE.Ui.GetParameter("FTCAu3tech0_CaliMobState")));
+                // A finished servo calibration (state 0) gives its result code in the low byte.
+                rt.Runtime.DataManager.SetParameterValue("FTCAu3tech0_CaliServo", 0x0088);
+                Assert.Equal(3, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_CaliServoState"));
+                Assert.Equal(2, rt.Runtime.DataManager.GetParameterValue("FTCAu3tech0_CaliServoResult"));
             }
         }
 

@@ -202,9 +202,8 @@ namespace NcEditor
             if (objValue.GetType().FullName != "System.Int32")
                 return -1;
             nStateValue = (int)objValue;
-            // This reads the state byte, bits 8 to 15, not the low byte, so only a state of 0x88
-            // reports 2.
-            nResult = (nStateValue >> 8) & 0xFF;
+            // Only the low byte holds the result code.
+            nResult = nStateValue & 0xFF;
             if (nResult == 0x88)
                 nRealRuslt = 2;
             else
