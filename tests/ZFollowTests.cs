@@ -414,6 +414,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AVariableStepOfASecondAxisMovesItWhileTheFirstStillMoves()
+        {
+            using (RuntimeFixture rt = new RuntimeFixture(new Dictionary<string, string> { { "VarStep.addin",
+                "<AddIn><Path Name=\"/NcStudio/Runtime/Kernel/Channel\">"
+                + "<VariableStepMotion Class=\"ZFollowSystem.Motions.VariableStepMotion, ZFollowSystem\" ComponentName=\"VarStepMotion0\" OwnerName=\"Channel0\" />"
+                + "</Path></AddIn>" } }))
+            {
+                ZFollowSystem.Motions.VariableStepMotion step = rt.Get<ZFollowSystem.Motions.VariableStepMotion>("/Kernel0/Channel0/VarStepMotion0");
+                ZFollowSystem.Motions.VarStepMotionType type = new ZFollowSystem.Motions.VarStepMotionType(2, "Test");
+                Assert.True(step.MoveDistValue(0, 10, 1, type));
+                Assert.True(RuntimeFixture.WaitFor(() => rt.Kernel.Axes[0].Position > 0.1));
+                Assert.True(step.MoveDistValue(1, 1, 10, type));
+                Assert.True(RuntimeFixture.WaitFor(() => Math.Abs(rt.Kernel.Axes[1].Position - 1) < 1e-3));
+            }
+        }
+
+        [Fact]
         public void AVariableStepLeftOnItsWayDownBrakesDownwards()
         {
             ZFollowSystem.Motions.VariableStepMotionInterpolator step = new ZFollowSystem.Motions.VariableStepMotionInterpolator { AccVelocity = 1, MaxVelocity = 10, IsRunning = true, ModifiedLeft = -100 };

@@ -223,10 +223,11 @@ namespace ZFollowSystem.Motions
                 {
                     CurrentTaskDescription = EnteredMotionType.MotionName;
                     VelocityMmPerSecond = velocityMmPerSecond;
+                    // The axis is chosen before UpdateSettings, which sets up its interpolator.
+                    _curActiveAxeIndex = axisIndex;
                     UpdateSettings();
                     RecordData.RecordRunString(" ModifyLeft MotionName:" + EnteredMotionType.MotionName + " V:" +
                                                   velocityMmPerSecond.ToString());
-                    _curActiveAxeIndex = axisIndex;
                     // The distance goes in before IsRunning is set, so the interpolator never runs
                     // with a stale remainder.
                     interpolator.ModifiedLeft = distanceValue;
