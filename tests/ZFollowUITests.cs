@@ -4,6 +4,7 @@ using System.Linq;
 using Bravevia.MotionControl.Core;
 using Bravevia.Utility;
 using Xunit;
+using ZFollowSystemUI.MathMethods;
 using ZFollowSystemUI.ZfsIde;
 using ZFollowSystemUI.ZfsIde.IdeControls.OscilloscopeCtrl;
 
@@ -27,6 +28,15 @@ namespace Tests
             Assert.Equal(100, AutoFixScale.ScaleUnitProcess(100), 9);
             Assert.Equal(0.01, AutoFixScale.ScaleUnitProcess(0.01), 9);
             Assert.Equal(0, AutoFixScale.ScaleUnitProcess(0));
+        }
+
+        [Fact]
+        public void DigitLengthCountsTheSignTheIntegerDigitsThePointAndTheDecimals()
+        {
+            Assert.Equal(1, CstmMath.GetDigitLength(5));
+            Assert.Equal(4, CstmMath.GetDigitLength(1000L));
+            Assert.Equal(5, CstmMath.GetDigitLength(-12.5));
+            Assert.Equal(4, CstmMath.GetDigitLength(0.25m));
         }
 
         [Fact]

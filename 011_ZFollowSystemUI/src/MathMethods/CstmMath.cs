@@ -16,9 +16,9 @@ namespace ZFollowSystemUI.MathMethods
         /// <returns></returns>
         public static int GetDigitLength(double digit)
         {
-            // The count is a sign character, plus floor(log10) of the rounded integer part, plus
-            // the point and the fraction digits. Example: -12.5 rounds to -13, giving 1 + 1 + 1 +
-            // 1 = 4.
+            // The count is a sign character, plus floor(log10) + 1 digits of the rounded integer
+            // part, plus the point and the fraction digits. Example: -12.5 rounds to -13, giving
+            // 1 + 2 + 1 + 1 = 5.
             int count = 0;
             int intValue = 0;
             //1.获取四舍五入后的整数
@@ -29,9 +29,9 @@ namespace ZFollowSystemUI.MathMethods
                 count++;
             }
 
-            //3.正数表示的数字个数为处理后的数的对数的向下取整
-            // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
-            intValue = roundNum == 0 ? 0 : (int)Math.Log(Math.Abs(roundNum), 10);
+            //3.正数表示的数字个数为处理后的数的对数的向下取整加一
+            // 如百位数即为三个数字表示-->log后为范围为2-2.99之间-->向下取整加一为3
+            intValue = roundNum == 0 ? 1 : (int)Math.Log10(Math.Abs(roundNum)) + 1;
             count += intValue;
 
             // The point and fraction digits are counted only when the value is not a whole number.
@@ -89,9 +89,9 @@ namespace ZFollowSystemUI.MathMethods
                 count++;
             }
 
-            //3.正数表示的数字个数为处理后的数的对数的向下取整
-            // 如百位数即为两个数字表示-->对数值为3位数-->log后为范围为2-3.99之间
-            intValue = roundNum == 0 ? 0 : (int)Math.Log((double)Math.Abs(roundNum), 10);
+            //3.正数表示的数字个数为处理后的数的对数的向下取整加一
+            // 如百位数即为三个数字表示-->log后为范围为2-2.99之间-->向下取整加一为3
+            intValue = roundNum == 0 ? 1 : (int)Math.Log10((double)Math.Abs(roundNum)) + 1;
             count += intValue;
 
             if (roundNum != digit)
