@@ -239,13 +239,13 @@ namespace Bravevia.Motion.IDE
         /// 处理原始数据
         /// </summary>
         /// <returns></returns>
-        private void ProcessSourceData(string gFileStr)
+        private void ProcessSourceData(ref string gFileStr)
         {
             string[] preoccupyMCode = { "M30", "M2", "M02", "MO1", "M1", "M03", "M3", "M04", "M4", "M05", "M5" };
             string[] preoccupyFunctionCode = { "G92", "G65", "M17", "#1", "#2", "#3", "#4", "#5", "#6" };
             foreach (var Mcode in preoccupyMCode)
             {
-                gFileStr.Replace(Mcode,"");
+                gFileStr = gFileStr.Replace(Mcode,"");
             }
             foreach (var gCode in preoccupyFunctionCode)
             {
@@ -278,9 +278,8 @@ namespace Bravevia.Motion.IDE
                 string gFileStr = File.ReadAllText(FilePath);
                 //结尾加上回车和空行
                 gFileStr = gFileStr + "\r\n";
-                // Strings are immutable and the Replace results are discarded, so the text written
-                // is the file as read.
-                ProcessSourceData(gFileStr);
+                // The end and spindle codes are taken out, so every copy runs.
+                ProcessSourceData(ref gFileStr);
                 double eDis = 0;
                 // eDis is the width of one row of copies: (Column - 1) * ColumnSpace, for example
                 // 3 columns at 50 give 100.
