@@ -201,8 +201,8 @@ namespace Bravevia.Motion.IDE
             }
 
             // Vertical layout transposes the categories: row i holds parameter i of every
-            // category, and the first category sets the row count and row names. Every category
-            // must have at least as many parameters as the first, or list[j][i] goes out of range.
+            // category, and the first category sets the row count and row names. A category with
+            // fewer parameters than the first gets an empty cell in the rows it lacks.
             KeyValuePair<string, IParameterNode>[] params1 = list[0];
             int paramCount = params1.Length;
             for (int i = 0; i < paramCount; i++)
@@ -233,7 +233,7 @@ namespace Bravevia.Motion.IDE
                 length = list.Count;
                 for (j = 0; j < length; j++)
                 {
-                    IParameterNode node = list[j][i].Value;
+                    IParameterNode node = i < list[j].Length ? list[j][i].Value : null;
                     ParameterNodeView view = new ParameterNodeView(node);
                     groupData.Items.Add(view);
                 }
