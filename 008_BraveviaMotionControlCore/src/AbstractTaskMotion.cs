@@ -325,7 +325,8 @@ namespace Bravevia.MotionControl.Core
             OnRaiseLeaving(normal);
 
             // An abnormal leave pauses a running channel before stopping the Task. If the Task
-            // does not reach idle, the channel is locked and the leave is refused.
+            // does not reach idle, the channel is locked and the leave is refused, so a later
+            // leave tries again.
             if (!normal)
             {
                 if (ChannelStateHelper.IsRunning(Owner.ChannelState))
@@ -337,6 +338,7 @@ namespace Bravevia.MotionControl.Core
                 {
                     Owner.SetState(ChannelState.Lock, PromptType.BeforeRun);
                     Log.LogEvent("o.aatml1", LogLevel.Error, "Manual motion leave from Lock");
+                    IsLeaving = false;
                     return false;
                 }
             }
